@@ -1,0 +1,4 @@
+[assembly: Plugin("DraneMex",
+	Author = "Example Vendor",
+	Email = "support@vendor.example",
+	PlugInVersion = "2.9.5.0")]

@@ -1,0 +1,6 @@
+namespace SelsaTo
+{
+    public partial class ExcelApplication
+    {
+    }
+}

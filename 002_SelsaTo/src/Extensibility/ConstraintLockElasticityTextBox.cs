@@ -1,0 +1,44 @@
+using System;
+
+using SelsaTo.Utils.Physics;
+
+using SpaceClaim.Api.V251;
+using SpaceClaim.Api.V251.Extensibility;
+
+namespace SelsaTo.Extensibility
+{
+    public class ConstraintLockElasticityTextBox : ConstraintTextBox<ConstraintLockElasticityTextBox>
+    {
+        private const string commandName = "SelsaTo.ConstraintTool.LockElasticity";
+        /// <summary>
+        /// Default lock elasticity is 1e8, the same as the joint and motor boxes.
+        /// </summary>
+        public ConstraintLockElasticityTextBox() : base(commandName, 1e8) { }
+
+        protected override void OnInitialized(Command command)
+        {
+            base.OnInitialized(command);
+            // Hint is set once here, so it does not follow later culture changes.
+            command.Hint = string.Format(Properties.Resources.ConstraintElasticityHint, Properties.Resources.SpringText.ToLower());
+        }
+
+        public override INumericPresentation NumericPresentation(SpaceClaim.Api.V251.Units units)
+        {
+            // Type 0 shows angular elasticity and type 1 linear; any other type returns null.
+            if (ConstraintTool.GetDefaultConstraintType() == 0)
+            {
+                return new AngularElasticityMeasurementUnit(units);
+            }
+            else if (ConstraintTool.GetDefaultConstraintType() == 1)
+            {
+                return new LinearElasticityMeasurementUnit(units);
+            }
+            return null;
+        }
+
+        protected override Interval GetInterval()
+        {
+            return Interval.ElasticityInterval;
+        }
+    }
+}

@@ -1,0 +1,54 @@
+using System;
+
+using SelsaTo.Utils.Physics;
+
+using SpaceClaim.Api.V251;
+using SpaceClaim.Api.V251.Extensibility;
+
+namespace SelsaTo.Extensibility
+{
+    public class ConstraintMotorMinForceTextBox : ConstraintTextBox<ConstraintMotorMinForceTextBox>
+    {
+        private const string commandName = "SelsaTo.ConstraintTool.MinMotorForce";
+        /// <summary>
+        /// Default lower limit is -100, mirroring the +100 upper default of the max box.
+        /// </summary>
+        public ConstraintMotorMinForceTextBox() : base(commandName, -100.0) { }
+
+        /// <summary>
+        /// The hint is rebuilt on each update, so it switches between force and torque when the
+        /// default type changes.
+        /// </summary>
+        protected override void OnUpdating(object sender, EventArgs e)
+        {
+            base.OnUpdating(sender, e);
+            string typeString = Properties.Resources.ForceText.ToLower();
+            // Type 0 is treated as rotating, so the limit is a torque; every other type keeps the
+            // force wording.
+            if (ConstraintTool.GetDefaultConstraintType() == 0)
+            {
+                typeString = Properties.Resources.TorqueText.ToLower();
+            }
+            Command.Hint = string.Format(Properties.Resources.ConstraintMinForceTorqueHint, typeString, Properties.Resources.MotorText.ToLower());
+        }
+
+        public override INumericPresentation NumericPresentation(SpaceClaim.Api.V251.Units units)
+        {
+            // Type 0 shows torque and type 1 force; any other type returns null.
+            if (ConstraintTool.GetDefaultConstraintType() == 0)
+            {
+                return new TorqueMeasurementUnit(units);
+            }
+            else if (ConstraintTool.GetDefaultConstraintType() == 1)
+            {
+                return new ForceMeasurementUnit(units);
+            }
+            return null;
+        }
+
+        protected override Interval GetInterval()
+        {
+            return Interval.ForceIntervalMin;
+        }
+    }
+}

@@ -1,0 +1,54 @@
+using SelsaTo.Extensibility.General;
+using SelsaTo.Utils;
+using SpaceClaim.Api.V251;
+using System.Drawing;
+
+namespace SelsaTo.Extensibility.GranularOptions
+{
+    /// <summary>
+    /// Check box for estimating the characteristic diameter, shown only when the manual impact
+    /// threshold is enabled.
+    /// </summary>
+    public class EstimateCharacteristicDiameter : TranslationCommandCapsule
+    {
+        public const string CommandName = "SelsaTo.GranularOptions.ImpactSettings.CheckBoxes.EstimateCharacteristicDiameter";
+        public EstimateCharacteristicDiameter()
+            : base(CommandName, () => Properties.Resources.EstimateCharacteristicDiameterText, null, () => Properties.Resources.EstimateCharacteristicDiameterHint)
+        {
+        }
+
+        protected override void OnUpdate(Command command)
+        {
+            var controller = SimulationController.ActiveSimulationOrNull;
+            command.IsEnabled = controller != null && !controller.Document.IsLocked;
+            if (controller != null)
+            {
+                var wrapper = StructureUtils.LoadSimulationWrapper(controller.Document);
+                // Uses the lock state from the line above, before visibility overwrites IsEnabled,
+                // so a locked document shows unchecked.
+                command.IsChecked = command.IsEnabled && SelsaTo.Utils.StructureUtils.LoadSimulationWrapper(controller.Document).EstimateCharacteristicDiameter;
+                // Overwrites the lock-based IsEnabled. With the threshold on, the box stays
+                // enabled even on a locked document.
+                command.IsVisible = command.IsEnabled = wrapper.EnableManualImpactThreshold;
+            }
+        }
+
+        protected override void OnExecute(Command command, ExecutionContext context, Rectangle buttonRect)
+        {
+            if (command.IsEnabled)
+            {
+                var controller = SimulationController.ActiveSimulationOrNull;
+                if (controller != null)
+                {
+                    var options = SelsaTo.Utils.StructureUtils.LoadSimulationWrapper(controller.Document);
+                    // The toggle is made inside an ExecuteTask task, like the manual threshold
+                    // toggle.
+                    SpaceClaimUtils.ExecuteTask("Enable Estimation of Characteristic Diameter", new Task(() =>
+                    {
+                        options.EstimateCharacteristicDiameter = !options.EstimateCharacteristicDiameter;
+                    }));
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,55 @@
+using SelsaTo.Wrappers.V1;
+using SpaceClaim.Api.V251;
+using SpaceClaim.Api.V251.Extensibility;
+namespace SelsaTo.Extensibility.GranularOptions
+{
+    /// <summary> Regulates the granular options box - The box containing various options that regulates the granular simulation. Is either displayed in the Ribbon or in the stand-alone box which pops up when opening the simulation next to the ribbon. This class defines the functionality of the rolling resistance option. </summary>
+    public class UseRollingResistanceCapsule : CommandCapsule
+    {
+        /// <summary> The name of the command. </summary>
+        public const string CommandName = "SelsaTo.GranularOptions.CheckBoxes.UseRollingResistance";
+
+        /// <summary> Initializes a capsule with the specified properties, including a name, title, an instance of <see cref="Image"/> and <see cref="HintText"/>. </summary>
+        public UseRollingResistanceCapsule() : base(CommandName, Properties.Resources.UseRollingResistanceText, null, Properties.Resources.UseRollingResistanceHint)
+        {
+        }
+
+        /// <summary> Determines the behavior when the capsule is updated, whether it should be enabled, visible, checked, have a tooltip etc. </summary>
+        /// <param name="command"> The command of the capsule. </param>
+        protected override void OnUpdate(Command command)
+        {
+            SimulationController c = SimulationController.ActiveSimulationOrNull;
+            // A locked document cannot take the change, so the check box is disabled.
+            command.IsEnabled = c != null && !c.Document.IsLocked;
+            // With no simulation the checked state is left as it was, because there is no document
+            // to read it from.
+            if (c != null)
+            {
+                // A disabled box always shows unchecked, whatever the stored flag holds.
+                command.IsChecked = command.IsEnabled && StructureUtils.LoadSimulationWrapper(c.Document).UseRollingResistance;
+            }
+        }
+
+        /// <summary> Defines the behavior when clicking on the command. </summary>
+        /// <param name="command"> The command of the affected capsule. </param>
+        /// <param name="context"> Execution context. </param>
+        /// <param name="buttonRect"> Current button rectangle. </param>
+        protected override void OnExecute(Command command, ExecutionContext context, System.Drawing.Rectangle buttonRect)
+        {
+            Logger.Info(null, "User clicked 'UseRollingResistance'");
+            // The enabled state from the last update is checked again, because a click can arrive
+            // after the document became locked.
+            if (command.IsEnabled)
+            {
+                SimulationController controller = SimulationController.ActiveSimulationOrNull;
+                if (controller != null)
+                {
+                    SimulationWrapper wrapper = StructureUtils.LoadSimulationWrapper(controller.Document);
+                    // Twisting resistance depends on this flag, since its box is enabled and
+                    // checked only while rolling resistance is on.
+                    wrapper.UseRollingResistance = !wrapper.UseRollingResistance;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using SpaceClaim.Api.V251;
+using SpaceClaim.Api.V251.Extensibility;
+
+using SelsaTo.TimelineControlImp;
+using SelsaTo.Wrappers.V1;
+using Command = SpaceClaim.Api.V251.Command;
+
+namespace SelsaTo
+{
+    /// <summary>
+    /// Help button that opens the "simulation-recording" topic under the "Add-In Options" section.
+    /// </summary>
+    class RecordingFrequencyHelpCapsule : TopicHelpCapsule
+    {
+        public const string CommandName = "SelsaTo.OpenHelp_RecordingFrequency";
+
+        public RecordingFrequencyHelpCapsule()
+            : base(RecordingFrequencyHelpCapsule.CommandName, SelsaTo.Properties.Resources.HelpButtonImageSmall, "Add-In Options", "simulation-recording")
+        {
+
+        }
+    }
+}
