@@ -1,0 +1,65 @@
+// Stands in for the physics engine's .NET bindings: the remaining small pieces (configuration script
+// selection, power line lookup table, storage agent pointer) and the namespaces the callers import.
+namespace agxCFG
+{
+    public class ConfigScript
+    {
+        public enum StructSelection
+        {
+            JSON_STRUCTURE
+        }
+    }
+}
+
+namespace agxPowerLine
+{
+    using System;
+    using ixdedor;
+
+    /// <summary>A lookup table driven by a variable that subclasses compute.</summary>
+    public class LinearLookupTable : Referenced
+    {
+        internal class Table
+        {
+        }
+
+        public LinearLookupTable(IntPtr cPtr, bool cMemoryOwn) : base(cPtr, cMemoryOwn) { }
+
+        public virtual double variableLookupFunction() { return 0; }
+    }
+}
+
+namespace agxCallable
+{
+    using System;
+    using System.Runtime.InteropServices;
+
+    /// <summary>Opaque pointer to a storage agent.</summary>
+    public class SWIGTYPE_p_agxStream__StorageAgent
+    {
+        private HandleRef swigCPtr;
+
+        public SWIGTYPE_p_agxStream__StorageAgent(IntPtr cPtr, bool futureUse) { swigCPtr = new HandleRef(this, cPtr); }
+
+        public static HandleRef getCPtr(SWIGTYPE_p_agxStream__StorageAgent obj)
+        {
+            return obj == null ? new HandleRef(null, IntPtr.Zero) : obj.swigCPtr;
+        }
+    }
+}
+
+namespace agxDotNet
+{
+    /// <summary>The bindings' own namespace, imported by callers.</summary>
+    public static class NamespaceMarker
+    {
+    }
+}
+
+namespace agxMath
+{
+    /// <summary>The math namespace, imported by callers.</summary>
+    public static class NamespaceMarker
+    {
+    }
+}

@@ -1,0 +1,14 @@
+// Stands in for the physics engine's .NET bindings (agxOSG): rendering helpers. Nothing is drawn.
+namespace agxOSG
+{
+    public enum TextureMode
+    {
+        DIFFUSE = 0
+    }
+
+    /// <summary>Renders bodies in the colours of their colour state; nothing is drawn by the stand-in.</summary>
+    public class RigidBodyColorRenderer : agxSDK.EventListener
+    {
+        public RigidBodyColorRenderer() { }
+    }
+}
