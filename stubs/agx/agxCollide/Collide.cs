@@ -193,7 +193,7 @@ namespace agxCollide
         public Convex get() { return m_convex; }
     }
 
-    public class ConvexVector : ixdedor.Vector<ConvexRef>
+    public class ConvexVector : ixdedor.ListVector<ConvexRef>
     {
         public ConvexVector() { }
 
@@ -461,7 +461,7 @@ namespace agxCollide
         public double depth;
     }
 
-    public class ContactPointVector : ixdedor.Vector<ContactPoint>
+    public class ContactPointVector : ixdedor.ListVector<ContactPoint>
     {
         public new uint size() { return (uint)Count; }
     }
@@ -480,7 +480,7 @@ namespace agxCollide
         public ContactMaterial getMaterial() { return m_material; }
     }
 
-    public class GeometryContactPtrVector : ixdedor.Vector<GeometryContact>
+    public class GeometryContactPtrVector : ixdedor.ListVector<GeometryContact>
     {
     }
 

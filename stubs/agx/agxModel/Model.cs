@@ -240,7 +240,7 @@ namespace agxModel
     }
 
     /// <summary>Heights as rows of values.</summary>
-    public class RealMatrix : ixdedor.Vector<RealVector>
+    public class RealMatrix : ixdedor.ListVector<RealVector>
     {
         internal RealMatrix(IEnumerable<RealVector> rows) : base(rows) { }
     }

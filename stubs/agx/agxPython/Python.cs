@@ -58,7 +58,7 @@ namespace agxPython
         public void resetError() { }
     }
 
-    public class ScriptIDEAutocompleteCollection : Vector<string>
+    public class ScriptIDEAutocompleteCollection : ListVector<string>
     {
     }
 

@@ -245,13 +245,13 @@ namespace agxSDK
         }
     }
 
-    /// <summary>One statistic: a value and where and when it was seen.</summary>
-    public class Statistic
+    /// <summary>One statistic: a value and where and when it was seen (ulong.MaxValue: no body or geometry).</summary>
+    public class RealStatisticsListenerData
     {
         private readonly double m_value, m_time;
         private readonly ulong m_body1, m_geometry1;
 
-        internal Statistic(double value, double time, ulong body1, ulong geometry1)
+        internal RealStatisticsListenerData(double value, double time, ulong body1, ulong geometry1)
         {
             m_value = value;
             m_time = time;
@@ -267,14 +267,14 @@ namespace agxSDK
 
         public ulong getGeometry1() { return m_geometry1; }
 
-        public ulong getGeometry2() { return 0; }
+        public ulong getGeometry2() { return ulong.MaxValue; }
     }
 
     /// <summary>Largest speeds seen over the run. No contacts, so the contact statistics stay zero.</summary>
     public class SimulationStatisticsListener
     {
-        private Statistic m_maxLinear = new Statistic(0, 0, 0, 0), m_maxAngular = new Statistic(0, 0, 0, 0);
-        private readonly Statistic m_none = new Statistic(0, 0, 0, 0);
+        private RealStatisticsListenerData m_maxLinear = new RealStatisticsListenerData(0, 0, ulong.MaxValue, ulong.MaxValue), m_maxAngular = new RealStatisticsListenerData(0, 0, ulong.MaxValue, ulong.MaxValue);
+        private readonly RealStatisticsListenerData m_none = new RealStatisticsListenerData(0, 0, ulong.MaxValue, ulong.MaxValue);
         private int m_numBodies, m_numConstraints, m_numShapes, m_numTriangles;
 
         internal void Update(Simulation simulation)
@@ -283,9 +283,9 @@ namespace agxSDK
             {
                 double v = b.S.Velocity.length(), w = b.S.AngularVelocity.length();
                 if (v > m_maxLinear.get())
-                    m_maxLinear = new Statistic(v, simulation.getTimeStamp(), b.getId(), 0);
+                    m_maxLinear = new RealStatisticsListenerData(v, simulation.getTimeStamp(), b.getId(), ulong.MaxValue);
                 if (w > m_maxAngular.get())
-                    m_maxAngular = new Statistic(w, simulation.getTimeStamp(), b.getId(), 0);
+                    m_maxAngular = new RealStatisticsListenerData(w, simulation.getTimeStamp(), b.getId(), ulong.MaxValue);
             }
             m_numBodies = simulation.Bodies.Count;
             m_numConstraints = simulation.Constraints.Count;
@@ -293,25 +293,25 @@ namespace agxSDK
             m_numTriangles = simulation.Bodies.Sum(b => b.S.Geometries.Sum(g => g.NumTriangles()));
         }
 
-        public Statistic getMaxLinearSpeed() { return m_maxLinear; }
+        public RealStatisticsListenerData getMaxLinearSpeed() { return m_maxLinear; }
 
-        public Statistic getMaxAngularSpeed() { return m_maxAngular; }
+        public RealStatisticsListenerData getMaxAngularSpeed() { return m_maxAngular; }
 
-        public Statistic getMaxFeatureSpeed() { return m_maxLinear; }
+        public RealStatisticsListenerData getMaxFeatureSpeed() { return m_maxLinear; }
 
-        public Statistic getMaxConstraintViolation() { return m_none; }
+        public RealStatisticsListenerData getMaxConstraintViolation() { return m_none; }
 
-        public Statistic getMaxContactSpeed() { return m_none; }
+        public RealStatisticsListenerData getMaxContactSpeed() { return m_none; }
 
-        public Statistic getMaxContactSpeedFeatureRatio() { return m_none; }
+        public RealStatisticsListenerData getMaxContactSpeedFeatureRatio() { return m_none; }
 
-        public Statistic getMaxFeature() { return m_none; }
+        public RealStatisticsListenerData getMaxFeature() { return m_none; }
 
-        public Statistic getMinFeature() { return m_none; }
+        public RealStatisticsListenerData getMinFeature() { return m_none; }
 
-        public Statistic getMaxPenetrationDepth() { return m_none; }
+        public RealStatisticsListenerData getMaxPenetrationDepth() { return m_none; }
 
-        public Statistic getMinContactFeature() { return m_none; }
+        public RealStatisticsListenerData getMinContactFeature() { return m_none; }
 
         public int getNumRigidBodies() { return m_numBodies; }
 
@@ -398,12 +398,12 @@ namespace agxSDK
         public Vec3 getCurrentWorldMousePoint() { return new Vec3(m_mouse); }
     }
 
-    public class RealStdVector : Vector<double>
+    public class RealStdVector : ListVector<double>
     {
         public RealStdVector() { }
     }
 
-    public class Vec3StdVector : Vector<Vec3>
+    public class Vec3StdVector : ListVector<Vec3>
     {
         public Vec3StdVector() { }
     }

@@ -27,11 +27,11 @@ namespace ixdedor
         internal IEnumerable<KeyValuePair<string, object>> All { get { return m_values; } }
     }
 
-    public class MassProperties
+    public class BodyMassProperties
     {
         private readonly RigidBody.State m_body;
 
-        internal MassProperties(RigidBody.State body) { m_body = body; }
+        internal BodyMassProperties(RigidBody.State body) { m_body = body; }
 
         public double getMass() { return m_body.UpdateMass().Mass; }
 
@@ -141,6 +141,9 @@ namespace ixdedor
 
         public uint getId() { return S.Id; }
 
+        /// <summary>A number unique to the body (its id).</summary>
+        public uint getIndex() { return S.Id; }
+
         public string getName() { return S.Name; }
 
         public void setName(string name) { S.Name = name; }
@@ -187,7 +190,7 @@ namespace ixdedor
 
         public CmFrame getCmFrame() { return new CmFrame(S); }
 
-        public MassProperties getMassProperties() { return new MassProperties(S); }
+        public BodyMassProperties getMassProperties() { return new BodyMassProperties(S); }
 
         public PropertyContainer getPropertyContainer() { return S.Properties; }
 
@@ -244,7 +247,7 @@ namespace ixdedor
         public PropertyContainer getPropertyContainer() { return m_body.getPropertyContainer(); }
     }
 
-    public class RigidBodyRefVector : Vector<RigidBodyRef>
+    public class RigidBodyRefVector : ListVector<RigidBodyRef>
     {
         internal RigidBodyRefVector(IEnumerable<RigidBodyRef> items) : base(items) { }
     }

@@ -6,18 +6,18 @@ namespace ixdedor
     using System.Collections;
     using System.Collections.Generic;
 
-    public class Vector<T> : Referenced, IEnumerable<T>
+    public class ListVector<T> : Referenced, IEnumerable<T>
     {
         internal readonly List<T> Items;
 
-        public Vector() { Items = new List<T>(); }
+        public ListVector() { Items = new List<T>(); }
 
-        internal Vector(IEnumerable<T> items) { Items = new List<T>(items); }
+        internal ListVector(IEnumerable<T> items) { Items = new List<T>(items); }
 
         /// <summary>A wrapper of the vector the pointer names; both see the same items.</summary>
-        public Vector(IntPtr cPtr, bool cMemoryOwn) : base(cPtr, cMemoryOwn)
+        public ListVector(IntPtr cPtr, bool cMemoryOwn) : base(cPtr, cMemoryOwn)
         {
-            Vector<T> v = Target as Vector<T>;
+            ListVector<T> v = Target as ListVector<T>;
             Items = v != null && v != this ? v.Items : new List<T>();
         }
 
@@ -42,38 +42,38 @@ namespace ixdedor
         IEnumerator IEnumerable.GetEnumerator() { return Items.GetEnumerator(); }
     }
 
-    public class Vec3Vector : Vector<Vec3>
+    public class Vec3Vector : ListVector<Vec3>
     {
         public Vec3Vector() { }
 
         internal Vec3Vector(IEnumerable<Vec3> items) : base(items) { }
     }
 
-    public class Vec2Vector : Vector<Vec2>
+    public class Vec2Vector : ListVector<Vec2>
     {
         public Vec2Vector() { }
     }
 
-    public class UInt32Vector : Vector<uint>
+    public class UInt32Vector : ListVector<uint>
     {
         public UInt32Vector() { }
 
         internal UInt32Vector(IEnumerable<uint> items) : base(items) { }
     }
 
-    public class RealVector : Vector<double>
+    public class RealVector : ListVector<double>
     {
         public RealVector() { }
 
         internal RealVector(IEnumerable<double> items) : base(items) { }
     }
 
-    public class StringVector : Vector<string>
+    public class StringVector : ListVector<string>
     {
         public StringVector() { }
     }
 
-    public class NameVector : Vector<string>
+    public class NameVector : ListVector<string>
     {
         public NameVector() { }
 

@@ -122,11 +122,7 @@ namespace ixdedor
         }
 
         /// <summary>The shortest rotation that turns direction from into direction to.</summary>
-        public Quat(Vec3 from, Vec3 to)
-        {
-            Quat q = rotate(from, to);
-            X = q.X; Y = q.Y; Z = q.Z; W = q.W;
-        }
+        public Quat(Vec3 from, Vec3 to) { setRotate(from, to); }
 
         public Quat(EulerAngles angles)
         {
@@ -171,6 +167,16 @@ namespace ixdedor
             double l = Math.Sqrt(X * X + Y * Y + Z * Z + W * W);
             X /= l; Y /= l; Z /= l; W /= l;
         }
+
+        /// <summary>Becomes the shortest rotation that turns direction from into direction to.</summary>
+        public void setRotate(Vec3 from, Vec3 to)
+        {
+            Quat q = rotate(from, to);
+            X = q.X; Y = q.Y; Z = q.Z; W = q.W;
+        }
+
+        /// <summary>Rotation angle and axis (as get).</summary>
+        public void getRotate(ref double angle, ref Vec3 axis) { get(ref angle, ref axis); }
 
         /// <summary>Rotation angle and axis.</summary>
         public void get(ref double angle, ref Vec3 axis)

@@ -101,7 +101,7 @@ namespace ixdedor
         public Quat getRotation() { return new Quat(m_p.Rotation); }
     }
 
-    public class GranularBodyPtrArray : Vector<GranularBodyPtr>
+    public class GranularBodyPtrArray : ListVector<GranularBodyPtr>
     {
         internal GranularBodyPtrArray(IEnumerable<GranularBodyPtr> items) : base(items) { }
     }

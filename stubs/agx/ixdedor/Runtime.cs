@@ -64,7 +64,7 @@ namespace ixdedor
         public void clear() { }
     }
 
-    public class UniqueIdVector : Vector<string>
+    public class UniqueIdVector : ListVector<string>
     {
     }
 
