@@ -187,7 +187,7 @@ namespace agxCollide
         public ConvexRef(IntPtr cPtr, bool cMemoryOwn) : base(cPtr, cMemoryOwn)
         {
             ConvexRef r = Target as ConvexRef;
-            m_convex = r == null || r == this ? null : r.m_convex;
+            m_convex = r == null || ReferenceEquals(r, this) ? null : r.m_convex;
         }
 
         public Convex get() { return m_convex; }
@@ -389,7 +389,7 @@ namespace agxCollide
         public RenderMaterial(IntPtr cPtr, bool cMemoryOwn) : base(cPtr, cMemoryOwn)
         {
             RenderMaterial m = Target as RenderMaterial;
-            if (m != null && m != this)
+            if (m != null && !ReferenceEquals(m, this))
             {
                 m_name = m.m_name;
                 m_specification = m.m_specification;

@@ -92,7 +92,7 @@ namespace agxSDK
         public Simulation(IntPtr cPtr, bool cMemoryOwn) : base(cPtr, cMemoryOwn)
         {
             Simulation s = Target as Simulation;
-            C = s != null && s != this ? s.C : new Content();
+            C = s != null && !ReferenceEquals(s, this) ? s.C : new Content();
             if (C.Dynamics == null)
                 C.Dynamics = new DynamicsSystem(this);
         }

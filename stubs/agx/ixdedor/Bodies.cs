@@ -119,7 +119,7 @@ namespace ixdedor
         public RigidBody(IntPtr cPtr, bool cMemoryOwn) : base(cPtr, cMemoryOwn)
         {
             RigidBody b = Target as RigidBody;
-            S = b != null && b != this ? b.S : new State();
+            S = b != null && !ReferenceEquals(b, this) ? b.S : new State();
         }
 
         /// <summary>Wrappers handed out by pointer; each is pointed at its body with ReconfigurePooledObject.</summary>
@@ -135,7 +135,7 @@ namespace ixdedor
             ReconfigureSwigPointer(cPtr);
             swigCMemOwn = cMemoryOwn;
             RigidBody b = Target as RigidBody;
-            if (b != null && b != this)
+            if (b != null && !ReferenceEquals(b, this))
                 S = b.S;
         }
 

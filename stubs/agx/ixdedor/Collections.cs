@@ -18,7 +18,7 @@ namespace ixdedor
         public ListVector(IntPtr cPtr, bool cMemoryOwn) : base(cPtr, cMemoryOwn)
         {
             ListVector<T> v = Target as ListVector<T>;
-            Items = v != null && v != this ? v.Items : new List<T>();
+            Items = v != null && !ReferenceEquals(v, this) ? v.Items : new List<T>();
         }
 
         public int Count { get { return Items.Count; } }

@@ -31,7 +31,7 @@ namespace ixdedor
         public ParticleSystem(IntPtr cPtr, bool cMemoryOwn) : base(cPtr, cMemoryOwn)
         {
             ParticleSystem p = Target as ParticleSystem;
-            if (p != null && p != this)
+            if (p != null && !ReferenceEquals(p, this))
                 Particles = p.Particles;
         }
 
