@@ -9,7 +9,7 @@ namespace ixdedor
 
     /// <summary>
     /// A call string is a dotted chain of function names. Each name is looked up on the value reached
-    /// so far as a method without arguments (name, getName, isName) or a property; the last name of a
+    /// so far as a method without arguments (name, getName, isName, getName1D) or a property; the last name of a
     /// write is looked up as setName(value) or a writable property. A leading name equal to the object's
     /// type name is skipped. Values reached through a getter are written back with the matching setter.
     /// </summary>
@@ -31,7 +31,7 @@ namespace ixdedor
         private static object Step(object o, string name)
         {
             Type t = o.GetType();
-            foreach (string n in new[] { name, "get" + Cap(name), "is" + Cap(name) })
+            foreach (string n in new[] { name, "get" + Cap(name), "is" + Cap(name), "get" + Cap(name) + "1D" })
             {
                 MethodInfo m = t.GetMethods(BindingFlags.Public | BindingFlags.Instance)
                     .FirstOrDefault(x => x.Name == n && x.GetParameters().Length == 0 && x.ReturnType != typeof(void));

@@ -21,16 +21,16 @@ namespace agxSDK
         private System.Threading.Thread m_loop;
         private bool m_playing, m_stop, m_realTime, m_repeat, m_recording, m_playback;
         private int m_pendingSteps;
-        private Journal m_journal;
+        private Journal m_journal = new Journal(null, "");
         private JournalSession m_session;
         private int m_current = -1;
         private double m_frequency = 60, m_lastRecorded = double.NegativeInfinity;
         private int m_remotePort = -1;
         private bool m_saveScene, m_statistics;
 
-        public SimulationController() { }
+        public SimulationController() { m_session = m_journal.getCurrentSession(); }
 
-        public SimulationController(bool startRemoteServer, ushort port, bool blocking) { m_port = port; }
+        public SimulationController(bool startRemoteServer, ushort port, bool blocking) : this() { m_port = port; }
 
         public Simulation getSimulation() { return m_simulation; }
 
@@ -71,8 +71,8 @@ namespace agxSDK
             lock (m_access)
             {
                 m_simulation.cleanup();
-                m_journal = null;
-                m_session = null;
+                m_journal = new Journal(null, "");
+                m_session = m_journal.getCurrentSession();
                 m_recording = m_playback = false;
                 m_current = -1;
             }
@@ -252,8 +252,6 @@ namespace agxSDK
                 }
                 catch (Exception)
                 {
-                    m_journal = null;
-                    m_session = null;
                     return false;
                 }
                 m_simulation.SetJournal(m_journal);

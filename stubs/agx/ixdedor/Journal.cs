@@ -235,11 +235,14 @@ namespace ixdedor
             m_current = Sessions.FirstOrDefault();
         }
 
-        /// <summary>A journal to record into: the file's sessions, if any, and a new empty session.</summary>
+        /// <summary>
+        /// A journal to record into: the file's sessions, if any, and a new empty session. Without a
+        /// path the journal is kept in memory only.
+        /// </summary>
         internal Journal(string path, string session)
         {
             Path = path;
-            Sessions = File.Exists(path) ? JournalFile.Read(path) : new List<JournalSession>();
+            Sessions = path != null && File.Exists(path) ? JournalFile.Read(path) : new List<JournalSession>();
             Sessions.RemoveAll(s => s.Name == session);
             Sessions.Add(m_current = new JournalSession { Name = session });
             foreach (JournalSession s in Sessions)
@@ -281,6 +284,10 @@ namespace ixdedor
 
         public void setEnableIncrementalStructure(bool enable) { m_incremental = enable; }
 
-        internal void Save() { JournalFile.Write(Path, Sessions); }
+        internal void Save()
+        {
+            if (Path != null)
+                JournalFile.Write(Path, Sessions);
+        }
     }
 }
