@@ -72,6 +72,11 @@ namespace agxPython
         public virtual bool onUpdate(string sourceCode) { return false; }
 
         public ScriptIDEAutocompleteCollection getCollection() { return m_collection; }
+
+        /// <summary>No more updates are delivered after this.</summary>
+        public void stop() { Stopped = true; }
+
+        internal bool Stopped { get; private set; }
     }
 
     public class ScriptIDE : Referenced
@@ -87,7 +92,7 @@ namespace agxPython
         public void queryAutoComplete(string source, int line, int column, bool readOnly, bool scopeChange)
         {
             m_source = source;
-            if (m_autocomplete != null)
+            if (m_autocomplete != null && !m_autocomplete.Stopped)
                 m_autocomplete.onUpdate(source);
         }
     }
