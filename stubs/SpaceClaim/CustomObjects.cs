@@ -30,6 +30,9 @@ namespace SpaceClaim.Api.V251
         /// <summary>The wrapper type the object belongs to.</summary>
         string Type { get; }
 
+        /// <summary>The object as a document object.</summary>
+        IDocObject DocObject { get; }
+
         /// <summary>Deletes the (master) object.</summary>
         void Delete();
 
@@ -146,6 +149,8 @@ namespace SpaceClaim.Api.V251
         }
 
         CustomObject ICustomObject.Master => this;
+
+        IDocObject ICustomObject.DocObject => this;
     }
 
     internal sealed class CustomObjectOccurrence : Occurrence, ICustomObject
@@ -160,6 +165,8 @@ namespace SpaceClaim.Api.V251
         CustomObject ICustomObject.Master => CustomMaster;
 
         public string Type => CustomMaster.Type;
+
+        public IDocObject DocObject => this;
 
         public void Delete() => CustomMaster.Delete();
 
