@@ -99,8 +99,8 @@ namespace SpaceClaim.Api.V251.Display
     /// </summary>
     public class GraphicStyle
     {
-        /// <summary>Fill colour.</summary>
-        public Color FillColor { get; set; }
+        /// <summary>Fill colour; null inherits it.</summary>
+        public Color? FillColor { get; set; }
 
         /// <summary>Line colour.</summary>
         public Color LineColor { get; set; }

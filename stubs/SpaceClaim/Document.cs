@@ -1608,7 +1608,7 @@ namespace SpaceClaim.Api.V251
     /// <summary>
     /// A material of a document.
     /// </summary>
-    public sealed class DocumentMaterial
+    public sealed class DocumentMaterial : IDeletable
     {
         /// <summary>The key of the density property.</summary>
         internal const string DensityKey = "Density";
