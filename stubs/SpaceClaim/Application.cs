@@ -320,6 +320,9 @@ namespace SpaceClaim.Api.V251
         /// <summary>True once closed.</summary>
         public bool IsDeleted { get; private set; }
 
+        /// <summary>Raised when the tab has been closed.</summary>
+        public event EventHandler Closed;
+
         /// <summary>Makes the tab the active one.</summary>
         public void Activate()
         {
@@ -332,12 +335,17 @@ namespace SpaceClaim.Api.V251
         /// <summary>Removes the tab.</summary>
         public void Close()
         {
+            if (IsDeleted)
+            {
+                return;
+            }
             IsDeleted = true;
             s_tabs.Remove(this);
             if (ActiveTab == this)
             {
                 ActiveTab = s_tabs.LastOrDefault();
             }
+            Closed?.Invoke(this, EventArgs.Empty);
         }
     }
 
