@@ -800,6 +800,14 @@ namespace SpaceClaim.Api.V251
             {
                 return null;
             }
+            lock (m_occurrences)
+            {
+                return GetLocked(source, master);
+            }
+        }
+
+        private IDocObject GetLocked(IOccurrenceSource source, DocObject master)
+        {
             if (!m_occurrences.TryGetValue(master, out IDocObject occurrence))
             {
                 switch (master)
