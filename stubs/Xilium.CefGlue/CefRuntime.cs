@@ -1,6 +1,6 @@
 // Stand-in for the CefGlue runtime (Xilium.CefGlue, the .NET binding of the embedded Chromium browser).
-// No browser engine is loaded: the runtime only tells the browser process from a sub-process by the
-// command line, and keeps the settings it is initialised with.
+// No browser engine is loaded: the runtime tells the browser process from a sub-process by the command
+// line and records that it has been initialised, which a browser control needs before it is created.
 using System;
 using System.Linq;
 
