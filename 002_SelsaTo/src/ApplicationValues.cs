@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using SelsaTo.Utils.Logger;
 using SpaceClaim.Api.V251.Modeler;
 
 namespace SelsaTo

@@ -11,7 +11,6 @@ using SpaceClaim.Api.V251.Modeler;
 using SpaceClaim.Api.V251.Geometry;
 
 using SelsaTo.Wrappers.V1;
-using AgXUtils = SelsaTo.AGXInteroperability.Utils;
 
 namespace SelsaTo {
     public class BipExporter {

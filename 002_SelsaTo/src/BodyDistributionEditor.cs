@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using SelsaTo.DatabaseAccess.DBObjects;
 using System.Runtime.InteropServices;
 using System.Windows.Forms.Integration;
 using SpaceClaim.Api.V251;

@@ -9,12 +9,9 @@ using System.Windows.Input;
 using System.Windows.Media;
 using SelsaTo.Properties;
 
-using AnalysisFramework;
 using SpaceClaim.Api.V251;
 using SelsaTo.Wrappers.V1;
-using SelsaTo.AnalysisFramework;
-using SelsaTo.Extensibility.GranularModificationManager;
-using SelsaTo.Wrappers.V1.Dynamics;
+using static SelsaTo.Extensibility.GranularModificationManager;
 
 namespace SelsaTo
 {

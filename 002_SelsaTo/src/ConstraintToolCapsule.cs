@@ -1,8 +1,7 @@
 using System.Drawing;
 using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Extensibility;
-using SelsaTo.Extensibility.ModificationManager;
-using SelsaTo.Classification;
+using static SelsaTo.Extensibility.ModificationManager;
 
 namespace SelsaTo
 {

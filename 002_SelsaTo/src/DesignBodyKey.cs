@@ -1,12 +1,9 @@
 using System.Windows.Forms;
 
-using SpaceClaimApi = SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Extensibility;
 using SpaceClaim.Api.V251.Geometry;
 
 using ixdedor;
-using DraneMex;
-using SLDraw;
 
 namespace SelsaTo
 {

@@ -16,13 +16,7 @@ using Newtonsoft.Json;
 using SelsaTo;
 using SelsaTo.Wrappers.V1;
 using SelsaTo.Extensibility;
-using SelsaTo.Wrappers.V1.Material;
-using SelsaTo.Wrappers.V1.Geometries;
-using SelsaTo.Wrappers.V1.Constraints;
-using SelsaTo.Wrappers.V1.SimulationResults;
-using SelsaTo.Wrappers.V1.UIControls;
 
-using RE.IO.Wrappers.Observer;
 
 
 namespace SelsaTo

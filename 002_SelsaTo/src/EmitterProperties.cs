@@ -7,7 +7,7 @@ namespace SelsaTo
 {
     using Wrappers.V1;
     using Utils.Physics;
-    using PropertyUtils;
+    using static SelsaTo.PropertyUtils;
 
     public class EmitterProperties
     {

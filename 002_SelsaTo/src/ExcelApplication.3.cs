@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using SpaceClaim.Api.V251;
 using System.Windows.Forms.Design;
 using SelsaTo.Wrappers.V1;
-using SelsaTo.SimulationUtils;
 using System.Web;
 using System.Windows.Interop;
 

@@ -1,9 +1,5 @@
 using Microsoft.CSharp.RuntimeBinder;
 using MathNet.Numerics.LinearAlgebra;
-using SelsaTo.Forms;
-using SelsaTo.Forms.Excel;
-using SelsaTo.TelemetryManager;
-using SelsaTo.Util;
 using SelsaTo.Wrappers.V1;
 using SpaceClaim.Api.V251.Geometry;
 using SpaceClaim.Api.V251.Modeler;

@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using System.Reflection;
-using AGXPostProcessor.SimController;
-using SelsaTo.Util;
 using SelsaTo.Properties;
 namespace SelsaTo
 {

@@ -3,7 +3,6 @@ using System.IO;
 using SpaceClaimApi = SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Extensibility;
 
-using DraneMex;
 using SelsaTo.Wrappers.V1;
 
 namespace SelsaTo

@@ -1,4 +1,4 @@
-using PropertyUtils;
+using static SelsaTo.PropertyUtils;
 using SelsaTo.Properties;
 using SelsaTo.Wrappers.V1;
 

@@ -1,4 +1,3 @@
-using PropertyUtils;
 
 using SelsaTo.Wrappers.V1;
 using SelsaTo.Utils.Physics;

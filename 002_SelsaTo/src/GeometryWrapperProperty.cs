@@ -1,6 +1,6 @@
 using System;
 
-using PropertyUtils;
+using static SelsaTo.PropertyUtils;
 
 using SelsaTo.Wrappers.V1;
 using SelsaTo.Utils.Physics;

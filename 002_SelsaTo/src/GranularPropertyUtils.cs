@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using SpaceClaim.Api.V251;
-using Xceed.Wpf.Toolkit;
 using SelsaTo.Wrappers.V1;
 
 namespace SelsaTo

@@ -6,7 +6,6 @@ using SpaceClaim.Api.V251;
 using System.Drawing;
 
 using SelsaTo.Properties;
-using UPDATER;
 using System.IO;
 using ixdedor;
 using System.Windows.Forms;

@@ -1,4 +1,4 @@
-using SelsaTo.Extensibility.JournalManager;
+using static SelsaTo.Extensibility.JournalManager;
 using SelsaTo.Utils.Physics;
 using SelsaTo.Wrappers.V1;
 using SpaceClaim.Api.V251;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using SelsaTo.Gui;
-using SelsaTo.Gui.MainToolbar;
-using SelsaTo.Interaction;
 using SelsaTo.Properties;
 using Application = SpaceClaim.Api.V251.Application;
 

@@ -2,13 +2,11 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
-using SelsaTo.Utils.System;
 using SelsaTo.Wrappers.V1;
 using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Extensibility;
 using SpaceClaim.Api.V251.Extensibility.Options;
 using SpaceClaim.Api.V251.Geometry;
-using Point = SpaceClaim.Api.V251.Geometry.Point;
 
 namespace SelsaTo
 {

@@ -2,26 +2,20 @@
 
 using System.Drawing;
 
-using Timeline = SelsaTo.TimelineControlImp;
 using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Extensibility;
 using SelsaTo.Wrappers.V1;
 using SelsaTo.Extensibility;
 using SpaceClaim.Api.V251.Scripting;
 using SpaceClaim.Api.V251.Geometry;
-using Point = SpaceClaim.Api.V251.Geometry.Point;
-using Geometry = SpaceClaim.Api.V251.Geometry;
 using Window = SpaceClaim.Api.V251.Window;
 using Path = System.IO.Path;
 using System.Xml.Serialization;
-using DM = Org.Dna.Aurora.Dynamics;
 
 using Keys = System.Windows.Forms.Keys;
 using System.Windows;
 using Newtonsoft.Json;
 using System.IO;
-using SelsaTo.Log;
-using SelsaTo.Plot;
 
 using Command = SpaceClaim.Api.V251.Command;
 

@@ -8,7 +8,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Linq;
 using System.Data.SqlTypes;
-using Xilium.CefGlue;
 
 namespace SelsaTo
 {

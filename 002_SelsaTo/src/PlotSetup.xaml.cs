@@ -19,13 +19,11 @@ using Button = System.Windows.Controls.Button;
 using Color = System.Windows.Media.Color;
 using ColorConverter = System.Windows.Media.ColorConverter;
 using ImageFormat = System.Drawing.Imaging.ImageFormat;
-using IWrapper = SpaceClaim.Api.V251.CustomWrapper;
 using ListBox = System.Windows.Controls.ListBox;
 using Rectangle = System.Windows.Shapes.Rectangle;
 using PointF = System.Drawing.PointF;
 using SizeF = System.Drawing.SizeF;
 using ComboBox = System.Windows.Controls.ComboBox;
-using ColorPicker = Xceed.Wpf.Toolkit.ColorPicker;
 
 namespace SelsaTo {
   using System.Windows.Controls.Primitives;

@@ -14,8 +14,6 @@ using System.Windows.Markup;
 using System.Xml.Serialization;
 using System.Windows;
 using Newtonsoft.Json;
-using Xceed.Wpf.Toolkit.PropertyGrid.Attributes;
-using Xceed.Wpf.Toolkit.PropertyGrid;
 using System.Windows.Media.Media3D;
 
 namespace SelsaTo

@@ -1,6 +1,5 @@
 using System.Windows.Controls;
 using System.Windows.Media;
-using SelsaTo.Utils.WPF;
 using SelsaTo.Wrappers.V1;
 using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Extensibility;

@@ -3,7 +3,6 @@ using SpaceClaim.Api.V251.Extensibility;
 
 using SelsaTo.TimelineControlImp;
 using SelsaTo.Wrappers.V1;
-using Command = SpaceClaim.Api.V251.Command;
 
 namespace SelsaTo
 {

@@ -3,7 +3,6 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using DM = Org.Dna.Aurora.Dynamics;
 
 using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Extensibility;
@@ -11,9 +10,7 @@ using SelsaTo.Wrappers.V1;
 using SpaceClaim.Api.V251.Scripting;
 using SpaceClaim.Api.V251.Geometry;
 using Clip = System.Windows.Clipboard;
-using Point = SpaceClaim.Api.V251.Geometry.Point;
 using Font = System.Drawing.Font;
-using Geometry = SpaceClaim.Api.V251.Geometry;
 using Window = SpaceClaim.Api.V251.Window;
 using Path = System.IO.Path;
 using Directory = System.IO.Directory;
@@ -27,10 +24,8 @@ using System.IO;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 
-using SelsaTo.Log;
 
 using ControlDrawing = System.Drawing.Drawing2D;
-using SelsaTo.Plot;
 
 using Command = SpaceClaim.Api.V251.Command;
 using MathNet.Numerics.LinearAlgebra.Factorization;

@@ -7,7 +7,7 @@ using SpaceClaim.Api.V251.Geometry;
 using SelsaTo.Gui;
 using SelsaTo.Utils.Physics;
 using SelsaTo.Wrappers.V1;
-using PropertyUtils;
+using static SelsaTo.PropertyUtils;
 
 namespace SelsaTo
 {

@@ -7,7 +7,7 @@ using System.Linq;
 using SelsaTo.Properties;
 using SelsaTo.Utils;
 using SelsaTo.Utils.Physics;
-using PropertyUtils;
+using static SelsaTo.PropertyUtils;
 
 namespace SelsaTo
 {

@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 
 using SpaceClaim.Api.V251;
-using BipExporter;
-using MeshUtils;
+using static SelsaTo.BipExporter;
 using ixdedor;
 
 using agxCollide;
-using Aggregate = SpaceClaim.Api.V251.Aggregate;
 using Document = SpaceClaim.Api.V251.Document;
 
 namespace SelsaTo
@@ -93,7 +91,7 @@ namespace SelsaTo
                 var rigidbody           = dos.SubRigidBodyToRigidBody[subrigidbodyWrapper.Subject];
 
                 TextureTransform transform;
-                var mat = BipExporter.BipExporter.GetRenderMaterial(geometryWrapper, designBodyMesh, out transform);
+                var mat = BipExporter.GetRenderMaterial(geometryWrapper, designBodyMesh, out transform);
                 // Materials with equal hashes are replaced by the first instance seen, so
                 // identical materials are shared across holders.
                 mat     = UpdateMaterialTable(mat, renderMaterialTable);
@@ -202,7 +200,7 @@ namespace SelsaTo
 
                     if (textureTransform != null)
                     {
-                        BipExporter.BipExporter.transformTextureCoordinate(TexCoords[i], textureTransform, out r, out s);
+                        BipExporter.transformTextureCoordinate(TexCoords[i], textureTransform, out r, out s);
                     }
 
                     var oldValue = TexCoords[i];
@@ -822,7 +820,7 @@ namespace SelsaTo
                                     if (mesh != null)
                                     {
                                         TextureTransform transform;
-                                        var mat = BipExporter.BipExporter.GetRenderMaterial(wrapper, dbMesh, out transform);
+                                        var mat = BipExporter.GetRenderMaterial(wrapper, dbMesh, out transform);
                                         var principalTc = mesh.TextureCoordinates;
                                         int tcCounter = 0;
                                         foreach (var tc in principalTc)
@@ -832,7 +830,7 @@ namespace SelsaTo
 
                                             if (transform !=null)
                                             {
-                                                BipExporter.BipExporter.transformTextureCoordinate(tc, transform, out r, out s);
+                                                BipExporter.transformTextureCoordinate(tc, transform, out r, out s);
                                             }
 
                                             var modifiedTc = tc;

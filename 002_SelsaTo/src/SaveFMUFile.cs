@@ -5,10 +5,8 @@ using ixdedor;
 using agxSDK;
 using agxCollide;
 using agxUtil;
-using SpaceClaimApi = SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Extensibility;
 
-using DraneMex;
 using SelsaTo.Wrappers.V1;
 
 namespace SelsaTo

@@ -14,19 +14,12 @@ using System.Windows.Forms.Integration;
 using Xilium.CefGlue;
 
 using SelsaTo.Wrappers.V1;
-using SelsaTo.Wrappers.V1.Bricks;
-using SelsaTo.Wrappers.V1.Bricks.Glaze;
-using SelsaTo.Plot;
-using SelsaTo.Plot.V1;
 using Window = SpaceClaim.Api.V251.Window;
 using Application = SpaceClaim.Api.V251.Application;
 using PanelTab = SpaceClaim.Api.V251.PanelTab;
 using agxIO;
-using SelsaTo.Wrappers.V1.Bricks.Interaction;
-using SelsaTo.Wrappers.V1.Bricks.View;
 
 using Brushes = System.Windows.Media.Brushes;
-using SelsaTo.Wrappers.V1.ServerSide;
 
 namespace SelsaTo
 {

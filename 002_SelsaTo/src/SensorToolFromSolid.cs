@@ -8,7 +8,6 @@ using SpaceClaim.Api.V251.Display;
 using SpaceClaim.Api.V251.Geometry;
 using SpaceClaim.Api.V251.Modeler;
 using SpaceClaim.Api.V251.Scripting;
-using Task = SpaceClaim.Api.V251.Task;
 using SelsaTo.Wrappers.V1;
 
 namespace SelsaTo

@@ -1,9 +1,7 @@
 using System.Drawing;
 using System.Windows.Forms;
-using DraneMex;
 using SpaceClaimApi = SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Extensibility;
-using Xilium.CefGlue.WindowsForms.Controls;
 using SelsaTo.Properties;
 
 namespace SelsaTo

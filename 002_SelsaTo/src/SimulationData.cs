@@ -7,7 +7,7 @@ using agxPlot;
 using agxPython;
 using agxSDK;
 using SelsaTo;
-using SelsaTo.Extensibility.ModificationManager;
+using static SelsaTo.Extensibility.ModificationManager;
 using SelsaTo.Properties;
 using SelsaTo.Wrappers.V1;
 using SpaceClaim.Api.V251;

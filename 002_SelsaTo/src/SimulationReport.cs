@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using Xilium.CefGlue;
 using SpaceClaim.Api.V251;
 using SelsaTo;
 using SelsaTo.Properties;

@@ -10,8 +10,6 @@ using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Interop;
 using SpaceClaim.Api.V251.Extensibility;
 using SpaceClaim.Api.V251.Scripting;
-using Xceed.Wpf.Toolkit.PropertyGrid;
-using Xceed.Wpf.Toolkit.PropertyGrid.Editors;
 using System.Runtime.InteropServices;
 using SelsaTo.Wrappers.V1;
 using SelsaTo.Extensibility;

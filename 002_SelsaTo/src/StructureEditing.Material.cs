@@ -1,7 +1,6 @@
 using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Geometry;
 using SpaceClaim.Api.V251.Modeler;
-using SelsaTo.Interactive;
 using SelsaTo.Wrappers.V1;
 using SelsaTo.Properties;
 using MathNet.Numerics.LinearAlgebra.Factorization;

@@ -3,8 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using SelsaTo.Wrappers.V1;
 using SpaceClaim.Api.V251;
-using SelsaTo.Utils.Logger;
-using SelsaTo.Extensibility.ModificationManager;
+using static SelsaTo.Extensibility.ModificationManager;
 
 namespace SelsaTo
 {

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Windows.Input;
 using System.Windows.Controls.Primitives;
 using SelsaTo.Wrappers.V1;
-using CallTree;
 using System.Collections.ObjectModel;
 using SelsaTo.Extensibility;
 

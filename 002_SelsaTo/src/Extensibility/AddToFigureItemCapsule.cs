@@ -3,7 +3,6 @@ using SpaceClaim.Api.V251.Extensibility;
 using System.Drawing;
 using SelsaTo.Wrappers.V1;
 using System.Windows.Forms;
-using SelsaTo.Internationalization;
 
 namespace SelsaTo.Extensibility
 {

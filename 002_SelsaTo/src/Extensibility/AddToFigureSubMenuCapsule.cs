@@ -6,7 +6,6 @@ using SpaceClaim.Api.V251.Extensibility;
 using SelsaTo;
 using SelsaTo.Wrappers.V1;
 using SelsaTo.Properties;
-using SelsaTo.OSManagers.Interfaces;
 
 namespace SelsaTo.Extensibility
 {

@@ -3,7 +3,7 @@ using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Exceptions;
 using SpaceClaim.Api.V251.Extensibility;
 using SelsaTo.Wrappers.V1;
-using OptionUtils;
+using static SelsaTo.OptionUtils;
 using SelsaTo.Utils.Physics;
 
 namespace SelsaTo.Extensibility

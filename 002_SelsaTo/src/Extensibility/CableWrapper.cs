@@ -1,16 +1,11 @@
 using System;
 using System.Collections.Generic;
-using SelsaTo.CustomUI.CableTool;
-using SelsaTo.Utils.SimulationBuilding;
 using SelsaTo.Wrappers.V1;
 using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Geometry;
 using SpaceClaim.Api.V251.Modeler;
-using Point = SpaceClaim.Api.V251.Geometry.Point;
 using SpaceClaim.Api.V251.Display;
 using System.Drawing;
-using SelsaTo.CustomUI.ConstraintSolver;
-using SelsaTo.Utils.PointUtils.Geometric;
 using SelsaTo.Utils;
 using SelsaTo.CustomUI;
 

@@ -1,11 +1,9 @@
 using System.Drawing;
 using SelsaTo.Wrappers.V1;
-using SimPartner;
 using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Extensibility;
 using SelsaTo;
 using SelsaTo.Properties;
-using SelsaTo.OSManagers.Interfaces;
 
 namespace SelsaTo.Extensibility
 {

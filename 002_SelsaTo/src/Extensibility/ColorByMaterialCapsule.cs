@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using SelsaTo.Gui.LegendModel;
+using static SelsaTo.Gui.LegendModel;
 
 namespace SelsaTo.Extensibility
 {

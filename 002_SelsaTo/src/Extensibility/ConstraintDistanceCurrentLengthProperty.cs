@@ -1,6 +1,6 @@
 using SpaceClaim.Api.V251;
 using SelsaTo.Wrappers.V1;
-using SelsaTo.Extensibility.PropertyUtils;
+using static SelsaTo.PropertyUtils;
 
 namespace SelsaTo.Extensibility
 {

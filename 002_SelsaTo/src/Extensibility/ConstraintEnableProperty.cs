@@ -1,4 +1,4 @@
-using PropertyUtils;
+using static SelsaTo.PropertyUtils;
 using SelsaTo.Extensibility;
 using SelsaTo.Properties;
 using SelsaTo.Wrappers.V1;

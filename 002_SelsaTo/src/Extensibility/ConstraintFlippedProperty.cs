@@ -1,4 +1,4 @@
-using SelsaTo.Extensibility.PropertyUtils;
+using static SelsaTo.PropertyUtils;
 using SelsaTo.Wrappers.V1;
 
 namespace SelsaTo.Extensibility

@@ -3,11 +3,8 @@ using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Extensibility;
 using SpaceClaim.Api.V251.Geometry;
 
-using Point = SpaceClaim.Api.V251.Geometry.Point;
 
 using SelsaTo.Wrappers.V1;
-using SelsaTo.UIFramework;
-using SelsaTo.UIFramework.SpaceClaim;
 
 using SelsaTo.Utils.Physics;
 

@@ -1,7 +1,7 @@
 using SpaceClaim.Api.V251;
 using SelsaTo.Utils.Physics;
 using SelsaTo.Wrappers.V1;
-using SelsaTo.Extensibility.PropertyUtils;
+using static SelsaTo.PropertyUtils;
 
 namespace SelsaTo.Extensibility
 {

@@ -1,4 +1,3 @@
-using SelsaTo.Utils.Document;
 using SelsaTo.Utils.Physics;
 using SelsaTo.Wrappers.V1;
 using SpaceClaim.Api.V251;

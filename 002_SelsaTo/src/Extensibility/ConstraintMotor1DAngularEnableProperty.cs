@@ -1,4 +1,3 @@
-using PropertyUtils;
 using SelsaTo.Extensibility;
 using SelsaTo.Properties;
 using SelsaTo.Wrappers.V1;

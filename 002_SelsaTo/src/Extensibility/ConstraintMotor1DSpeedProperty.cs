@@ -1,6 +1,5 @@
-using PropertyUtils;
+using static SelsaTo.PropertyUtils;
 using SelsaTo.Extensibility;
-using SelsaTo.Extensions.V1;
 using SelsaTo.Utils.Physics;
 using SelsaTo.Wrappers.V1;
 using SpaceClaim.Api.V251;

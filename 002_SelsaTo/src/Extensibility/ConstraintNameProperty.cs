@@ -1,4 +1,4 @@
-using SelsaTo.Extensibility.PropertyUtils;
+using static SelsaTo.PropertyUtils;
 using SelsaTo.Wrappers;
 using SpaceClaim.Api.V251;
 using SelsaTo.Wrappers.V1;

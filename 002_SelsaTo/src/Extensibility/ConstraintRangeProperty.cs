@@ -4,9 +4,7 @@ using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Extensibility;
 
 using SelsaTo.Wrappers.V1;
-using SelsaTo.UIFramework.SpaceClaim;
 using SelsaTo.Utils.Physics;
-using SelsaTo.Interaction;
 
 namespace SelsaTo.Extensibility
 {

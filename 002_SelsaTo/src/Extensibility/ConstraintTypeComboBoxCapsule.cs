@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
 
-using SelsaTo.GeometryEditor;
 using SelsaTo.Utils.Physics;
 
 using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Extensibility;
 
-using static SelsaTo.UISettings.Options.ApplicationOptions;
 using static SelsaTo.Wrappers.V1.ConstraintWrapper;
 
 namespace SelsaTo.Extensibility

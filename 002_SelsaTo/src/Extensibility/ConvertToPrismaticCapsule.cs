@@ -3,9 +3,6 @@ using SpaceClaim.Api.V251;
 using SelsaTo.Wrappers.V1;
 using SelsaTo.Properties;
 using SelsaTo.Utils.Physics;
-using SelsaTo.Utils.Physics.MeasurementUnits;
-using SelsaTo.ViolatorPanel;
-using SelsaTo.Utils.SpaceClaim;
 using System.Drawing;
 
 namespace SelsaTo.Extensibility

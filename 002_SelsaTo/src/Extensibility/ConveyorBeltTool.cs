@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using System.Xml.Serialization;
 using SelsaTo.Extensibility;
 using SelsaTo.Properties;
-using SelsaTo.UnitHelper;
 using SelsaTo.Utils.Physics;
 using SelsaTo.Wrappers.V1;
 using SpaceClaim.Api.V251;

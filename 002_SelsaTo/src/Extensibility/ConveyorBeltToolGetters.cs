@@ -1,5 +1,4 @@
 using SelsaTo.Extensibility;
-using SelsaTo.UnitHelper;
 using SelsaTo.Utils.Physics;
 using SelsaTo.Wrappers.V1;
 using SpaceClaim.Api.V251;

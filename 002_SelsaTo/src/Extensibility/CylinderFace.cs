@@ -1,9 +1,6 @@
 using System;
 using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Geometry;
-using SelsaTo.Utils.SpaceClaim;
-using DesignWrapper = SpaceClaim.Api.V251.Document.DesignWrapper;
-using DesignWrappers = SpaceClaim.Api.V251.Document.DesignWrappers;
 
 namespace SelsaTo.Extensibility
 {

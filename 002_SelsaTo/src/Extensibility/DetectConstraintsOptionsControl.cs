@@ -1,9 +1,8 @@
 using SpaceClaim.Api.V251;
 using SelsaTo.Properties;
 using SelsaTo.Utils.Physics;
-using OptionUtils;
+using static SelsaTo.OptionUtils;
 
-using SCommand = SpaceClaim.Api.V251.Command;
 
 namespace SelsaTo.Extensibility
 {

@@ -2,11 +2,6 @@ using SpaceClaim.Api.V251;
 using SelsaTo.Wrappers.V1;
 using SelsaTo.Properties;
 using SelsaTo.Utils.Physics;
-using SelsaTo.Utils.Physics.MeasurementUnits;
-using SelsaTo.ViolatorPanel;
-using SelsaTo.Utils.SpaceClaim;
-using DesignWrappers = SpaceClaim.Api.V251.Document.DesignWrappers;
-using DesignWrapper = SpaceClaim.Api.V251.Document.DesignWrapper;
 using System.Drawing;
 using SpaceClaim.Api.V251.Extensibility;
 

@@ -8,10 +8,7 @@ using System.Windows.Forms;
 using System.Threading;
 using IWin32Window = System.Windows.Forms.IWin32Window;
 using ExecutionContext = SpaceClaim.Api.V251.ExecutionContext;
-using SelsaTo.Interfaces;
 using SelsaTo.Properties;
-using SelsaTo.OSManagers.Interfaces;
-using SelsaTo.Log;
 
 namespace SelsaTo.Extensibility
 {

@@ -4,10 +4,8 @@ using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Extensibility;
 using System.Windows.Forms.Integration;
 using System.Windows.Forms;
-using SimPartner;
 using IWin32Window = System.Windows.Forms.IWin32Window;
 using SelsaTo.Properties;
-using SelsaTo.OSManagers.Interfaces;
 
 namespace SelsaTo.Extensibility
 {

@@ -5,7 +5,6 @@ using System.Web;
 using SelsaTo.Wrappers.V1;
 using System.Windows.Forms;
 using System.Drawing;
-using SelsaTo.Internationalization;
 
 namespace SelsaTo.Extensibility
 {

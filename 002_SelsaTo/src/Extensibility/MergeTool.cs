@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using SelsaTo.Wrappers.V1;
 using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Geometry;
-using SelsaTo.Wrappers.V1.Templates;
 using System.Drawing;
 using System.Windows.Input;
 using SpaceClaim.Api.V251.Extensibility;
-using SelsaTo.Constraints;
 
 namespace SelsaTo.Extensibility
 {

@@ -5,10 +5,7 @@ using SelsaTo;
 using System.Windows.Forms.Integration;
 using System.Windows.Forms;
 using IWin32Window = System.Windows.Forms.IWin32Window;
-using SelsaTo.Interfaces;
 using SelsaTo.Properties;
-using SelsaTo.OSManagers.Interfaces;
-using SelsaTo.Log;
 
 namespace SelsaTo.Extensibility
 {

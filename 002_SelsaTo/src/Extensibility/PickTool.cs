@@ -6,7 +6,6 @@ using SpaceClaim.Api.V251.Attributes.Standard;
 using SpaceClaim.Api.V251.Display;
 using SpaceClaim.Api.V251.Extensibility;
 using SpaceClaim.Api.V251.Geometry;
-using SelsaTo.FileImport;
 using SelsaTo.Wrappers.V1;
 
 namespace SelsaTo.Extensibility

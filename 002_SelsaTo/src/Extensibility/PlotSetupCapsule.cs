@@ -6,13 +6,9 @@ using System.Windows.Forms;
 using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Extensibility;
 using SelsaTo;
-using SimPartner;
 using SelsaTo.Wrappers.V1;
 using IWin32Window = System.Windows.Forms.IWin32Window;
-using SelsaTo.Interfaces;
 using SelsaTo.Properties;
-using SelsaTo.OSManagers.Interfaces;
-using SelsaTo.Log;
 
 namespace SelsaTo.Extensibility
 {

@@ -5,7 +5,7 @@ using SpaceClaim.Api.V251;
 
 using SelsaTo.Properties;
 using SelsaTo.Wrappers.V1;
-using PropertyUtils;
+using static SelsaTo.PropertyUtils;
 
 namespace SelsaTo.Extensibility
 {

@@ -1,18 +1,7 @@
-using Org.Dna.Aurora.UIFramework.CefBrowser;
-using Org.Dna.Aurora.UIFramework.Logic;
-using Org.Dna.Aurora.UIFramework.Logic.SimBAT;
-using Org.Dna.Aurora.UIFramework.Utilities.DnaFile;
 using Org.Dna.Aurora.UIFramework.Utilities.LogFile.Logger;
-using Org.Dna.Diagnostics.LogFile;
 using SelsaTo;
-using SelsaTo.Analysis;
-using SelsaTo.Diagnostics;
 using SelsaTo.Gui;
-using SelsaTo.Services;
-using SelsaTo.SpaceClaimLogic;
 using SelsaTo.Wrappers.V1;
-using SimBATHeadless;
-using Spaceclaim.Api.SimBAT;
 using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Geometry;
 using SpaceClaim.Api.V251.Modeler;
@@ -23,7 +12,6 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using System.Management;
-using SelsaTo.Exchange;
 
 namespace SelsaTo.Extensibility
 {

@@ -3,7 +3,6 @@ using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Extensibility;
 using SelsaTo;
 using SelsaTo.Properties;
-using SelsaTo.OSManagers.Interfaces;
 
 namespace SelsaTo.Extensibility
 {

@@ -1,6 +1,5 @@
 using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Extensibility;
-using SelsaTo.Internationalization;
 using SelsaTo.Wrappers.V1;
 using System.Windows.Forms;
 

@@ -8,8 +8,7 @@ using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Extensibility;
 using SpaceClaim.Api.V251.Modeler;
 
-using agxSWIG = agx.agxSWIG;
-using agxSDK = agx.agxSDK;
+using agxSWIG = ixdedor.agxSWIG;
 
 using SelsaTo;
 using SelsaTo.Utils;

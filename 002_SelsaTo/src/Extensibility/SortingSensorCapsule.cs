@@ -1,10 +1,8 @@
 using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Extensibility;
 using SelsaTo;
-using SimPartner;
 using SelsaTo.Wrappers.V1;
 using SelsaTo.Properties;
-using SelsaTo.OSManagers.Interfaces;
 
 namespace SelsaTo.Extensibility
 {

@@ -1,15 +1,7 @@
 using System.Collections.Generic;
 using System.Threading;
 using ixdedor;
-using CoreLib.Utils;
-using DynamicCallbacks;
-using SelsaTo.DEMCalibration;
 using SelsaTo.Gui;
-using SelsaTo.Momentum_UI;
-using SelsaTo.ParallelAlgorythms;
-using SelsaTo.UIFramework;
-using SelsaTo.Utilities;
-using SelsaTo.Utilities.PropertyGrid;
 using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Extensibility;
 using Window = SpaceClaim.Api.V251.Window;

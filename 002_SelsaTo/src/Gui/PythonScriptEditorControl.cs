@@ -1,12 +1,6 @@
 using SpaceClaim.Api.V251;
 using Microsoft.Win32.SafeHandles;
 using SelsaTo.Extensibility;
-using SelsaTo.Gui.Analysis;
-using SelsaTo.Gui.Attachments;
-using SelsaTo.Gui.Commands;
-using SelsaTo.Gui.ObjectBrowser;
-using SelsaTo.Gui.Ribbon;
-using SelsaTo.Gui.Settings;
 using SelsaTo.Properties;
 using SelsaTo.Wrappers.V1;
 using System;

@@ -9,7 +9,6 @@ using SpaceClaim.Api.V251;
 using SelsaTo.Extensibility;
 using SelsaTo.Utils.Physics;
 using SelsaTo.Wrappers.V1;
-using SelsaTo.Wrappers.V2;
 using Timer = System.Windows.Forms.Timer;
 using SelsaTo.Properties;
 

@@ -1,4 +1,3 @@
-using SelsaTo.DynamicsTypes.Extensions;
 using SelsaTo.Utils.Physics;
 using SelsaTo.Wrappers.V1;
 using SpaceClaim.Api.V251;

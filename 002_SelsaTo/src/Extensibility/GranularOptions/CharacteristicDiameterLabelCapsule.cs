@@ -1,4 +1,3 @@
-using SelsaTo.Extensibility.General;
 using SelsaTo.Utils;
 using SelsaTo.Utils.Physics;
 using SpaceClaim.Api.V251;

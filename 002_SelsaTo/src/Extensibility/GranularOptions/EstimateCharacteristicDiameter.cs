@@ -1,4 +1,3 @@
-using SelsaTo.Extensibility.General;
 using SelsaTo.Utils;
 using SpaceClaim.Api.V251;
 using System.Drawing;

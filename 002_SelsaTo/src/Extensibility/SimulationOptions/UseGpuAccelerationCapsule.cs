@@ -1,4 +1,3 @@
-using SelsaTo.Utils.Licensing;
 using SpaceClaim.Api.V251;
 using System.Drawing;
 

@@ -1,7 +1,3 @@
-using SelsaTo.Extensibility.General;
-using SelsaTo.Extensibility.ToolButtons;
-using SelsaTo.JournalEntries;
-using SelsaTo.Json;
 using SelsaTo.Utils;
 using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Extensibility;

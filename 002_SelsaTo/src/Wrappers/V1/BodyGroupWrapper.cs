@@ -8,9 +8,6 @@ using SpaceClaim.Api.V251.Display;
 
 using agxDotNet;
 
-using SelsaTo.Controllers;
-using SelsaTo.Wrappers.Helpers;
-using SelsaTo.Wrappers.Structure;
 
 using agxCollide;
 using Box = SpaceClaim.Api.V251.Geometry.Box;

@@ -5,9 +5,6 @@ using SpaceClaim.Api.V251;
 using agxModel;
 
 using SelsaTo.Wrappers;
-using SelsaTo.Controllers;
-using SelsaTo.Wrappers.Helpers;
-using SelsaTo.Wrappers.Structure;
 
 namespace SelsaTo.Wrappers.V1
 {

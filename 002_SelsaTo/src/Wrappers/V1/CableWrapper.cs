@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Linq;
 using agxModel;
 using SelsaTo.Extensibility;
-using SelsaTo.Structure;
 using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Display;
 using SpaceClaim.Api.V251.Geometry;

@@ -7,24 +7,7 @@ using SpaceClaim.Api.V251.Extensibility;
 using SpaceClaim.Api.V251.Geometry;
 using SpaceClaim.Api.V251.Modeler;
 using Point = SpaceClaim.Api.V251.Geometry.Point;
-using Line = SpaceClaim.Api.V251.Geometry.Line;
-using SelsaTo.Config_Classes;
-using SelsaTo.Constraints;
-using Group = SpaceClaim.Api.V251.Group;
-using SelsaTo.Generators.Visualization;
-using static SelsaTo.Config_Classes.Configuration;
-using static SelsaTo.Controllers.SimulationController;
-using SelsaTo.AttachmentWrappers;
 using Newtonsoft.Json;
-using SelsaTo.Controllers;
-using SelsaTo.DynamicsObjectsWrappers;
-using SelsaTo.TimelineObjectsWrapper;
-using SelsaTo.Updaters;
-using SelsaTo.Managers;
-using SelsaTo.NodeVisualizaton;
-using SelsaTo.NodeVisualizaton.Colors;
-using SelsaTo.NodeVisualizaton.Palettes;
-using SelsaTo.NodeVisualizaton.Modes;
 using SelsaTo.Extensibility;
 
 namespace SelsaTo.Wrappers.V1

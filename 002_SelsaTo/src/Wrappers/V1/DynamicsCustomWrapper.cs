@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows.Media.Media3D;
 using SpaceClaim.Api.V251.Geometry;
 using SpaceClaim.Api.V251.Scripting;
-using Point = SpaceClaim.Api.V251.Geometry.Point;
 using SpaceClaim.Api.V251;
 
 namespace SelsaTo.Wrappers.V1

@@ -5,7 +5,6 @@ using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Display;
 using SpaceClaim.Api.V251.Geometry;
 using SpaceClaim.Api.V251.Extensibility;
-using Xilium.CefGlue;
 
 
 namespace SelsaTo.Wrappers.V1

@@ -10,7 +10,6 @@ using SpaceClaim.Api.V251.Display;
 using SpaceClaim.AddInLibrary;
 
 using SelsaTo;
-using SelsaTo.DynamicsUtils;
 
 namespace SelsaTo.Wrappers.V1
 {

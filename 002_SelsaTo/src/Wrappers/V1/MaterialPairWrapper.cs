@@ -4,9 +4,7 @@ using SpaceClaim.Api.V251;
 using agxDotNet;
 using ixdedor;
 using SpaceClaim.Api.V251.Geometry;
-using SelsaTo.Controllers;
 using agxCollide;
-using SelsaTo.Wrappers.Structure;
 
 namespace SelsaTo.Wrappers.V1
 {

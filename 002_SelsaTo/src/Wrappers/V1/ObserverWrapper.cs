@@ -2,8 +2,6 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Text;
-using SelsaTo.Formats.STPParts;
-using SelsaTo.Formats.STPStructures;
 using SelsaTo.Utils;
 using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Display;

@@ -14,7 +14,6 @@ using Point = System.Drawing.Point;
 using Color = System.Drawing.Color;
 using Image = System.Drawing.Image;
 using Graphic = SpaceClaim.Api.V251.Display.Graphic;
-using SelsaTo.Editor;
 using CustomObject = SpaceClaim.Api.V251.CustomObject;
 using ICustomObject = SpaceClaim.Api.V251.ICustomObject;
 using agxCollide;

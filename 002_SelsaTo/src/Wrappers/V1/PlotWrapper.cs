@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SpaceClaim.Api.V251;
-using Xceed.Wpf.Toolkit;
 using System.Xml.Linq;
 using System.Xml;
 using SelsaTo.Extensibility;

@@ -7,7 +7,7 @@ using SelsaTo.Properties;
 using System.Linq;
 using System.IO;
 using SelsaTo.Gui;
-using SelsaTo.Extensibility.ModificationManager;
+using static SelsaTo.Extensibility.ModificationManager;
 
 namespace SelsaTo.Wrappers.V1
 {

@@ -10,13 +10,11 @@ using SpaceClaim.Api.V251.Extensibility;
 using SpaceClaim.Api.V251.Geometry;
 using SpaceClaim.Api.V251.Display;
 using Matrix = SpaceClaim.Api.V251.Geometry.Matrix;
-using Path = SpaceClaim.Api.V251.Geometry.Path;
 using Vector = SpaceClaim.Api.V251.Geometry.Vector;
 using Task = SpaceClaim.Api.V251.Task;
 using SelsaTo;
 using SelsaTo.Extensibility;
 using SelsaTo.Gui;
-using SelsaTo.Data;
 
 namespace SelsaTo.Wrappers.V1
 {

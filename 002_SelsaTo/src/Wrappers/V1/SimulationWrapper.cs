@@ -7,12 +7,8 @@ using System.Linq;
 using SpaceClaim.Api.V251.Geometry;
 using SpaceClaim.Api.V251.Modeler;
 using SelsaTo.Extensibility;
-using SelsaTo.Extensibility.Configuration;
-using SelsaTo.Extensibility.Wrappers.V1.Versions;
 using SelsaTo.Gui;
 using SelsaTo.Utils;
-using SelsaTo.Wrappers.V1.Versions;
-using Xilium.CefGlue.Wrapper;
 
 namespace SelsaTo.Wrappers.V1
 {

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using SpaceClaim.Api.V251.Geometry;
 
 using ICustomObject = SpaceClaim.Api.V251.ICustomObject;
-using Point = SpaceClaim.Api.V251.Geometry.Point;
 using ixdedor;
 using System.Windows.Forms;
 
