@@ -135,7 +135,7 @@ namespace SelsaTo.Extensibility
 
         protected override void OnUpdate(SpaceClaim.Api.V251.Command command)
         {
-            ICollection<ConstraintWrapper> constraints = SelsaTo.Utils.SpaceClaim.StructureUtils.LoadDynamicsObjectsSelection(Window.ActiveWindow).Constraints;
+            ICollection<ConstraintWrapper> constraints = StructureUtils.LoadDynamicsObjectsSelection(Window.ActiveWindow).Constraints;
             bool anyFound;
             bool allFlipped = true;
             FindFlipped(constraints, out anyFound, out allFlipped);
@@ -148,7 +148,7 @@ namespace SelsaTo.Extensibility
 
         protected override void OnExecute(SpaceClaim.Api.V251.Command command, SpaceClaim.Api.V251.ExecutionContext context, Rectangle buttonRect)
         {
-            ICollection<ConstraintWrapper> constraints = SelsaTo.Utils.SpaceClaim.StructureUtils.LoadDynamicsObjectsSelection(Window.ActiveWindow).Constraints;
+            ICollection<ConstraintWrapper> constraints = StructureUtils.LoadDynamicsObjectsSelection(Window.ActiveWindow).Constraints;
 
             bool anyFound;
             bool allFlipped;
@@ -280,7 +280,7 @@ namespace SelsaTo.Extensibility
                 return;
             }
 
-            SimulationWrapper sw = Utils.SpaceClaim.StructureUtils.LoadSimulationWrapper(sim.Document);
+            SimulationWrapper sw = StructureUtils.LoadSimulationWrapper(sim.Document);
             if (sw == null)
             {
                 return;

@@ -3,7 +3,7 @@ using System.Windows.Forms;
 
 using SpaceClaim.Api.V251;
 using SelsaTo.Properties;
-using SelsaTo.Utils;
+using Physics = SelsaTo.Utils.Physics;
 using SelsaTo.Wrappers.V1;
 
 namespace SelsaTo.TimelineControlImp

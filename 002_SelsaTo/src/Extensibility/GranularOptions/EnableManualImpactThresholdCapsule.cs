@@ -23,7 +23,7 @@ namespace SelsaTo.Extensibility.GranularOptions
             if (controller != null)
             {
                 // A locked document always shows unchecked, whatever the stored value is.
-                command.IsChecked = command.IsEnabled && SelsaTo.Utils.StructureUtils.LoadSimulationWrapper(controller.Document).EnableManualImpactThreshold;
+                command.IsChecked = command.IsEnabled && StructureUtils.LoadSimulationWrapper(controller.Document).EnableManualImpactThreshold;
             }
         }
 
@@ -34,7 +34,7 @@ namespace SelsaTo.Extensibility.GranularOptions
                 var controller = SimulationController.ActiveSimulationOrNull;
                 if (controller != null)
                 {
-                    var options = SelsaTo.Utils.StructureUtils.LoadSimulationWrapper(controller.Document);
+                    var options = StructureUtils.LoadSimulationWrapper(controller.Document);
                     // The flip runs inside a named task so the change goes through
                     // SpaceClaimUtils.ExecuteTask.
                     SpaceClaimUtils.ExecuteTask("Enable Impact threshold", new Task(() =>

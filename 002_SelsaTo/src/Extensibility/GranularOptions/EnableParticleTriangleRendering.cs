@@ -24,11 +24,11 @@ namespace SelsaTo.Extensibility.GranularOptions
             {
                 // With no particle systems the checked state is left as it was, so there is no
                 // index into an empty list.
-                if (SelsaTo.Utils.StructureUtils.LoadDynamicsObjects(controller.Document).ParticleSystems.Count > 0)
+                if (StructureUtils.LoadDynamicsObjects(controller.Document).ParticleSystems.Count > 0)
                 {
                     // Reads from the first particle system, so the box reflects only that system
                     // even when there are several.
-                    command.IsChecked = SelsaTo.Utils.StructureUtils.LoadDynamicsObjects(controller.Document).ParticleSystems[0].UseParticleTriangleRendering;
+                    command.IsChecked = StructureUtils.LoadDynamicsObjects(controller.Document).ParticleSystems[0].UseParticleTriangleRendering;
                 }
             }
         }
@@ -41,9 +41,9 @@ namespace SelsaTo.Extensibility.GranularOptions
             {
                 // Does nothing when the document has no particle systems. Only the first system is
                 // toggled.
-                if (SelsaTo.Utils.StructureUtils.LoadDynamicsObjects(controller.Document).ParticleSystems.Count > 0)
+                if (StructureUtils.LoadDynamicsObjects(controller.Document).ParticleSystems.Count > 0)
                 {
-                    var options = SelsaTo.Utils.StructureUtils.LoadDynamicsObjects(controller.Document).ParticleSystems[0];
+                    var options = StructureUtils.LoadDynamicsObjects(controller.Document).ParticleSystems[0];
                     // This change is made directly, outside SpaceClaimUtils.ExecuteTask, unlike
                     // the impact threshold toggles.
                     options.UseParticleTriangleRendering = !options.UseParticleTriangleRendering;

@@ -25,7 +25,7 @@ namespace SelsaTo.Extensibility.GranularOptions
                 var wrapper = StructureUtils.LoadSimulationWrapper(controller.Document);
                 // Uses the lock state from the line above, before visibility overwrites IsEnabled,
                 // so a locked document shows unchecked.
-                command.IsChecked = command.IsEnabled && SelsaTo.Utils.StructureUtils.LoadSimulationWrapper(controller.Document).EstimateCharacteristicDiameter;
+                command.IsChecked = command.IsEnabled && StructureUtils.LoadSimulationWrapper(controller.Document).EstimateCharacteristicDiameter;
                 // Overwrites the lock-based IsEnabled. With the threshold on, the box stays
                 // enabled even on a locked document.
                 command.IsVisible = command.IsEnabled = wrapper.EnableManualImpactThreshold;
@@ -39,7 +39,7 @@ namespace SelsaTo.Extensibility.GranularOptions
                 var controller = SimulationController.ActiveSimulationOrNull;
                 if (controller != null)
                 {
-                    var options = SelsaTo.Utils.StructureUtils.LoadSimulationWrapper(controller.Document);
+                    var options = StructureUtils.LoadSimulationWrapper(controller.Document);
                     // The toggle is made inside an ExecuteTask task, like the manual threshold
                     // toggle.
                     SpaceClaimUtils.ExecuteTask("Enable Estimation of Characteristic Diameter", new Task(() =>

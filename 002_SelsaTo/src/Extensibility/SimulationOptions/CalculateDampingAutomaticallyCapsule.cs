@@ -21,7 +21,7 @@ namespace SelsaTo.Extensibility.SimulationOptions
     {
       base.OnUpdate(command);
       // Shown only with the developer license; it stays hidden otherwise.
-      command.IsVisible = Utils.Licensing.LicenseControl.IsDeveloperEnabled;
+      command.IsVisible = LicenseControl.IsDeveloperEnabled;
 
       var sim = SimulationController.ActiveSimulationOrNull;
       if (sim != null)

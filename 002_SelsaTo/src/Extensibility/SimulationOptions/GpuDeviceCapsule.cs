@@ -26,7 +26,7 @@ namespace SelsaTo.Extensibility.SimulationOptions
     {
       base.OnUpdate(command);
       var sim = SimulationController.ActiveSimulationOrNull;
-      command.IsEnabled = sim != null && Utils.Licensing.LicenseControl.IsGranularEnabled;
+      command.IsEnabled = sim != null && LicenseControl.IsGranularEnabled;
       if (!command.IsEnabled)
         return;
       var simulationWrapper = StructureUtils.LoadSimulationWrapper(sim.Document);

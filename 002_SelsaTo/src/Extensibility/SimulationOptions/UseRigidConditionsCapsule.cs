@@ -21,7 +21,7 @@ namespace SelsaTo.Extensibility.SimulationOptions
     {
       base.OnUpdate(command);
       // Visible only under the developer license.
-      command.IsVisible = Utils.Licensing.LicenseControl.IsDeveloperEnabled;
+      command.IsVisible = LicenseControl.IsDeveloperEnabled;
 
       var sim = SimulationController.ActiveSimulationOrNull;
       if (sim != null)

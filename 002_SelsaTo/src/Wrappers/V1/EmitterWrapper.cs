@@ -5,6 +5,7 @@ using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Display;
 using SpaceClaim.Api.V251.Geometry;
 using SpaceClaim.Api.V251.Extensibility;
+using Display = SpaceClaim.Api.V251.Display;
 
 
 namespace SelsaTo.Wrappers.V1
