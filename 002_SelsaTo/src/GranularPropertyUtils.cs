@@ -155,7 +155,7 @@ namespace SelsaTo
             {
                 return emitter.BodyDistribution.GetAverageNumberOfBodiesFromMass(massKg);
             }
-            else if (emitter.Mode == EmitterWrapper.EmitterMode.PARTICLES && emitter.ParticleDistribution != null)
+            else if (emitter.Mode == EmitterWrapper.EmitterMode.PARTICLE && emitter.ParticleDistribution != null)
             {
                 return emitter.ParticleDistribution.GetAverageNumberOfBodiesFromMass(massKg);
             }

@@ -260,7 +260,7 @@ namespace SelsaTo
                 command.DisabledHint = Properties.Resources.LockedDocumentDisabledHint;
             }
 
-            command.IsChecked = (activeWindow != null && ConstraintTool.GetDefaultConstraintType() == (int)ConstraintType.LockJoint && activeWindow.ActiveTool is ConstraintTool);
+            command.IsChecked = (activeWindow != null && ConstraintTool.GetDefaultConstraintType() == (int)ConstraintType.Lock && activeWindow.ActiveTool is ConstraintTool);
         }
 
         /// <summary>
@@ -272,7 +272,7 @@ namespace SelsaTo
         protected override void OnExecute(Command command, ExecutionContext context, Rectangle buttonRect)
         {
             // The default type must be set first so the constraint tool reads it on creation.
-            ConstraintTool.SetDefaultConstraintType((int)ConstraintType.LockJoint);
+            ConstraintTool.SetDefaultConstraintType((int)ConstraintType.Lock);
             SpaceClaimUtils.SetDynamicsTool(Window.ActiveWindow, new ConstraintTool(), command.Text);
         }
     }
@@ -325,7 +325,7 @@ namespace SelsaTo
                 command.DisabledHint = Properties.Resources.LockedDocumentDisabledHint;
             }
 
-            command.IsChecked = (activeWindow != null && ConstraintTool.GetDefaultConstraintType() == (int)ConstraintType.BallJoint && activeWindow.ActiveTool is ConstraintTool);
+            command.IsChecked = (activeWindow != null && ConstraintTool.GetDefaultConstraintType() == (int)ConstraintWrapper.ConstraintType.BALL && activeWindow.ActiveTool is ConstraintTool);
         }
 
         /// <summary>
@@ -337,7 +337,7 @@ namespace SelsaTo
         protected override void OnExecute(Command command, ExecutionContext context, Rectangle buttonRect)
         {
             // The default type must be set first so the constraint tool reads it on creation.
-            ConstraintTool.SetDefaultConstraintType((int)ConstraintType.BallJoint);
+            ConstraintTool.SetDefaultConstraintType((int)ConstraintWrapper.ConstraintType.BALL);
             SpaceClaimUtils.SetDynamicsTool(Window.ActiveWindow, new ConstraintTool(), command.Text);
         }
     }
@@ -390,7 +390,7 @@ namespace SelsaTo
                 command.DisabledHint = Properties.Resources.LockedDocumentDisabledHint;
             }
 
-            command.IsChecked = (activeWindow != null && ConstraintTool.GetDefaultConstraintType() == (int)ConstraintType.DistanceJoint && activeWindow.ActiveTool is ConstraintTool);
+            command.IsChecked = (activeWindow != null && ConstraintTool.GetDefaultConstraintType() == (int)ConstraintType.Distance && activeWindow.ActiveTool is ConstraintTool);
         }
 
         /// <summary>
@@ -402,7 +402,7 @@ namespace SelsaTo
         protected override void OnExecute(Command command, ExecutionContext context, Rectangle buttonRect)
         {
             // The default type must be set first so the constraint tool reads it on creation.
-            ConstraintTool.SetDefaultConstraintType((int)ConstraintType.DistanceJoint);
+            ConstraintTool.SetDefaultConstraintType((int)ConstraintType.Distance);
             SpaceClaimUtils.SetDynamicsTool(Window.ActiveWindow, new ConstraintTool(), command.Text);
         }
     }

@@ -898,7 +898,7 @@ namespace SelsaTo
 			var operations = wrapper.GetOperations(false);
 			foreach (Wrappers.V1.ConstraintWrapper.Operation operation in operations)
 			{
-				if (operation.Attribute == Wrappers.V1.ConveyorBeltWrapper.OPERATION_CONVEYOR_SPEED)
+				if (operation.Attribute == Wrappers.V1.ConveyorBeltWrapper.SequenceAttributes.GENERAL_SPEED)
 				{
 					simulationData.AddAction(new agxCallable.
 						SurfaceVelocityConveyorBeltSetRealAction(conveyorBelt, "speed", operation.Value, operation.Time));
@@ -938,26 +938,26 @@ namespace SelsaTo
 			var operations = wrapper.GetOperations(false);
 			switch (wrapper.CType)
 			{
-				case Wrappers.V1.ConstraintWrapper.TYPE_HINGE:
-				case Wrappers.V1.ConstraintWrapper.TYPE_PRISMATIC:
+				case Wrappers.V1.ConstraintWrapper.ConstraintType.HINGE:
+				case Wrappers.V1.ConstraintWrapper.ConstraintType.PRISMATIC:
 					{
 						// Hinges and prismatic joints share the 1-DOF action set. casted is the
 						// same constraint seen as a 1-DOF type.
 						ixdedor.Constraint1DOF casted = constraint as ixdedor.Constraint1DOF;
 						foreach (Wrappers.V1.ConstraintWrapper.Operation operation in operations)
 						{
-							if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_ENABLE)
+							if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.GENERAL_ENABLED)
 							{
 								simulationData.AddAction(agxControl.Action.setEnableConstraint(operation.Time, constraint,
 																  Wrappers.V1.ConstraintWrapper.BoolAttribute.Convert(operation.Value)));
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_LOCK_COMPLIANCE)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.LOCK_ELASTICITY)
 							{
 								simulationData.AddAction(agxControl.Action.setLockCompliance(
 															   operation.Time, casted,
 															   Wrappers.V1.ConstraintWrapper.ElasticityToCompliance(operation.Value)));
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_LOCK_DAMPING)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.LOCK_DAMPING)
 							{
 								// Damping actions convert the user's damping coefficient with the
 								// elasticity that is in force at the operation's time, not the
@@ -968,12 +968,12 @@ namespace SelsaTo
 														 agxUtil.agxUtilSWIG.convertDampingCoefficientToSpookDamping(
 															 operation.Value, wrapper.GetLockElasticityAtTime(operation.Time))));
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_LOCK_ENABLE)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.LOCK_ENABLED)
 							{
 								simulationData.AddAction(agxControl.Action.enableLock(operation.Time, casted,
 																  Wrappers.V1.ConstraintWrapper.BoolAttribute.Convert(operation.Value)));
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_LOCK_FORCE_RANGE)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.LOCK_FORCE)
 							{
 								// A force range operation stores its minimum in Value and its
 								// maximum in SecondaryValue, so it becomes two actions at the same
@@ -981,7 +981,7 @@ namespace SelsaTo
 								simulationData.AddAction(agxControl.Action.setLockMinForceRange(operation.Time, casted, operation.Value));
 								simulationData.AddAction(agxControl.Action.setLockMaxForceRange(operation.Time, casted, operation.SecondaryValue));
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_LOCK_POSITION)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.LOCK_POSITION)
 							{
 								// UseState locks at whatever position the joint has when the
 								// action fires. Otherwise the stored value is used.
@@ -994,61 +994,61 @@ namespace SelsaTo
 									simulationData.AddAction(agxControl.Action.setLockPosition(operation.Time, casted, operation.Value));
 								}
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_MOTOR_COMPLIANCE)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.MOTOR_ELASTICITY)
 							{
 								simulationData.AddAction(agxControl.Action.setMotorCompliance(
 															   operation.Time, casted,
 															   Wrappers.V1.ConstraintWrapper.
 							ElasticityToCompliance(operation.Value)));
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_MOTOR_DAMPING)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.MOTOR_DAMPING)
 							{
 								simulationData.AddAction(
 									agxControl.Action.setMotorDamping(operation.Time, casted,
 														  agxUtil.agxUtilSWIG.convertDampingCoefficientToSpookDamping(
 															  operation.Value, wrapper.GetMotorElasticityAtTime(operation.Time))));
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_MOTOR_ENABLE)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.MOTOR_ENABLED)
 							{
 								simulationData.AddAction(agxControl.Action.enableMotor(operation.Time, casted,
 																   Wrappers.V1.ConstraintWrapper.
 							BoolAttribute.Convert(operation.Value)));
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_MOTOR_FORCE_RANGE)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.MOTOR_FORCE)
 							{
 								simulationData.AddAction(agxControl.Action.setMotorMinForceRange(operation.Time, casted, operation.Value));
 								simulationData.AddAction(agxControl.Action.setMotorMaxForceRange(operation.Time, casted, operation.SecondaryValue));
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_MOTOR_SPEED)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.MOTOR_VELOCITY)
 							{
 								simulationData.AddAction(agxControl.Action.
 									setMotorSpeed(operation.Time, casted, operation.Value));
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_RANGE_COMPLIANCE)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.RANGE_ELASTICITY)
 							{
 								simulationData.AddAction(agxControl.Action.setRangeCompliance(
 															   operation.Time, casted,
 															   Wrappers.V1.ConstraintWrapper.ElasticityToCompliance(operation.Value)));
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_RANGE_DAMPING)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.RANGE_DAMPING)
 							{
 								simulationData.AddAction(
 									agxControl.Action.setRangeDamping(operation.Time, casted,
 														  agxUtil.agxUtilSWIG.convertDampingCoefficientToSpookDamping(
 															  operation.Value, wrapper.GetRangeElasticityAtTime(operation.Time))));
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_RANGE_ENABLE)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.RANGE_ENABLED)
 							{
 								simulationData.AddAction(agxControl.Action.enableRange(operation.Time, casted,
 																   Wrappers.V1.ConstraintWrapper.
 							BoolAttribute.Convert(operation.Value)));
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_RANGE_FORCE_RANGE)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.RANGE_FORCE)
 							{
 								simulationData.AddAction(agxControl.Action.setRangeMinForceRange(operation.Time, casted, operation.Value));
 								simulationData.AddAction(agxControl.Action.setRangeMaxForceRange(operation.Time, casted, operation.SecondaryValue));
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_RANGE_RANGE)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.RANGE_RANGE)
 							{
 								simulationData.AddAction(agxControl.Action.setRangeMinRange(operation.Time, casted, operation.Value));
 								simulationData.AddAction(agxControl.Action.setRangeMaxRange(operation.Time, casted, operation.SecondaryValue));
@@ -1056,60 +1056,60 @@ namespace SelsaTo
 						}
 						break;
 					}
-				case Wrappers.V1.ConstraintWrapper.TYPE_CYLINDRICAL:
+				case Wrappers.V1.ConstraintWrapper.ConstraintType.CYLINDRICAL:
 					{
 						// For cylindrical joints, DOF.FIRST is the linear axis and DOF.SECOND the
 						// angular axis, matching the Linear/Angular operation names.
 						ixdedor.Constraint2DOF casted = constraint as ixdedor.Constraint2DOF;
 						foreach (Wrappers.V1.ConstraintWrapper.Operation operation in operations)
 						{
-							if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_ENABLE)
+							if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.GENERAL_ENABLED)
 							{
 								simulationData.AddAction(agxControl.Action.setEnableConstraint(operation.Time, constraint,
 																  Wrappers.V1.ConstraintWrapper.
 								BoolAttribute.Convert(operation.Value)));
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_LINEAR_LOCK_COMPLIANCE)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.LOCK_ELASTICITY_LINEAR)
 							{
 								simulationData.AddAction(agxControl.Action.setLockCompliance(
 															   operation.Time, casted, ixdedor.Constraint2DOF.DOF.FIRST,
 															   Wrappers.V1.ConstraintWrapper.
 							ElasticityToCompliance(operation.Value)));
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_LINEAR_LOCK_DAMPING)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.LOCK_DAMPING_LINEAR)
 							{
 								simulationData.AddAction(
 									agxControl.Action.setLockDamping(operation.Time, casted, ixdedor.Constraint2DOF.DOF.FIRST,
 														 agxUtil.agxUtilSWIG.convertDampingCoefficientToSpookDamping(
 															 operation.Value, wrapper.GetLinearLockElasticityAtTime(operation.Time))));
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_ANGULAR_LOCK_COMPLIANCE)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.LOCK_ELASTICITY_ANGULAR)
 							{
 								simulationData.AddAction(agxControl.Action.setLockCompliance(
 															   operation.Time, casted, ixdedor.Constraint2DOF.DOF.SECOND,
 															   Wrappers.V1.ConstraintWrapper.
 							ElasticityToCompliance(operation.Value)));
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_ANGULAR_LOCK_DAMPING)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.LOCK_DAMPING_ANGULAR)
 							{
 								simulationData.AddAction(
 									agxControl.Action.setLockDamping(operation.Time, casted, ixdedor.Constraint2DOF.DOF.SECOND,
 														 agxUtil.agxUtilSWIG.convertDampingCoefficientToSpookDamping(
 															 operation.Value, wrapper.GetAngularLockElasticityAtTime(operation.Time))));
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_LINEAR_LOCK_ENABLE)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.LOCK_ENABLED_LINEAR)
 							{
 								simulationData.AddAction(agxControl.Action.enableLock(operation.Time, casted, ixdedor.Constraint2DOF.DOF.FIRST,
 																  Wrappers.V1.ConstraintWrapper.
 							BoolAttribute.Convert(operation.Value)));
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_ANGULAR_LOCK_ENABLE)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.LOCK_ENABLED_ANGULAR)
 							{
 								simulationData.AddAction(agxControl.Action.enableLock(
 															   operation.Time, casted, ixdedor.Constraint2DOF.DOF.SECOND,
 															   Wrappers.V1.ConstraintWrapper.BoolAttribute.Convert(operation.Value)));
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_LINEAR_LOCK_FORCE_RANGE)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.LOCK_FORCE_LINEAR)
 							{
 								simulationData.AddAction(
 									agxControl.Action.setLockMinForceRange(operation.Time, casted, ixdedor.Constraint2DOF.DOF.FIRST, operation.Value));
@@ -1117,7 +1117,7 @@ namespace SelsaTo
 									setLockMaxForceRange(operation.Time, casted,
 														 ixdedor.Constraint2DOF.DOF.FIRST, operation.SecondaryValue));
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_ANGULAR_LOCK_FORCE_RANGE)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.LOCK_FORCE_ANGULAR)
 							{
 								simulationData.AddAction(
 									agxControl.Action.setLockMinForceRange(operation.Time, casted, ixdedor.Constraint2DOF.DOF.SECOND, operation.Value));
@@ -1125,7 +1125,7 @@ namespace SelsaTo
 									setLockMaxForceRange(operation.Time, casted,
 														 ixdedor.Constraint2DOF.DOF.SECOND, operation.SecondaryValue));
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_LINEAR_LOCK_POSITION)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.LOCK_POSITION_LINEAR)
 							{
 								if (operation.UseState)
 								{
@@ -1139,7 +1139,7 @@ namespace SelsaTo
 																		DOF.FIRST, operation.Value));
 								}
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_ANGULAR_LOCK_POSITION)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.LOCK_POSITION_ANGULAR)
 							{
 								if (operation.UseState)
 								{
@@ -1153,47 +1153,47 @@ namespace SelsaTo
 																		DOF.SECOND, operation.Value));
 								}
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_LINEAR_MOTOR_COMPLIANCE)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.MOTOR_ELASTICITY_LINEAR)
 							{
 								simulationData.AddAction(agxControl.Action.setMotorCompliance(
 															   operation.Time, casted, ixdedor.Constraint2DOF.DOF.FIRST,
 															   Wrappers.V1.ConstraintWrapper.
 							ElasticityToCompliance(operation.Value)));
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_LINEAR_MOTOR_DAMPING)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.MOTOR_DAMPING_LINEAR)
 							{
 								simulationData.AddAction(
 									agxControl.Action.setMotorDamping(operation.Time, casted, ixdedor.Constraint2DOF.DOF.FIRST,
 														  agxUtil.agxUtilSWIG.convertDampingCoefficientToSpookDamping(
 															  operation.Value, wrapper.GetLinearMotorElasticityAtTime(operation.Time))));
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_ANGULAR_MOTOR_COMPLIANCE)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.MOTOR_ELASTICITY_ANGULAR)
 							{
 								simulationData.AddAction(agxControl.Action.setMotorCompliance(
 															   operation.Time, casted, ixdedor.Constraint2DOF.DOF.SECOND,
 															   Wrappers.V1.ConstraintWrapper.
 							ElasticityToCompliance(operation.Value)));
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_ANGULAR_MOTOR_DAMPING)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.MOTOR_DAMPING_ANGULAR)
 							{
 								simulationData.AddAction(
 									agxControl.Action.setMotorDamping(operation.Time, casted, ixdedor.Constraint2DOF.DOF.SECOND,
 														  agxUtil.agxUtilSWIG.convertDampingCoefficientToSpookDamping(
 															  operation.Value, wrapper.GetAngularMotorElasticityAtTime(operation.Time))));
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_LINEAR_MOTOR_ENABLE)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.MOTOR_ENABLED_LINEAR)
 							{
 								simulationData.AddAction(agxControl.Action.enableMotor(operation.Time, casted, ixdedor.Constraint2DOF.DOF.FIRST,
 																   Wrappers.V1.ConstraintWrapper.
 							BoolAttribute.Convert(operation.Value)));
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_ANGULAR_MOTOR_ENABLE)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.MOTOR_ENABLED_ANGULAR)
 							{
 								simulationData.AddAction(agxControl.Action.enableMotor(
 															   operation.Time, casted, ixdedor.Constraint2DOF.DOF.SECOND,
 															   Wrappers.V1.ConstraintWrapper.BoolAttribute.Convert(operation.Value)));
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_LINEAR_MOTOR_FORCE_RANGE)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.MOTOR_FORCE_LINEAR)
 							{
 								simulationData.AddAction(
 									agxControl.Action.setMotorMinForceRange(operation.Time, casted, ixdedor.Constraint2DOF.DOF.FIRST, operation.Value));
@@ -1201,7 +1201,7 @@ namespace SelsaTo
 									setMotorMaxForceRange(operation.Time, casted,
 														  ixdedor.Constraint2DOF.DOF.FIRST, operation.SecondaryValue));
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_ANGULAR_MOTOR_FORCE_RANGE)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.MOTOR_FORCE_ANGULAR)
 							{
 								simulationData.AddAction(
 									agxControl.Action.setMotorMinForceRange(operation.Time, casted, ixdedor.Constraint2DOF.DOF.SECOND, operation.Value));
@@ -1209,57 +1209,57 @@ namespace SelsaTo
 									setMotorMaxForceRange(operation.Time, casted,
 														  ixdedor.Constraint2DOF.DOF.SECOND, operation.SecondaryValue));
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_LINEAR_MOTOR_SPEED)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.MOTOR_VELOCITY_LINEAR)
 							{
 								simulationData.AddAction(agxControl.Action.setMotorSpeed(
 															   operation.Time, casted, ixdedor.Constraint2DOF.DOF.FIRST, operation.Value));
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_ANGULAR_MOTOR_SPEED)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.MOTOR_VELOCITY_ANGULAR)
 							{
 								simulationData.AddAction(agxControl.Action.setMotorSpeed(
 															   operation.Time, casted, ixdedor.Constraint2DOF.DOF.SECOND, operation.Value));
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_LINEAR_RANGE_COMPLIANCE)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.RANGE_ELASTICITY_LINEAR)
 							{
 								simulationData.AddAction(agxControl.Action.setRangeCompliance(
 															   operation.Time, casted, ixdedor.Constraint2DOF.DOF.FIRST,
 															   Wrappers.V1.ConstraintWrapper.
 							ElasticityToCompliance(operation.Value)));
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_ANGULAR_RANGE_COMPLIANCE)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.RANGE_ELASTICITY_ANGULAR)
 							{
 								simulationData.AddAction(agxControl.Action.setRangeCompliance(
 															   operation.Time, casted, ixdedor.Constraint2DOF.DOF.SECOND,
 															   Wrappers.V1.ConstraintWrapper.
 							ElasticityToCompliance(operation.Value)));
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_LINEAR_RANGE_DAMPING)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.RANGE_DAMPING_LINEAR)
 							{
 								simulationData.AddAction(
 									agxControl.Action.setRangeDamping(operation.Time, casted, ixdedor.Constraint2DOF.DOF.FIRST,
 														  agxUtil.agxUtilSWIG.convertDampingCoefficientToSpookDamping(
 															  operation.Value, wrapper.GetLinearRangeElasticityAtTime(operation.Time))));
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_ANGULAR_RANGE_DAMPING)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.RANGE_DAMPING_ANGULAR)
 							{
 								simulationData.AddAction(
 									agxControl.Action.setRangeDamping(operation.Time, casted, ixdedor.Constraint2DOF.DOF.SECOND,
 														  agxUtil.agxUtilSWIG.convertDampingCoefficientToSpookDamping(
 															  operation.Value, wrapper.GetAngularRangeElasticityAtTime(operation.Time))));
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_LINEAR_RANGE_ENABLE)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.RANGE_ENABLED_LINEAR)
 							{
 								simulationData.AddAction(agxControl.Action.enableRange(operation.Time, casted, ixdedor.Constraint2DOF.DOF.FIRST,
 																   Wrappers.V1.ConstraintWrapper.
 							BoolAttribute.Convert(operation.Value)));
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_ANGULAR_RANGE_ENABLE)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.RANGE_ENABLED_ANGULAR)
 							{
 								simulationData.AddAction(agxControl.Action.enableRange(
 															   operation.Time, casted, ixdedor.Constraint2DOF.DOF.SECOND,
 															   Wrappers.V1.ConstraintWrapper.BoolAttribute.Convert(operation.Value)));
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_LINEAR_RANGE_FORCE_RANGE)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.RANGE_FORCE_LINEAR)
 							{
 								simulationData.AddAction(
 									agxControl.Action.setRangeMinForceRange(operation.Time, casted, ixdedor.Constraint2DOF.DOF.FIRST, operation.Value));
@@ -1267,7 +1267,7 @@ namespace SelsaTo
 									setRangeMaxForceRange(operation.Time, casted,
 														  ixdedor.Constraint2DOF.DOF.FIRST, operation.SecondaryValue));
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_ANGULAR_RANGE_FORCE_RANGE)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.RANGE_FORCE_ANGULAR)
 							{
 								simulationData.AddAction(
 									agxControl.Action.setRangeMinForceRange(operation.Time, casted, ixdedor.Constraint2DOF.DOF.SECOND, operation.Value));
@@ -1275,7 +1275,7 @@ namespace SelsaTo
 									setRangeMaxForceRange(operation.Time, casted,
 														  ixdedor.Constraint2DOF.DOF.SECOND, operation.SecondaryValue));
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_LINEAR_RANGE_RANGE)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.RANGE_RANGE_LINEAR)
 							{
 								simulationData.AddAction(
 									agxControl.Action.setRangeMinRange(operation.Time, casted, ixdedor.Constraint2DOF.DOF.FIRST, operation.Value));
@@ -1283,7 +1283,7 @@ namespace SelsaTo
 									setRangeMaxRange(operation.Time, casted,
 													 ixdedor.Constraint2DOF.DOF.FIRST, operation.SecondaryValue));
 							}
-							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.OPERATION_ANGULAR_RANGE_RANGE)
+							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.RANGE_RANGE_ANGULAR)
 							{
 								simulationData.AddAction(
 									agxControl.Action.setRangeMinRange(operation.Time, casted, ixdedor.Constraint2DOF.DOF.SECOND, operation.Value));
@@ -1312,7 +1312,7 @@ namespace SelsaTo
 						setEnableEmitter(operation.Time, emitter,
 										 Wrappers.V1.ConstraintWrapper.BoolAttribute.Convert(operation.Value)));
 				}
-				else if (operation.Attribute == Wrappers.V1.EmitterWrapper.EMITTER_RATE)
+				else if (operation.Attribute == Wrappers.V1.EmitterWrapper.SequenceAttributes.RATE_MASSFLOW)
 				{
 					simulationData.AddAction(
 						agxControl.Action.setEmitterQuantityFlowRate(operation.Time, emitter, operation.Value));
@@ -1657,15 +1657,15 @@ namespace SelsaTo
 			mirroredRigidBody = null;
 
 			// A motion-control value not listed here leaves the engine's default in place.
-			if (wrapper.MotionControl == Wrappers.V1.RigidBodyWrapper.MOTION_CONTROL_DYNAMIC)
+			if (wrapper.MotionControl == Wrappers.V1.RigidBodyWrapper.MOTIONCONTROL_DYNAMICS)
 			{
 				rigidBody.setMotionControl(ixdedor.RigidBody.MotionControl.DYNAMICS);
 			}
-			else if (wrapper.MotionControl == Wrappers.V1.RigidBodyWrapper.MOTION_CONTROL_STATIC)
+			else if (wrapper.MotionControl == Wrappers.V1.RigidBodyWrapper.MOTIONCONTROL_STATIC)
 			{
 				rigidBody.setMotionControl(ixdedor.RigidBody.MotionControl.STATIC);
 			}
-			else if (wrapper.MotionControl == Wrappers.V1.RigidBodyWrapper.MOTION_CONTROL_KINEMATIC)
+			else if (wrapper.MotionControl == Wrappers.V1.RigidBodyWrapper.MOTIONCONTROL_KINEMATICS)
 			{
 				rigidBody.setMotionControl(ixdedor.RigidBody.MotionControl.KINEMATICS);
 			}
@@ -2194,29 +2194,29 @@ namespace SelsaTo
 				if (!mirrored)
 					throw new Utils.Physics.PhysicsUtilsException(rigidBody2, Properties.Resources.MirroredObjectMessage);
 
-				if (wrapper.CType == Wrappers.V1.ConstraintWrapper.TYPE_HINGE)
+				if (wrapper.CType == Wrappers.V1.ConstraintWrapper.ConstraintType.HINGE)
 				{
 					agxJoint = new ixdedor.Hinge(agxBody1, agxFrame, agxBody2, agxFrame2);
 				}
-				else if (wrapper.CType == Wrappers.V1.ConstraintWrapper.TYPE_CYLINDRICAL)
+				else if (wrapper.CType == Wrappers.V1.ConstraintWrapper.ConstraintType.CYLINDRICAL)
 				{
 					agxJoint = new ixdedor.CylindricalJoint(agxBody1, agxFrame, agxBody2, agxFrame2);
 				}
-				else if (wrapper.CType == Wrappers.V1.ConstraintWrapper.TYPE_PRISMATIC)
+				else if (wrapper.CType == Wrappers.V1.ConstraintWrapper.ConstraintType.PRISMATIC)
 				{
 					agxJoint = new ixdedor.Prismatic(agxBody1, agxFrame, agxBody2, agxFrame2);
 				}
-				else if (wrapper.CType == Wrappers.V1.ConstraintWrapper.TYPE_LOCK)
+				else if (wrapper.CType == Wrappers.V1.ConstraintWrapper.ConstraintType.LOCK)
 				{
 					// A lock joint is set to use linearization.
 					agxJoint = new ixdedor.LockJoint(agxBody1, agxFrame, agxBody2, agxFrame2);
 					(agxJoint as ixdedor.LockJoint).setEnableLinearization(true);
 				}
-				else if (wrapper.CType == Wrappers.V1.ConstraintWrapper.TYPE_BALL)
+				else if (wrapper.CType == Wrappers.V1.ConstraintWrapper.ConstraintType.BALL)
 				{
 					agxJoint = new ixdedor.BallJoint(agxBody1, agxFrame, agxBody2, agxFrame2);
 				}
-				else if (wrapper.CType == Wrappers.V1.ConstraintWrapper.TYPE_DISTANCE)
+				else if (wrapper.CType == Wrappers.V1.ConstraintWrapper.ConstraintType.DISTANCE)
 				{
 					// The engine joint is built from two points placed symmetrically about the
 					// midpoint, one resting length apart. With base (0,0,0), attach (2,0,0) and
@@ -2352,11 +2352,11 @@ namespace SelsaTo
 			agxConstraint.setEnable(constraintWrapper.GetHierarchicalEnable(dos));
 			agxConstraint.setEnableComputeForces(true);
 
-			if (constraintWrapper.SolverType == Wrappers.V1.ConstraintWrapper.SOLVER_TYPE_DIRECT)
+			if (constraintWrapper.SolverType == Wrappers.V1.ConstraintWrapper.SolverTypes.DIRECT)
 				agxConstraint.setSolveType(ixdedor.Constraint.SolveType.DIRECT);
-			else if (constraintWrapper.SolverType == Wrappers.V1.ConstraintWrapper.SOLVER_TYPE_NONLINEAR_DIRECT_MIXED)
+			else if (constraintWrapper.SolverType == Wrappers.V1.ConstraintWrapper.SolverTypes.DIRECT_AND_ITERATIVE)
 				agxConstraint.setSolveType(ixdedor.Constraint.SolveType.DIRECT_AND_ITERATIVE);
-			else if (constraintWrapper.SolverType == Wrappers.V1.ConstraintWrapper.SOLVER_TYPE_LINEAR)
+			else if (constraintWrapper.SolverType == Wrappers.V1.ConstraintWrapper.SolverTypes.ITERATIVE)
 				agxConstraint.setSolveType(ixdedor.Constraint.SolveType.LINEARIZED);
 			else
 				throw new Exception("Unknown solve type");
@@ -2486,7 +2486,7 @@ namespace SelsaTo
 			var yRotDamp = autoDamping;
 			var zRotDamp = autoDamping;
 
-			if (!dos.SimWrapper.CalculateDampingAutomatically || constraintWrapper.CType == Wrappers.V1.ConstraintWrapper.TYPE_DISTANCE)
+			if (!dos.SimWrapper.CalculateDampingAutomatically || constraintWrapper.CType == Wrappers.V1.ConstraintWrapper.ConstraintType.DISTANCE)
 			{
 				xLockDamp = agxUtil.agxUtilSWIG.convertDampingCoefficientToSpookDamping(constraintWrapper.LockDampingXTranslation, agxUtil.agxUtilSWIG.convertComplianceToSpringConstant(constraintWrapper.LockComplianceXTranslation));
 				yLockDamp = agxUtil.agxUtilSWIG.convertDampingCoefficientToSpookDamping(constraintWrapper.LockDampingYTranslation, agxUtil.agxUtilSWIG.convertComplianceToSpringConstant(constraintWrapper.LockComplianceYTranslation));
@@ -2497,7 +2497,7 @@ namespace SelsaTo
 			}
 
 			// Set default constraint values
-			if (constraintWrapper.CType == Wrappers.V1.ConstraintWrapper.TYPE_HINGE)
+			if (constraintWrapper.CType == Wrappers.V1.ConstraintWrapper.ConstraintType.HINGE)
 			{
 				agxConstraint.setCompliance(constraintWrapper.LockComplianceXTranslation, (uint)ixdedor.Constraint.TranslationalIndex.X);
 				agxConstraint.setCompliance(constraintWrapper.LockComplianceYTranslation, (uint)ixdedor.Constraint.TranslationalIndex.Y);
@@ -2514,7 +2514,7 @@ namespace SelsaTo
 				// The winding number sets how many full turns the hinge angle starts at.
 				ixdedor.RotationalAngle.safeCast(d1.getAttachmentPair().getAngle(0)).setWindingNumber(constraintWrapper.WindingNumber);
 			}
-			else if (constraintWrapper.CType == Wrappers.V1.ConstraintWrapper.TYPE_PRISMATIC)
+			else if (constraintWrapper.CType == Wrappers.V1.ConstraintWrapper.ConstraintType.PRISMATIC)
 			{
 				// Prismatic joints store the translation compliances on the rotational indices and
 				// the rotation compliances on the translational indices.
@@ -2530,7 +2530,7 @@ namespace SelsaTo
 				agxConstraint.setDamping(yRotDamp, (uint)ixdedor.Constraint.TranslationalIndex.Y);
 				agxConstraint.setDamping(zRotDamp, (uint)ixdedor.Constraint.TranslationalIndex.Z);
 			}
-			else if (constraintWrapper.CType == Wrappers.V1.ConstraintWrapper.TYPE_CYLINDRICAL)
+			else if (constraintWrapper.CType == Wrappers.V1.ConstraintWrapper.ConstraintType.CYLINDRICAL)
 			{
 				agxConstraint.setCompliance(constraintWrapper.LockComplianceXTranslation, (uint)ixdedor.Constraint2DOF.FreeDOF.TRANSLATIONAL_1);
 				agxConstraint.setCompliance(constraintWrapper.LockComplianceYTranslation, (uint)ixdedor.Constraint2DOF.FreeDOF.TRANSLATIONAL_2);
@@ -2544,7 +2544,7 @@ namespace SelsaTo
 
 				ixdedor.RotationalAngle.safeCast(d2.getAttachmentPair().getAngle(1)).setWindingNumber(constraintWrapper.WindingNumber);
 			}
-			else if (constraintWrapper.CType == Wrappers.V1.ConstraintWrapper.TYPE_LOCK)
+			else if (constraintWrapper.CType == Wrappers.V1.ConstraintWrapper.ConstraintType.LOCK)
 			{
 				agxConstraint.setCompliance(constraintWrapper.LockComplianceXTranslation, (uint)ixdedor.Constraint.TranslationalIndex.X);
 				agxConstraint.setCompliance(constraintWrapper.LockComplianceYTranslation, (uint)ixdedor.Constraint.TranslationalIndex.Y);
@@ -2560,7 +2560,7 @@ namespace SelsaTo
 				agxConstraint.setDamping(yRotDamp, (uint)ixdedor.Constraint.RotationalIndex.ROTATION_2);
 				agxConstraint.setDamping(zRotDamp, (uint)ixdedor.Constraint.RotationalIndex.ROTATION_3);
 			}
-			else if (constraintWrapper.CType == Wrappers.V1.ConstraintWrapper.TYPE_BALL)
+			else if (constraintWrapper.CType == Wrappers.V1.ConstraintWrapper.ConstraintType.BALL)
 			{
 				agxConstraint.setCompliance(constraintWrapper.LockComplianceXTranslation, (uint)ixdedor.Constraint.TranslationalIndex.X);
 				agxConstraint.setCompliance(constraintWrapper.LockComplianceYTranslation, (uint)ixdedor.Constraint.TranslationalIndex.Y);
@@ -2570,7 +2570,7 @@ namespace SelsaTo
 				agxConstraint.setDamping(yLockDamp, (uint)ixdedor.Constraint.TranslationalIndex.Y);
 				agxConstraint.setDamping(zLockDamp, (uint)ixdedor.Constraint.TranslationalIndex.Z);
 			}
-			else if (constraintWrapper.CType == Wrappers.V1.ConstraintWrapper.TYPE_DISTANCE)
+			else if (constraintWrapper.CType == Wrappers.V1.ConstraintWrapper.ConstraintType.DISTANCE)
 			{
 				// A distance joint has one row, index 0, and takes the Z-translation compliance
 				// for it.
@@ -3121,7 +3121,7 @@ namespace SelsaTo
 		{
 			ixdedor.Emitter emitter = null;
 
-			if (wrapper.Mode == Wrappers.V1.EmitterWrapper.EmitterMode.PARTICLES)
+			if (wrapper.Mode == Wrappers.V1.EmitterWrapper.EmitterMode.PARTICLE)
 			{
 				var particleEmitter = new ixdedor.ParticleEmitter(simulationData.GetParticleSystem(ps));
 				SetParticleEmitterSettings(wrapper, particleEmitter, dos);
@@ -3925,27 +3925,27 @@ namespace SelsaTo
 		{
 			if (constraint != null)
 			{
-				if (constraint.CType == Wrappers.V1.ConstraintWrapper.TYPE_HINGE)
+				if (constraint.CType == Wrappers.V1.ConstraintWrapper.ConstraintType.HINGE)
 				{
 					return GetDefaultValueFromHinge(constraint, callstring);
 				}
-				else if (constraint.CType == Wrappers.V1.ConstraintWrapper.TYPE_PRISMATIC)
+				else if (constraint.CType == Wrappers.V1.ConstraintWrapper.ConstraintType.PRISMATIC)
 				{
 					return GetDefaultValueFromPrismatic(constraint, callstring);
 				}
-				else if (constraint.CType == Wrappers.V1.ConstraintWrapper.TYPE_CYLINDRICAL)
+				else if (constraint.CType == Wrappers.V1.ConstraintWrapper.ConstraintType.CYLINDRICAL)
 				{
 					return GetDefaultValueFromCylindrical(constraint, callstring);
 				}
-				else if (constraint.CType == Wrappers.V1.ConstraintWrapper.TYPE_BALL)
+				else if (constraint.CType == Wrappers.V1.ConstraintWrapper.ConstraintType.BALL)
 				{
 					return GetDefaultValueFromBall(constraint, callstring);
 				}
-				else if (constraint.CType == Wrappers.V1.ConstraintWrapper.TYPE_LOCK)
+				else if (constraint.CType == Wrappers.V1.ConstraintWrapper.ConstraintType.LOCK)
 				{
 					return GetDefaultValueFromLock(constraint, callstring);
 				}
-				else if (constraint.CType == Wrappers.V1.ConstraintWrapper.TYPE_DISTANCE)
+				else if (constraint.CType == Wrappers.V1.ConstraintWrapper.ConstraintType.DISTANCE)
 				{
 					return GetDefaultValueFromDistance(constraint, callstring);
 				}

@@ -15,6 +15,7 @@ using Application = System.Windows.Application;
 using UserControl = System.Windows.Controls.UserControl;
 
 using SelsaTo.Wrappers.V1;
+using ConstraintType = SelsaTo.Wrappers.V1.ConstraintWrapper.ConstraintType;
 using Button = System.Windows.Controls.Button;
 using Color = System.Windows.Media.Color;
 using ColorConverter = System.Windows.Media.ColorConverter;
@@ -1023,7 +1024,7 @@ namespace SelsaTo {
           AxisXHingeControl.SelectRadioButton("");
         }
 
-        if (xConstraint.CType == ConstraintType.PLANE) {
+        if (xConstraint.CType == ConstraintType.LOCK) {
           xCheckedButton = AxisXLockControl.SelectRadioButton(xAxis.CallString);
         }
         else {
@@ -1044,14 +1045,14 @@ namespace SelsaTo {
           AxisXCylindricalControl.SelectRadioButton("");
         }
 
-        if (xConstraint.CType == ConstraintType.BALLJOINT) {
+        if (xConstraint.CType == ConstraintType.BALL) {
           xCheckedButton = AxisXBallJointControl.SelectRadioButton(xAxis.CallString);
         }
         else {
           AxisXBallJointControl.SelectRadioButton("");
         }
 
-        if (xConstraint.CType == ConstraintType.SPRING) {
+        if (xConstraint.CType == ConstraintType.DISTANCE) {
           xCheckedButton = AxisXSpringControl.SelectRadioButton(xAxis.CallString);
         }
         else {
@@ -1120,7 +1121,7 @@ namespace SelsaTo {
           AxisYHingeControl.SelectRadioButton("");
         }
 
-        if (yConstraint.CType == ConstraintType.PLANE) {
+        if (yConstraint.CType == ConstraintType.LOCK) {
           yCheckedButton = AxisYLockControl.SelectRadioButton(yAxis.CallString);
         }
         else {
@@ -1141,14 +1142,14 @@ namespace SelsaTo {
           AxisYCylindricalControl.SelectRadioButton("");
         }
 
-        if (yConstraint.CType == ConstraintType.BALLJOINT) {
+        if (yConstraint.CType == ConstraintType.BALL) {
           yCheckedButton = AxisYBallJointControl.SelectRadioButton(yAxis.CallString);
         }
         else {
           AxisYBallJointControl.SelectRadioButton("");
         }
 
-        if (yConstraint.CType == ConstraintType.SPRING) {
+        if (yConstraint.CType == ConstraintType.DISTANCE) {
           yCheckedButton = AxisYSpringControl.SelectRadioButton(yAxis.CallString);
         }
         else {
@@ -1428,16 +1429,16 @@ namespace SelsaTo {
           if (cons.CType == ConstraintType.HINGE) {
             OnSelectControl(AxisXHingeControl, true, axis.CustomObject);
           }
-          else if (cons.CType == ConstraintType.BALLJOINT) {
+          else if (cons.CType == ConstraintType.BALL) {
             OnSelectControl(AxisXBallJointControl, true, axis.CustomObject);
           }
           else if (cons.CType == ConstraintType.CYLINDRICAL) {
             OnSelectControl(AxisXCylindricalControl, true, axis.CustomObject);
           }
-          else if (cons.CType == ConstraintType.SPRING) {
+          else if (cons.CType == ConstraintType.DISTANCE) {
             OnSelectControl(AxisXSpringControl, true, axis.CustomObject);
           }
-          else if (cons.CType == ConstraintType.PLANE) {
+          else if (cons.CType == ConstraintType.LOCK) {
             OnSelectControl(AxisXLockControl, true, axis.CustomObject);
           }
           else if (cons.CType == ConstraintType.PRISMATIC) {
@@ -1474,16 +1475,16 @@ namespace SelsaTo {
           if (cons.CType == ConstraintType.HINGE) {
             OnSelectControl(AxisYHingeControl, false, axis.CustomObject);
           }
-          else if (cons.CType == ConstraintType.BALLJOINT) {
+          else if (cons.CType == ConstraintType.BALL) {
             OnSelectControl(AxisYBallJointControl, false, axis.CustomObject);
           }
           else if (cons.CType == ConstraintType.CYLINDRICAL) {
             OnSelectControl(AxisYCylindricalControl, false, axis.CustomObject);
           }
-          else if (cons.CType == ConstraintType.SPRING) {
+          else if (cons.CType == ConstraintType.DISTANCE) {
             OnSelectControl(AxisYSpringControl, false, axis.CustomObject);
           }
-          else if (cons.CType == ConstraintType.PLANE) {
+          else if (cons.CType == ConstraintType.LOCK) {
             OnSelectControl(AxisYLockControl, false, axis.CustomObject);
           }
           else if (cons.CType == ConstraintType.PRISMATIC) {

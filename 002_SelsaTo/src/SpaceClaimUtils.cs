@@ -796,22 +796,22 @@ namespace SelsaTo
                 var constraintWrapper = DynamicsCustomWrapper<ConstraintWrapper>.TryGetWrapper(cObj, false);
                 if (constraintWrapper != null)
                 {
-                    if (constraintWrapper.CType == ConstraintEnum.HINGE)
+                    if (constraintWrapper.CType == ConstraintWrapper.ConstraintType.HINGE)
                         return "Hinge";
 
-                    if (constraintWrapper.CType == ConstraintEnum.PRISMATIC)
+                    if (constraintWrapper.CType == ConstraintWrapper.ConstraintType.PRISMATIC)
                         return "Prismatic";
 
-                    if (constraintWrapper.CType == ConstraintEnum.CYLINDRICALJOINT)
+                    if (constraintWrapper.CType == ConstraintWrapper.ConstraintType.CYLINDRICAL)
                         return "CylindricalJoint";
 
-                    if (constraintWrapper.CType == ConstraintEnum.DISTANCEJOINT)
+                    if (constraintWrapper.CType == ConstraintWrapper.ConstraintType.DISTANCE)
                         return "DistanceJoint";
 
-                    if (constraintWrapper.CType == ConstraintEnum.LOCK)
+                    if (constraintWrapper.CType == ConstraintWrapper.ConstraintType.LOCK)
                         return "LockJoint";
 
-                    if (constraintWrapper.CType == ConstraintEnum.BALLJOINT)
+                    if (constraintWrapper.CType == ConstraintWrapper.ConstraintType.BALL)
                         return "BallJoint";
 
                 }

@@ -1320,13 +1320,13 @@ namespace SelsaTo {
                 if (modifiersToMatch == ConstraintWrapper.Modifier.NONE) {
                     return true;
                 }
-                if (constraint.CType == (ConstraintWrapper.ConstraintType.POINT_TO_POINT)) {
+                if (constraint.CType == (ConstraintWrapper.ConstraintType.CYLINDRICAL)) {
                     if (modifiersToMatch.HasFlag(ConstraintWrapper.Modifier.ANGULAR) || modifiersToMatch.HasFlag(ConstraintWrapper.Modifier.LINEAR)) {
                         return true;
                     }
                 }
                 if (constraint.CType == (ConstraintWrapper.ConstraintType.HINGE) ||
-                    constraint.CType == (ConstraintWrapper.ConstraintType.SLIDER)) {
+                    constraint.CType == (ConstraintWrapper.ConstraintType.PRISMATIC)) {
                     if (modifiersToMatch.HasFlag(ConstraintWrapper.Modifier.MOTOR) || modifiersToMatch.HasFlag(ConstraintWrapper.Modifier.RANGE) || modifiersToMatch.HasFlag(ConstraintWrapper.Modifier.SPRING)) {
                         return true;
                     }

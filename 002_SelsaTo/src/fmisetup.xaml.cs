@@ -670,11 +670,11 @@ namespace SelsaTo
 				{
                     HingeBindingList.Visibility = Visibility.Visible;
                     m_activeBindingsList = HingeBindingList;
-				} else if (_cw.CType == ConstraintWrapper.ConstraintType.SLIDER)
+				} else if (_cw.CType == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     PrismaticBindingList.Visibility = Visibility.Visible;
                     m_activeBindingsList = PrismaticBindingList;
-                } else if (_cw.CType == ConstraintWrapper.ConstraintType.BALLJOINT)
+                } else if (_cw.CType == ConstraintWrapper.ConstraintType.BALL)
                 {
                     BallJointBindingList.Visibility = Visibility.Visible;
                     m_activeBindingsList = BallJointBindingList;
@@ -684,12 +684,12 @@ namespace SelsaTo
                     LockBindingList.Visibility = Visibility.Visible;
                     m_activeBindingsList = LockBindingList;
                 }
-                else if (_cw.CType == ConstraintWrapper.ConstraintType.SCREW)
+                else if (_cw.CType == ConstraintWrapper.ConstraintType.CYLINDRICAL)
                 {
                     CylindricalBindingList.Visibility = Visibility.Visible;
                     m_activeBindingsList = CylindricalBindingList;
                 }
-                else if (_cw.CType == ConstraintWrapper.ConstraintType.SPRING_CONTROL)
+                else if (_cw.CType == ConstraintWrapper.ConstraintType.DISTANCE)
                 {
                     SpringControlBindingList.Visibility = Visibility.Visible;
                     m_activeBindingsList = SpringControlBindingList;

@@ -34,9 +34,9 @@ namespace SelsaTo.Extensibility
         public override INumericPresentation NumericPresentation(Units units)
         {
             // Hinge uses angular damping and Prismatic uses linear damping. Other types get null.
-            if (ConstraintTool.GetDefaultConstraintType() == GeometryConstraints.HingeConstraintTypeEnum.Hinge)
+            if (ConstraintTool.GetDefaultConstraintType() == Wrappers.V1.ConstraintWrapper.ConstraintType.HINGE)
                 return new AngularDampingMeasurementUnit(units);
-            if (ConstraintTool.GetDefaultConstraintType() == GeometryConstraints.HingeConstraintTypeEnum.Prismatic)
+            if (ConstraintTool.GetDefaultConstraintType() == Wrappers.V1.ConstraintWrapper.ConstraintType.PRISMATIC)
                 return new LinearDampingMeasurementUnit(units);
             return null;
         }

@@ -36,9 +36,9 @@ namespace SelsaTo.Extensibility
         {
             // Hinge uses angular elasticity and Prismatic uses linear elasticity. Other types
             // return null.
-            if (ConstraintTool.GetDefaultConstraintType() == GeometryConstraints.HingeConstraintTypeEnum.Hinge)
+            if (ConstraintTool.GetDefaultConstraintType() == Wrappers.V1.ConstraintWrapper.ConstraintType.HINGE)
                 return new AngularElasticityMeasurementUnit(units);
-            if (ConstraintTool.GetDefaultConstraintType() == GeometryConstraints.HingeConstraintTypeEnum.Prismatic)
+            if (ConstraintTool.GetDefaultConstraintType() == Wrappers.V1.ConstraintWrapper.ConstraintType.PRISMATIC)
                 return new LinearElasticityMeasurementUnit(units);
             return null;
         }

@@ -20,7 +20,7 @@ namespace SelsaTo.Extensibility
             base.OnUpdating(sender, e);
             // The hint is reselected on every update so that it stays in step with the current
             // Hinge or Prismatic type.
-            Command.Hint = ConstraintTool.GetDefaultConstraintType() == GeometryConstraints.HingeConstraintTypeEnum.Hinge
+            Command.Hint = ConstraintTool.GetDefaultConstraintType() == Wrappers.V1.ConstraintWrapper.ConstraintType.HINGE
                                ? Properties.Resources.ConstraintHingeRangeHint
                                : Properties.Resources.ConstraintPrismaticRangeHint;
         }
@@ -28,8 +28,8 @@ namespace SelsaTo.Extensibility
         public override INumericPresentation NumericPresentation(Units units)
         {
             // Hinge uses angle units and Prismatic uses distance units. Other types get null.
-            if (ConstraintTool.GetDefaultConstraintType() == GeometryConstraints.HingeConstraintTypeEnum.Hinge) return new AngleMeasurementUnit(units);
-            if (ConstraintTool.GetDefaultConstraintType() == GeometryConstraints.HingeConstraintTypeEnum.Prismatic) return new DistanceMeasurementUnit(units);
+            if (ConstraintTool.GetDefaultConstraintType() == Wrappers.V1.ConstraintWrapper.ConstraintType.HINGE) return new AngleMeasurementUnit(units);
+            if (ConstraintTool.GetDefaultConstraintType() == Wrappers.V1.ConstraintWrapper.ConstraintType.PRISMATIC) return new DistanceMeasurementUnit(units);
             return null;
         }
 

@@ -20,7 +20,7 @@ namespace SelsaTo.Extensibility
             base.OnUpdating(sender, e);
             // The hint is refreshed on each update because the constraint type can change between
             // Hinge and Prismatic.
-            Command.Hint = ConstraintTool.GetDefaultConstraintType() == GeometryConstraints.HingeConstraintTypeEnum.Hinge
+            Command.Hint = ConstraintTool.GetDefaultConstraintType() == Wrappers.V1.ConstraintWrapper.ConstraintType.HINGE
                                ? Properties.Resources.ConstraintHingeRangeHint
                                : Properties.Resources.ConstraintPrismaticRangeHint;
         }
@@ -29,8 +29,8 @@ namespace SelsaTo.Extensibility
         {
             // Hinge ranges are angles and Prismatic ranges are distances. Any other type returns
             // null, so no unit presentation is given.
-            if (ConstraintTool.GetDefaultConstraintType() == GeometryConstraints.HingeConstraintTypeEnum.Hinge) return new AngleMeasurementUnit(units);
-            if (ConstraintTool.GetDefaultConstraintType() == GeometryConstraints.HingeConstraintTypeEnum.Prismatic) return new DistanceMeasurementUnit(units);
+            if (ConstraintTool.GetDefaultConstraintType() == Wrappers.V1.ConstraintWrapper.ConstraintType.HINGE) return new AngleMeasurementUnit(units);
+            if (ConstraintTool.GetDefaultConstraintType() == Wrappers.V1.ConstraintWrapper.ConstraintType.PRISMATIC) return new DistanceMeasurementUnit(units);
             return null;
         }
 

@@ -394,7 +394,7 @@ namespace SelsaTo.Extensibility {
     {
       get
       {
-        return (int)MotionControl.Static;
+        return (int)RigidBodyWrapper.MOTIONCONTROL_STATIC;
       }
     }
   }
@@ -414,7 +414,7 @@ namespace SelsaTo.Extensibility {
     {
       get
       {
-        return (int)MotionControl.Kinematic;
+        return (int)RigidBodyWrapper.MOTIONCONTROL_KINEMATICS;
       }
     }
   }
@@ -434,7 +434,7 @@ namespace SelsaTo.Extensibility {
     {
       get
       {
-        return (int)MotionControl.Dynamics;
+        return (int)RigidBodyWrapper.MOTIONCONTROL_DYNAMICS;
       }
     }
   }

@@ -145,11 +145,11 @@ namespace SelsaTo.TimelineControlImp
 						operation.Attribute == 5 ||
 						operation.Attribute == 16)
 					{
-						if (constraintWrapper.CType == ConstraintWrapper.ConstraintType.Angular)
+						if (constraintWrapper.CType == ConstraintWrapper.ConstraintType.HINGE)
 						{
 							isOK = UnitHelper.TryParse(ValueTextBox.Text, new AngularElasticityMeasurementUnit(constraintWrapper.Subject.Document.Units), out result, Physics.Interval.ElasticityInterval);
 						}
-						else if (constraintWrapper.CType == ConstraintWrapper.ConstraintType.Linear)
+						else if (constraintWrapper.CType == ConstraintWrapper.ConstraintType.PRISMATIC)
 						{
 							isOK = UnitHelper.TryParse(ValueTextBox.Text, new LinearElasticityMeasurementUnit(constraintWrapper.Subject.Document.Units), out result, Physics.Interval.ElasticityInterval);
 						}
@@ -158,11 +158,11 @@ namespace SelsaTo.TimelineControlImp
 						operation.Attribute == 51 ||
 						operation.Attribute == 57)
 					{
-						if (constraintWrapper.CType == ConstraintWrapper.ConstraintType.Angular)
+						if (constraintWrapper.CType == ConstraintWrapper.ConstraintType.HINGE)
 						{
 							isOK = UnitHelper.TryParse(ValueTextBox.Text, new AngularDampingMeasurementUnit(constraintWrapper.Subject.Document.Units), out result, Physics.Interval.DampingInterval);
 						}
-						else if (constraintWrapper.CType == ConstraintWrapper.ConstraintType.Linear)
+						else if (constraintWrapper.CType == ConstraintWrapper.ConstraintType.PRISMATIC)
 						{
 							isOK = UnitHelper.TryParse(ValueTextBox.Text, new LinearDampingMeasurementUnit(constraintWrapper.Subject.Document.Units), out result, Physics.Interval.DampingInterval);
 						}
@@ -191,11 +191,11 @@ namespace SelsaTo.TimelineControlImp
 					}
 					else if (operation.Attribute == 2)
 					{
-						if (constraintWrapper.CType == ConstraintWrapper.ConstraintType.Angular)
+						if (constraintWrapper.CType == ConstraintWrapper.ConstraintType.HINGE)
 						{
 							isOK = UnitHelper.TryParse(ValueTextBox.Text, new AngularSpeedMeasurementUnit(constraintWrapper.Subject.Document.Units), out result, Physics.Interval.VelocityInterval);
 						}
-						else if (constraintWrapper.CType == ConstraintWrapper.ConstraintType.Linear)
+						else if (constraintWrapper.CType == ConstraintWrapper.ConstraintType.PRISMATIC)
 						{
 							isOK = UnitHelper.TryParse(ValueTextBox.Text, new LinearSpeedMeasurementUnit(constraintWrapper.Subject.Document.Units), out result, Physics.Interval.VelocityInterval);
 						}

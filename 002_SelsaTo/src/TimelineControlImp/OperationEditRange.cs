@@ -54,12 +54,12 @@ namespace SelsaTo.TimelineControlImp
                 if (operation.Attribute == DynamicsPropertyTypes.Force || operation.Attribute == DynamicsPropertyTypes.JointMotorLimits || operation.Attribute == DynamicsPropertyTypes.JointAdvancedLimits) // force range
                 {
                     // Any other joint type leaves success false, so nothing is written.
-                    if (Constraint.CType == ConstraintType.Rotational)
+                    if (Constraint.CType == ConstraintWrapper.ConstraintType.HINGE)
                     {
                         success = UnitHelper.TryParse(ValueTextBox1.Text, new TorqueMeasurementUnit(Constraint.Subject.Document.Units), out val1, Interval.TorqueIntervalMin);
                         success &= UnitHelper.TryParse(ValueTextBox2.Text, new TorqueMeasurementUnit(Constraint.Subject.Document.Units), out val2, Interval.TorqueIntervalMax);
                     }
-                    else  if (Constraint.CType == ConstraintType.Translational)
+                    else  if (Constraint.CType == ConstraintWrapper.ConstraintType.PRISMATIC)
                     {
                         success = UnitHelper.TryParse(ValueTextBox1.Text, new ForceMeasurementUnit(Constraint.Subject.Document.Units), out val1, Interval.ForceIntervalMin);
                         success &= UnitHelper.TryParse(ValueTextBox2.Text, new ForceMeasurementUnit(Constraint.Subject.Document.Units), out val2, Interval.ForceIntervalMax);
@@ -68,12 +68,12 @@ namespace SelsaTo.TimelineControlImp
                 else if (operation.Attribute == DynamicsPropertyTypes.PositionLimits)
                 {
                     // Both bounds share one interval here, in the document's angle or length unit.
-                    if (Constraint.CType == ConstraintType.Rotational)
+                    if (Constraint.CType == ConstraintWrapper.ConstraintType.HINGE)
                     {
                         success = UnitHelper.TryParse(ValueTextBox1.Text, Constraint.Subject.Document.Units.Angle, out val1, Interval.RangeInterval);
                         success &= UnitHelper.TryParse(ValueTextBox2.Text, Constraint.Subject.Document.Units.Angle, out val2, Interval.RangeInterval);
                     }
-                    else if (Constraint.CType == ConstraintType.Translational)
+                    else if (Constraint.CType == ConstraintWrapper.ConstraintType.PRISMATIC)
                     {
                         success = UnitHelper.TryParse(ValueTextBox1.Text, Constraint.Subject.Document.Units.Length, out val1, Interval.RangeInterval);
                         success &= UnitHelper.TryParse(ValueTextBox2.Text, Constraint.Subject.Document.Units.Length, out val2, Interval.RangeInterval);

@@ -71,11 +71,11 @@ namespace SelsaTo.TimelineControlImp
 				// Length and 32 always uses Angle, all with PositionInterval.
 				if (operation.Attribute == 7)
 				{
-					if (constraintWrapper.CType == ConstraintWrapper.ConstraintType.Angular)
+					if (constraintWrapper.CType == ConstraintWrapper.ConstraintType.HINGE)
 					{
 						isOK = UnitHelper.TryParse(ValueTextBox.Text, constraintWrapper.Subject.Document.Units.Angle, out result, Physics.Interval.PositionInterval);
 					}
-					else if (constraintWrapper.CType == ConstraintWrapper.ConstraintType.Linear)
+					else if (constraintWrapper.CType == ConstraintWrapper.ConstraintType.PRISMATIC)
 					{
 						isOK = UnitHelper.TryParse(ValueTextBox.Text, constraintWrapper.Subject.Document.Units.Length, out result, Physics.Interval.PositionInterval);
 					}

@@ -226,23 +226,23 @@ namespace SelsaTo.TimelineControlImp {
                     // type. A constraint type not listed here keeps the earlier URI, or the empty
                     // string if nothing else matched.
                     if (wrapper != null) {
-                        if (wrapper.CType== (int)ConstraintWrapper.ConstraintType.Pin) {
+                        if (wrapper.CType== (int)ConstraintWrapper.ConstraintType.HINGE) {
                             string image = SelsaTo.Properties.Resources.Hinge16x16Image;
                             uri = "pack://application:,,,/" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ";component/" + "Resources/images/common/Hinge16x16.png";
                         }
-                        else if (wrapper.CType == (int)ConstraintWrapper.ConstraintType.Slider) {
+                        else if (wrapper.CType == (int)ConstraintWrapper.ConstraintType.PRISMATIC) {
                             string image = SelsaTo.Properties.Resources.Prismatic16x16Image;
                             uri = "pack://application:,,,/" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ";component/" + "Resources/images/common/Prismatic16x16.png";
                         }
-                        else if (wrapper.CType == (int)ConstraintWrapper.ConstraintType.Lock) {
+                        else if (wrapper.CType == (int)ConstraintWrapper.ConstraintType.LOCK) {
                             string image = SelsaTo.Properties.Resources.Lock16x16Image;
                             uri = "pack://application:,,,/" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ";component/" + "Resources/images/common/Lock16x16.png";
                         }
-                        else if (wrapper.CType == (int)ConstraintWrapper.ConstraintType.CylindricalJoint) {
+                        else if (wrapper.CType == (int)ConstraintWrapper.ConstraintType.CYLINDRICAL) {
                             string image = SelsaTo.Properties.Resources.Cylindrical16x16Image;
                             uri = "pack://application:,,,/" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ";component/" + "Resources/images/common/Cylindrical16x16.png";
                         }
-                        else if (wrapper.CType == (int)ConstraintWrapper.ConstraintType.BallJoint) {
+                        else if (wrapper.CType == (int)ConstraintWrapper.ConstraintType.BALL) {
                             string image = SelsaTo.Properties.Resources.Ball16x16Image;
                             uri = "pack://application:,,,/" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ";component/" + "Resources/images/common/Ball16x16.png";
                         }

@@ -104,7 +104,7 @@ namespace SelsaTo.Wrappers.V1
       if (alive)
       {
         // Only generate and update rendering if OK, reduces crashing
-        if (!HasMovedFromOriginal && CType != (int)ConstraintType.TYPE_BOUNDARYCONDITION)
+        if (!HasMovedFromOriginal)
           GenerateFromOriginal(dos, false /* Use HasMovedFromOriginal and persist angular / linear position XP setup */);
 
         // GenerateFromOriginal() can fail and set m_isInvalid, so double-check
@@ -328,7 +328,7 @@ namespace SelsaTo.Wrappers.V1
         {
           if (Flipped)
           {
-            if (m_type == (int)ConstraintType.TYPE_CYLINDRICALJOINT || m_type == (int)ConstraintType.TYPE_PRISMATICJOINT)
+            if (m_type == (int)ConstraintType.CYLINDRICAL || m_type == (int)ConstraintType.PRISMATIC)
             {
               // A flipped sliding joint shifts both points by LinearPosition along the axis, so
               // the segment keeps its length.
@@ -436,7 +436,7 @@ namespace SelsaTo.Wrappers.V1
     /// <summary> Gets the position matrix for a linear move, translating along local (W.R.T. Base body) X axis </summary>
     public Matrix GetLinearPositionTranslationMatrix()
     {
-      if (((ConstraintType)CType == ConstraintType.TYPE_PRISMATICJOINT) || ((ConstraintType)CType == ConstraintType.TYPE_CYLINDRICALJOINT))
+      if ((CType == ConstraintType.PRISMATIC) || (CType == ConstraintType.CYLINDRICAL))
       {
         // The matrix is inverted so the shape moves back by LinearPosition along the start-to-end
         // direction.
@@ -449,7 +449,7 @@ namespace SelsaTo.Wrappers.V1
     /// <summary> Gets the position matrix for an angular move, translating along local (W.R.T. Base body) X axis </summary>
     public Matrix GetAngularPositionRotationMatrix(Matrix transformation)
     {
-      if (((ConstraintType)CType == ConstraintType.TYPE_REVOLUTEJOINT) || ((ConstraintType)CType == ConstraintType.TYPE_CYLINDRICALJOINT))
+      if ((CType == ConstraintType.HINGE) || (CType == ConstraintType.CYLINDRICAL))
       {
         Matrix toOrigin = Matrix.CreateTranslation(transformation.Translation);
         Matrix angularPositionRotationMatrix = ConversionUtils.ConvertQuatToMatrix(

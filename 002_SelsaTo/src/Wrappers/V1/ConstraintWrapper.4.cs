@@ -58,13 +58,13 @@ namespace SelsaTo.Wrappers.V1
             {
                 // nWorld counts how many of the two bodies are not free; worldRb is set if at
                 // least one is not free.
-                if (attRb != null && attRb.MotionControl != MotionControl.Free)
+                if (attRb != null && attRb.MotionControl != RigidBodyWrapper.MOTIONCONTROL_DYNAMICS)
                 {
                     worldRb = true;
                     nWorld++;
                 }
 
-                if (baseRb != null && baseRb.MotionControl != MotionControl.Free)
+                if (baseRb != null && baseRb.MotionControl != RigidBodyWrapper.MOTIONCONTROL_DYNAMICS)
                 {
                     nWorld++;
                     if (!worldRb)
@@ -140,9 +140,9 @@ namespace SelsaTo.Wrappers.V1
             List<Graphic> graphics = new List<Graphic>();
             List<Graphic> motorGraphics = new List<Graphic>();
 
-            // A hooking joint draws its hooks in the joint's colours, so hover and selection look
+            // A distance joint draws its hooks in the joint's colours, so hover and selection look
             // the same on hooks and joint. Other types void the hooks.
-            if (CType == (int)ConstraintTypes.HookingJoint)
+            if (CType == (int)ConstraintType.DISTANCE)
             {
                 if (GetBaseHook(true) != null )
                     CustomWrapper<HookWrapper>.GetWrapper(GetBaseHook(true).Master).UpdateRendering(preColor, selColor, unColor, preHaloColor, selHaloColor);
@@ -184,8 +184,8 @@ namespace SelsaTo.Wrappers.V1
                 posEnd = end;
             }
          
-            // Rigid, lock and hooking joints have no start-to-end line.
-            if (m_type != ConstraintTypes.RigidJoint && m_type != ConstraintTypes.Lock && m_type != ConstraintTypes.HookingJoint)
+            // Ball, lock and distance joints have no start-to-end line.
+            if (m_type != ConstraintType.BALL && m_type != ConstraintType.LOCK && m_type != ConstraintType.DISTANCE)
             {
                 List<Primitive> ans = new List<Primitive>();
                 ans.Add(CreateLinePrimitive(posStart, posEnd));
@@ -218,24 +218,24 @@ namespace SelsaTo.Wrappers.V1
             // enclosing state styles, which set FillColor.
             GraphicStyle gfFake = new GraphicStyle { IsPixelSpace = true, EnableCulling = true, LineColor = Color.Transparent };
 
-            if(m_type != ConstraintTypes.Lock && m_type != ConstraintTypes.HookingJoint && m_type != ConstraintTypes.RigidJoint)
+            if(m_type != ConstraintType.LOCK && m_type != ConstraintType.DISTANCE && m_type != ConstraintType.BALL)
             {
-            // Prismatic shows only the arrow, Revolute only the rotate symbol, and every other
+            // Prismatic shows only the arrow, Hinge only the rotate symbol, and every other
             // free type shows both.
-            if (m_type != ConstraintTypes.Prismatic)
+            if (m_type != ConstraintType.PRISMATIC)
             {
                 var auxLock = Graphic.Create(gfFake, null, new Graphic[] { SelsaToPlugin.RotateGraphic }, middle, MeshEdgeDisplay.None);
                 graphics.Add(auxLock);
 
             }
 
-            if (m_type != ConstraintTypes.Revolute)
+            if (m_type != ConstraintType.HINGE)
             {
                 var auxLock = Graphic.Create(gfFake, null, new Graphic[] { SelsaToPlugin.ArrowGraphic }, middle, MeshEdgeDisplay.None);
                 graphics.Add(auxLock);
             }
             }
-            else if(m_type == ConstraintTypes.Lock)
+            else if(m_type == ConstraintType.LOCK)
             {
                 // The lock image and axis lines are built at identity and placed once through the
                 // enclosing graphic's middle transform.
@@ -251,12 +251,12 @@ namespace SelsaTo.Wrappers.V1
                 auxLock = Graphic.Create(gfFake, null, new Graphic[] { zLine, xLine, yLine }, middle, MeshEdgeDisplay.None);
                 graphics.Add(auxLock);
             }
-            else if(m_type == ConstraintTypes.RigidJoint)
+            else if(m_type == ConstraintType.BALL)
             {
                 var auxLock = Graphic.Create(gfFake, null, new Graphic[] { SelsaToPlugin.BallJointGraphic }, middle, MeshEdgeDisplay.None);
                 graphics.Add(auxLock);
             }
-            else if (m_type == ConstraintTypes.HookingJoint)
+            else if (m_type == ConstraintType.DISTANCE)
             {
                 var hook2 = CustomWrapper<HookWrapper>.GetWrapper(GetAttachHook(true).Master);
 
@@ -358,9 +358,9 @@ namespace SelsaTo.Wrappers.V1
                 FillColor = Color.FromArgb(200, Color.Transparent)
             }, list, null, Matrix.Identity);
 
-            // A hooking joint puts its triad at each hook location. Other types use the joint
+            // A distance joint puts its triad at each hook location. Other types use the joint
             // frame pos. The triad is added once for active and once for inactive.
-            if (CType == (int)ConstraintTypes.HookingJoint)
+            if (CType == (int)ConstraintType.DISTANCE)
             {
                 var arr = new Graphic[] { centerOfMassZ, centerOfMassY, centerOfMassX, centerOfMassOrigo, gs, gs1, gs2 };
                 var auxLock2 = Graphic.Create(new GraphicStyle() { ShowWhen = ShowWhen.WhenActive, IsPixelSpace = true }, null,

@@ -337,11 +337,11 @@ namespace SelsaTo.Wrappers.V1
             {
                 if (m_type == 1)
                 {
-                    return EnableWithAttribute(LinearRangeEnabled, (int)SequenceAttributes.RANGE_ENABLE_IDX);
+                    return EnableWithAttribute(LinearRangeEnabled, (int)SequenceAttributes.RANGE_ENABLED);
                 }
                 else if (m_type == 0)
                 {
-                    return EnableWithAttribute(AngularRangeEnabled, (int)SequenceAttributes.RANGE_ENABLE_IDX);
+                    return EnableWithAttribute(AngularRangeEnabled, (int)SequenceAttributes.RANGE_ENABLED);
                 }
                 return false;
             }
@@ -498,7 +498,7 @@ namespace SelsaTo.Wrappers.V1
         /// Passes the shared range index together with both the linear and the angular compliance
         /// indices. The other *AtTime methods pass a single index.
         /// </summary>
-        public double GetRangeElasticityAtTime(double time) => GetValueAtTime(time, RangeElasticity, (int)SequenceAttributes.RANGE_COMPLIANCE_IDX, (int)SequenceAttributes.RANGE_LINEAR_COMPLIANCE_IDX, (int)SequenceAttributes.RANGE_ANGULAR_COMPLIANCE_IDX);
+        public double GetRangeElasticityAtTime(double time) => GetValueAtTime(time, RangeElasticity, (int)SequenceAttributes.RANGE_ELASTICITY, (int)SequenceAttributes.RANGE_ELASTICITY_LINEAR, (int)SequenceAttributes.RANGE_ELASTICITY_ANGULAR);
 
         /// <summary>
         /// Raw compliance for the current axis, with no conversion. It is read-only; change it
@@ -569,7 +569,7 @@ namespace SelsaTo.Wrappers.V1
         {
             // Reads as true only for CType 2 or 1, even when the flag and the sequence attribute
             // are set.
-            get => EnableWithAttribute(m_lineMotorEnabled, (int)SequenceAttributes.LINEAR_MOTOR_ENABLE_IDX) && (CType == 2 || CType == 1);
+            get => EnableWithAttribute(m_lineMotorEnabled, (int)SequenceAttributes.MOTOR_ENABLED_LINEAR) && (CType == 2 || CType == 1);
         }
 
         public bool LinearMotorLockAtZeroSpeed
@@ -627,7 +627,7 @@ namespace SelsaTo.Wrappers.V1
         /// Evaluates the elasticity at the given time, using the current elasticity and the linear
         /// motor compliance sequence index.
         /// </summary>
-        public double GetLinearMotorElasticityAtTime(double time) => GetValueAtTime(time, LinearMotorElasticity, (int)SequenceAttributes.LINEAR_MOTOR_COMPLIANCE_IDX);
+        public double GetLinearMotorElasticityAtTime(double time) => GetValueAtTime(time, LinearMotorElasticity, (int)SequenceAttributes.MOTOR_ELASTICITY_LINEAR);
 
         public double LinearMotorCompliance => m_lineMotorCompliance;
 
@@ -682,7 +682,7 @@ namespace SelsaTo.Wrappers.V1
         /// </summary>
         public bool LinearLockEnabledWithAttribute
         {
-            get => EnableWithAttribute(m_lineLockEnabled, (int)SequenceAttributes.LINEAR_LOCK_ENABLE_IDX);
+            get => EnableWithAttribute(m_lineLockEnabled, (int)SequenceAttributes.LOCK_ENABLED_LINEAR);
         }
 
         public double LinearLockPosition
@@ -726,7 +726,7 @@ namespace SelsaTo.Wrappers.V1
             }
         }
 
-        public double GetLinearLockElasticityAtTime(double time) => GetValueAtTime(time, LinearLockElasticity, (int)SequenceAttributes.LINEAR_LOCK_COMPLIANCE_IDX);
+        public double GetLinearLockElasticityAtTime(double time) => GetValueAtTime(time, LinearLockElasticity, (int)SequenceAttributes.LOCK_ELASTICITY_LINEAR);
 
         public double LinearLockCompliance => m_lineLockCompliance;
 
@@ -817,7 +817,7 @@ namespace SelsaTo.Wrappers.V1
         /// </summary>
         public bool LinearRangeEnabledWithAttribute
         {
-            get => EnableWithAttribute(m_lineRangeEnabled, (int)SequenceAttributes.RANGE_LINEAR_ENABLE_IDX);
+            get => EnableWithAttribute(m_lineRangeEnabled, (int)SequenceAttributes.RANGE_ENABLED_LINEAR);
         }
 
         /// <summary>
@@ -876,7 +876,7 @@ namespace SelsaTo.Wrappers.V1
             }
         }
 
-        public double GetLinearRangeElasticityAtTime(double time) => GetValueAtTime(time, LinearRangeElasticity, (int)SequenceAttributes.RANGE_LINEAR_COMPLIANCE_IDX);
+        public double GetLinearRangeElasticityAtTime(double time) => GetValueAtTime(time, LinearRangeElasticity, (int)SequenceAttributes.RANGE_ELASTICITY_LINEAR);
 
         public double LinearRangeCompliance => m_lineRangeCompliance;
 
@@ -909,7 +909,7 @@ namespace SelsaTo.Wrappers.V1
         {
             // Reads as true only for CType 2 or 0, even when the flag and the sequence attribute
             // are set.
-            get => EnableWithAttribute(m_angularMotorEnabled, (int)SequenceAttributes.ANGULAR_MOTOR_ENABLE_IDX) && (CType == 2 || CType == 0);
+            get => EnableWithAttribute(m_angularMotorEnabled, (int)SequenceAttributes.MOTOR_ENABLED_ANGULAR) && (CType == 2 || CType == 0);
         }
 
         public bool AngularMotorLockAtZeroSpeed
@@ -964,7 +964,7 @@ namespace SelsaTo.Wrappers.V1
             }
         }
 
-        public double GetAngularMotorElasticityAtTime(double time) => GetValueAtTime(time, AngularMotorElasticity, (int)SequenceAttributes.ANGULAR_MOTOR_COMPLIANCE_IDX);
+        public double GetAngularMotorElasticityAtTime(double time) => GetValueAtTime(time, AngularMotorElasticity, (int)SequenceAttributes.MOTOR_ELASTICITY_ANGULAR);
 
         public double AngularMotorCompliance => m_angularMotorCompliance;
 
@@ -1014,7 +1014,7 @@ namespace SelsaTo.Wrappers.V1
 
         public bool AngularLockEnabledWithAttribute
         {
-            get => EnableWithAttribute(m_angularLockEnabled, (int)SequenceAttributes.ANGULAR_LOCK_ENABLE_IDX);
+            get => EnableWithAttribute(m_angularLockEnabled, (int)SequenceAttributes.LOCK_ENABLED_ANGULAR);
         }
 
         public double AngularLockPosition
@@ -1058,7 +1058,7 @@ namespace SelsaTo.Wrappers.V1
             }
         }
 
-        public double GetAngularLockElasticityAtTime(double time) => GetValueAtTime(time, AngularLockElasticity, (int)SequenceAttributes.ANGULAR_LOCK_COMPLIANCE_IDX);
+        public double GetAngularLockElasticityAtTime(double time) => GetValueAtTime(time, AngularLockElasticity, (int)SequenceAttributes.LOCK_ELASTICITY_ANGULAR);
 
         public double AngularLockCompliance => m_angularLockCompliance;
 
@@ -1149,7 +1149,7 @@ namespace SelsaTo.Wrappers.V1
         /// </summary>
         public bool AngularRangeEnabledWithAttribute
         {
-            get => EnableWithAttribute(m_angularRangeEnabled, (int)SequenceAttributes.RANGE_ANGULAR_ENABLE_IDX);
+            get => EnableWithAttribute(m_angularRangeEnabled, (int)SequenceAttributes.RANGE_ENABLED_ANGULAR);
         }
 
         /// <summary>
@@ -1338,7 +1338,7 @@ namespace SelsaTo.Wrappers.V1
             }
         }
 
-        public double GetAngularRangeElasticityAtTime(double time) => GetValueAtTime(time, AngularRangeElasticity, (int)SequenceAttributes.RANGE_ANGULAR_COMPLIANCE_IDX);
+        public double GetAngularRangeElasticityAtTime(double time) => GetValueAtTime(time, AngularRangeElasticity, (int)SequenceAttributes.RANGE_ELASTICITY_ANGULAR);
 
         public double AngularRangeCompliance => m_angularRangeCompliance;
 

@@ -330,7 +330,7 @@ namespace SelsaTo.Wrappers.V1
          // built, since both read the attachment.
          GenerateFromOriginal(dos, true);
 
-         if (Attachment != null && CType == TYPE_SPRING)
+         if (Attachment != null && CType == ConstraintType.DISTANCE)
          {
             var attachmentNode = GetAttachmentNode(dos);
             var rigidBodyWrapper = dos.GetRigidBodyWrapperFromSubRigidBody(attachmentNode);
@@ -376,7 +376,7 @@ namespace SelsaTo.Wrappers.V1
             }
             // For a spring the attach hook sits on the attached body's principal frame; every
             // other type places both hooks at the base hook's transform.
-            if (Attachment != null && CType == TYPE_SPRING)
+            if (Attachment != null && CType == ConstraintType.DISTANCE)
             {
                var attachmentNode = GetAttachmentNode(dos);
                var rigidBodyWrapper = dos.GetRigidBodyWrapperFromSubRigidBody(attachmentNode);
@@ -577,7 +577,7 @@ namespace SelsaTo.Wrappers.V1
 
          // Only springs get a stiffness estimated from mass; other types keep the tool's lock
          // elasticity.
-         if (CType == TYPE_SPRING)
+         if (CType == ConstraintType.DISTANCE)
          {
             RigidBodyWrapper rigidBodyOfBase = GetRigidBodyBase(dos);
             RigidBodyWrapper rigidBodyOfAttachment = GetRigidBodyAttachment(dos);
