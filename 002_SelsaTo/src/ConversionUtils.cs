@@ -463,7 +463,7 @@ namespace SelsaTo
 			return mat;
 		}
 
-		public static Vector? GetRow( Matrix mat, int row )
+		public static Vector? GetRow( this Matrix mat, int row )
 		{
 			// Rows 0 to 2 give the rotation part and row 3 gives the translation; any other row
 			// index yields null.

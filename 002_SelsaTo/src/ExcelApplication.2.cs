@@ -14,7 +14,7 @@ namespace SelsaTo
                 Logger.InfoUser(null, Properties.Resources.ExcelChangedText);
                 // Rewinds to the first frame before destroying, so the model is left in its
                 // starting state.
-                m_sim.JumpToFrame(0);
+                m_sim.JumpToFrame(0, false);
                 m_sim.DestroySimulation();
             }
         }

@@ -83,7 +83,7 @@ namespace SelsaTo
                                 continue;
                             return false;
                         }
-                        if (ExcelVariableContainer.ValueType == ExcelWrapper.ValueType.LOGICAL)
+                        if (ExcelVariableContainer.ValueType == ExcelWrapper.ValueType.BOOLEAN)
                         {
                             object value = m_workSheet.Range[ExcelVariableContainer.GetUniqueID() + "Value"].Value2;
                             // A LOGICAL value passes if it is a bool, or a string that

@@ -27,9 +27,9 @@ namespace SelsaTo
             {
                 // IN variables and incomplete entries are skipped, so only outputs ever reach the
                 // sheet.
-                if (!excelVariable.IsCompleteAndValid() || excelVariable.Direction != ExcelWrapper.Direction.OUT)
+                if (!excelVariable.IsCompleteAndValid() || excelVariable.Direction != ExcelWrapper.Direction.TO_DOCUMENT)
                     continue;
-                if (excelVariable.ValueType == ExcelWrapper.ValueType.BOOL)
+                if (excelVariable.ValueType == ExcelWrapper.ValueType.BOOLEAN)
                 {
                     if (excelVariable.Object.Type ==
                         SpaceClaim.Api.V251.CustomWrapper<RigidBodyWrapper>

@@ -166,8 +166,8 @@ namespace SelsaTo
     public static AgxExternalProcessInfo BuildExternalProcessInfo()
     {
       SimulationController controller = SimulationController.ActiveSimulationOrNull;
-      DocumentError error = StructureUtils.CheckDocument(null);
-      if (error == default(DocumentError))
+      Result error = StructureUtils.CheckDocument(null);
+      if (error == Result.Abort)
       {
         // Error 
         return null;

@@ -2005,7 +2005,7 @@ namespace SelsaTo
 			{
 				if (var.Direction == Wrappers.V1.ExcelWrapper.Direction.FROM_DOCUMENT)
 				{
-					if (var.ValueType == Wrappers.V1.ExcelWrapper.ValueType.BOOL)
+					if (var.ValueType == Wrappers.V1.ExcelWrapper.ValueType.BOOLEAN)
 					{
 						var callable = new agxCallable.RigidBodyBoolSetCallable(var.CallString, simulationData.GetAgxBody(var.Object));
 						// Callables that cannot resolve their call string are not added, so the
@@ -2028,7 +2028,7 @@ namespace SelsaTo
 				}
 				else if (var.Direction == Wrappers.V1.ExcelWrapper.Direction.TO_DOCUMENT)
 				{
-					if (var.ValueType == Wrappers.V1.ExcelWrapper.ValueType.BOOL)
+					if (var.ValueType == Wrappers.V1.ExcelWrapper.ValueType.BOOLEAN)
 					{
 						var callable = new agxCallable.RigidBodyBoolGetCallable(var.CallString, simulationData.GetAgxBody(var.Object));
 						if (callable.isValid())
@@ -2052,7 +2052,7 @@ namespace SelsaTo
 			{
 				if (var.Direction == Wrappers.V1.ExcelWrapper.Direction.FROM_DOCUMENT)
 				{
-					if (var.ValueType == Wrappers.V1.ExcelWrapper.ValueType.BOOL)
+					if (var.ValueType == Wrappers.V1.ExcelWrapper.ValueType.BOOLEAN)
 					{
 						var callable = new agxCallable.ConstraintBoolSetCallable(var.CallString, simulationData.GetAgxConstraint(var.Object));
 						if (((agxCallable.BaseConstraintBoolSetCallable)callable).isValid())
@@ -2073,7 +2073,7 @@ namespace SelsaTo
 				}
 				else if (var.Direction == Wrappers.V1.ExcelWrapper.Direction.TO_DOCUMENT)
 				{
-					if (var.ValueType == Wrappers.V1.ExcelWrapper.ValueType.BOOL)
+					if (var.ValueType == Wrappers.V1.ExcelWrapper.ValueType.BOOLEAN)
 					{
 						var callable = new agxCallable.ConstraintBoolGetCallable(var.CallString, simulationData.GetAgxConstraint(var.Object));
 						if (((agxCallable.BaseConstraintBoolGetCallable)callable).isValid())
@@ -2097,7 +2097,7 @@ namespace SelsaTo
 			{
 				if (var.Direction == Wrappers.V1.ExcelWrapper.Direction.FROM_DOCUMENT)
 				{
-					if (var.ValueType == Wrappers.V1.ExcelWrapper.ValueType.BOOL)
+					if (var.ValueType == Wrappers.V1.ExcelWrapper.ValueType.BOOLEAN)
 					{
 						var callable = new agxCallable.SimulationBoolSetCallable(var.CallString, simulationData.Simulation);
 						if (callable.isValid())
@@ -2118,7 +2118,7 @@ namespace SelsaTo
 				}
 				else if (var.Direction == Wrappers.V1.ExcelWrapper.Direction.TO_DOCUMENT)
 				{
-					if (var.ValueType == Wrappers.V1.ExcelWrapper.ValueType.BOOL)
+					if (var.ValueType == Wrappers.V1.ExcelWrapper.ValueType.BOOLEAN)
 					{
 						var callable = new agxCallable.SimulationBoolGetCallable(var.CallString, simulationData.Simulation);
 						if (callable.isValid())

@@ -777,10 +777,10 @@ namespace SelsaTo
                 if (!SelsaToPlugin.IsTestMode || !SelsaToPlugin.IsRunningFromJenkins)
                     UpdaterUtils.CheckForUpdates(false);
 
-                // On first activation a document without a valid part is dropped from the registry
+                // On first activation a document whose dependent-components check aborts is dropped from the registry
                 // and never activated.
                 if (!reactivation &&
-                    StructureUtils.CheckForDependentComponents(Document) == DependentComponents.NO_VALID_PART)
+                    StructureUtils.CheckForDependentComponents(Document) == Result.Abort)
                 {
                     int temp;
                     s_simulationControllers.TryRemove(this, out temp);

@@ -118,7 +118,7 @@ namespace SelsaTo
         /// status entry selects it and locates it in the tree.
         /// </summary>
         public static void ReportDocObj(
-            SimulationController controller,
+            this SimulationController controller,
             IDocObject docObj,
             StatusMessageType messageType,
             string format, params object[] args)

@@ -741,7 +741,7 @@ namespace SelsaTo {
                 }
             }
         }
-        public static void ClearDynamicsObjectsFromDocument(Document document) {
+        public static void ClearDynamicsObjectsFromDocument(this Document document) {
             if (document == null) { return; }
             foreach (var cObj in document.MainPart.GetDescendants<ICustomObject>()) {
                 if (cObj.IsDynamicsObject()) {
@@ -775,7 +775,7 @@ namespace SelsaTo {
         /// If any component shares its master with another, the user is asked to make them
         /// independent. Cancel aborts, and any other answer continues.
         /// </summary>
-        public static Result CheckForDependentComponents(Document doc) {
+        public static Result CheckForDependentComponents(this Document doc) {
             List<IDocObject> selectionN = SelectDependentComponents(doc.MainPart, new HashSet<Component>());
             if (selectionN.Count != 0) {
                 DialogResult dialogResult = MessageBox.Show(Properties.Resources.DependentWarningText, Properties.Resources.DependentWarningCaption, MessageBoxButtons.OKCancel);
@@ -856,7 +856,7 @@ namespace SelsaTo {
         /// <summary>
         /// On OK, every enabled mating condition in the tree is disabled. Cancel aborts.
         /// </summary>
-        public static Result CheckForConditions(Document doc) {
+        public static Result CheckForConditions(this Document doc) {
             List<IMatingCondition> enabledConditions = new List<IMatingCondition>();
             CollectEnabledConditions(ref enabledConditions, doc.MainPart);
             if (enabledConditions.Count != 0) {
@@ -891,7 +891,7 @@ namespace SelsaTo {
         /// bodies, or without the command, the user must assign components by hand and the check
         /// aborts.
         /// </summary>
-        public static  Result CheckForNonComponentBodies(Document doc) {
+        public static  Result CheckForNonComponentBodies(this Document doc) {
             var mainPart = doc.MainPart;
             var dbodies = mainPart.BodyMeshes();
             if (mainPart.Components.Count > 0 || dbodies.Count == 0) {
@@ -1000,7 +1000,7 @@ namespace SelsaTo {
         /// <summary>
         /// Never throws. Missing objects and failures return fixed fallback names.
         /// </summary>
-        public static String FindGoodName(Document doc) {
+        public static String FindGoodName(this Document doc) {
             try {
                 if (doc == null)
                     return "null Document";
@@ -1011,7 +1011,7 @@ namespace SelsaTo {
                 return "nameless document";
             }
         }
-        public static void RemoveShapeModelWrappers(Document document) {
+        public static void RemoveShapeModelWrappers(this Document document) {
             foreach (var customObject in document.MainPart.CustomObjects) {
                 if (customObject.Type.Contains("SelsaTo.Wrappers.V1.ShapeModelWrapper") && !customObject.IsDeleted) {
                     customObject.Delete();

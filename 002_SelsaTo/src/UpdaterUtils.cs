@@ -213,7 +213,7 @@ namespace SelsaTo
 						var license = LicenseControl.IsLaasLicense ? LicenseControl.InstallationId : LicenseControl.LicenseKey;
 						var url = String.Format("{0}?version={1}&serialization={2}&lang={3}&platform={4}&product={5}&osversion={6}&lastcheck={7}&license={8}",
 							UPDATER_URL,
-							SelsaToPlugin.Version,
+							VersionUtils.CURRENT_VERSION,
 							VersionUtils.CURRENT_SERIALIZATION,
 							System.Globalization.CultureInfo.CurrentCulture.Name,
 							platform,

@@ -145,7 +145,7 @@ namespace SelsaTo
         /// Unparsable stamps cause all simulation objects to be cleared and recreated. Documents
         /// without stamps get a fresh simulation.
         /// </summary>
-        public static void UpdateDynamicsForDocument(SpaceClaim.Api.V251.Document document)
+        public static void UpdateDynamicsForDocument(this SpaceClaim.Api.V251.Document document)
         {
             string documentSerializationVersion;
             string documentDynamicsVersion;

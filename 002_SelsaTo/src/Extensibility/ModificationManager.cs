@@ -1162,12 +1162,12 @@ namespace SelsaTo.Extensibility
         }
 
         /// <summary>
-        /// On license collect, every open document goes through NewDocument again, so features the
+        /// On license unlock, every open document goes through NewDocument again, so features the
         /// new license unlocks are restored.
         /// </summary>
         private static void LicenseControl_Changed(object sender, LicenseControl.LicenseEventArgs e)
         {
-            if (e.ChangeStatus == LicenseControl.LicenseChangeStatus.Collect)
+            if (e.ChangeStatus == LicenseControl.LicenseChangeStatus.Unlocked)
             {
                 foreach (SpaceClaim.Api.V251.Document document in GetAllDocuments())
                 {
@@ -1179,7 +1179,7 @@ namespace SelsaTo.Extensibility
         /// <summary>
         /// Re-attaches simulation state to an opened document: the journal, plots, the Excel link
         /// and editor data. It runs when a document finishes loading and again for every open
-        /// document when the license collects.
+        /// document when the license unlocks.
         /// </summary>
         private static void NewDocument(Document document)
         {

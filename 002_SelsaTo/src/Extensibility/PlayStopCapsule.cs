@@ -132,7 +132,7 @@ namespace SelsaTo.Extensibility
 			else
 			{
 				// Nothing is recorded unless the document check passes fully.
-				if (StructureUtils.CheckDocument() == CheckStatus.AllOk)
+				if (StructureUtils.CheckDocument() == Result.Continue)
 				{
 					simulationController.OnBeforePlay();
 					// In playback mode without real time, jumps to the end frame first so

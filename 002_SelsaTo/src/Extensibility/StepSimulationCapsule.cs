@@ -85,8 +85,8 @@ namespace SelsaTo.Extensibility
         protected override void OnExecute(Command command, ExecutionContext context, System.Drawing.Rectangle buttonRect)
         {
             Logger.Info(document: null, "User clicked 'Step'");
-            // Without a document the click is ignored; only the log line above is written.
-            if (StructureUtils.CheckDocument() == StructureUtils.DocumentCheckResult.NO_DOCUMENT)
+            // When the document check aborts the click is ignored; only the log line above is written.
+            if (StructureUtils.CheckDocument() == Result.Abort)
             {
                 return;
             }

@@ -16,7 +16,8 @@ namespace SelsaTo.Extensibility
         /// colours.
         /// </summary>
         MASSPROPERTIES_DURATION,
-        GEOMETRY_SHAPE
+        GEOMETRY_SHAPE,
+        MATERIAL
     }
     public class ToggleColorByCapsule : TranslationCommandCapsule
     {

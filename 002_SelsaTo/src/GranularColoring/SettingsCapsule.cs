@@ -42,7 +42,7 @@ namespace SelsaTo.GranularColoring
 
             // The button stays checked whenever a colour mode is active, even while it is
             // disabled.
-            if (GranularColorViewModel.Mode != GranularColorViewModel.ColorMode.None)
+            if (GranularColorViewModel.Mode != GranularColorViewModel.GranularColorMode.None)
             {
                 command.IsChecked = true;
             }
@@ -55,7 +55,7 @@ namespace SelsaTo.GranularColoring
 
         protected override void OnExecute(Command command, ExecutionContext context, Rectangle buttonRect)
         {
-            if (GranularColorViewModel.Mode != GranularColorViewModel.ColorMode.None)
+            if (GranularColorViewModel.Mode != GranularColorViewModel.GranularColorMode.None)
             {
                 command.IsChecked = true;
             }
