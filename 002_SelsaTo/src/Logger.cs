@@ -121,7 +121,8 @@ namespace SelsaTo
 				}
 			}
 		}
-		static public void BigBreak(SimulationController controller, string format, params object[] args)
+		// The controller overloads take the controller as an in parameter, so a null context binds to the Document overload.
+		static public void BigBreak(in SimulationController controller, string format, params object[] args)
 		{
 			BigBreak(controller?.Document, format, args);
 		}
@@ -138,7 +139,7 @@ namespace SelsaTo
 				case LogLevel.Errror: Error(document, format, args); break;
 			}
 		}
-		static public void Log(SimulationController controller, LogLevel logLevel, string format, params object[] args)
+		static public void Log(in SimulationController controller, LogLevel logLevel, string format, params object[] args)
 		{
 			Log(controller?.Document, logLevel, format, args);
 		}
@@ -159,7 +160,7 @@ namespace SelsaTo
 				}
 			}
 		}
-		static public void Spam(SimulationController controller, string format, params object[] args)
+		static public void Spam(in SimulationController controller, string format, params object[] args)
 		{
 			Spam(controller?.Document, format, args);
 		}
@@ -176,7 +177,7 @@ namespace SelsaTo
 				}
 			}
 		}
-		static public void Info(SimulationController controller, string format, params object[] args)
+		static public void Info(in SimulationController controller, string format, params object[] args)
 		{
 			Info(controller?.Document, format, args);
 		}
@@ -199,7 +200,7 @@ namespace SelsaTo
 		/// <summary>
 		/// Messages intended for the devs, but not of an error character, can be many.
 		/// </summary>
-		static public void Warning(SimulationController controller, string format, params object[] args)
+		static public void Warning(in SimulationController controller, string format, params object[] args)
 		{
 			Warning(controller?.Document, format, args);
 		}
@@ -222,7 +223,7 @@ namespace SelsaTo
 		/// <summary>
 		/// Messages intended for the devs, of an error character, can be many.
 		/// </summary>
-		static public void Error(SimulationController controller, string format, params object[] args)
+		static public void Error(in SimulationController controller, string format, params object[] args)
 		{
 			Error(controller?.Document, format, args);
 		}
@@ -247,7 +248,7 @@ namespace SelsaTo
 		/// <summary>
 		/// Messages intended for the users that are informative, like imports, failure, writing to file etc.
 		/// </summary>
-		static public void InfoUser(SimulationController controller, string format, params object[] args)
+		static public void InfoUser(in SimulationController controller, string format, params object[] args)
 		{
 			InfoUser(controller?.Document, format, args);
 		}
@@ -264,7 +265,7 @@ namespace SelsaTo
 		/// <summary>
 		/// Messages intended for the users that are warnings but no error, like if not lost data.
 		/// </summary>
-		static public void WarnUser(SimulationController controller, string format, params object[] args)
+		static public void WarnUser(in SimulationController controller, string format, params object[] args)
 		{
 			WarnUser(controller?.Document, format, args);
 		}
@@ -291,14 +292,14 @@ namespace SelsaTo
 		/// <summary>
 		/// Messages intended for the users that are warnings but lost data, missing file etc.
 		/// </summary>
-		static public void ErrorUser(SimulationController controller, string format, params object[] args)
+		static public void ErrorUser(in SimulationController controller, string format, params object[] args)
 		{
 			ErrorUser(controller?.Document, format, args);
 		}
 		/// <summary>
 		/// Messages intended for the users that are warnings but lost data, missing file etc.
 		/// </summary>
-		static public void ErrorUser(SimulationController controller, Task task, string format, params object[] args)
+		static public void ErrorUser(in SimulationController controller, Task task, string format, params object[] args)
 		{
 			ErrorUser(controller?.Document, task, format, args);
 		}
@@ -311,7 +312,7 @@ namespace SelsaTo
 			if (!SelsaToPlugin.NoPopups)
 				MessageBox.Show(msg, caption, MessageBoxButtons.OK);
 		}
-		static public void ShowErrorPopup(SimulationController controller, string msg, string caption) {
+		static public void ShowErrorPopup(in SimulationController controller, string msg, string caption) {
 			ShowErrorPopup(controller?.Document, msg, caption);
 		}
 
@@ -373,8 +374,8 @@ namespace SelsaTo
 			}
 		}
 		public ScopeLogger(Document document, string format, params object[] args) : this(document, LogLevel.Info, format, args) { }
-		public ScopeLogger(SimulationController controller, LogLevel level, string format, params object[] args) : this(controller?.Document, level, format, args) { }
-		public ScopeLogger(SimulationController controller, string format, params object[] args) : this(controller, LogLevel.Info, format, args) { }
+		public ScopeLogger(in SimulationController controller, LogLevel level, string format, params object[] args) : this(controller?.Document, level, format, args) { }
+		public ScopeLogger(in SimulationController controller, string format, params object[] args) : this(controller, LogLevel.Info, format, args) { }
 
 		public void Dispose()
 		{
@@ -406,8 +407,8 @@ namespace SelsaTo
 			}
 		}
 		public TimedLog(Document document, string format, params object[] args) : this(document, LogLevel.Info, format, args) { }
-		public TimedLog(SimulationController controller, LogLevel level, string format, params object[] args) : this(controller?.Document, level, format, args) { }
-		public TimedLog(SimulationController controller, string format, params object[] args) : this(controller, LogLevel.Info, format, args) { }
+		public TimedLog(in SimulationController controller, LogLevel level, string format, params object[] args) : this(controller?.Document, level, format, args) { }
+		public TimedLog(in SimulationController controller, string format, params object[] args) : this(controller, LogLevel.Info, format, args) { }
 
 		public void Dispose()
 		{

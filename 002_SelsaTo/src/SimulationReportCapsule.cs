@@ -20,9 +20,9 @@ namespace SelsaTo
         public SimulationReportCapsule()
         : base(
               commandName: CommandName,
-              textFunc: () => Resources.SimulationReportText,
+              label: () => Resources.SimulationReportText,
               image: Resources.SimulationReport,
-              hintFunc: () => Resources.SimulationReportCapsuleHint,
+              hint: () => Resources.SimulationReportCapsuleHint,
               "SimulationReport")
         {
             // One form is created per capsule and reused by hiding and showing it.

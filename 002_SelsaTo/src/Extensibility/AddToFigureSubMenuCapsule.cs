@@ -18,7 +18,7 @@ namespace SelsaTo.Extensibility
         public const string CommandName = "SelsaTo.AddToFigureSubMenu";
 
         public AddToFigureSubMenuCapsule()
-            : base(CommandName, () => Resources.AddToPlotText, null, () => Resources.AddToPlotHint, null)
+            : base(CommandName, () => Resources.AddToPlotText, null, () => Resources.AddToPlotHint)
         {
         }
 
@@ -65,7 +65,7 @@ namespace SelsaTo.Extensibility
         private IPlotFigure m_figure;
 
         public AddCurveToFigureCapsule()
-            : base(CommandName, () => Resources.AddCurveToNewFigureText, null, () => Resources.AddCurveToNewFigureHint, null)
+            : base(CommandName, () => Resources.AddCurveToNewFigureText, null, () => Resources.AddCurveToNewFigureHint)
         {
             m_figure = null;
         }

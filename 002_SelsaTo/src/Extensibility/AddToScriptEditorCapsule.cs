@@ -14,7 +14,7 @@ namespace SelsaTo.Extensibility
 
 		public AddToScriptEditorCapsule() : base(
 			commandName: CommandName,
-			text: () => Properties.Resources.AddToScriptText,
+			label: () => Properties.Resources.AddToScriptText,
 			hint: () => Properties.Resources.AddToScriptHint)
 		{ }
 

@@ -12,9 +12,9 @@ namespace SelsaTo.Extensibility
 		public const string CommandName = "SelsaTo.CableTool";
 
 		public CableToolCapsule() : base( commandName:CommandName
-									    , title: () => Resources.CableToolText
+									    , label: () => Resources.CableToolText
 		                                , image: Resources.CableImage
-		                                , description: () => Resources.CableToolHint
+		                                , hint: () => Resources.CableToolHint
 		                                )
 		{ }
 
@@ -59,9 +59,9 @@ namespace SelsaTo.Extensibility
 		public const string CommandName = "SelsaTo.CableTool.AttachmentToWorld";
 
 		public CableAttachToWorldCapsule() : base( commandName:CommandName
-									             , title: () => Resources.CableToolAttachToWorldText
+									             , label: () => Resources.CableToolAttachToWorldText
 		                                         , image: Resources.KeyframeImage
-		                                         , description: () => Resources.CableToolAttachToWorldHint
+		                                         , hint: () => Resources.CableToolAttachToWorldHint
 		                                         )
 		{ }
 
@@ -87,9 +87,9 @@ namespace SelsaTo.Extensibility
 		public const string CommandName = "SelsaTo.CableTool.RemoveAttachment";
 
 		public CableRemoveAttachmentCapsule() : base( commandName:CommandName
-									                , title: () => Resources.CableToolRemoveAttachmentText
+									                , label: () => Resources.CableToolRemoveAttachmentText
 		                                            , image: Resources.DeleteImage
-		                                            , description: () => Resources.CableToolRemoveAttachmentHint
+		                                            , hint: () => Resources.CableToolRemoveAttachmentHint
 		                                            )
 		{ }
 
@@ -121,9 +121,9 @@ namespace SelsaTo.Extensibility
 			                         , string commandName
 			                         , Image image
 			                         ) : base( commandName:commandName
-									         , title:() => constraintType.ToTranslatedString()
+									         , label:() => constraintType.ToTranslatedString()
 		                                     , image:image
-		                                     , description:() => string.Format(Resources.SetCableAttachmentToHint, constraintType.ToTranslatedString())
+		                                     , hint:() => string.Format(Resources.SetCableAttachmentToHint, constraintType.ToTranslatedString())
 		                                     )
 		{
 			m_constraintType = constraintType;

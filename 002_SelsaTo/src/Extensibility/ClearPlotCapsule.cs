@@ -15,7 +15,7 @@ namespace SelsaTo.Extensibility
         public const string CommandName = "SelsaTo.ClearPlot";
 
         public ClearPlotCapsule()
-            : base(CommandName, () => Resources.ClearPlotText, Resources.PlotImage, () => Resources.ClearPlotHint, null)
+            : base(CommandName, () => Resources.ClearPlotText, Resources.PlotImage, () => Resources.ClearPlotHint)
         {
         }
 

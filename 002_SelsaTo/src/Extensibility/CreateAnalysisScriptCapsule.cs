@@ -15,7 +15,7 @@ namespace SelsaTo.Extensibility
 
 		public CreateAnalysisScriptCapsule() : base(
 			commandName: CommandName,
-			text: () => Properties.Resources.CreateAnalysisScriptText,
+			label: () => Properties.Resources.CreateAnalysisScriptText,
 			image: Properties.Resources.ScriptEditorPythonAnalysisSmallImage,
 			hint: () => Properties.Resources.CreateAnalysisScriptHint)
 		{ }

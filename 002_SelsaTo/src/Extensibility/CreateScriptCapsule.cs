@@ -14,7 +14,7 @@ namespace SelsaTo.Extensibility
 
 		public CreateScriptCapsule() : base(
 			commandName: CommandName,
-			text: () => Properties.Resources.CreateScriptText,
+			label: () => Properties.Resources.CreateScriptText,
 			image: Properties.Resources.ScriptEditorPythonSmallImage,
 			hint: () => Properties.Resources.CreateScriptHint)
 		{ }

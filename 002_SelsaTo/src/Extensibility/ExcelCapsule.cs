@@ -33,7 +33,7 @@ namespace SelsaTo.Extensibility
         private static bool s_shouldDestroySimulation = true;
 
         public ExcelCapsule()
-            : base(CommandName, () => Resources.ExcelText, Resources.Excel, () => Resources.ExcelHint, null)
+            : base(CommandName, () => Resources.ExcelText, Resources.Excel, () => Resources.ExcelHint)
         {
         }
 
@@ -239,7 +239,7 @@ namespace SelsaTo.Extensibility
         public const string CommandName = "SelsaTo.NewExcelDocument";
 
         public NewExcelDocumentCapsule()
-            : base(CommandName, () => Resources.NewExcelDocumentText, Resources.NewExcel, () => Resources.NewExcelDocumentHint, null)
+            : base(CommandName, () => Resources.NewExcelDocumentText, Resources.NewExcel, () => Resources.NewExcelDocumentHint)
         {
         }
 
@@ -299,7 +299,7 @@ namespace SelsaTo.Extensibility
         public const string CommandName = "SelsaTo.OpenExcelDocument";
 
         public OpenExcelDocumentCapsule()
-            : base(CommandName, () => Resources.OpenExcelDocumentText, Resources.OpenExcel, () => Resources.OpenExcelDocumentHint, null)
+            : base(CommandName, () => Resources.OpenExcelDocumentText, Resources.OpenExcel, () => Resources.OpenExcelDocumentHint)
         {
         }
 

@@ -15,7 +15,7 @@ namespace SelsaTo.Extensibility
 
 		public PythonScriptEditorCapsule() : base(
 			commandName: CommandName,
-			text: () => Property.ScriptEditorText,
+			label: () => Property.ScriptEditorText,
 			image: Property.ScriptEditorPythonImage,
 			hint: () => Property.ScriptEditorHint
 		)

@@ -14,7 +14,7 @@ namespace SelsaTo.Extensibility
 
 		public ResetJointViolationCapsule() : base(
 			commandName: CommandName,
-			text: () => Properties.Resources.ResetJointViolationText,
+			label: () => Properties.Resources.ResetJointViolationText,
 			hint: () => Properties.Resources.ResetJointViolationHint)
 		{ }
 

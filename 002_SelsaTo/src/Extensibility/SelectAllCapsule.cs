@@ -22,7 +22,7 @@ namespace SelsaTo.Extensibility
 		protected abstract void AddGroup(BodyGroupWrapper group, List<CustomObject> alreadyFound, List<IDocObject> selection);
 		public SelectAllCapsule(string commandName, string text, Image image, string hint, bool rigidBodies, bool groups) : base(
 			commandName: commandName,
-			text: () => text,
+			label: () => text,
 			image: image,
 			hint: () => hint)
 		{

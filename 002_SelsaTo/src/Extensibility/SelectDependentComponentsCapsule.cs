@@ -17,7 +17,7 @@ namespace SelsaTo.Extensibility
 
 		public SelectDependentComponentsCapsule() : base(
 			commandName: CommandName,
-			text: () => Property.SelectDependentComponentsText,
+			label: () => Property.SelectDependentComponentsText,
 			image: Property.SelectDependentComponentsImage,
 			hint: () => Property.SelectDependentComponentsHint
 		)

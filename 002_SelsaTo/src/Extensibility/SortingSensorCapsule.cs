@@ -14,7 +14,7 @@ namespace SelsaTo.Extensibility
         public const string CommandName = "SelsaTo.SortingSensor";   
 
         public SortingSensorCapsule()
-            : base(CommandName, () => Resources.SortingSensorsText, Resources.Sensor16x16Image, () => Resources.SortingSensorsHint, null)
+            : base(CommandName, () => Resources.SortingSensorsText, Resources.Sensor16x16Image, () => Resources.SortingSensorsHint)
         {
         }
 

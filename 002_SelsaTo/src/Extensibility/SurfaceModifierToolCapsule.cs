@@ -8,11 +8,11 @@ using SpaceClaim.Api.V251.Geometry;
 namespace SelsaTo.Extensibility
 {
 	[CapsuleInfo(
-		Name = SelsaTo.Properties.Resources.CreateSurfaceModifierText,
-		Hint = SelsaTo.Properties.Resources.CreateSurfaceModifierHint,
-		ResourceName = SelsaTo.Properties.Resources.ResourceName,
-		ImageResourceName = SelsaTo.Properties.Resources.ResourceName,
-		ImageResourceID = SelsaTo.Properties.Resources.SurfaceModifier32x32Key
+		Name = nameof(SelsaTo.Properties.Resources.CreateSurfaceModifierText),
+		Hint = nameof(SelsaTo.Properties.Resources.CreateSurfaceModifierHint),
+		ResourceName = "SelsaTo.Properties.Resources",
+		ImageResourceName = "SelsaTo.Properties.Resources",
+		ImageResourceID = nameof(SelsaTo.Properties.Resources.SurfaceModifier32x32)
 	)]
 	public class SurfaceModifierToolCapsule : CommandCapsule
 	{

@@ -11,11 +11,11 @@ using System.Windows.Forms;
 namespace SelsaTo.Extensibility
 {
 	[CapsuleInfo(
-		Name = Properties.Resources.TemplateToolText,
-		Hint = Properties.Resources.TemplateToolHint,
-		ResourceName = SelsaTo.Properties.Resources.ResourceName,
-		ImageResourceName = SelsaTo.Properties.Resources.ResourceName,
-		ImageResourceID = SelsaTo.Properties.Resources.ShapeLibrary32x32Key
+		Name = nameof(Properties.Resources.TemplateToolText),
+		Hint = nameof(Properties.Resources.TemplateToolHint),
+		ResourceName = "SelsaTo.Properties.Resources",
+		ImageResourceName = "SelsaTo.Properties.Resources",
+		ImageResourceID = nameof(SelsaTo.Properties.Resources.ShapeLibrary32x32)
 	)]
 	internal class TemplateToolCapsule : TranslationCommandCapsule
 	{
