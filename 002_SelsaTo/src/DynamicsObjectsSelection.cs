@@ -10,6 +10,7 @@ using SpaceClaim.Api.V251.Geometry;
 using SpaceClaim.Api.V251.Modeler;
 using SpaceClaim.Api.V251.Display;
 using SpaceClaim.Api.V251.Extensibility;
+using Window = SpaceClaim.Api.V251.Window;
 
 using Newtonsoft.Json;
 

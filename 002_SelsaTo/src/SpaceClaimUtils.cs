@@ -16,7 +16,6 @@ using SpaceClaim.Api.V251.Modeler;
 using Application = SpaceClaim.Api.V251.Application;
 using Color = System.Drawing.Color;
 using Command = SpaceClaim.Api.V251.Command;
-using Image = System.Windows.Media.Image;
 using Point = SpaceClaim.Api.V251.Geometry.Point;
 using Task = SpaceClaim.Api.V251.Task;
 using Vector = SpaceClaim.Api.V251.Geometry.Vector;

@@ -204,21 +204,21 @@ namespace SelsaTo.TimelineControlImp {
 
                     if (cwrapper != null)
                     {
-                        string image = SelsaTo.Properties.Resources.ConveyorBelt16x16Image;
+                        var image = SelsaTo.Properties.Resources.ConveyorBelt16x16Image;
                         uri = "pack://application:,,,/" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ";component/" + "Resources/images/common/ConveyorBelt16x16.png";
                        
                     }
 
                     if (ewrapper != null)
                     {
-                        string image = SelsaTo.Properties.Resources.Emitter16x16Image;
+                        var image = SelsaTo.Properties.Resources.Emitter16x16Image;
                         uri = "pack://application:,,,/" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ";component/" + "Resources/images/common/Emitter16x16.png";
 
                     }
 
                     if (swrapper != null)
                     {
-                        string image = SelsaTo.Properties.Resources.Sensor16x16Image;
+                        var image = SelsaTo.Properties.Resources.Sensor16x16Image;
                         uri = "pack://application:,,,/" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ";component/" + "Resources/images/common/Sensor16x16.png";
                     }
 
@@ -227,23 +227,23 @@ namespace SelsaTo.TimelineControlImp {
                     // string if nothing else matched.
                     if (wrapper != null) {
                         if (wrapper.CType== (int)ConstraintWrapper.ConstraintType.HINGE) {
-                            string image = SelsaTo.Properties.Resources.Hinge16x16Image;
+                            var image = SelsaTo.Properties.Resources.Hinge16x16Image;
                             uri = "pack://application:,,,/" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ";component/" + "Resources/images/common/Hinge16x16.png";
                         }
                         else if (wrapper.CType == (int)ConstraintWrapper.ConstraintType.PRISMATIC) {
-                            string image = SelsaTo.Properties.Resources.Prismatic16x16Image;
+                            var image = SelsaTo.Properties.Resources.Prismatic16x16Image;
                             uri = "pack://application:,,,/" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ";component/" + "Resources/images/common/Prismatic16x16.png";
                         }
                         else if (wrapper.CType == (int)ConstraintWrapper.ConstraintType.LOCK) {
-                            string image = SelsaTo.Properties.Resources.Lock16x16Image;
+                            var image = SelsaTo.Properties.Resources.Lock16x16Image;
                             uri = "pack://application:,,,/" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ";component/" + "Resources/images/common/Lock16x16.png";
                         }
                         else if (wrapper.CType == (int)ConstraintWrapper.ConstraintType.CYLINDRICAL) {
-                            string image = SelsaTo.Properties.Resources.Cylindrical16x16Image;
+                            var image = SelsaTo.Properties.Resources.Cylindrical16x16Image;
                             uri = "pack://application:,,,/" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ";component/" + "Resources/images/common/Cylindrical16x16.png";
                         }
                         else if (wrapper.CType == (int)ConstraintWrapper.ConstraintType.BALL) {
-                            string image = SelsaTo.Properties.Resources.Ball16x16Image;
+                            var image = SelsaTo.Properties.Resources.Ball16x16Image;
                             uri = "pack://application:,,,/" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ";component/" + "Resources/images/common/Ball16x16.png";
                         }
                     }
