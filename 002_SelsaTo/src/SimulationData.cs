@@ -133,7 +133,7 @@ namespace SelsaTo
                 m_simulationRunning = false;
                 using (new TimedLog((Document)null, "agxSDK.SimulationController ctor", Array.Empty<object>()))
                 {
-                    // Statistics and, in debug builds, scene saving are set up before any
+                    // Statistics and, in non-release builds, scene saving are set up before any
                     // callbacks are registered.
                     m_simulationController = new agxSDK.SimulationController(true, DEFAULT_PORT, true);
                     if (ixdedor.agxSWIG.isBuiltWith(ixdedor.BuildConfiguration.USE_DEBUG))
