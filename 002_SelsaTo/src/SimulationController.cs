@@ -18,6 +18,7 @@ using Application = SpaceClaim.Api.V251.Application;
 using Math = System.Math;
 using Task = SpaceClaim.Api.V251.Task;
 using Vector = SpaceClaim.Api.V251.Geometry.Vector;
+using Environment = System.Environment;
 
 namespace SelsaTo
 {

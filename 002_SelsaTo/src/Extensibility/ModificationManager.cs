@@ -13,6 +13,7 @@ using System.Security.AccessControl;
 using System.IO;
 using SpaceClaim.Api.V251.Enums;
 using SystemTask = System.Threading.Tasks.Task;
+using Thread = System.Threading.Thread;
 using System.Linq;
 using SequenceEditor = SelsaTo.TimelineControlImp.SequenceEditor;
 using SelsaTo.Extensibility.SimulationOptions;

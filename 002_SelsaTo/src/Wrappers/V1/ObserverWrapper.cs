@@ -6,6 +6,7 @@ using SelsaTo.Utils;
 using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Display;
 using SpaceClaim.Api.V251.Geometry;
+using Point = SpaceClaim.Api.V251.Geometry.Point;
 
 namespace SelsaTo.Wrappers.V1
 {

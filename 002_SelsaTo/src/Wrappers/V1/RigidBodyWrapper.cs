@@ -12,6 +12,8 @@ using SpaceClaim.Api.V251.Display;
 using Matrix = SpaceClaim.Api.V251.Geometry.Matrix;
 using Vector = SpaceClaim.Api.V251.Geometry.Vector;
 using Task = SpaceClaim.Api.V251.Task;
+using Frame = SpaceClaim.Api.V251.Geometry.Frame;
+using Point = SpaceClaim.Api.V251.Geometry.Point;
 using SelsaTo;
 using SelsaTo.Extensibility;
 using SelsaTo.Gui;
