@@ -1439,7 +1439,7 @@ namespace SelsaTo
         {
             DynamicsObjects dos = Document.LoadDynamicsObjects();
 
-            IList<MaterialPairWrapper> nssMaterialPairs = dos.GetNSSNonIterativeMaterialPairs();
+            IList<MaterialPairWrapper> nssMaterialPairs = GranularUtils.GetNSSNonIterativeMaterialPairs(dos);
             SimulationWrapper sim = Document?.LoadSimulationWrapper();
 
             if (nssMaterialPairs.Count > 0 && sim != null && sim.ShowNonIterNSSMaterialPairWarning)
