@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using SpaceClaim.Api.V251;
-using Xceed.Wpf.Toolkit;
 using SelsaTo.Wrappers.V1;
 
 namespace SelsaTo
@@ -156,7 +155,7 @@ namespace SelsaTo
             {
                 return emitter.BodyDistribution.GetAverageNumberOfBodiesFromMass(massKg);
             }
-            else if (emitter.Mode == EmitterWrapper.EmitterMode.PARTICLES && emitter.ParticleDistribution != null)
+            else if (emitter.Mode == EmitterWrapper.EmitterMode.PARTICLE && emitter.ParticleDistribution != null)
             {
                 return emitter.ParticleDistribution.GetAverageNumberOfBodiesFromMass(massKg);
             }

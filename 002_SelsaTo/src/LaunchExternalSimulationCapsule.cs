@@ -6,7 +6,6 @@ using SpaceClaim.Api.V251;
 using System.Drawing;
 
 using SelsaTo.Properties;
-using UPDATER;
 using System.IO;
 using ixdedor;
 using System.Windows.Forms;
@@ -167,8 +166,8 @@ namespace SelsaTo
     public static AgxExternalProcessInfo BuildExternalProcessInfo()
     {
       SimulationController controller = SimulationController.ActiveSimulationOrNull;
-      DocumentError error = StructureUtils.CheckDocument(null);
-      if (error == default(DocumentError))
+      Result error = StructureUtils.CheckDocument(null);
+      if (error == Result.Abort)
       {
         // Error 
         return null;

@@ -18,6 +18,7 @@ using Application = SpaceClaim.Api.V251.Application;
 using Math = System.Math;
 using Task = SpaceClaim.Api.V251.Task;
 using Vector = SpaceClaim.Api.V251.Geometry.Vector;
+using Environment = System.Environment;
 
 namespace SelsaTo
 {
@@ -777,10 +778,10 @@ namespace SelsaTo
                 if (!SelsaToPlugin.IsTestMode || !SelsaToPlugin.IsRunningFromJenkins)
                     UpdaterUtils.CheckForUpdates(false);
 
-                // On first activation a document without a valid part is dropped from the registry
+                // On first activation a document whose dependent-components check aborts is dropped from the registry
                 // and never activated.
                 if (!reactivation &&
-                    StructureUtils.CheckForDependentComponents(Document) == DependentComponents.NO_VALID_PART)
+                    StructureUtils.CheckForDependentComponents(Document) == Result.Abort)
                 {
                     int temp;
                     s_simulationControllers.TryRemove(this, out temp);
@@ -1438,7 +1439,7 @@ namespace SelsaTo
         {
             DynamicsObjects dos = Document.LoadDynamicsObjects();
 
-            IList<MaterialPairWrapper> nssMaterialPairs = dos.GetNSSNonIterativeMaterialPairs();
+            IList<MaterialPairWrapper> nssMaterialPairs = GranularUtils.GetNSSNonIterativeMaterialPairs(dos);
             SimulationWrapper sim = Document?.LoadSimulationWrapper();
 
             if (nssMaterialPairs.Count > 0 && sim != null && sim.ShowNonIterNSSMaterialPairWarning)

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Windows.Input;
 using System.Windows.Controls.Primitives;
 using SelsaTo.Wrappers.V1;
-using CallTree;
 using System.Collections.ObjectModel;
 using SelsaTo.Extensibility;
 
@@ -671,11 +670,11 @@ namespace SelsaTo
 				{
                     HingeBindingList.Visibility = Visibility.Visible;
                     m_activeBindingsList = HingeBindingList;
-				} else if (_cw.CType == ConstraintWrapper.ConstraintType.SLIDER)
+				} else if (_cw.CType == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     PrismaticBindingList.Visibility = Visibility.Visible;
                     m_activeBindingsList = PrismaticBindingList;
-                } else if (_cw.CType == ConstraintWrapper.ConstraintType.BALLJOINT)
+                } else if (_cw.CType == ConstraintWrapper.ConstraintType.BALL)
                 {
                     BallJointBindingList.Visibility = Visibility.Visible;
                     m_activeBindingsList = BallJointBindingList;
@@ -685,12 +684,12 @@ namespace SelsaTo
                     LockBindingList.Visibility = Visibility.Visible;
                     m_activeBindingsList = LockBindingList;
                 }
-                else if (_cw.CType == ConstraintWrapper.ConstraintType.SCREW)
+                else if (_cw.CType == ConstraintWrapper.ConstraintType.CYLINDRICAL)
                 {
                     CylindricalBindingList.Visibility = Visibility.Visible;
                     m_activeBindingsList = CylindricalBindingList;
                 }
-                else if (_cw.CType == ConstraintWrapper.ConstraintType.SPRING_CONTROL)
+                else if (_cw.CType == ConstraintWrapper.ConstraintType.DISTANCE)
                 {
                     SpringControlBindingList.Visibility = Visibility.Visible;
                     m_activeBindingsList = SpringControlBindingList;

@@ -8,10 +8,7 @@ using System.Windows.Forms;
 using System.Threading;
 using IWin32Window = System.Windows.Forms.IWin32Window;
 using ExecutionContext = SpaceClaim.Api.V251.ExecutionContext;
-using SelsaTo.Interfaces;
 using SelsaTo.Properties;
-using SelsaTo.OSManagers.Interfaces;
-using SelsaTo.Log;
 
 namespace SelsaTo.Extensibility
 {
@@ -36,7 +33,7 @@ namespace SelsaTo.Extensibility
         private static bool s_shouldDestroySimulation = true;
 
         public ExcelCapsule()
-            : base(CommandName, () => Resources.ExcelText, Resources.Excel, () => Resources.ExcelHint, null)
+            : base(CommandName, () => Resources.ExcelText, Resources.Excel, () => Resources.ExcelHint)
         {
         }
 
@@ -242,7 +239,7 @@ namespace SelsaTo.Extensibility
         public const string CommandName = "SelsaTo.NewExcelDocument";
 
         public NewExcelDocumentCapsule()
-            : base(CommandName, () => Resources.NewExcelDocumentText, Resources.NewExcel, () => Resources.NewExcelDocumentHint, null)
+            : base(CommandName, () => Resources.NewExcelDocumentText, Resources.NewExcel, () => Resources.NewExcelDocumentHint)
         {
         }
 
@@ -302,7 +299,7 @@ namespace SelsaTo.Extensibility
         public const string CommandName = "SelsaTo.OpenExcelDocument";
 
         public OpenExcelDocumentCapsule()
-            : base(CommandName, () => Resources.OpenExcelDocumentText, Resources.OpenExcel, () => Resources.OpenExcelDocumentHint, null)
+            : base(CommandName, () => Resources.OpenExcelDocumentText, Resources.OpenExcel, () => Resources.OpenExcelDocumentHint)
         {
         }
 

@@ -7,37 +7,20 @@ using ixdedor;
 using SctrlExtensibilityControl = SpaceClaim.Api.V251.Extensibility.CommandCapsule;
 using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Modeler;
-using Xev = SpaceClaim.Api.V251.Extensibility;
-using SelsaTo.Manipulators;
 using SelsaTo.Wrappers.V1;
 using System.Windows.Forms;
 using System.Security.AccessControl;
 using System.IO;
-using SelsaTo.Constraints;
 using SpaceClaim.Api.V251.Enums;
-using ScriptWrappers.V2;
-using ExecutionTypeControl = SelsaTo.TimelineEditing.ExecutionTypeControl;
 using SystemTask = System.Threading.Tasks.Task;
+using Thread = System.Threading.Thread;
 using System.Linq;
-using StepControl = SpaceClaim.Api.V251.Extensibility.StepControl;
-using Property = SpaceClaim.Api.V251.Extensibility.Property;
-using PropertyWithDeleter = SpaceClaim.Api.V251.Extensibility.PropertyWithDeleter;
-using StateControl = SpaceClaim.Api.V251.Extensibility.StateControl;
-using TimelineEditor = SelsaTo.TimelineControlImp.TimelineEditor;
 using SequenceEditor = SelsaTo.TimelineControlImp.SequenceEditor;
 using SelsaTo.Extensibility.SimulationOptions;
 using SelsaTo.Extensibility.SimulationReport;
 using SelsaTo.Extensibility.Render;
-using SelsaTo.Wrappers.V2;
 using static SpaceClaim.Api.V251.Identifiables;
-using Id = SpaceClaim.Api.V251.Identifiables;
-using SelsaTo.Adapters;
-using SelsaTo.Maintenance;
-using SelsaTo.Extensibility.MotionControl;
 using SelsaTo.Extensibility;
-using Apparent.Agx.Sims.Rover;
-using SelsaTo.Extensibility.FMI;
-using DatabaseControl = SelsaTo.Wrappers.V2.DatabaseControl;
 using agxMath;
 
 namespace SelsaTo.Extensibility
@@ -1180,12 +1163,12 @@ namespace SelsaTo.Extensibility
         }
 
         /// <summary>
-        /// On license collect, every open document goes through NewDocument again, so features the
+        /// On license unlock, every open document goes through NewDocument again, so features the
         /// new license unlocks are restored.
         /// </summary>
         private static void LicenseControl_Changed(object sender, LicenseControl.LicenseEventArgs e)
         {
-            if (e.ChangeStatus == LicenseControl.LicenseChangeStatus.Collect)
+            if (e.ChangeStatus == LicenseControl.LicenseChangeStatus.Unlocked)
             {
                 foreach (SpaceClaim.Api.V251.Document document in GetAllDocuments())
                 {
@@ -1197,7 +1180,7 @@ namespace SelsaTo.Extensibility
         /// <summary>
         /// Re-attaches simulation state to an opened document: the journal, plots, the Excel link
         /// and editor data. It runs when a document finishes loading and again for every open
-        /// document when the license collects.
+        /// document when the license unlocks.
         /// </summary>
         private static void NewDocument(Document document)
         {

@@ -1,10 +1,8 @@
 using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Extensibility;
 using SelsaTo;
-using SimPartner;
 using SelsaTo.Wrappers.V1;
 using SelsaTo.Properties;
-using SelsaTo.OSManagers.Interfaces;
 
 namespace SelsaTo.Extensibility
 {
@@ -16,7 +14,7 @@ namespace SelsaTo.Extensibility
         public const string CommandName = "SelsaTo.SortingSensor";   
 
         public SortingSensorCapsule()
-            : base(CommandName, () => Resources.SortingSensorsText, Resources.Sensor16x16Image, () => Resources.SortingSensorsHint, null)
+            : base(CommandName, () => Resources.SortingSensorsText, Resources.Sensor16x16Image, () => Resources.SortingSensorsHint)
         {
         }
 

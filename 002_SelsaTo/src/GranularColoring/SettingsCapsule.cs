@@ -2,10 +2,9 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Windows.Forms.Integration;
-using SelsaTo.Extensibility.General;
-using SelsaTo.Extensibility.GranularModificationManager;
+using SelsaTo.Extensibility;
 using SelsaTo.Gui;
-using SelsaTo.Gui.LegendModel;
+using static SelsaTo.Gui.LegendModel;
 using SelsaTo.Utils;
 using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Extensibility;
@@ -43,7 +42,7 @@ namespace SelsaTo.GranularColoring
 
             // The button stays checked whenever a colour mode is active, even while it is
             // disabled.
-            if (GranularColorViewModel.Mode != GranularColorViewModel.ColorMode.None)
+            if (GranularColorViewModel.Mode != GranularColorViewModel.GranularColorMode.None)
             {
                 command.IsChecked = true;
             }
@@ -56,7 +55,7 @@ namespace SelsaTo.GranularColoring
 
         protected override void OnExecute(Command command, ExecutionContext context, Rectangle buttonRect)
         {
-            if (GranularColorViewModel.Mode != GranularColorViewModel.ColorMode.None)
+            if (GranularColorViewModel.Mode != GranularColorViewModel.GranularColorMode.None)
             {
                 command.IsChecked = true;
             }

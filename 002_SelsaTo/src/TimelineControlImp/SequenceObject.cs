@@ -204,21 +204,21 @@ namespace SelsaTo.TimelineControlImp {
 
                     if (cwrapper != null)
                     {
-                        string image = SelsaTo.Properties.Resources.ConveyorBelt16x16Image;
+                        var image = SelsaTo.Properties.Resources.ConveyorBelt16x16Image;
                         uri = "pack://application:,,,/" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ";component/" + "Resources/images/common/ConveyorBelt16x16.png";
                        
                     }
 
                     if (ewrapper != null)
                     {
-                        string image = SelsaTo.Properties.Resources.Emitter16x16Image;
+                        var image = SelsaTo.Properties.Resources.Emitter16x16Image;
                         uri = "pack://application:,,,/" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ";component/" + "Resources/images/common/Emitter16x16.png";
 
                     }
 
                     if (swrapper != null)
                     {
-                        string image = SelsaTo.Properties.Resources.Sensor16x16Image;
+                        var image = SelsaTo.Properties.Resources.Sensor16x16Image;
                         uri = "pack://application:,,,/" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ";component/" + "Resources/images/common/Sensor16x16.png";
                     }
 
@@ -226,24 +226,24 @@ namespace SelsaTo.TimelineControlImp {
                     // type. A constraint type not listed here keeps the earlier URI, or the empty
                     // string if nothing else matched.
                     if (wrapper != null) {
-                        if (wrapper.CType== (int)ConstraintWrapper.ConstraintType.Pin) {
-                            string image = SelsaTo.Properties.Resources.Hinge16x16Image;
+                        if (wrapper.CType== (int)ConstraintWrapper.ConstraintType.HINGE) {
+                            var image = SelsaTo.Properties.Resources.Hinge16x16Image;
                             uri = "pack://application:,,,/" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ";component/" + "Resources/images/common/Hinge16x16.png";
                         }
-                        else if (wrapper.CType == (int)ConstraintWrapper.ConstraintType.Slider) {
-                            string image = SelsaTo.Properties.Resources.Prismatic16x16Image;
+                        else if (wrapper.CType == (int)ConstraintWrapper.ConstraintType.PRISMATIC) {
+                            var image = SelsaTo.Properties.Resources.Prismatic16x16Image;
                             uri = "pack://application:,,,/" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ";component/" + "Resources/images/common/Prismatic16x16.png";
                         }
-                        else if (wrapper.CType == (int)ConstraintWrapper.ConstraintType.Lock) {
-                            string image = SelsaTo.Properties.Resources.Lock16x16Image;
+                        else if (wrapper.CType == (int)ConstraintWrapper.ConstraintType.LOCK) {
+                            var image = SelsaTo.Properties.Resources.Lock16x16Image;
                             uri = "pack://application:,,,/" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ";component/" + "Resources/images/common/Lock16x16.png";
                         }
-                        else if (wrapper.CType == (int)ConstraintWrapper.ConstraintType.CylindricalJoint) {
-                            string image = SelsaTo.Properties.Resources.Cylindrical16x16Image;
+                        else if (wrapper.CType == (int)ConstraintWrapper.ConstraintType.CYLINDRICAL) {
+                            var image = SelsaTo.Properties.Resources.Cylindrical16x16Image;
                             uri = "pack://application:,,,/" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ";component/" + "Resources/images/common/Cylindrical16x16.png";
                         }
-                        else if (wrapper.CType == (int)ConstraintWrapper.ConstraintType.BallJoint) {
-                            string image = SelsaTo.Properties.Resources.Ball16x16Image;
+                        else if (wrapper.CType == (int)ConstraintWrapper.ConstraintType.BALL) {
+                            var image = SelsaTo.Properties.Resources.Ball16x16Image;
                             uri = "pack://application:,,,/" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ";component/" + "Resources/images/common/Ball16x16.png";
                         }
                     }

@@ -7,24 +7,7 @@ using SpaceClaim.Api.V251.Extensibility;
 using SpaceClaim.Api.V251.Geometry;
 using SpaceClaim.Api.V251.Modeler;
 using Point = SpaceClaim.Api.V251.Geometry.Point;
-using Line = SpaceClaim.Api.V251.Geometry.Line;
-using SelsaTo.Config_Classes;
-using SelsaTo.Constraints;
-using Group = SpaceClaim.Api.V251.Group;
-using SelsaTo.Generators.Visualization;
-using static SelsaTo.Config_Classes.Configuration;
-using static SelsaTo.Controllers.SimulationController;
-using SelsaTo.AttachmentWrappers;
 using Newtonsoft.Json;
-using SelsaTo.Controllers;
-using SelsaTo.DynamicsObjectsWrappers;
-using SelsaTo.TimelineObjectsWrapper;
-using SelsaTo.Updaters;
-using SelsaTo.Managers;
-using SelsaTo.NodeVisualizaton;
-using SelsaTo.NodeVisualizaton.Colors;
-using SelsaTo.NodeVisualizaton.Palettes;
-using SelsaTo.NodeVisualizaton.Modes;
 using SelsaTo.Extensibility;
 
 namespace SelsaTo.Wrappers.V1
@@ -347,7 +330,7 @@ namespace SelsaTo.Wrappers.V1
          // built, since both read the attachment.
          GenerateFromOriginal(dos, true);
 
-         if (Attachment != null && CType == TYPE_SPRING)
+         if (Attachment != null && CType == ConstraintType.DISTANCE)
          {
             var attachmentNode = GetAttachmentNode(dos);
             var rigidBodyWrapper = dos.GetRigidBodyWrapperFromSubRigidBody(attachmentNode);
@@ -393,7 +376,7 @@ namespace SelsaTo.Wrappers.V1
             }
             // For a spring the attach hook sits on the attached body's principal frame; every
             // other type places both hooks at the base hook's transform.
-            if (Attachment != null && CType == TYPE_SPRING)
+            if (Attachment != null && CType == ConstraintType.DISTANCE)
             {
                var attachmentNode = GetAttachmentNode(dos);
                var rigidBodyWrapper = dos.GetRigidBodyWrapperFromSubRigidBody(attachmentNode);
@@ -594,7 +577,7 @@ namespace SelsaTo.Wrappers.V1
 
          // Only springs get a stiffness estimated from mass; other types keep the tool's lock
          // elasticity.
-         if (CType == TYPE_SPRING)
+         if (CType == ConstraintType.DISTANCE)
          {
             RigidBodyWrapper rigidBodyOfBase = GetRigidBodyBase(dos);
             RigidBodyWrapper rigidBodyOfAttachment = GetRigidBodyAttachment(dos);

@@ -2,12 +2,11 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Text;
-using SelsaTo.Formats.STPParts;
-using SelsaTo.Formats.STPStructures;
 using SelsaTo.Utils;
 using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Display;
 using SpaceClaim.Api.V251.Geometry;
+using Point = SpaceClaim.Api.V251.Geometry.Point;
 
 namespace SelsaTo.Wrappers.V1
 {
