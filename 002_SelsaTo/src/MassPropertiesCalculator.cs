@@ -37,6 +37,16 @@ namespace SelsaTo
             public DynamicsObjects DynamicsObjects { get; set; }
         }
 
+        public MassPropertiesCalculator(MassPropertiesCache cache)
+        {
+            m_cache = cache;
+            m_designBodiesPool = new ConcurrentDictionary<DesignBodyKey, object>();
+            m_backgroundTasks = new List<Tuple<Task, CancellationTokenSource>>();
+            ResetSleepDuration();
+            m_cache.DesignBodyRemoved += DesignBodyRemoved;
+            Application.SessionChanged += OnSessionChanged;
+        }
+
         public void Post(DesignBodyKey designBody)
         {
             // Cached bodies are never queued; TryAdd ignores a body already in the pool, so
