@@ -2,8 +2,7 @@ using System.Windows.Forms;
 using SpaceClaim.Api.V251;
 using SelsaTo.Extensibility;
 using SelsaTo.Properties;
-using Xilium.CefGlue;
-using Xilium.CefGlue.WindowsForms.Controls;
+using Xilium.CefGlue.WindowsForms;
 
 namespace SelsaTo
 {
@@ -71,13 +70,7 @@ namespace SelsaTo
         /// </summary>
         public void ShowDevTools()
         {
-            CefBrowser browser = m_browser?.Browser;
-            if (browser != null)
-            {
-                CefWindowInfo windowInfo = CefWindowInfo.Create();
-                windowInfo.SetAsPopup(System.IntPtr.Zero, "Plot Dev Tools");
-                browser.GetHost().ShowDevTools(windowInfo, new DevToolsClient(), new CefBrowserSettings(), new CefPoint(0, 0));
-            }
+            m_browser?.ShowDevTools();
         }
 
         /// <summary>
@@ -90,17 +83,9 @@ namespace SelsaTo
                 return;
             }
             string url = Url;
-            if (url == null)
+            if (url != null)
             {
-                return;
-            }
-            if (m_browser.Browser != null)
-            {
-                m_browser.Browser.GetMainFrame().LoadUrl(url);
-            }
-            else
-            {
-                m_browser.StartUrl = url;
+                m_browser.Navigate(url);
             }
         }
 
@@ -145,7 +130,8 @@ namespace SelsaTo
 
             protected override Control CreateForm(SimulationController simulationController)
             {
-                return simulationController.PlotContainer.CreateView();
+                s_shownContainer = simulationController.PlotContainer;
+                return s_shownContainer.CreateView();
             }
 
             protected override void Closed()
@@ -155,13 +141,6 @@ namespace SelsaTo
                     s_shownContainer.m_browser = null;
                 }
             }
-        }
-
-        /// <summary>
-        /// Browser client of the developer tools window.
-        /// </summary>
-        private class DevToolsClient : CefClient
-        {
         }
     }
 }
