@@ -58,19 +58,22 @@ namespace agxSDK
 
         public void relinquishExclusiveAccess() { System.Threading.Monitor.Exit(m_access); }
 
-        /// <summary>Empties the simulation (it stays the same object).</summary>
+        /// <summary>Replaces the simulation by a new, empty one.</summary>
         public void clearSimulation()
         {
             lock (m_access)
-                m_simulation.cleanup();
+            {
+                m_simulation = new Simulation();
+                m_simulation.SetJournal(m_journal);
+            }
         }
 
-        /// <summary>Drops the journal and empties the simulation.</summary>
+        /// <summary>Drops the journal and replaces the simulation by a new, empty one.</summary>
         public void clear()
         {
             lock (m_access)
             {
-                m_simulation.cleanup();
+                m_simulation = new Simulation();
                 m_journal = new Journal(null, "");
                 m_session = m_journal.getCurrentSession();
                 m_recording = m_playback = false;
@@ -296,7 +299,10 @@ namespace agxSDK
             }
         }
 
-        /// <summary>Opens a session of a journal file for playback into this controller's simulation.</summary>
+        /// <summary>
+        /// Opens a session of a journal file for playback into this controller's simulation: recorded
+        /// bodies that the simulation has (same id) are played back, the others are created.
+        /// </summary>
         public bool openJournal(string path, string session, bool playback) { return openJournal(path, session, playback, true); }
 
         public bool openJournal(string path, string session, bool playback, bool attach)
@@ -319,8 +325,8 @@ namespace agxSDK
                 m_session = s;
                 m_recording = false;
                 m_playback = true;
-                m_simulation.cleanup();
-                foreach (RigidBody rb in s.CreateBodies())
+                HashSet<uint> present = new HashSet<uint>(m_simulation.Bodies.Select(b => b.getId()));
+                foreach (RigidBody rb in s.CreateBodies().Where(b => !present.Contains(b.getId())))
                     m_simulation.add(rb);
                 m_simulation.SetJournal(journal);
                 if (attach)
