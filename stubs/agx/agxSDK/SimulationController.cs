@@ -24,7 +24,7 @@ namespace agxSDK
         private Journal m_journal = new Journal(null, "");
         private JournalSession m_session;
         private int m_current = -1;
-        private double m_frequency = 60, m_lastRecorded = double.NegativeInfinity;
+        private double m_frequency = 60;
         private int m_remotePort = -1;
         private bool m_saveScene, m_statistics;
 
@@ -202,7 +202,7 @@ namespace agxSDK
                     else
                     {
                         m_simulation.Step();
-                        Record(false);
+                        Record();
                     }
                     time = m_simulation.getTimeStamp();
                 }
@@ -235,10 +235,13 @@ namespace agxSDK
 
         public string getCurrentSessionName() { return m_session == null ? "" : m_session.Name; }
 
+        /// <summary>
+        /// The journal keeps one frame per simulation step, so it cannot record more often than the
+        /// simulation steps: the frequency given, at most the step frequency, is returned.
+        /// </summary>
         public double setJournalFrequency(double frequency)
         {
-            if (frequency > 0)
-                m_frequency = frequency;
+            m_frequency = Math.Min(frequency, 1.0 / m_simulation.getTimeStep());
             return m_frequency;
         }
 
@@ -260,8 +263,7 @@ namespace agxSDK
                 m_simulation.SetJournal(m_journal);
                 m_recording = true;
                 m_playback = false;
-                m_lastRecorded = double.NegativeInfinity;
-                Record(true);
+                Record();
                 return true;
             }
         }
@@ -278,7 +280,6 @@ namespace agxSDK
                     m_session.Frames.RemoveRange(m_current + 1, m_session.Frames.Count - m_current - 1);
                 m_recording = m_session != null;
                 m_playback = false;
-                m_lastRecorded = m_simulation.getTimeStamp();
             }
         }
 
@@ -455,17 +456,13 @@ namespace agxSDK
             return true;
         }
 
-        /// <summary>Recording: keeps a frame when a journal period has passed (or always when forced).</summary>
-        private void Record(bool force)
+        /// <summary>Recording: keeps a frame of the simulation's state (one per step).</summary>
+        private void Record()
         {
             if (!m_recording || m_session == null)
                 return;
-            double t = m_simulation.getTimeStamp();
-            if (!force && t - m_lastRecorded < 1.0 / m_frequency - 1e-9)
-                return;
             m_session.Frames.Add(JournalFrame.Capture(m_simulation));
             m_current = m_session.Frames.Count - 1;
-            m_lastRecorded = t;
         }
 
         private void SaveJournal()
