@@ -27,8 +27,11 @@ namespace agxPlot
 
             public void Sample()
             {
-                if (Source != null)
-                    Values.Add(Source());
+                if (Source == null)
+                    return;
+                double v = Source();
+                lock (Values)
+                    Values.Add(v);
             }
         }
 
@@ -47,11 +50,24 @@ namespace agxPlot
 
         internal Model M { get { return (Model)Target; } }
 
-        public void push(double value) { M.Values.Add(value); }
+        public void push(double value)
+        {
+            lock (M.Values)
+                M.Values.Add(value);
+        }
 
-        public void clearData() { M.Values.Clear(); }
+        public void clearData()
+        {
+            lock (M.Values)
+                M.Values.Clear();
+        }
 
-        public RealVector getAllValues() { return new RealVector(M.Values); }
+        /// <summary>A copy of the values (the series goes on filling while the simulation steps).</summary>
+        public RealVector getAllValues()
+        {
+            lock (M.Values)
+                return new RealVector(M.Values);
+        }
 
         public void setName(string name) { M.Name = name; }
 
