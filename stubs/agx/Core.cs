@@ -176,9 +176,14 @@ namespace ixdedor
             }
         }
 
+        /// <summary>An owning wrapper drops its model (the SWIG subclasses do this themselves first).</summary>
         protected override void Dispose(bool disposing)
         {
-            swigCMemOwn = false;
+            if (swigCMemOwn)
+            {
+                swigCMemOwn = false;
+                unreference();
+            }
         }
 
         /// <summary>The object this wrapper names: its model, or itself.</summary>
