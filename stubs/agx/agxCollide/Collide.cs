@@ -33,8 +33,6 @@ namespace agxCollide
 
         public void setRenderData(RenderData data) { RenderData = data; }
 
-        public RenderData getRenderData() { return RenderData; }
-
         /// <summary>The centre of the shape's bounds, in shape coordinates.</summary>
         public Vec3 getCenter()
         {
@@ -59,8 +57,6 @@ namespace agxCollide
         private readonly Vec3 m_halfExtents;
 
         public Box(Vec3 halfExtents) { m_halfExtents = new Vec3(halfExtents); }
-
-        public Vec3 getHalfExtents() { return new Vec3(m_halfExtents); }
 
         internal override double Volume() { return 8 * m_halfExtents.x * m_halfExtents.y * m_halfExtents.z; }
 
@@ -265,8 +261,6 @@ namespace agxCollide
                 m_groups.Add(group);
         }
 
-        public bool hasGroup(string group) { return m_groups.Contains(group); }
-
         public bool isEnabled() { return m_enable; }
 
         public void setEnable(bool enable) { m_enable = enable; }
@@ -284,8 +278,6 @@ namespace agxCollide
         public void setMaterial(Material material) { m_material = material; }
 
         public void setSurfaceVelocity(Vec3f velocity) { m_surfaceVelocity = velocity; }
-
-        public Vec3f getSurfaceVelocity() { return m_surfaceVelocity; }
 
         public RigidBody getRigidBody() { return m_body; }
 

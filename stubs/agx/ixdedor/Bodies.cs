@@ -45,8 +45,6 @@ namespace ixdedor
 
         public void setAutoGenerateMask(uint mask) { m_body.AutoGenerateMask = mask; }
 
-        public SPDMatrix3x3 getInertiaTensor() { return m_body.Inertia; }
-
         public void setInertiaTensor(SPDMatrix3x3 inertia)
         {
             m_body.Inertia = inertia;

@@ -16,16 +16,12 @@ namespace ixdedor
 
         public void setYoungsModulus(double modulus) { m_youngsModulus = modulus; }
 
-        public double getViscosity() { return m_viscosity; }
-
         public void setViscosity(double viscosity) { m_viscosity = viscosity; }
     }
 
     public class SurfaceMaterial
     {
         private double m_roughness = 0.5;
-
-        public double getRoughness() { return m_roughness; }
 
         public void setRoughness(double roughness) { m_roughness = roughness; }
     }

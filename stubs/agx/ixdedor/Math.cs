@@ -501,8 +501,6 @@ namespace ixdedor
 
         public AffineMatrix4x4 getMatrix() { return new AffineMatrix4x4(m_matrix); }
 
-        public void setMatrix(AffineMatrix4x4 matrix) { m_matrix = new AffineMatrix4x4(matrix); }
-
         public void setTranslate(Vec3 t) { m_matrix.setTranslate(t); }
 
         public void setRotate(EulerAngles angles) { setRotate(new Quat(angles)); }
@@ -569,8 +567,6 @@ namespace ixdedor
         }
 
         public string str() { return m_id.ToString(); }
-
-        public bool isNil() { return m_id == Guid.Empty; }
 
         public override string ToString() { return str(); }
 

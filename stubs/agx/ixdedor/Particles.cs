@@ -173,8 +173,6 @@ namespace ixdedor
 
         public void setRate(double rate) { Rate = rate; }
 
-        public double getRate() { return Rate; }
-
         public void setMaximumEmittedQuantity(double quantity) { MaximumQuantity = quantity; }
 
         public double getEmittedQuantity() { return Emitted; }
