@@ -10,19 +10,14 @@ using SpaceClaim.Api.V251.Geometry;
 using SpaceClaim.Api.V251.Modeler;
 using SpaceClaim.Api.V251.Display;
 using SpaceClaim.Api.V251.Extensibility;
+using Window = SpaceClaim.Api.V251.Window;
 
 using Newtonsoft.Json;
 
 using SelsaTo;
 using SelsaTo.Wrappers.V1;
 using SelsaTo.Extensibility;
-using SelsaTo.Wrappers.V1.Material;
-using SelsaTo.Wrappers.V1.Geometries;
-using SelsaTo.Wrappers.V1.Constraints;
-using SelsaTo.Wrappers.V1.SimulationResults;
-using SelsaTo.Wrappers.V1.UIControls;
 
-using RE.IO.Wrappers.Observer;
 
 
 namespace SelsaTo

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using SpaceClaim.Api.V251;
 using System.Windows.Forms.Design;
 using SelsaTo.Wrappers.V1;
-using SelsaTo.SimulationUtils;
 using System.Web;
 using System.Windows.Interop;
 
@@ -84,7 +83,7 @@ namespace SelsaTo
                                 continue;
                             return false;
                         }
-                        if (ExcelVariableContainer.ValueType == ExcelWrapper.ValueType.LOGICAL)
+                        if (ExcelVariableContainer.ValueType == ExcelWrapper.ValueType.BOOLEAN)
                         {
                             object value = m_workSheet.Range[ExcelVariableContainer.GetUniqueID() + "Value"].Value2;
                             // A LOGICAL value passes if it is a bool, or a string that

@@ -7,7 +7,7 @@ using agxPlot;
 using agxPython;
 using agxSDK;
 using SelsaTo;
-using SelsaTo.Extensibility.ModificationManager;
+using static SelsaTo.Extensibility.ModificationManager;
 using SelsaTo.Properties;
 using SelsaTo.Wrappers.V1;
 using SpaceClaim.Api.V251;
@@ -136,7 +136,7 @@ namespace SelsaTo
                     // Statistics and, in non-release builds, scene saving are set up before any
                     // callbacks are registered.
                     m_simulationController = new agxSDK.SimulationController(true, DEFAULT_PORT, true);
-                    if (!ixdedor.agxSWIG.isBuiltWith(ixdedor.BuildConfiguration.RELEASE))
+                    if (ixdedor.agxSWIG.isBuiltWith(ixdedor.BuildConfiguration.USE_DEBUG))
                     {
                         m_simulationController.setSaveSceneToDisk(true);
                     }

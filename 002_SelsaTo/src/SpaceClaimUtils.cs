@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using ixdedor;
 using agxCollide;
 using agxRender;
-using SelsaTo.DynamicsSimulation;
 using SelsaTo.Properties;
 using SelsaTo.Wrappers.V1;
 using SpaceClaim.Api.V251;
@@ -17,10 +16,6 @@ using SpaceClaim.Api.V251.Modeler;
 using Application = SpaceClaim.Api.V251.Application;
 using Color = System.Drawing.Color;
 using Command = SpaceClaim.Api.V251.Command;
-using ContactMaterial = agx.ContactMaterial;
-using Image = System.Windows.Media.Image;
-using Material = agx.Material;
-using Matrix = SpaceClaim.Api.V251.Geometry.Matrix;
 using Point = SpaceClaim.Api.V251.Geometry.Point;
 using Task = SpaceClaim.Api.V251.Task;
 using Vector = SpaceClaim.Api.V251.Geometry.Vector;
@@ -122,7 +117,7 @@ namespace SelsaTo
         /// status entry selects it and locates it in the tree.
         /// </summary>
         public static void ReportDocObj(
-            SimulationController controller,
+            this SimulationController controller,
             IDocObject docObj,
             StatusMessageType messageType,
             string format, params object[] args)
@@ -800,22 +795,22 @@ namespace SelsaTo
                 var constraintWrapper = DynamicsCustomWrapper<ConstraintWrapper>.TryGetWrapper(cObj, false);
                 if (constraintWrapper != null)
                 {
-                    if (constraintWrapper.CType == ConstraintEnum.HINGE)
+                    if (constraintWrapper.CType == ConstraintWrapper.ConstraintType.HINGE)
                         return "Hinge";
 
-                    if (constraintWrapper.CType == ConstraintEnum.PRISMATIC)
+                    if (constraintWrapper.CType == ConstraintWrapper.ConstraintType.PRISMATIC)
                         return "Prismatic";
 
-                    if (constraintWrapper.CType == ConstraintEnum.CYLINDRICALJOINT)
+                    if (constraintWrapper.CType == ConstraintWrapper.ConstraintType.CYLINDRICAL)
                         return "CylindricalJoint";
 
-                    if (constraintWrapper.CType == ConstraintEnum.DISTANCEJOINT)
+                    if (constraintWrapper.CType == ConstraintWrapper.ConstraintType.DISTANCE)
                         return "DistanceJoint";
 
-                    if (constraintWrapper.CType == ConstraintEnum.LOCK)
+                    if (constraintWrapper.CType == ConstraintWrapper.ConstraintType.LOCK)
                         return "LockJoint";
 
-                    if (constraintWrapper.CType == ConstraintEnum.BALLJOINT)
+                    if (constraintWrapper.CType == ConstraintWrapper.ConstraintType.BALL)
                         return "BallJoint";
 
                 }

@@ -4,11 +4,6 @@ using SpaceClaim.Api.V251;
 using SelsaTo.Wrappers.V1;
 using SelsaTo.Properties;
 using SelsaTo.Utils.Physics;
-using SelsaTo.Utils.Physics.MeasurementUnits;
-using DesignWrappers = SpaceClaim.Api.V251.Document.DesignWrappers;
-using DesignWrapper = SpaceClaim.Api.V251.Document.DesignWrapper;
-using SelsaTo.ViolatorPanel;
-using SelsaTo.Utils.SpaceClaim;
 using System.Drawing;
 using System.Windows.Forms;
 using SpaceClaim.Api.V251.Extensibility;
@@ -140,7 +135,7 @@ namespace SelsaTo.Extensibility
 
         protected override void OnUpdate(SpaceClaim.Api.V251.Command command)
         {
-            ICollection<ConstraintWrapper> constraints = SelsaTo.Utils.SpaceClaim.StructureUtils.LoadDynamicsObjectsSelection(Window.ActiveWindow).Constraints;
+            ICollection<ConstraintWrapper> constraints = StructureUtils.LoadDynamicsObjectsSelection(Window.ActiveWindow).Constraints;
             bool anyFound;
             bool allFlipped = true;
             FindFlipped(constraints, out anyFound, out allFlipped);
@@ -153,7 +148,7 @@ namespace SelsaTo.Extensibility
 
         protected override void OnExecute(SpaceClaim.Api.V251.Command command, SpaceClaim.Api.V251.ExecutionContext context, Rectangle buttonRect)
         {
-            ICollection<ConstraintWrapper> constraints = SelsaTo.Utils.SpaceClaim.StructureUtils.LoadDynamicsObjectsSelection(Window.ActiveWindow).Constraints;
+            ICollection<ConstraintWrapper> constraints = StructureUtils.LoadDynamicsObjectsSelection(Window.ActiveWindow).Constraints;
 
             bool anyFound;
             bool allFlipped;
@@ -285,7 +280,7 @@ namespace SelsaTo.Extensibility
                 return;
             }
 
-            SimulationWrapper sw = Utils.SpaceClaim.StructureUtils.LoadSimulationWrapper(sim.Document);
+            SimulationWrapper sw = StructureUtils.LoadSimulationWrapper(sim.Document);
             if (sw == null)
             {
                 return;

@@ -1,4 +1,3 @@
-using SelsaTo.Extensibility.General;
 using SelsaTo.Utils;
 using SpaceClaim.Api.V251;
 using System.Drawing;
@@ -24,7 +23,7 @@ namespace SelsaTo.Extensibility.GranularOptions
             if (controller != null)
             {
                 // A locked document always shows unchecked, whatever the stored value is.
-                command.IsChecked = command.IsEnabled && SelsaTo.Utils.StructureUtils.LoadSimulationWrapper(controller.Document).EnableManualImpactThreshold;
+                command.IsChecked = command.IsEnabled && StructureUtils.LoadSimulationWrapper(controller.Document).EnableManualImpactThreshold;
             }
         }
 
@@ -35,7 +34,7 @@ namespace SelsaTo.Extensibility.GranularOptions
                 var controller = SimulationController.ActiveSimulationOrNull;
                 if (controller != null)
                 {
-                    var options = SelsaTo.Utils.StructureUtils.LoadSimulationWrapper(controller.Document);
+                    var options = StructureUtils.LoadSimulationWrapper(controller.Document);
                     // The flip runs inside a named task so the change goes through
                     // SpaceClaimUtils.ExecuteTask.
                     SpaceClaimUtils.ExecuteTask("Enable Impact threshold", new Task(() =>
