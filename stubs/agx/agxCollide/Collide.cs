@@ -9,11 +9,11 @@ namespace agxCollide
     using ixdedor;
 
     /// <summary>Axis aligned bounds.</summary>
-    public class BoundingAABB
+    public class BoundsBox
     {
         private readonly Vec3 m_min, m_max;
 
-        internal BoundingAABB(Vec3 min, Vec3 max)
+        internal BoundsBox(Vec3 min, Vec3 max)
         {
             m_min = min;
             m_max = max;
@@ -133,11 +133,11 @@ namespace agxCollide
             return Indices.Count >= 3 && Indices.Count % 3 == 0 && Indices.All(i => i < Vertices.Count);
         }
 
-        public BoundingAABB getLocalBound()
+        public BoundsBox getLocalBound()
         {
             Vec3 lo, hi;
             Bounds(out lo, out hi);
-            return new BoundingAABB(lo, hi);
+            return new BoundsBox(lo, hi);
         }
 
         internal override void Bounds(out Vec3 lo, out Vec3 hi)
@@ -448,12 +448,12 @@ namespace agxCollide
         public Geometry first, second;
     }
 
-    public class ContactPoint
+    public class ContactPointData
     {
         public double depth;
     }
 
-    public class ContactPointVector : ixdedor.ListVector<ContactPoint>
+    public class ContactPointDataVector : ixdedor.ListVector<ContactPointData>
     {
         public new uint size() { return (uint)Count; }
     }
@@ -462,12 +462,12 @@ namespace agxCollide
     public class GeometryContact
     {
         private readonly GeometryPair m_pair = new GeometryPair();
-        private readonly ContactPointVector m_points = new ContactPointVector();
+        private readonly ContactPointDataVector m_points = new ContactPointDataVector();
         private ContactMaterial m_material;
 
         public GeometryPair getGeometryPair() { return m_pair; }
 
-        public ContactPointVector points() { return m_points; }
+        public ContactPointDataVector points() { return m_points; }
 
         public ContactMaterial getMaterial() { return m_material; }
     }

@@ -152,7 +152,7 @@ namespace agxIO
     }
 
     /// <summary>Search paths for files, one list per kind.</summary>
-    public class FilePathContainer
+    public class SearchPaths
     {
         private readonly List<string> m_paths = new List<string>();
 
@@ -185,19 +185,19 @@ namespace agxIO
         }
 
         private static readonly Environment s_instance = new Environment();
-        private readonly Dictionary<Type, FilePathContainer> m_paths = new Dictionary<Type, FilePathContainer>();
+        private readonly Dictionary<Type, SearchPaths> m_paths = new Dictionary<Type, SearchPaths>();
 
         public static Environment instance() { return s_instance; }
 
-        public FilePathContainer getFilePath() { return getFilePath(Type.RESOURCE_PATH); }
+        public SearchPaths getFilePath() { return getFilePath(Type.RESOURCE_PATH); }
 
-        public FilePathContainer getFilePath(Type type)
+        public SearchPaths getFilePath(Type type)
         {
             lock (m_paths)
             {
-                FilePathContainer c;
+                SearchPaths c;
                 if (!m_paths.TryGetValue(type, out c))
-                    m_paths[type] = c = new FilePathContainer();
+                    m_paths[type] = c = new SearchPaths();
                 return c;
             }
         }

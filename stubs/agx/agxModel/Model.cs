@@ -73,9 +73,9 @@ namespace agxModel
 
     public class NodeAttachmentRef
     {
-        internal readonly NodeAttachment Attachment;
+        internal readonly NodeAttachment Attached;
 
-        public NodeAttachmentRef(NodeAttachment attachment) { Attachment = attachment; }
+        public NodeAttachmentRef(NodeAttachment attachment) { Attached = attachment; }
     }
 
     public class Deformable1DNodeRef
@@ -84,7 +84,7 @@ namespace agxModel
 
         public Deformable1DNodeRef(Deformable1DNode node) { Node = node; }
 
-        public void add(NodeAttachmentRef attachment) { Node.M.Attachments.Add(attachment.Attachment); }
+        public void add(NodeAttachmentRef attachment) { Node.M.Attachments.Add(attachment.Attached); }
 
         public Vec3 getPosition() { return Node.World().getTranslate(); }
 

@@ -7,12 +7,12 @@ namespace ixdedor
     using System.Collections.Generic;
 
     /// <summary>A frame on one body of a constraint, in body coordinates.</summary>
-    public class Attachment
+    public class AttachmentFrame
     {
         private readonly RigidBody m_body;
         private Frame m_frame;
 
-        internal Attachment(RigidBody body, Frame frame)
+        internal AttachmentFrame(RigidBody body, Frame frame)
         {
             m_body = body;
             m_frame = new Frame(frame.getMatrix());
@@ -43,7 +43,7 @@ namespace ixdedor
         public void setWindingNumber(long winding) { m_winding = winding; }
     }
 
-    public class AttachmentPair
+    public class AttachmentFramePair
     {
         private readonly RotationalAngle[] m_angles = { new RotationalAngle(), new RotationalAngle() };
 
@@ -51,7 +51,7 @@ namespace ixdedor
     }
 
     /// <summary>Settings of an elementary constraint (lock, range, motor). No solver, so no force.</summary>
-    public class ElementaryConstraint
+    public class ControllerSettings
     {
         private bool m_enable;
         private double m_compliance = 1e-8, m_damping = 0.1;
@@ -82,7 +82,7 @@ namespace ixdedor
         internal void SetMaxForce(double max) { m_forceMax = max; }
     }
 
-    public class LockController : ElementaryConstraint
+    public class LockSettings : ControllerSettings
     {
         private double m_position;
 
@@ -91,7 +91,7 @@ namespace ixdedor
         public void setPosition(double position) { m_position = position; }
     }
 
-    public class RangeController : ElementaryConstraint
+    public class RangeSettings : ControllerSettings
     {
         private double m_min = double.NegativeInfinity, m_max = double.PositiveInfinity;
 
@@ -108,7 +108,7 @@ namespace ixdedor
         internal void SetMax(double max) { m_max = max; }
     }
 
-    public class TargetSpeedController : ElementaryConstraint
+    public class TargetSpeedController : ControllerSettings
     {
         private double m_speed;
         private bool m_lockedAtZero;
@@ -120,7 +120,7 @@ namespace ixdedor
         public void setLockedAtZeroSpeed(bool locked) { m_lockedAtZero = locked; }
     }
 
-    public class FrictionController : ElementaryConstraint
+    public class FrictionSettings : ControllerSettings
     {
         private double m_coefficient;
         private RangeReal m_staticRange = new RangeReal(0, 0);
@@ -136,10 +136,10 @@ namespace ixdedor
     /// <summary>The controllers of one degree of freedom.</summary>
     internal class DofControllers
     {
-        public readonly LockController Lock = new LockController();
-        public readonly RangeController Range = new RangeController();
+        public readonly LockSettings Lock = new LockSettings();
+        public readonly RangeSettings Range = new RangeSettings();
         public readonly TargetSpeedController Motor = new TargetSpeedController();
-        public readonly FrictionController Friction = new FrictionController();
+        public readonly FrictionSettings Friction = new FrictionSettings();
     }
 
     public class Constraint : Referenced
@@ -168,7 +168,7 @@ namespace ixdedor
 
         private static int s_nextId;
         private readonly uint m_id = (uint)System.Threading.Interlocked.Increment(ref s_nextId);
-        private readonly Attachment[] m_attachments;
+        private readonly AttachmentFrame[] m_attachments;
         private readonly Dictionary<long, double> m_compliance = new Dictionary<long, double>();
         private readonly Dictionary<long, double> m_damping = new Dictionary<long, double>();
         private readonly PropertyContainer m_properties = new PropertyContainer();
@@ -179,7 +179,7 @@ namespace ixdedor
 
         protected Constraint(RigidBody rb1, Frame f1, RigidBody rb2, Frame f2)
         {
-            m_attachments = new[] { new Attachment(rb1, f1 ?? new Frame()), new Attachment(rb2, f2 ?? new Frame()) };
+            m_attachments = new[] { new AttachmentFrame(rb1, f1 ?? new Frame()), new AttachmentFrame(rb2, f2 ?? new Frame()) };
         }
 
         public uint getEntityId() { return m_id; }
@@ -188,7 +188,7 @@ namespace ixdedor
 
         public RigidBody getBodyAt(int i) { return m_attachments[i].getRigidBody(); }
 
-        public Attachment getAttachment(int i) { return m_attachments[i]; }
+        public AttachmentFrame getAttachment(int i) { return m_attachments[i]; }
 
         public PropertyContainer getPropertyContainer() { return m_properties; }
 
@@ -250,22 +250,22 @@ namespace ixdedor
     public class Constraint1DOF : Constraint
     {
         private readonly DofControllers m_dof = new DofControllers();
-        private readonly AttachmentPair m_pair = new AttachmentPair();
+        private readonly AttachmentFramePair m_pair = new AttachmentFramePair();
 
         protected Constraint1DOF(RigidBody rb1, Frame f1, RigidBody rb2, Frame f2) : base(rb1, f1, rb2, f2) { }
 
         /// <summary>The position of the free degree of freedom (angle or slide).</summary>
         public virtual double getAngle() { return RelativeAngle(); }
 
-        public AttachmentPair getAttachmentPair() { return m_pair; }
+        public AttachmentFramePair getAttachmentPair() { return m_pair; }
 
-        public LockController getLock1D() { return m_dof.Lock; }
+        public LockSettings getLock1D() { return m_dof.Lock; }
 
-        public RangeController getRange1D() { return m_dof.Range; }
+        public RangeSettings getRange1D() { return m_dof.Range; }
 
         public TargetSpeedController getMotor1D() { return m_dof.Motor; }
 
-        public FrictionController getFrictionController() { return m_dof.Friction; }
+        public FrictionSettings getFrictionController() { return m_dof.Friction; }
     }
 
     public class Constraint2DOF : Constraint
@@ -285,22 +285,22 @@ namespace ixdedor
         }
 
         private readonly DofControllers[] m_dofs = { new DofControllers(), new DofControllers() };
-        private readonly AttachmentPair m_pair = new AttachmentPair();
+        private readonly AttachmentFramePair m_pair = new AttachmentFramePair();
 
         protected Constraint2DOF(RigidBody rb1, Frame f1, RigidBody rb2, Frame f2) : base(rb1, f1, rb2, f2) { }
 
         /// <summary>FIRST is the slide along the axis, SECOND the rotation about it.</summary>
         public double getAngle(DOF dof) { return dof == DOF.FIRST ? RelativeSlide() : RelativeAngle(); }
 
-        public AttachmentPair getAttachmentPair() { return m_pair; }
+        public AttachmentFramePair getAttachmentPair() { return m_pair; }
 
-        public LockController getLock1D(DOF dof) { return m_dofs[(int)dof].Lock; }
+        public LockSettings getLock1D(DOF dof) { return m_dofs[(int)dof].Lock; }
 
-        public RangeController getRange1D(DOF dof) { return m_dofs[(int)dof].Range; }
+        public RangeSettings getRange1D(DOF dof) { return m_dofs[(int)dof].Range; }
 
         public TargetSpeedController getMotor1D(DOF dof) { return m_dofs[(int)dof].Motor; }
 
-        public FrictionController getFrictionController(DOF dof) { return m_dofs[(int)dof].Friction; }
+        public FrictionSettings getFrictionController(DOF dof) { return m_dofs[(int)dof].Friction; }
     }
 
     public class Hinge : Constraint1DOF
