@@ -9,11 +9,11 @@ namespace agxCollide
     using ixdedor;
 
     /// <summary>Axis aligned bounds.</summary>
-    public class BoundingAABB
+    public class BoundsBox
     {
         private readonly Vec3 m_min, m_max;
 
-        internal BoundingAABB(Vec3 min, Vec3 max)
+        internal BoundsBox(Vec3 min, Vec3 max)
         {
             m_min = min;
             m_max = max;
@@ -32,8 +32,6 @@ namespace agxCollide
         public Uuid getUuid() { return new Uuid(m_uuid); }
 
         public void setRenderData(RenderData data) { RenderData = data; }
-
-        public RenderData getRenderData() { return RenderData; }
 
         /// <summary>The centre of the shape's bounds, in shape coordinates.</summary>
         public Vec3 getCenter()
@@ -59,8 +57,6 @@ namespace agxCollide
         private readonly Vec3 m_halfExtents;
 
         public Box(Vec3 halfExtents) { m_halfExtents = new Vec3(halfExtents); }
-
-        public Vec3 getHalfExtents() { return new Vec3(m_halfExtents); }
 
         internal override double Volume() { return 8 * m_halfExtents.x * m_halfExtents.y * m_halfExtents.z; }
 
@@ -137,11 +133,11 @@ namespace agxCollide
             return Indices.Count >= 3 && Indices.Count % 3 == 0 && Indices.All(i => i < Vertices.Count);
         }
 
-        public BoundingAABB getLocalBound()
+        public BoundsBox getLocalBound()
         {
             Vec3 lo, hi;
             Bounds(out lo, out hi);
-            return new BoundingAABB(lo, hi);
+            return new BoundsBox(lo, hi);
         }
 
         internal override void Bounds(out Vec3 lo, out Vec3 hi)
@@ -265,8 +261,6 @@ namespace agxCollide
                 m_groups.Add(group);
         }
 
-        public bool hasGroup(string group) { return m_groups.Contains(group); }
-
         public bool isEnabled() { return m_enable; }
 
         public void setEnable(bool enable) { m_enable = enable; }
@@ -284,8 +278,6 @@ namespace agxCollide
         public void setMaterial(Material material) { m_material = material; }
 
         public void setSurfaceVelocity(Vec3f velocity) { m_surfaceVelocity = velocity; }
-
-        public Vec3f getSurfaceVelocity() { return m_surfaceVelocity; }
 
         public RigidBody getRigidBody() { return m_body; }
 
@@ -456,12 +448,12 @@ namespace agxCollide
         public Geometry first, second;
     }
 
-    public class ContactPoint
+    public class ContactPointData
     {
         public double depth;
     }
 
-    public class ContactPointVector : ixdedor.ListVector<ContactPoint>
+    public class ContactPointDataVector : ixdedor.ListVector<ContactPointData>
     {
         public new uint size() { return (uint)Count; }
     }
@@ -470,12 +462,12 @@ namespace agxCollide
     public class GeometryContact
     {
         private readonly GeometryPair m_pair = new GeometryPair();
-        private readonly ContactPointVector m_points = new ContactPointVector();
+        private readonly ContactPointDataVector m_points = new ContactPointDataVector();
         private ContactMaterial m_material;
 
         public GeometryPair getGeometryPair() { return m_pair; }
 
-        public ContactPointVector points() { return m_points; }
+        public ContactPointDataVector points() { return m_points; }
 
         public ContactMaterial getMaterial() { return m_material; }
     }
