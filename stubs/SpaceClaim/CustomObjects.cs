@@ -148,7 +148,8 @@ namespace SpaceClaim.Api.V251
             return Type == CustomWrapper<T>.Type && State != null ? (T)State.Restore(this) : null;
         }
 
-        CustomObject ICustomObject.Master => this;
+        /// <summary>The master object: the object itself.</summary>
+        public new CustomObject Master => this;
 
         IDocObject ICustomObject.DocObject => this;
     }

@@ -759,7 +759,8 @@ namespace SpaceClaim.Api.V251
             }
         }
 
-        Part IPart.Master => this;
+        /// <summary>The master object: the object itself.</summary>
+        public new Part Master => this;
 
         IList<IComponent> IPart.Components => m_components.Cast<IComponent>().ToList().AsReadOnly();
 
@@ -880,7 +881,8 @@ namespace SpaceClaim.Api.V251
             DeleteObject();
         }
 
-        Component IComponent.Master => this;
+        /// <summary>The master object: the object itself.</summary>
+        public new Component Master => this;
 
         IComponent IComponent.Original => null;
 
@@ -992,7 +994,8 @@ namespace SpaceClaim.Api.V251
 
         internal DesignEdge EdgeOf(Edge edge) => m_edges.FirstOrDefault(e => e.Shape == edge);
 
-        DesignBody IDesignBody.Master => this;
+        /// <summary>The master object: the object itself.</summary>
+        public new DesignBody Master => this;
 
         IDesignBody IDesignBody.Original => null;
 
@@ -1030,7 +1033,8 @@ namespace SpaceClaim.Api.V251
         /// <summary>The faces sharing an edge with this one.</summary>
         public IList<DesignFace> AdjacentFaces => Shape.AdjacentFaces.Select(f => Parent.FaceOf(f)).ToList().AsReadOnly();
 
-        DesignFace IDesignFace.Master => this;
+        /// <summary>The master object: the object itself.</summary>
+        public new DesignFace Master => this;
 
         IDesignFace IDesignFace.Original => null;
 
@@ -1065,7 +1069,8 @@ namespace SpaceClaim.Api.V251
         /// <summary>The faces meeting at the edge.</summary>
         public IList<DesignFace> Faces => Shape.Faces.Select(f => Parent.FaceOf(f)).ToList().AsReadOnly();
 
-        DesignEdge IDesignEdge.Master => this;
+        /// <summary>The master object: the object itself.</summary>
+        public new DesignEdge Master => this;
 
         IDesignEdge IDesignEdge.Original => null;
 
@@ -1134,7 +1139,8 @@ namespace SpaceClaim.Api.V251
             m_isVisible = visible ?? true;
         }
 
-        DesignMesh IDesignMesh.Master => this;
+        /// <summary>The master object: the object itself.</summary>
+        public new DesignMesh Master => this;
 
         IPart IDesignMesh.Parent => Parent;
 
@@ -1170,7 +1176,8 @@ namespace SpaceClaim.Api.V251
             DeleteObject();
         }
 
-        DesignCurve IDesignCurve.Master => this;
+        /// <summary>The master object: the object itself.</summary>
+        public new DesignCurve Master => this;
 
         ITrimmedCurve IHasTrimmedCurve.Shape => Shape;
     }
