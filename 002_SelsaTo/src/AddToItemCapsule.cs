@@ -13,6 +13,9 @@ namespace SelsaTo
         public static uint CommandNameCounter = 1;
         private T m_identifier;
 
+        public AddToItemCapsule(string commandName) : base(commandName)
+        { }
+
         public T Identifier
         {
             get { return m_identifier; }

@@ -34,7 +34,7 @@ namespace SelsaTo
 			SaveAgXFile.Save(path);
 
 			IList<Point> points = null;
-			var options = Geometry.PolylineOptions.Default;
+			var options = PolylineOptions.Default;
 			string path_name = "PathToFollow";
 
 			if (geom_doc == null)

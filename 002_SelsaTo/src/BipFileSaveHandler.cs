@@ -1,4 +1,4 @@
-using SpaceClaim.Api.V251.Extensibility;
+using SpaceClaim.Api.V251;
 using ixdedor;
 using agxCollide;
 

@@ -330,7 +330,7 @@ namespace SelsaTo
                 return Box.Empty;
         }
 
-        public bool IsVisible(IAppearanceContext context)
+        public bool IsVisible(IAppearanceContext context = null)
         {
             if (IsDesignBody && DesignBody.Master.IsValid())
                 return DesignBody.IsVisible(context);
@@ -399,7 +399,7 @@ namespace SelsaTo
 	        return faceTessellations;
         }
 
-        public System.Drawing.Color? GetColor(IAppearanceContext context)
+        public System.Drawing.Color? GetColor(IAppearanceContext context = null)
         {
             if (IsDesignBody && DesignBody.Master.IsValid())
                 return DesignBody.Master.GetColor(context);

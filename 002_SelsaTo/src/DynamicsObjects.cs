@@ -570,9 +570,9 @@ namespace SelsaTo
                 {
                     RigidBodyWrapper rigidBodyWrapper = CustomWrapper<RigidBodyWrapper>.GetWrapper(customObj);
 
-                    // An empty body, with hooks counted, is deleted before anything is registered,
+                    // An empty body is deleted before anything is registered,
                     // so its sub rigid bodies never claim an owner.
-                    if (rigidBodyWrapper.IsEmpty(includeHooks: true))
+                    if (rigidBodyWrapper.IsEmpty(true))
                     {
                         // If all tubes were removed, wrapper becomes empty, delete it
                         rigidBodyWrapper.KillIt();
@@ -629,11 +629,11 @@ namespace SelsaTo
                         rigidBodyWrapper.RemoveSubRigidBody(rem);
                     }
                     // Checked again because removing duplicates may have left the body empty.
-                    if (!rigidBodyWrapper.IsEmpty(includeHooks: true))
+                    if (!rigidBodyWrapper.IsEmpty(true))
                     {
                         AddRigidBody(rigidBodyWrapper);
                     }
-                    else // If body is empty after clean up of double listed tubes (and hooks), delete it
+                    else // If body is empty after clean up of double listed tubes, delete it
                     {
                         rigidBodyWrapper.KillIt();
                     }

@@ -54,7 +54,7 @@ namespace SelsaTo
         /// Unlike the overload above, this has no retry limit: a call that keeps failing loops
         /// forever.
         /// </summary>
-        static object ExecuteExcelCommand(Func<object> function)
+        static dynamic ExecuteExcelCommand(Func<object> function)
         {
             object Result = null;
             bool ContinueLoop = false;

@@ -1107,27 +1107,27 @@ namespace SelsaTo
                     // Constraint subtypes not listed below keep whatever tree was active before,
                     // though all trees are already hidden.
                     ConstraintWrapper cw = ConstraintWrapper.TryGetConstraintWrapper(cObj);
-                    if (cw.CType == ConstraintWrapper.cType.Hinge)
+                    if (cw.CType == ConstraintWrapper.ConstraintType.HINGE)
                     {
                         m_activeTreeView = HingeTreeView;
                     }
-                    else if (cw.CType == ConstraintWrapper.cType.Prismatic)
+                    else if (cw.CType == ConstraintWrapper.ConstraintType.PRISMATIC)
                     {
                         m_activeTreeView = PrismaticTreeView;
                     }
-                    else if (cw.CType == ConstraintWrapper.cType.Ball)
+                    else if (cw.CType == ConstraintWrapper.ConstraintType.BALL)
                     {
                         m_activeTreeView = BallJointTreeView;
                     }
-                    else if (cw.CType == ConstraintWrapper.cType.Lock)
+                    else if (cw.CType == ConstraintWrapper.ConstraintType.LOCK)
                     {
                         m_activeTreeView = LockTreeView;
                     }
-                    else if (cw.CType == ConstraintWrapper.cType.Cylindrical)
+                    else if (cw.CType == ConstraintWrapper.ConstraintType.CYLINDRICAL)
                     {
                         m_activeTreeView = CylindricalTreeView;
                     }
-                    else if (cw.CType == ConstraintWrapper.cType.Distance)
+                    else if (cw.CType == ConstraintWrapper.ConstraintType.DISTANCE)
                     {
                         m_activeTreeView = SpringTreeView;
                     }

@@ -10,6 +10,7 @@ using SelsaTo.Wrappers.V1;
 using SelsaTo.Utils;
 using SelsaTo.Utils.Physics;
 using SelsaTo.Extensibility;
+using Interval = SelsaTo.Utils.Physics.Interval;
 
 namespace SelsaTo
 {

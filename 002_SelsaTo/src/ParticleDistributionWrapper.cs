@@ -180,7 +180,7 @@ namespace SelsaTo {
             get {
                 // Wrappers are looked up fresh from the stored objects on every read, so the list
                 // reflects the stored children rather than cached wrappers.
-                return m_particleModels.Select(x => TryGetWrapper(x, false)).ToList();
+                return m_particleModels.Select(x => ParticleModelWrapper.TryGetWrapper(x, false)).ToList();
             }
         }
 

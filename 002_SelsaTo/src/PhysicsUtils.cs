@@ -166,7 +166,7 @@ namespace SelsaTo
 				if (settings.EnableManualImpactThreshold && settings.CharacteristicDiameter > 0)
 				{
 					simulationData.Simulation.getSolver().setImpactSpeedThreshold(
-						GranularUtils.CalculateImpactThreshold(1.0 / settings.Frequency, settings.CharacteristicDiameter));
+						GranularUtils.CalculateImpactThreshold(1.0 / settings.Frequency, settings.CharacteristicDiameter, 0.1));
 				}
 			}
 		}
@@ -673,7 +673,7 @@ namespace SelsaTo
 			options.MaxDegreeOfParallelism = Environment.ProcessorCount;
 			using (new ScopeLogger(dos.Document, "Tessellating {0} geometries (parallel over {1} threads)", geoms.Count, options.MaxDegreeOfParallelism))
 			{
-				using (var progressTracker = new Utils.Physics.ThreadSafeProgressTracker(Properties.Resources.TesselationMessage, geoms.Count))
+				using (var progressTracker = new Utils.Physics.ThreadSafeProgressTracker(Properties.Resources.TesselationMessage, geoms.Count, 0))
 				{
 					Parallel.ForEach(geoms, options, geom =>
 					{
@@ -727,7 +727,7 @@ namespace SelsaTo
 		{
 			// Validation runs without updating values, so the spreadsheet is not changed just by
 			// setting up the simulation.
-			excel.Validate(updateValues: false);
+			excel.Validate(false);
 			foreach (var variable in excel.Variables)
 			{
 				if (variable.IsCompleteAndValid())
@@ -3068,7 +3068,7 @@ namespace SelsaTo
 				}
 				for (int j = 1; j <= count; j++)
 				{
-					var parseTime = (j * sensorWrapper.ParticleSnapShotTime).FormatDoubleWithPrecisionAndPrefixZeros(3) ?? "";
+					var parseTime = ConversionUtils.FormatDoubleWithPrecisionAndPrefixZeros(j * sensorWrapper.ParticleSnapShotTime, 3, 1) ?? "";
 					string newPath = path.Replace("{t}", parseTime);
 					if (File.Exists(newPath))
 					{

@@ -386,7 +386,7 @@ namespace SelsaTo
         SpaceClaimUtils.ExecuteTask(Properties.Resources.ImportDistributionTaskText, new Task(() =>
         {
           result = ConvertToBodyDistWrapper(distribution, mainDoc, out _distWrapper);
-        }), execInDebugMode: false);
+        }));
       }
       else
         result = ImportResult.FAIL;

@@ -6,6 +6,7 @@ using SelsaTo.Properties;
 using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Geometry;
 using SelsaTo.Gui;
+using Interval = SelsaTo.Utils.Physics.Interval;
 
 namespace SelsaTo
 {

@@ -8,6 +8,7 @@ using SelsaTo.Gui;
 using SelsaTo.Utils.Physics;
 using SelsaTo.Wrappers.V1;
 using static SelsaTo.PropertyUtils;
+using Interval = SelsaTo.Utils.Physics.Interval;
 
 namespace SelsaTo
 {

@@ -8,6 +8,7 @@ using SelsaTo.Properties;
 using SelsaTo.Utils;
 using SelsaTo.Utils.Physics;
 using static SelsaTo.PropertyUtils;
+using Interval = SelsaTo.Utils.Physics.Interval;
 
 namespace SelsaTo
 {

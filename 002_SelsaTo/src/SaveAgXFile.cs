@@ -522,7 +522,7 @@ namespace SelsaTo
 
         public static void Save(string path, AgxExportSettings agxExportSettings = null)
         {
-            Logger.Info("SaveAgXFile.SaveFile( {0} )", path);
+            Logger.Info(null, "SaveAgXFile.SaveFile( {0} )", path);
             var controller = SimulationController.ActiveSimulationOrNull;
             string message;
 
@@ -567,7 +567,7 @@ namespace SelsaTo
 
         public override void SaveFile(string path)
         {
-            Logger.Info("AgxFileSaveHandler.SaveFile( {0} )", path);
+            Logger.Info(null, "AgxFileSaveHandler.SaveFile( {0} )", path);
             SaveAgXFile.Save(path);
         }
     }
@@ -587,7 +587,7 @@ namespace SelsaTo
 
         public override void SaveFile(string path)
         {
-            Logger.Info("MpyzFileSaveHandler.SaveFile( {0} )", path);
+            Logger.Info(null, "MpyzFileSaveHandler.SaveFile( {0} )", path);
             var  window       = Window.ActiveWindow;
             Document document = null;
             if (window != null)
@@ -693,7 +693,7 @@ namespace SelsaTo
 
         public override void SaveFile(string path)
         {
-            Logger.Info("AAgxFileSaveHandler.SaveFile( {0} )", path);
+            Logger.Info(null, "AAgxFileSaveHandler.SaveFile( {0} )", path);
             SaveAgXFile.Save(path);
         }
     }
@@ -713,7 +713,7 @@ namespace SelsaTo
 
         public override void SaveFile(string path)
         {
-            using (new ScopeLogger("FbxFileSaveHandler.SaveFile( {0} )", path))
+            using (new ScopeLogger(null, "FbxFileSaveHandler.SaveFile( {0} )", path))
             {
                 SimulationController controller = SimulationController.ActiveSimulationOrNull;
                 if (controller == null)
@@ -816,7 +816,7 @@ namespace SelsaTo
                                 {
                                     // Export tessellation settings are used here, which differ
                                     // from the default settings used for the .agx render data.
-                                    var mesh = dbMesh.GetShapeAsMesh(MeshUtils.TessellationSettings.ExportSettings);
+                                    var mesh = dbMesh.GetShapeAsMesh(TessellationSettings.ExportSettings);
                                     if (mesh != null)
                                     {
                                         TextureTransform transform;

@@ -374,7 +374,7 @@ namespace SelsaTo
                     FillColor = unSelectedColor,
                     EnableDepthBuffer = useDepthBuffer,
                 };
-                var grayBox = Graphic.Create(grayShow, childs: rends);
+                var grayBox = Graphic.Create(grayShow, null, rends);
 
                 var selectedShow = new GraphicStyle()
                 {
@@ -385,7 +385,7 @@ namespace SelsaTo
                     EnableDepthBuffer = useDepthBuffer,
                 };
 
-                var selectBox = Graphic.Create(selectedShow, childs: rends);
+                var selectBox = Graphic.Create(selectedShow, null, rends);
 
                 var highlightShow = new GraphicStyle()
                 {
@@ -396,7 +396,7 @@ namespace SelsaTo
                     LineColor = selectedColor,
                 };
 
-                var highlightBox = Graphic.Create(highlightShow, childs: rends);
+                var highlightBox = Graphic.Create(highlightShow, null, rends);
 
                 var preSel = new GraphicStyle()
                 {
@@ -407,7 +407,7 @@ namespace SelsaTo
                     LineColor = preSelectedColor,
                 };
 
-                var preSelectBox = Graphic.Create(preSel, childs: rends);
+                var preSelectBox = Graphic.Create(preSel, null, rends);
 
                 var preSelectGlow = new GraphicStyle()
                 {
@@ -417,7 +417,7 @@ namespace SelsaTo
                     LineWidth = 5.0f,
                 };
 
-                var preSelHalo = Graphic.Create(preSelectGlow, childs: rends);
+                var preSelHalo = Graphic.Create(preSelectGlow, null, rends);
 
                 var selectGlow = new GraphicStyle()
                 {
@@ -426,11 +426,11 @@ namespace SelsaTo
                     LineWidth = 7.0f,
                 };
 
-                var selHalo = Graphic.Create(selectGlow, childs: rends);
+                var selHalo = Graphic.Create(selectGlow, null, rends);
 
                 var none = new GraphicStyle();
                 // Both halos sit under an empty style, so each keeps its own ShowWhen and colour.
-                var noShow = Graphic.Create(none, childs: new[] { preSelHalo, selHalo });
+                var noShow = Graphic.Create(none, null, new[] { preSelHalo, selHalo });
 
                 var gr = Graphic.Create(null, null, new[] { highlightBox, grayBox, preSelectBox, selectBox, noShow });
                 Rendering = gr;

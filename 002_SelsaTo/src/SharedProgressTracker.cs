@@ -26,7 +26,7 @@ namespace SelsaTo
         /// <param name="stepCount"></param>
         /// <param name="priority"></param>
         /// <returns></returns>
-        public static SharedProgressTracker Create(Document doc, string msg, int stepCount, int priority)
+        public static SharedProgressTracker Create(Document doc, string msg, int stepCount, int priority = 0)
         {
             // A step count below 1 is raised to 1, so a bar is never created with zero steps.
             SharedProgressTracker tracker = new SharedProgressTracker(doc, msg, Math.Max(1, stepCount), priority);

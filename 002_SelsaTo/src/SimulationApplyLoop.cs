@@ -25,7 +25,7 @@ namespace SelsaTo
 		}
 		protected override bool OnApply()
 		{
-			m_simulationController.UpdateViewAndPush(m_dynamicsObjects);
+			m_simulationController.UpdateViewAndPush(m_dynamicsObjects, true);
 			// Always reports success; failures inside the update are not signalled here.
 			return true;
 		}

@@ -1167,7 +1167,7 @@ namespace SelsaTo
                         TreeNode preparent = node.Parent;
                         if (m_nodesToGroups.ContainsKey(preparent))
                         {
-                            DynamicsCustomWrapper<BodyGroupWrapper>.TryGetWrapper(m_nodesToGroups[preparent]).RemoveDeletedChildren();
+                            DynamicsCustomWrapper<BodyGroupWrapper>.TryGetWrapper(m_nodesToGroups[preparent]).RemoveDeletedChildren(true);
                         }
                     }
                 }

@@ -176,7 +176,7 @@ namespace SelsaTo
         /// <summary>
         /// Uses an empty used-set, so only the saturation filter can move the index.
         /// </summary>
-        public static System.Drawing.Color GetColorFromTable(UInt32 i, bool forceSaturation)
+        public static System.Drawing.Color GetColorFromTable(UInt32 i, bool forceSaturation = false)
         {
             List<UInt32> used = new List<UInt32>();
             UInt32 usedIndex = 0;

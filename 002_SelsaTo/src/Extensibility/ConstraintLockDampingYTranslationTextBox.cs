@@ -5,6 +5,7 @@ using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Extensibility;
 using SpaceClaim.Api.V251.Geometry;
 using Command = SpaceClaim.Api.V251.Command;
+using Interval = SelsaTo.Utils.Physics.Interval;
 
 namespace SelsaTo.Extensibility
 {

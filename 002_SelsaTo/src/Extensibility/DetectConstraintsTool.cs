@@ -11,6 +11,7 @@ namespace SelsaTo.Extensibility
     using System.Linq;
     using System.Xml.Linq;
     using System.Drawing;
+    using Point = System.Drawing.Point;
     using System.Windows.Forms;
     using SelsaTo.Wrappers.V1;
 
@@ -376,7 +377,7 @@ namespace SelsaTo.Extensibility
                     {
                         // The marker is placed halfway (0.5) between the two axis points and
                         // scaled to 3% of its size.
-                        var txMatrix = ConstraintWrapper.GetTransformationFromPoints(axisPoints.Key, axisPoints.Value, 0.5) * Matrix.CreateScale(0.03);
+                        var txMatrix = ConstraintWrapper.GetTransformationFromPoints(axisPoints.Key, axisPoints.Value, 0.5, null) * Matrix.CreateScale(0.03);
                         Graphic graphic;
                         if (selection.Contains(constraint))
                         {

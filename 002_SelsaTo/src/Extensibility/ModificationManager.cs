@@ -1305,7 +1305,7 @@ namespace SelsaTo.Extensibility
 
                         // Buffer first, then load again, so the sequence and distribution editors
                         // are given the buffered objects rather than the earlier snapshot.
-                        document.BufferDynamicsObjects();
+                        document.BufferDynamicsObjects(true);
 
                         DynamicsObjects docDOs = document.LoadDynamicsObjects();
 

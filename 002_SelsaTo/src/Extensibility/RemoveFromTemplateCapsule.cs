@@ -72,7 +72,7 @@ namespace SelsaTo.Extensibility
         DynamicsObjects dos = StructureUtils.LoadDynamicsObjects(window.Document);
         DynamicsObjectsSelection doss = StructureUtils.LoadDynamicsObjectsSelection(window);
 
-        HashSet<RigidBodyWrapper> templateBodies = StructureUtils.GetTemplateBodiesInSelection(doss, dos);
+        List<RigidBodyWrapper> templateBodies = StructureUtils.GetTemplateBodiesInSelection(doss, dos);
         // Each body is looked up and removed from its own template, so a selection spanning
         // several templates edits each of them.
         foreach (var body in templateBodies)

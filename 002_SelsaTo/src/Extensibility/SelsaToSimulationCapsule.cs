@@ -1,4 +1,3 @@
-using Org.Dna.Aurora.UIFramework.Utilities.LogFile.Logger;
 using SelsaTo;
 using SelsaTo.Gui;
 using SelsaTo.Wrappers.V1;

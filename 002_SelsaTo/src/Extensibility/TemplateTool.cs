@@ -7,6 +7,7 @@ using SpaceClaim.Api.V251.Modeler;
 using SpaceClaim.Api.V251.Scripting;
 using System;
 using System.Drawing;
+using Line = SpaceClaim.Api.V251.Geometry.Line;
 using System.Windows.Forms;
 
 namespace SelsaTo.Extensibility

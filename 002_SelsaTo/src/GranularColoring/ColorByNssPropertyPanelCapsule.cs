@@ -46,7 +46,7 @@ namespace SelsaTo.GranularColoring
         {
             // All panel and WPF host work runs through the add-in's Windows Forms dispatcher, so
             // callers may invoke this from any thread.
-            Extensibility.AddIn.ExecuteWindowsFormsCode(new ThreadStart(() =>
+            AddIn.ExecuteWindowsFormsCode(new ThreadStart(() =>
             {
                 var legendModel = new LegendModel(legends);
                 var legendView = new LegendView() {DataContext = legendModel};

@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
+using ContextMenu = System.Windows.Forms.ContextMenu;
 namespace SelsaTo.Gui
 {
 	public class PythonScriptEditorControl : Control
@@ -111,7 +112,7 @@ namespace SelsaTo.Gui
 			{
 				if (editorPane.Value != null)
 				{
-					PythonScriptWrapper pythonScriptWrapper = DynamicsCustomWrapper<PythonScriptWrapper>.TryGetWrapper(editorPane.Value.CustomObject, withUsageTracking: false);
+					PythonScriptWrapper pythonScriptWrapper = DynamicsCustomWrapper<PythonScriptWrapper>.TryGetWrapper(editorPane.Value.CustomObject);
 					if (pythonScriptWrapper != null)
 					{
 						SetScriptPageName(editorPane.Key, pythonScriptWrapper);

@@ -40,7 +40,7 @@ namespace SelsaTo.Extensibility.Render
             {
                 // The unit is built from the active document's units, so parsing follows the
                 // user's settings.
-                PercentMeasurementUnit unit = new PercentMeasurementUnit(w.Document.Units, NotationInScientificFormat: false);
+                PercentMeasurementUnit unit = new PercentMeasurementUnit(w.Document.Units);
                 double value;
                 // Values outside Interval.SpeedFactorInterval fail to parse and leave the factor
                 // unchanged.
@@ -63,7 +63,7 @@ namespace SelsaTo.Extensibility.Render
             Window w = Window.ActiveWindow;
             if (w != null)
             {
-                PercentMeasurementUnit unit = new PercentMeasurementUnit(w.Document.Units, NotationInScientificFormat: false);
+                PercentMeasurementUnit unit = new PercentMeasurementUnit(w.Document.Units);
                 command.Text = unit.Format(RenderOptions.RealtimeFactor);
             }
         }

@@ -513,7 +513,7 @@ namespace SelsaTo.Wrappers.V1
       return false;
     }
 
-    public Matrix GetTransformation(DynamicsObjects dos)
+    public Matrix GetTransformation(DynamicsObjects dos = null)
     {
       // A null dos gives a transform with no rigid body motion applied.
       RigidBodyWrapper rb = dos == null ? null : GetRigidBodyBase(dos);

@@ -410,7 +410,7 @@ namespace SelsaTo.Wrappers.V1
                 // && binds tighter than ||. This reads as: the shared id, or ifPrismatic on a
                 // Prismatic joint, or ifHinge on any other type. For a non-Prismatic type the
                 // ifHinge id applies even when the joint is not a Hinge.
-                if (m_sequenceAttributes[i] == attribute || (m_type == BaseHook.Type.Prismatic && m_sequenceAttributes[i] == ifPrismatic || ((m_type != BaseHook.Type.Prismatic) && m_sequenceAttributes[i] == ifHinge)))
+                if (m_sequenceAttributes[i] == attribute || (m_type == ConstraintType.PRISMATIC && m_sequenceAttributes[i] == ifPrismatic || ((m_type != ConstraintType.PRISMATIC) && m_sequenceAttributes[i] == ifHinge)))
                 {
                     if (m_sequenceTimes[i] < time && m_sequenceTimes[i] > max)
                     {
@@ -495,7 +495,7 @@ namespace SelsaTo.Wrappers.V1
             get
             {
                 // A Distance (spring) joint is never reported as rigid, whatever m_isRigid holds.
-                return m_isRigid && CType != BaseHook.Type.Distance;
+                return m_isRigid && CType != ConstraintType.DISTANCE;
             }
             set
             {
@@ -603,7 +603,7 @@ namespace SelsaTo.Wrappers.V1
         }
         public bool IsViolated(DynamicsObjects dos)
         {
-            if (CType == BaseHook.Type.Distance)
+            if (CType == ConstraintType.DISTANCE)
             {
                 // Springs count as violated on any exact inequality between resting and current
                 // length. No tolerance is applied.
@@ -619,7 +619,7 @@ namespace SelsaTo.Wrappers.V1
             // For springs with resetDistance set, only the resting length changes and the hooks
             // are left alone. With resetDistance false, a spring falls through to the hook reset
             // below.
-            if (CType == BaseHook.Type.Distance && resetDistance)
+            if (CType == ConstraintType.DISTANCE && resetDistance)
             {
                 RestingLength = CurrentLength;
                 return;
@@ -750,22 +750,22 @@ namespace SelsaTo.Wrappers.V1
             string s = PythonScriptDragDropPrefix;
             switch (m_type)
             {
-                case BaseHook.Type.Ball:
+                case ConstraintType.BALL:
                     s += "getBallJoint";
                     break;
-                case BaseHook.Type.Cylindrical:
+                case ConstraintType.CYLINDRICAL:
                     s += "getCylindricalJoint";
                     break;
-                case BaseHook.Type.Distance:
+                case ConstraintType.DISTANCE:
                     s += "getSpringJoint";
                     break;
-                case BaseHook.Type.Hinge:
+                case ConstraintType.HINGE:
                     s += "getHingeJoint";
                     break;
-                case BaseHook.Type.Lock:
+                case ConstraintType.LOCK:
                     s += "getLockJoint";
                     break;
-                case BaseHook.Type.Prismatic:
+                case ConstraintType.PRISMATIC:
                     s += "getPrismaticJoint";
                     break;
             }
@@ -905,8 +905,8 @@ namespace SelsaTo.Wrappers.V1
             // Motor variants sit six places after their base type in ImageList: Hinge 0 -> 6,
             // Prismatic 1 -> 7, Cylindrical 2 -> 8. Only these three types may take the +6 branch,
             // or the index runs past the nine images.
-            if ((m_type == BaseHook.Type.Hinge || m_type == BaseHook.Type.Prismatic) && MotorEnabled ||
-                (m_type == BaseHook.Type.Cylindrical && (LinearMotorEnabled || AngularMotorEnabled)))
+            if ((m_type == ConstraintType.HINGE || m_type == ConstraintType.PRISMATIC) && MotorEnabled ||
+                (m_type == ConstraintType.CYLINDRICAL && (LinearMotorEnabled || AngularMotorEnabled)))
                 DisplayImage = new DisplayImage((int)m_type + 6, (int)m_type + 6);
 
             else
@@ -972,91 +972,91 @@ namespace SelsaTo.Wrappers.V1
         {
             get
             {
-                return m_type == BaseHook.Type.Hinge || m_type == BaseHook.Type.Prismatic;
+                return m_type == ConstraintType.HINGE || m_type == ConstraintType.PRISMATIC;
             }
         }
         public bool IsLinear
         {
             get
             {
-                return m_type == BaseHook.Type.Prismatic;
+                return m_type == ConstraintType.PRISMATIC;
             }
         }
         public bool HasLock1D
         {
             get
             {
-                return m_type == BaseHook.Type.Hinge || m_type == BaseHook.Type.Prismatic;
+                return m_type == ConstraintType.HINGE || m_type == ConstraintType.PRISMATIC;
             }
         }
         public bool HasRange1D
         {
             get
             {
-                return m_type == BaseHook.Type.Hinge || m_type == BaseHook.Type.Prismatic;
+                return m_type == ConstraintType.HINGE || m_type == ConstraintType.PRISMATIC;
             }
         }
         public bool HasFrictionController1D
         {
             get
             {
-                return m_type == BaseHook.Type.Hinge || m_type == BaseHook.Type.Prismatic;
+                return m_type == ConstraintType.HINGE || m_type == ConstraintType.PRISMATIC;
             }
         }
         public bool HasLinearMotor1D
         {
             get
             {
-                return m_type == BaseHook.Type.Cylindrical;
+                return m_type == ConstraintType.CYLINDRICAL;
             }
         }
         public bool HasLinearLock1D
         {
             get
             {
-                return m_type == BaseHook.Type.Cylindrical;
+                return m_type == ConstraintType.CYLINDRICAL;
             }
         }
         public bool HasLinearRange1D
         {
             get
             {
-                return m_type == BaseHook.Type.Cylindrical;
+                return m_type == ConstraintType.CYLINDRICAL;
             }
         }
         public bool HasLinearFrictionController1D
         {
             get
             {
-                return m_type == BaseHook.Type.Cylindrical;
+                return m_type == ConstraintType.CYLINDRICAL;
             }
         }
         public bool HasAngularMotor1D
         {
             get
             {
-                return m_type == BaseHook.Type.Cylindrical;
+                return m_type == ConstraintType.CYLINDRICAL;
             }
         }
         public bool HasAngularLock1D
         {
             get
             {
-                return m_type == BaseHook.Type.Cylindrical;
+                return m_type == ConstraintType.CYLINDRICAL;
             }
         }
         public bool HasAngularRange1D
         {
             get
             {
-                return m_type == BaseHook.Type.Cylindrical;
+                return m_type == ConstraintType.CYLINDRICAL;
             }
         }
         public bool HasAngularFrictionController1D
         {
             get
             {
-                return m_type == BaseHook.Type.Cylindrical;
+                return m_type == ConstraintType.CYLINDRICAL;
             }
         }
 
@@ -1084,17 +1084,17 @@ namespace SelsaTo.Wrappers.V1
             {
                 // Hinge and Prismatic map to the angular or linear fields. Every other type reads
                 // false or 0, and the setters change nothing for them but still commit.
-                if (m_type == BaseHook.Type.Prismatic)
+                if (m_type == ConstraintType.PRISMATIC)
                     return LinearMotorEnabled;
-                else if (m_type == BaseHook.Type.Hinge)
+                else if (m_type == ConstraintType.HINGE)
                     return AngularMotorEnabled;
                 return false;
             }
             set
             {
-                if (m_type == BaseHook.Type.Prismatic)
+                if (m_type == ConstraintType.PRISMATIC)
                     m_lineMotorEnabled = value;
-                else if (m_type == BaseHook.Type.Hinge)
+                else if (m_type == ConstraintType.HINGE)
                     m_angularMotorEnabled = value;
 
                 Commit();
@@ -1105,9 +1105,9 @@ namespace SelsaTo.Wrappers.V1
         {
             get
             {
-                if (m_type == BaseHook.Type.Prismatic)
+                if (m_type == ConstraintType.PRISMATIC)
                     return EnableWithAttribute(LinearMotorEnabled, 1);
-                else if (m_type == BaseHook.Type.Hinge)
+                else if (m_type == ConstraintType.HINGE)
                     return EnableWithAttribute(AngularMotorEnabled, 1);
                 return false;
             }
@@ -1117,17 +1117,17 @@ namespace SelsaTo.Wrappers.V1
         {
             get
             {
-                if (m_type == BaseHook.Type.Prismatic)
+                if (m_type == ConstraintType.PRISMATIC)
                     return LinearMotorSpeed;
-                else if (m_type == BaseHook.Type.Hinge)
+                else if (m_type == ConstraintType.HINGE)
                     return AngularMotorSpeed;
                 return 0;
             }
             set
             {
-                if (m_type == BaseHook.Type.Prismatic)
+                if (m_type == ConstraintType.PRISMATIC)
                     LinearMotorSpeed = value;
-                else if (m_type == BaseHook.Type.Hinge)
+                else if (m_type == ConstraintType.HINGE)
                     AngularMotorSpeed = value;
             }
         }
@@ -1135,17 +1135,17 @@ namespace SelsaTo.Wrappers.V1
         {
             get
             {
-                if (m_type == BaseHook.Type.Prismatic)
+                if (m_type == ConstraintType.PRISMATIC)
                     return m_lineMotorLockAtZeroSpeed;
-                else if (m_type == BaseHook.Type.Hinge)
+                else if (m_type == ConstraintType.HINGE)
                     return m_angularMotorLockAtZeroSpeed;
                 return false;
             }
             set
             {
-                if (m_type == BaseHook.Type.Prismatic)
+                if (m_type == ConstraintType.PRISMATIC)
                     m_lineMotorLockAtZeroSpeed = value;
-                else if (m_type == BaseHook.Type.Hinge)
+                else if (m_type == ConstraintType.HINGE)
                     m_angularMotorLockAtZeroSpeed = value;
 
                 Commit();
@@ -1155,17 +1155,17 @@ namespace SelsaTo.Wrappers.V1
         {
             get
             {
-                if (m_type == BaseHook.Type.Prismatic)
+                if (m_type == ConstraintType.PRISMATIC)
                     return m_lineMotorMinForce;
-                else if (m_type == BaseHook.Type.Hinge)
+                else if (m_type == ConstraintType.HINGE)
                     return m_angularMotorMinForce;
                 return 0;
             }
             set
             {
-                if (m_type == BaseHook.Type.Prismatic)
+                if (m_type == ConstraintType.PRISMATIC)
                     m_lineMotorMinForce = value;
-                else if (m_type == BaseHook.Type.Hinge)
+                else if (m_type == ConstraintType.HINGE)
                     m_angularMotorMinForce = value;
 
                 Commit();
@@ -1175,17 +1175,17 @@ namespace SelsaTo.Wrappers.V1
         {
             get
             {
-                if (m_type == BaseHook.Type.Prismatic)
+                if (m_type == ConstraintType.PRISMATIC)
                     return m_lineMotorMaxForce;
-                else if (m_type == BaseHook.Type.Hinge)
+                else if (m_type == ConstraintType.HINGE)
                     return m_angularMotorMaxForce;
                 return 0;
             }
             set
             {
-                if (m_type == BaseHook.Type.Prismatic)
+                if (m_type == ConstraintType.PRISMATIC)
                     m_lineMotorMaxForce = value;
-                else if (m_type == BaseHook.Type.Hinge)
+                else if (m_type == ConstraintType.HINGE)
                     m_angularMotorMaxForce = value;
 
                 Commit();
@@ -1195,17 +1195,17 @@ namespace SelsaTo.Wrappers.V1
         {
             get
             {
-                if (m_type == BaseHook.Type.Prismatic)
+                if (m_type == ConstraintType.PRISMATIC)
                     return ComplianceToElasticity(m_lineMotorCompliance);
-                else if (m_type == BaseHook.Type.Hinge)
+                else if (m_type == ConstraintType.HINGE)
                     return ComplianceToElasticity(m_angularMotorCompliance);
                 return 0;
             }
             set
             {
-                if (m_type == BaseHook.Type.Prismatic)
+                if (m_type == ConstraintType.PRISMATIC)
                     m_lineMotorCompliance = ElasticityToCompliance(value);
-                else if (m_type == BaseHook.Type.Hinge)
+                else if (m_type == ConstraintType.HINGE)
                     m_angularMotorCompliance = ElasticityToCompliance(value);
 
                 Commit();
@@ -1221,9 +1221,9 @@ namespace SelsaTo.Wrappers.V1
         {
             get
             {
-                if (m_type == BaseHook.Type.Prismatic)
+                if (m_type == ConstraintType.PRISMATIC)
                     return m_lineMotorCompliance;
-                else if (m_type == BaseHook.Type.Hinge)
+                else if (m_type == ConstraintType.HINGE)
                     return m_angularMotorCompliance;
                 return 0;
             }
@@ -1232,17 +1232,17 @@ namespace SelsaTo.Wrappers.V1
         {
             get
             {
-                if (m_type == BaseHook.Type.Prismatic)
+                if (m_type == ConstraintType.PRISMATIC)
                     return m_lineMotorDamping;
-                else if (m_type == BaseHook.Type.Hinge)
+                else if (m_type == ConstraintType.HINGE)
                     return m_angularMotorDamping;
                 return 0;
             }
             set
             {
-                if (m_type == BaseHook.Type.Prismatic)
+                if (m_type == ConstraintType.PRISMATIC)
                     m_lineMotorDamping = value;
-                else if (m_type == BaseHook.Type.Hinge)
+                else if (m_type == ConstraintType.HINGE)
                     m_angularMotorDamping = value;
 
                 Commit();
@@ -1252,9 +1252,9 @@ namespace SelsaTo.Wrappers.V1
         {
             get
             {
-                if (m_type == BaseHook.Type.Prismatic)
+                if (m_type == ConstraintType.PRISMATIC)
                     return m_linearMotorGamepadButton;
-                else if (m_type == BaseHook.Type.Hinge)
+                else if (m_type == ConstraintType.HINGE)
                     return m_angularMotorGamepadButton;
                 // -1 means no gamepad binding. It is also the result for types without a single
                 // motor.
@@ -1262,9 +1262,9 @@ namespace SelsaTo.Wrappers.V1
             }
             set
             {
-                if (m_type == BaseHook.Type.Prismatic)
+                if (m_type == ConstraintType.PRISMATIC)
                     m_linearMotorGamepadButton = value;
-                else if (m_type == BaseHook.Type.Hinge)
+                else if (m_type == ConstraintType.HINGE)
                     m_angularMotorGamepadButton = value;
 
                 Commit();
@@ -1274,17 +1274,17 @@ namespace SelsaTo.Wrappers.V1
         {
             get
             {
-                if (m_type == BaseHook.Type.Prismatic)
+                if (m_type == ConstraintType.PRISMATIC)
                     return m_linearMotorGamepadAxis;
-                else if (m_type == BaseHook.Type.Hinge)
+                else if (m_type == ConstraintType.HINGE)
                     return m_angularMotorGamepadAxis;
                 return -1;
             }
             set
             {
-                if (m_type == BaseHook.Type.Prismatic)
+                if (m_type == ConstraintType.PRISMATIC)
                     m_linearMotorGamepadAxis = value;
-                else if (m_type == BaseHook.Type.Hinge)
+                else if (m_type == ConstraintType.HINGE)
                     m_angularMotorGamepadAxis = value;
 
                 Commit();
@@ -1294,17 +1294,17 @@ namespace SelsaTo.Wrappers.V1
         {
             get
             {
-                if (m_type == BaseHook.Type.Prismatic)
+                if (m_type == ConstraintType.PRISMATIC)
                     return LinearLockEnabled;
-                else if (m_type == BaseHook.Type.Hinge)
+                else if (m_type == ConstraintType.HINGE)
                     return AngularLockEnabled;
                 return false;
             }
             set
             {
-                if (m_type == BaseHook.Type.Prismatic)
+                if (m_type == ConstraintType.PRISMATIC)
                     m_lineLockEnabled = value;
-                else if (m_type == BaseHook.Type.Hinge)
+                else if (m_type == ConstraintType.HINGE)
                     m_angularLockEnabled = value;
                 Commit();
             }
@@ -1313,9 +1313,9 @@ namespace SelsaTo.Wrappers.V1
         {
             get
             {
-                if (m_type == BaseHook.Type.Prismatic)
+                if (m_type == ConstraintType.PRISMATIC)
                     return EnableWithAttribute(LinearLockEnabled, 6);
-                else if (m_type == BaseHook.Type.Hinge)
+                else if (m_type == ConstraintType.HINGE)
                     return EnableWithAttribute(AngularLockEnabled, 6);
                 return false;
             }
@@ -1324,17 +1324,17 @@ namespace SelsaTo.Wrappers.V1
         {
             get
             {
-                if (m_type == BaseHook.Type.Prismatic)
+                if (m_type == ConstraintType.PRISMATIC)
                     return m_lineLockPosition;
-                else if (m_type == BaseHook.Type.Hinge)
+                else if (m_type == ConstraintType.HINGE)
                     return m_angularLockPosition;
                 return 0;
             }
             set
             {
-                if (m_type == BaseHook.Type.Prismatic)
+                if (m_type == ConstraintType.PRISMATIC)
                     m_lineLockPosition = value;
-                else if (m_type == BaseHook.Type.Hinge)
+                else if (m_type == ConstraintType.HINGE)
                     m_angularLockPosition = value;
                 Commit();
             }
@@ -1343,17 +1343,17 @@ namespace SelsaTo.Wrappers.V1
         {
             get
             {
-                if (m_type == BaseHook.Type.Prismatic)
+                if (m_type == ConstraintType.PRISMATIC)
                     return m_lineLockMinForce;
-                else if (m_type == BaseHook.Type.Hinge)
+                else if (m_type == ConstraintType.HINGE)
                     return m_angularLockMinForce;
                 return 0;
             }
             set
             {
-                if (m_type == BaseHook.Type.Prismatic)
+                if (m_type == ConstraintType.PRISMATIC)
                     m_lineLockMinForce = value;
-                else if (m_type == BaseHook.Type.Hinge)
+                else if (m_type == ConstraintType.HINGE)
                     m_angularLockMinForce = value;
                 Commit();
             }
@@ -1362,17 +1362,17 @@ namespace SelsaTo.Wrappers.V1
         {
             get
             {
-                if (m_type == BaseHook.Type.Prismatic)
+                if (m_type == ConstraintType.PRISMATIC)
                     return m_lineLockMaxForce;
-                else if (m_type == BaseHook.Type.Hinge)
+                else if (m_type == ConstraintType.HINGE)
                     return m_angularLockMaxForce;
                 return 0;
             }
             set
             {
-                if (m_type == BaseHook.Type.Prismatic)
+                if (m_type == ConstraintType.PRISMATIC)
                     m_lineLockMaxForce = value;
-                else if (m_type == BaseHook.Type.Hinge)
+                else if (m_type == ConstraintType.HINGE)
                     m_angularLockMaxForce = value;
                 Commit();
             }
@@ -1381,17 +1381,17 @@ namespace SelsaTo.Wrappers.V1
         {
             get
             {
-                if (m_type == BaseHook.Type.Prismatic)
+                if (m_type == ConstraintType.PRISMATIC)
                     return ComplianceToElasticity(m_lineLockCompliance);
-                else if (m_type == BaseHook.Type.Hinge)
+                else if (m_type == ConstraintType.HINGE)
                     return ComplianceToElasticity(m_angularLockCompliance);
                 return 0;
             }
             set
             {
-                if (m_type == BaseHook.Type.Prismatic)
+                if (m_type == ConstraintType.PRISMATIC)
                     m_lineLockCompliance = ElasticityToCompliance(value);
-                else if (m_type == BaseHook.Type.Hinge)
+                else if (m_type == ConstraintType.HINGE)
                     m_angularLockCompliance = ElasticityToCompliance(value);
                 Commit();
             }
@@ -1405,9 +1405,9 @@ namespace SelsaTo.Wrappers.V1
         {
             get
             {
-                if (m_type == BaseHook.Type.Prismatic)
+                if (m_type == ConstraintType.PRISMATIC)
                     return m_lineLockCompliance;
-                else if (m_type == BaseHook.Type.Hinge)
+                else if (m_type == ConstraintType.HINGE)
                     return m_angularLockCompliance;
                 return 0;
             }
@@ -1416,17 +1416,17 @@ namespace SelsaTo.Wrappers.V1
         {
             get
             {
-                if (m_type == BaseHook.Type.Prismatic)
+                if (m_type == ConstraintType.PRISMATIC)
                     return m_lineLockDamping;
-                else if (m_type == BaseHook.Type.Hinge)
+                else if (m_type == ConstraintType.HINGE)
                     return m_angularLockDamping;
                 return 0;
             }
             set
             {
-                if (m_type == BaseHook.Type.Prismatic)
+                if (m_type == ConstraintType.PRISMATIC)
                     m_lineLockDamping = value;
-                else if (m_type == BaseHook.Type.Hinge)
+                else if (m_type == ConstraintType.HINGE)
                     m_angularLockDamping = value;
                 Commit();
             }

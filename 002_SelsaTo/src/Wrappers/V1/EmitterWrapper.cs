@@ -667,14 +667,14 @@ public class EmitterWrapper : DynamicsCustomWrapper<EmitterWrapper>
     }
 
     /// <summary>
-    /// GENERAL_ENABLED is shown as the enable-state name, and RATE_MASSFLOW is formatted through
+    /// GENERAL_ENABLED is shown as a boolean, and RATE_MASSFLOW is formatted through
     /// the ton-per-hour mass-flow unit. The units argument is not used here. Any other attribute,
     /// including RATE_MAXMASS, throws.
     /// </summary>
     public static string StringFromValue(double val, int attribute, bool useState, Units units)
     {
         if (attribute == SequenceAttributes.GENERAL_ENABLED)
-            return ((ConstraintWrapper.BoolAttribute.EnableState)ConstraintWrapper.BoolAttribute.Convert(val)).ToString();
+            return ConstraintWrapper.BoolAttribute.Convert(val).ToString();
         if (attribute == SequenceAttributes.RATE_MASSFLOW)
             return new MassFlowTonHourMeasurementUnit().Format(val);
         throw new Exception("Unknown textbox type");

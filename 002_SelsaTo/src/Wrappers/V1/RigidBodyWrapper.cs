@@ -925,7 +925,7 @@ namespace SelsaTo.Wrappers.V1
             }
         }
 
-        public bool IsEmpty(bool removeDeadChildren)
+        public bool IsEmpty(bool removeDeadChildren = true)
         {
             return SubRigidBodies(removeDeadChildren).Count == 0;
         }
@@ -1020,7 +1020,7 @@ namespace SelsaTo.Wrappers.V1
         /// this rigid body.
         /// </summary>
         /// <param name="removeDeadChildren">If set false, the second call to this method may not return the same count of sub rigid bodies.</param>
-        public ICollection<ICustomObject> SubRigidBodies( bool removeDeadChildren )
+        public ICollection<ICustomObject> SubRigidBodies( bool removeDeadChildren = true )
         {
             // Without pruning, dead children stay in the list, so the returned list is the live
             // internal list, not a copy.

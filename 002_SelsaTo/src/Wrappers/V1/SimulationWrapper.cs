@@ -468,7 +468,7 @@ namespace SelsaTo.Wrappers.V1
                                 LineWidth = 1, EnableDepthBuffer = false, IsPixelSpace = true, EnableCulling = true
                             };
                             var onlySelectablesAreCalculated =
-                                new[] {Graphic.Create(new GraphicStyle {LineColor = Color.Transparent, FillColor = Color.FromArgb(200, Color.Yellow)}, graphics: new[] {SelsaToPlugin.CenterOfMassOrigoGraphic})};
+                                new[] {Graphic.Create(new GraphicStyle {LineColor = Color.Transparent, FillColor = Color.FromArgb(200, Color.Yellow)}, null, new[] {SelsaToPlugin.CenterOfMassOrigoGraphic})};
                             Matrix transformCM = Matrix.CreateTranslation(controller.CalculatedCombinedCenterOfMass);
                             var combinedCenterOfMass = Graphic.Create(centerOfMassLinesStyle,null, onlySelectablesAreCalculated,
                                 transformCM, MeshEdgeDisplay.Default);
@@ -476,7 +476,7 @@ namespace SelsaTo.Wrappers.V1
                         }
                         // All parts go into one Rendering. When nothing applies, this is an empty
                         // graphic rather than null.
-                        var graphic = Graphic.Create(graphics: graphicShapes);
+                        var graphic = Graphic.Create(null, null, graphicShapes);
                         Rendering = graphic;
                     }
                     else
@@ -502,7 +502,7 @@ namespace SelsaTo.Wrappers.V1
             // it to null, so the next call parses it again.
             if (null == m_contactMesh)
             {
-                using (new TimedLog())
+                using (new TimedLog(null, LogLevel.Info, nameof(CreateContactPrimitive)))
                 {
                     string meshString = System.Text.Encoding.ASCII.GetString(SelsaTo.Properties.Resources.contact);
                     double scaling = SelsaTo.Properties.Resources.Contact3dModelScaling;

@@ -546,7 +546,7 @@ namespace SelsaTo.Wrappers.V1
             Matrix trans;
             // Older linear springs stored only a point, which becomes a pure translation; other
             // kinds take their frame from the constraint.
-            if (constraintWrapper.CType == ConstraintWrapper.Kind.LinearSpring)
+            if (constraintWrapper.CType == ConstraintWrapper.ConstraintType.DISTANCE)
             {
                trans = Matrix.CreateTranslation(Vector.Create(m_wrapper.m_locationX, m_wrapper.m_locationY, m_wrapper.m_locationZ));
                // During migration both the current and the old transform are set to the same
@@ -735,7 +735,7 @@ namespace SelsaTo.Wrappers.V1
             var cw = ConstraintWrapper.GetWrapper(co.Master);
             // Only hooks of linear springs can be moved by the user; hooks of other constraint
             // kinds ignore transforms.
-            if (cw.CType == ConstraintWrapper.Kind.LinearSpring)
+            if (cw.CType == ConstraintWrapper.ConstraintType.DISTANCE)
             {
                InternalTransform(trans, final);
             }

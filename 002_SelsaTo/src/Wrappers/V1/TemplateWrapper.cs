@@ -93,7 +93,7 @@ namespace SelsaTo.Wrappers.V1 {
         {
             var controller = Controller;
 
-            if (IsDeleted || !IsValid())
+            if (IsDeleted || !this.IsValid())
                 return;
 
             //show nothing if the siulation is running
