@@ -21,7 +21,7 @@ namespace SelsaTo
             if (initScreenUpdate)
                 InitScreenUpdate(false);
             SimulationData sd = m_sim.SimulationData;
-            List<SelsaTo.Wrappers.V1.IExcelVariable> variables =
+            IEnumerable<SelsaTo.Wrappers.V1.IExcelVariable> variables =
                 StructureUtils.LoadDynamicsObjects(m_sim.Document).Excel.Variables;
             foreach (SelsaTo.Wrappers.V1.IExcelVariable excelVariable in variables)
             {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
@@ -11,6 +10,8 @@ using SelsaTo.Utils;
 using SelsaTo.Utils.Physics;
 using SelsaTo.Extensibility;
 using Interval = SelsaTo.Utils.Physics.Interval;
+using Application = SpaceClaim.Api.V251.Application;
+using Point = System.Drawing.Point;
 
 namespace SelsaTo
 {
@@ -244,15 +245,15 @@ namespace SelsaTo
 
       Dictionary<string, ixdedor.FrictionModel.SolveType> list = new Dictionary<string, ixdedor.FrictionModel.SolveType>
       {
-        { Properties.Resources.MaterialPairsIterativeText, ixdedor.FrictionModel.SolveType.ST_ITERATIVE },
-        { Properties.Resources.MaterialPairsSplitText, ixdedor.FrictionModel.SolveType.ST_SPLIT },
+        { Properties.Resources.MaterialPairsIterativeText, ixdedor.FrictionModel.SolveType.ITERATIVE },
+        { Properties.Resources.MaterialPairsSplitText, ixdedor.FrictionModel.SolveType.SPLIT },
       };
 
       // The direct solver is offered only with the developer license. The solve type handler
       // enforces the same rule.
       if (LicenseControl.IsDeveloperEnabled)
       {
-        list.Add(Properties.Resources.MaterialPairsDirectText, ixdedor.FrictionModel.SolveType.ST_DIRECT);
+        list.Add(Properties.Resources.MaterialPairsDirectText, ixdedor.FrictionModel.SolveType.DIRECT);
       }
 
       // Items is cleared first to drop the designer's fixed strings before binding the dictionary.
@@ -833,7 +834,7 @@ namespace SelsaTo
         RollingResistanceTextBox.Text = RollingResistanceUnit.Format(0.2);
         TwistingResistanceTextBox.Text = TwistingResistanceUnit.Format(0.001);
 
-        SolveTypeComboBox.SelectedValue = ixdedor.FrictionModel.SolveType.ST_SPLIT;
+        SolveTypeComboBox.SelectedValue = ixdedor.FrictionModel.SolveType.SPLIT;
         DirectSolverCheckBox.Checked = false;
         SolveTypeComboBox.Enabled = true;
         MaximumRestElasticityTextBox.Text = ElasticityRestLengthUnit.Format(0.01);
@@ -1233,23 +1234,23 @@ namespace SelsaTo
         ixdedor.FrictionModel.SolveType newSolveType;
         // Direct is accepted only with the developer license, matching the combo box entries built
         // in the constructor.
-        if (LicenseControl.IsDeveloperEnabled && e.Context.Data == ixdedor.FrictionModel.SolveType.ST_DIRECT.ToString())
+        if (LicenseControl.IsDeveloperEnabled && e.Context.Data == ixdedor.FrictionModel.SolveType.DIRECT.ToString())
         {
-          newSolveType = ixdedor.FrictionModel.SolveType.ST_DIRECT;
+          newSolveType = ixdedor.FrictionModel.SolveType.DIRECT;
         }
-        else if (e.Context.Data == ixdedor.FrictionModel.SolveType.ST_ITERATIVE.ToString())
+        else if (e.Context.Data == ixdedor.FrictionModel.SolveType.ITERATIVE.ToString())
         {
-          newSolveType = ixdedor.FrictionModel.SolveType.ST_ITERATIVE;
+          newSolveType = ixdedor.FrictionModel.SolveType.ITERATIVE;
         }
-        else if (e.Context.Data == ixdedor.FrictionModel.SolveType.ST_SPLIT.ToString())
+        else if (e.Context.Data == ixdedor.FrictionModel.SolveType.SPLIT.ToString())
         {
-          newSolveType = ixdedor.FrictionModel.SolveType.ST_SPLIT;
+          newSolveType = ixdedor.FrictionModel.SolveType.SPLIT;
         }
         else
         {
-          // Any other text maps to UNKNOWN, and that value is written when it differs from the
+          // Any other text maps to NOT_DEFINED, and that value is written when it differs from the
           // current one.
-          newSolveType = ixdedor.FrictionModel.SolveType.UNKNOWN;
+          newSolveType = ixdedor.FrictionModel.SolveType.NOT_DEFINED;
         }
 
         if (materialPair.SolveType != newSolveType)

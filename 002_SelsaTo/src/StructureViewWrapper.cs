@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using SelsaTo.Wrappers.V1;
 using SpaceClaim.Api.V251;
 using static SelsaTo.Extensibility.ModificationManager;
+using Panel = SpaceClaim.Api.V251.Panel;
 
 namespace SelsaTo
 {

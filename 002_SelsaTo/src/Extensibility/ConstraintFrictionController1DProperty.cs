@@ -7,6 +7,7 @@ using SpaceClaim.Api.V251.Geometry;
 using SelsaTo.Wrappers.V1;
 
 using SelsaTo.Utils.Physics;
+using Interval = SelsaTo.Utils.Physics.Interval;
 
 namespace SelsaTo.Extensibility
 {

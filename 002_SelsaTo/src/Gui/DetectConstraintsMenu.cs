@@ -12,6 +12,7 @@ using SelsaTo.Properties;
 using SpaceClaim.Api.V251.Geometry;
 using SpaceClaim.Api.V251.Modeler;
 using SelsaTo.Wrappers.V1;
+using IComponent = SpaceClaim.Api.V251.IComponent;
 
 namespace SelsaTo.Gui
 {

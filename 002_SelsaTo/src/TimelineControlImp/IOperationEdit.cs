@@ -5,6 +5,7 @@ using SelsaTo.Wrappers.V1;
 using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Geometry;
 using SpaceClaim.Api.V251.Modeler;
+using Interval = SelsaTo.Utils.Physics.Interval;
 
 namespace SelsaTo.TimelineControlImp
 {
