@@ -419,6 +419,16 @@ namespace SelsaTo
             return rigidBody != null ? GetBodyGroupWrapperFromRigidBody(GetBufferedRigidBodyWrapper(rigidBody)) : null;
         }
 
+        /// <summary>
+        /// The body group that the rigid bodies of all the given sub rigid bodies belong to, or
+        /// null when they are in different groups or in none.
+        /// </summary>
+        public BodyGroupWrapper GetSharedBodyGroup(IEnumerable<SubRigidBodyWrapper> subRigidBodyWrappers)
+        {
+            var groups = subRigidBodyWrappers.Select(srbw => GetBodyGroupWrapperFromRigidBody(GetRigidBodyWrapperFromSubRigidBody(srbw))).Distinct().ToList();
+            return groups.Count == 1 ? groups[0] : null;
+        }
+
         public SubRigidBodyWrapper GetSubRigidBodyFromComponent(IComponent component) {
             if (component == null) { return null; }
 

@@ -178,10 +178,10 @@ namespace SelsaTo {
             { // Geometry group manager
                 componentUpdate |= UpdateStates(dos.GeomGroupManager.Subject, notUpdated, oldStates);
             }
-            foreach (var group in dos.GeomGroupManager.Groups) {
+            foreach (CustomObject group in dos.GeomGroupManager.Groups) {
                 componentUpdate |= UpdateStates(group, notUpdated, oldStates);
             }
-            foreach (var group in dos.GeomGroupManager.GroupPairs) {
+            foreach (CustomObject group in dos.GeomGroupManager.GroupPairs) {
                 componentUpdate |= UpdateStates(group, notUpdated, oldStates);
             }
             foreach (var emitter in dos.DesignBodyMeshesToEmitters) {

@@ -78,7 +78,7 @@ namespace SelsaTo.TimelineControlImp
             }
             else if(conveyor != null)
             {
-                ConveyorBeltWrapper.Operation operation = conveyor.GetOperation(this.OperationIndex);
+                ConstraintWrapper.Operation operation = conveyor.GetOperation(this.OperationIndex);
 
                 val = ConstraintWrapper.BoolAttribute.Convert(this.ValueCheckBox.Checked);
                 if (operation.Value != val)
@@ -94,7 +94,7 @@ namespace SelsaTo.TimelineControlImp
             }
             else if(multiFunctional != null)
             {
-                EmitterWrapper.Operation operation = multiFunctional.GetOperation(this.OperationIndex);
+                ConstraintWrapper.Operation operation = multiFunctional.GetOperation(this.OperationIndex);
 
                 val = ConstraintWrapper.BoolAttribute.Convert(this.ValueCheckBox.Checked);
                 if (operation.Value != val)
@@ -110,7 +110,7 @@ namespace SelsaTo.TimelineControlImp
             }
             else if (sensor != null)
             {
-                SensorWrapper.Operation operation = sensor.GetOperation(this.OperationIndex);
+                ConstraintWrapper.Operation operation = sensor.GetOperation(this.OperationIndex);
 
                 val = ConstraintWrapper.BoolAttribute.Convert(this.ValueCheckBox.Checked);
                 if (operation.Value != val)

@@ -118,6 +118,15 @@ namespace SelsaTo.TimelineControlImp {
             }
         }
 
+        private void m_ctrlHost_KeyUp(object sender, KeyEventArgs e) {
+        }
+
+        private void m_ctrlHost_KeyDown(object sender, KeyEventArgs e) {
+        }
+
+        private void m_ctrlHost_KeyPress(object sender, KeyPressEventArgs e) {
+        }
+
         private void SetChildSize() {
            
             // These are the control size minus a fixed margin, but neither width nor height is

@@ -84,8 +84,8 @@ namespace SelsaTo.TimelineControlImp {
                     OnPropertyChanged("IsChildrenVisible");
                     // Each child field is told to refresh its collapsed state before the new value
                     // is stored.
-                    foreach (Field field in this.fields) {
-                        field.NotifyIsCollapsed();
+                    foreach (Field @field in this.fields) {
+                        @field.NotifyIsCollapsed();
                     }
 
                     SimulationController controller = StructureUtils.TryGetSimulationController(m_customObject.Document);
@@ -148,7 +148,7 @@ namespace SelsaTo.TimelineControlImp {
             get {
                 string uri = null;
 
-                string expand = SelsaTo.Properties.Resources.ExpandImage;
+                var expand = SelsaTo.Properties.Resources.ExpandImage;
                 uri = "pack://application:,,,/" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ";component/" + "Resources/images/common/Expand.png";
 
                 return uri;
@@ -257,7 +257,7 @@ namespace SelsaTo.TimelineControlImp {
             get {
                 string uri = null;
 
-                string add = SelsaTo.Properties.Resources.DeleteImage;
+                var add = SelsaTo.Properties.Resources.DeleteImage;
                 uri = "pack://application:,,,/" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ";component/" + "Resources/images/common/delete.png";
 
                 return uri;

@@ -40,7 +40,7 @@ namespace SelsaTo.Wrappers.V1
 
             // Only emitters in the active window's selection are edited; with none selected no
             // editor is offered.
-            IList<ICustomObject> emitters = StructureUtils.LoadDynamicsObjectsSelection(Window.ActiveWindow).Emitters.Select(x => x.Subject).ToList();
+            IList<ICustomObject> emitters = StructureUtils.LoadDynamicsObjectsSelection(Window.ActiveWindow).Emitters.Select(x => x.Subject).ToList<ICustomObject>();
             if (emitters.Count() > 0)
             {
                 return new GroupControlWrapper(dobj.GeomGroupManager, emitters);

@@ -57,7 +57,7 @@ namespace SelsaTo.Wrappers.V1
 
             // Uses the active window's selection, not the object shown in the row, so the editor
             // acts on every selected geometry.
-            IList<ICustomObject> geometries = StructureUtils.LoadDynamicsObjectsSelection(Window.ActiveWindow).GeometriesWithGeometriesFromDesignObjects.Select(x => x.Subject).ToList();
+            IList<ICustomObject> geometries = StructureUtils.LoadDynamicsObjectsSelection(Window.ActiveWindow).GeometriesWithGeometriesFromDesignObjects.Select(x => x.Subject).ToList<ICustomObject>();
             if (geometries.Count() > 0)
             {
                 // Geometry and emitter rows both hand their subjects to the same group manager.
