@@ -578,7 +578,7 @@ namespace SelsaTo
 						// An existing document material has only its density updated. Otherwise a
 						// new document material is created with the name and density taken from
 						// the XML.
-						if( doc.Materials.TryGetValue( m.getName(), ref docMaterial ) )
+						if( doc.Materials.TryGetValue( m.getName(), out docMaterial ) )
 						{
 							// Only things that differ between documents is the density.
 							doc.Materials[ m.getName() ].Density = m.getBulkMaterial().getDensity();
@@ -593,10 +593,10 @@ namespace SelsaTo
 						DocumentMaterial material = null;
 						// A contact pair is imported only when both of its material names resolve
 						// in the document after the material step above.
-						if( doc.Materials.TryGetValue( contactMaterial.getMaterial1().getName(), ref material ) )
+						if( doc.Materials.TryGetValue( contactMaterial.getMaterial1().getName(), out material ) )
 						{
 							DocumentMaterial material2 = null;
-							if( doc.Materials.TryGetValue( contactMaterial.getMaterial2().getName(), ref material2 ) )
+							if( doc.Materials.TryGetValue( contactMaterial.getMaterial2().getName(), out material2 ) )
 							{
 								var mat1 = new Material( material );
 								var mat2 = new Material( material2 );

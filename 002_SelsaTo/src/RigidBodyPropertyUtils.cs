@@ -454,7 +454,7 @@ namespace SelsaTo
 		protected override double GetDoubleValue(RigidBodyWrapper wrapper)
 		{
 			MassPropertiesCache.TryHasRigidBody(wrapper, out bool hasWarnings,
-				o => { });
+				null);
 
 			// With no warnings and an unchanged transform every rotation shows as 0.
 			if (!hasWarnings && !wrapper.HasChangedRigidBodyTransform)

@@ -274,7 +274,7 @@ namespace SelsaTo
                 // suffix. The same document structure therefore yields the same render data id on
                 // every save.
                 var id = PhysicsUtils.GetUuidFromMonikerAndRoot(geometryHolder.DbodyMesh.DocObject);
-                var p  = geometryHolder.DbodyMesh.Parent;
+                IDocObject p  = geometryHolder.DbodyMesh.Parent;
                 while (p != null)
                 {
                     id += PhysicsUtils.GetUuidFromMonikerAndRoot(p);

@@ -1237,7 +1237,7 @@ namespace SelsaTo.Extensibility
                                         var cw = DynamicsCustomWrapper<ConstraintWrapper>.TryGetWrapper(co, false);
                                         if (cw != null)
                                         {
-                                            cw.UpdateRendering(); // There seems to be some issues with recalculating and removing when input sets are swapped.
+                                            cw.UpdateRendering(null); // There seems to be some issues with recalculating and removing when input sets are swapped.
                                         }
                                     }
                                 }

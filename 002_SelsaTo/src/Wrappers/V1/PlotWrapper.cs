@@ -529,7 +529,7 @@ namespace SelsaTo.Wrappers.V1
 		/// <param name="xAxis">The X-axis, or null.</param>
 		/// <param name="yAxis">The Y-axis, or null.</param>
 		/// <returns></returns>
-		public IPlotCurve AddCurve( IPlotFigure figure, Color color, IPlotAxis xAxis, IPlotAxis yAxis )
+		public IPlotCurve AddCurve( IPlotFigure figure, Color color, IPlotAxis xAxis = null, IPlotAxis yAxis = null )
 		{
 			// -1 stands for no axis; PlotAxis.Get returns null for any negative index.
 			int xAxisIndex = xAxis == null ? -1 : xAxis.Index;
