@@ -53,7 +53,7 @@ namespace SpaceClaim.Api.V251
         public static event EventHandler SessionRolled;
 
         /// <summary>Raised when the user has agreed to exit.</summary>
-        public static event EventHandler ExitAgreed;
+        public static event EventHandler<EventArgs> ExitAgreed;
 
         /// <summary>Raised while a context menu opens, so add-ins can add entries.</summary>
         public static event EventHandler<ContextMenuEventArgs> ContextMenuOpening;
@@ -158,7 +158,7 @@ namespace SpaceClaim.Api.V251
     public static class Options
     {
         /// <summary>Raised when the user interface language changed.</summary>
-        public static event EventHandler CultureChanged;
+        public static event EventHandler<EventArgs> CultureChanged;
 
         /// <summary>Changes the user interface language as the host does: raises CultureChanged.</summary>
         public static void SetCulture(System.Globalization.CultureInfo culture)
@@ -439,7 +439,7 @@ namespace SpaceClaim.Api.V251
         }
 
         /// <summary>Raised when another window became active.</summary>
-        public static event EventHandler ActiveWindowChanged;
+        public static event EventHandler<EventArgs> ActiveWindowChanged;
 
         /// <summary>Raised when a window's selection changed.</summary>
         public static event EventHandler<SubjectEventArgs<Window>> WindowSelectionChanged;
@@ -451,7 +451,7 @@ namespace SpaceClaim.Api.V251
         public static event EventHandler<SubjectEventArgs<Window>> WindowCloseAgreed;
 
         /// <summary>Raised when this window's selection changed.</summary>
-        public event EventHandler SelectionChanged;
+        public event EventHandler<EventArgs> SelectionChanged;
 
         /// <summary>The active window, or null; setting it raises ActiveWindowChanged.</summary>
         public static Window ActiveWindow
@@ -948,11 +948,11 @@ namespace SpaceClaim.Api.V251
             bool result = false;
             if (Application.UndoSteps.FirstOrDefault() == Text)
             {
-                WriteBlock.AppendTask(() => result = OnApply());
+                WriteBlock.AppendTask(new Task(() => result = OnApply()));
             }
             else
             {
-                WriteBlock.ExecuteTask(Text, () => result = OnApply());
+                WriteBlock.ExecuteTask(Text, new Task(() => result = OnApply()));
             }
             return result;
         }

@@ -240,7 +240,7 @@ namespace SpaceClaim.Api.V251
             var args = new CommandExecutingEventArgs(new ExecutionContext(data), Rectangle.Empty);
             if (IsWriteBlock && !WriteBlock.IsActive)
             {
-                WriteBlock.ExecuteTask(Text, () => Executing?.Invoke(this, args));
+                WriteBlock.ExecuteTask(Text, new Task(() => Executing?.Invoke(this, args)));
             }
             else
             {
@@ -267,22 +267,7 @@ namespace SpaceClaim.Api.V251
     /// <summary>
     /// Deferred work, run inside a write block.
     /// </summary>
-    public sealed class Task
-    {
-        private readonly Action m_action;
-
-        /// <summary>Wraps the action.</summary>
-        public Task(Action action)
-        {
-            m_action = action ?? throw new ArgumentNullException(nameof(action));
-        }
-
-        /// <summary>Runs the action.</summary>
-        public void Execute()
-        {
-            m_action();
-        }
-    }
+    public delegate void Task();
 
     /// <summary>
     /// Write blocks: changes to documents grouped into named undo steps.
@@ -298,11 +283,11 @@ namespace SpaceClaim.Api.V251
         /// <summary>Runs the task in a new undo step with the given text (inside a running block: as part of it).</summary>
         public static void ExecuteTask(string text, Task task)
         {
-            ExecuteTask(text, task.Execute);
+            Run(new Action(task), text);
         }
 
         /// <summary>Runs the action in a new undo step with the given text (inside a running block: as part of it).</summary>
-        public static void ExecuteTask(string text, Action action)
+        internal static void ExecuteTask(string text, Action action)
         {
             Run(action, text);
         }
@@ -310,11 +295,11 @@ namespace SpaceClaim.Api.V251
         /// <summary>Runs the task as part of the latest undo step.</summary>
         public static void AppendTask(Task task)
         {
-            AppendTask(task.Execute);
+            AppendTaskAction(new Action(task));
         }
 
         /// <summary>Runs the action as part of the latest undo step.</summary>
-        public static void AppendTask(Action action)
+        internal static void AppendTaskAction(Action action)
         {
             Run(action, null);
         }

@@ -148,7 +148,7 @@ namespace SpaceClaim.Api.V251
             return Type == CustomWrapper<T>.Type && State != null ? (T)State.Restore(this) : null;
         }
 
-        CustomObject ICustomObject.Master => this;
+        public new CustomObject Master => this;
 
         IDocObject ICustomObject.DocObject => this;
     }

@@ -1506,7 +1506,7 @@ namespace SpaceClaim.Api.V251
         public string Name { get; }
 
         /// <summary>The layer's colour.</summary>
-        public Color GetColor(IAppearanceContext context = null)
+        public Color? GetColor(IAppearanceContext context = null)
         {
             return m_color;
         }
