@@ -5,8 +5,6 @@ using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Geometry;
 
 using ixdedor;
-using agxDotNet;
-using agxMath;
 using SelsaTo.Properties;
 
 using Point = SpaceClaim.Api.V251.Geometry.Point;

@@ -1,7 +1,6 @@
 using SelsaTo.Wrappers.V1;
 using System;
 using SpaceClaim.Api.V251;
-using SpaceClaim.AddInLibrary;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Windows.Threading;

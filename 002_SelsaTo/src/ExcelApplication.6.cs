@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using agxCallable;
 using SelsaTo.Wrappers.V1;
-using SpaceClaim.Script;
 
 namespace SelsaTo
 {

@@ -5,7 +5,6 @@ using System.Linq;
 using SelsaTo.Wrappers.V1;
 using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Extensibility;
-using SpaceClaim.Api.V251.Extensibility.Options;
 using SpaceClaim.Api.V251.Geometry;
 
 namespace SelsaTo

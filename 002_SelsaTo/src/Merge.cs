@@ -6,7 +6,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using System.Windows;
-using agxDotNet;
 
 using SpaceClaim.Api.V251;
 

@@ -6,7 +6,6 @@ using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Extensibility;
 using SelsaTo.Wrappers.V1;
 using SelsaTo.Extensibility;
-using SpaceClaim.Api.V251.Scripting;
 using SpaceClaim.Api.V251.Geometry;
 using Window = SpaceClaim.Api.V251.Window;
 using Path = System.IO.Path;

@@ -1,7 +1,6 @@
 using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Geometry;
 using SpaceClaim.Api.V251.Modeler;
-using agxDotNet;
 using System;
 using System.Collections.Generic;
 using System.Linq;

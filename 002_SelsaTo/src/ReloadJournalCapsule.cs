@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Extensibility;
 using SelsaTo.Wrappers.V1;
-using SpaceClaim.Api.V251.Scripting;
 using SpaceClaim.Api.V251.Geometry;
 using Clip = System.Windows.Clipboard;
 using Font = System.Drawing.Font;

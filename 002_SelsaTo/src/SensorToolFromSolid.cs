@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
-using SpaceClaim.AddInLibrary;
 using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Display;
 using SpaceClaim.Api.V251.Geometry;
 using SpaceClaim.Api.V251.Modeler;
-using SpaceClaim.Api.V251.Scripting;
 using SelsaTo.Wrappers.V1;
 
 namespace SelsaTo

@@ -1,8 +1,6 @@
 using SelsaTo.Properties;
 using SpaceClaim.Api.V251;
-using SpaceClaim.Api.V251.Commands;
 using SpaceClaim.Api.V251.Extensibility;
-using SpaceClaim.Api.V251.UI;
 using System.Drawing;
 using System.Windows.Forms;
 

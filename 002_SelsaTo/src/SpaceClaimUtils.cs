@@ -10,7 +10,6 @@ using agxRender;
 using SelsaTo.Properties;
 using SelsaTo.Wrappers.V1;
 using SpaceClaim.Api.V251;
-using SpaceClaim.Api.V251.CustomObjects;
 using SpaceClaim.Api.V251.Geometry;
 using SpaceClaim.Api.V251.Modeler;
 using Application = SpaceClaim.Api.V251.Application;

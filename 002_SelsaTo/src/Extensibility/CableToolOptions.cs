@@ -1,6 +1,5 @@
 using System;
 using SpaceClaim.Api.V251;
-using SpaceClaim.Api.V251.Exceptions;
 using SpaceClaim.Api.V251.Extensibility;
 using SelsaTo.Wrappers.V1;
 using static SelsaTo.OptionUtils;

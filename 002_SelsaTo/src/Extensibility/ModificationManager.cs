@@ -11,7 +11,6 @@ using SelsaTo.Wrappers.V1;
 using System.Windows.Forms;
 using System.Security.AccessControl;
 using System.IO;
-using SpaceClaim.Api.V251.Enums;
 using SystemTask = System.Threading.Tasks.Task;
 using Thread = System.Threading.Thread;
 using System.Linq;
@@ -19,9 +18,7 @@ using SequenceEditor = SelsaTo.TimelineControlImp.SequenceEditor;
 using SelsaTo.Extensibility.SimulationOptions;
 using SelsaTo.Extensibility.SimulationReport;
 using SelsaTo.Extensibility.Render;
-using static SpaceClaim.Api.V251.Identifiables;
 using SelsaTo.Extensibility;
-using agxMath;
 
 namespace SelsaTo.Extensibility
 {

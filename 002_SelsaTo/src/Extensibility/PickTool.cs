@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SpaceClaim.Api.V251;
-using SpaceClaim.Api.V251.Attributes.Standard;
 using SpaceClaim.Api.V251.Display;
 using SpaceClaim.Api.V251.Extensibility;
 using SpaceClaim.Api.V251.Geometry;

@@ -2,10 +2,7 @@ using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Extensibility;
 using System;
 using System.Windows.Media;
-using SpaceClaim.AddInLibrary;
 using SelsaTo.Wrappers.V1;
-using SpaceClaim.UI.V251;
-using SpaceClaim.Api.V251.Extensibility.Environments.Configuration;
 using SelsaTo.TimelineControlImp;
 
 namespace SelsaTo.Extensibility

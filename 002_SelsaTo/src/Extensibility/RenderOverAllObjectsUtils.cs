@@ -1,5 +1,4 @@
 using agxCollide;
-using agxDotNet;
 using agxSDK;
 using SelsaTo.Wrappers.V1;
 using SpaceClaim.Api.V251;

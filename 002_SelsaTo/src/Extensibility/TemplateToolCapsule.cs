@@ -4,7 +4,6 @@ using SelsaTo.Wrappers.V1;
 using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Extensibility;
 using SpaceClaim.Api.V251.Modeler;
-using SpaceClaim.Api.V251.Scripting;
 using System.Drawing;
 using System.Windows.Forms;
 

@@ -8,7 +8,6 @@ using static SelsaTo.Gui.LegendModel;
 using SelsaTo.Utils;
 using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Extensibility;
-using SpaceClaim.Api.V251.Interaction;
 
 namespace SelsaTo.GranularColoring
 {

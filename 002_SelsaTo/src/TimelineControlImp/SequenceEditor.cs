@@ -5,7 +5,6 @@ using Windows = System.Windows;
 using WindowsForms = System.Windows.Forms;
 using System.Windows.Forms;
 using System.Windows.Forms.Integration;
-using SpaceClaim.Api.V251.UI;
 using System.Runtime.InteropServices;
 using System.Windows.Controls;
 

@@ -1,5 +1,4 @@
 using SpaceClaim.Api.V251;
-using SpaceClaim.Api.V251.EventAPI;
 using SpaceClaim.Api.V251.Extensibility;
 using SelsaTo.Wrappers.V1;
 using System.Drawing;

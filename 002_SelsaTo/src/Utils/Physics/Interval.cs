@@ -1,4 +1,3 @@
-using SpaceClaim.Api.V251.Commands.Dynamics;
 
 namespace SelsaTo.Utils.Physics
 {

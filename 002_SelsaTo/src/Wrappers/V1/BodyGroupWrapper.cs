@@ -6,7 +6,6 @@ using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Geometry;
 using SpaceClaim.Api.V251.Display;
 
-using agxDotNet;
 
 
 using agxCollide;

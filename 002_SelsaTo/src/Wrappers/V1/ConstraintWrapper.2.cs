@@ -5,7 +5,6 @@ using ixdedor;
 using agxUtil;
 using Newtonsoft.Json;
 using SpaceClaim.Api.V251;
-using SpaceClaim.Api.V251.Captions;
 using SpaceClaim.Api.V251.Display;
 using SpaceClaim.Api.V251.Extensibility;
 using SpaceClaim.Api.V251.Geometry;

@@ -9,7 +9,6 @@ using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Geometry;
 using SpaceClaim.Api.V251.Display;
 using SpaceClaim.Api.V251.Modeler;
-using SpaceClaim.AddInLibrary.Extensions;
 using System.Drawing;
 using Point = SpaceClaim.Api.V251.Geometry.Point;
 

@@ -5,7 +5,6 @@ using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Geometry;
 using Point = SpaceClaim.Api.V251.Geometry.Point;
 using SpaceClaim.Api.V251.Extensibility;
-using SpaceClaim.Api.V251.Attributes;
 
 namespace SelsaTo.Wrappers.V1
 {

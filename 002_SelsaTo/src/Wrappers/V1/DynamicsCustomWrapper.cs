@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Media.Media3D;
 using SpaceClaim.Api.V251.Geometry;
-using SpaceClaim.Api.V251.Scripting;
 using SpaceClaim.Api.V251;
 
 namespace SelsaTo.Wrappers.V1

@@ -5,9 +5,7 @@ using System.Linq;
 using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Geometry;
 using SpaceClaim.Api.V251.Extensibility;
-using SpaceClaim.Api.V251.CommandLine;
 using SpaceClaim.Api.V251.Display;
-using SpaceClaim.AddInLibrary;
 
 using SelsaTo;
 

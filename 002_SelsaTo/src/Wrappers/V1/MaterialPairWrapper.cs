@@ -1,7 +1,6 @@
 using System;
 
 using SpaceClaim.Api.V251;
-using agxDotNet;
 using ixdedor;
 using SpaceClaim.Api.V251.Geometry;
 using agxCollide;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Display;
 using SpaceClaim.Api.V251.Extensibility;
-using SpaceClaim.Api.V251.Extensions;
-using SpaceClaim.Api.V251.Extensions.Display;
 using SpaceClaim.Api.V251.Geometry;
 namespace SelsaTo.Wrappers.V1
 {
