@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Display;
 using SpaceClaim.Api.V251.Geometry;
-using SpaceClaim.Api.V251.Scripting;
 using SpaceClaim.Api.V251.Extensibility;
 using SpaceClaim.Api.V251.Modeler;
 using System.Linq;
-using agxDotNet;
 using SelsaTo.Wrappers.V1;
 using System.Xml.Linq;
 using System.IO;
@@ -330,7 +328,7 @@ namespace SelsaTo
                 return Box.Empty;
         }
 
-        public bool IsVisible(IAppearanceContext context)
+        public bool IsVisible(IAppearanceContext context = null)
         {
             if (IsDesignBody && DesignBody.Master.IsValid())
                 return DesignBody.IsVisible(context);
@@ -399,7 +397,7 @@ namespace SelsaTo
 	        return faceTessellations;
         }
 
-        public System.Drawing.Color? GetColor(IAppearanceContext context)
+        public System.Drawing.Color? GetColor(IAppearanceContext context = null)
         {
             if (IsDesignBody && DesignBody.Master.IsValid())
                 return DesignBody.Master.GetColor(context);

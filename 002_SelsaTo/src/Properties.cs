@@ -1,7 +1,6 @@
 using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Geometry;
 using SpaceClaim.Api.V251.Modeler;
-using agxDotNet;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -386,7 +385,7 @@ namespace SelsaTo
         SpaceClaimUtils.ExecuteTask(Properties.Resources.ImportDistributionTaskText, new Task(() =>
         {
           result = ConvertToBodyDistWrapper(distribution, mainDoc, out _distWrapper);
-        }), execInDebugMode: false);
+        }));
       }
       else
         result = ImportResult.FAIL;

@@ -7,9 +7,7 @@ using System.Windows.Forms;
 using System.Windows.Forms.VisualStyles;
 using System.Windows.Forms.Integration;
 using SpaceClaim.Api.V251;
-using SpaceClaim.Api.V251.Interop;
 using SpaceClaim.Api.V251.Extensibility;
-using SpaceClaim.Api.V251.Scripting;
 using System.Runtime.InteropServices;
 using SelsaTo.Wrappers.V1;
 using SelsaTo.Extensibility;
@@ -1167,7 +1165,7 @@ namespace SelsaTo
                         TreeNode preparent = node.Parent;
                         if (m_nodesToGroups.ContainsKey(preparent))
                         {
-                            DynamicsCustomWrapper<BodyGroupWrapper>.TryGetWrapper(m_nodesToGroups[preparent]).RemoveDeletedChildren();
+                            DynamicsCustomWrapper<BodyGroupWrapper>.TryGetWrapper(m_nodesToGroups[preparent]).RemoveDeletedChildren(true);
                         }
                     }
                 }

@@ -10,7 +10,6 @@ using agxRender;
 using SelsaTo.Properties;
 using SelsaTo.Wrappers.V1;
 using SpaceClaim.Api.V251;
-using SpaceClaim.Api.V251.CustomObjects;
 using SpaceClaim.Api.V251.Geometry;
 using SpaceClaim.Api.V251.Modeler;
 using Application = SpaceClaim.Api.V251.Application;
@@ -176,7 +175,7 @@ namespace SelsaTo
         /// <summary>
         /// Uses an empty used-set, so only the saturation filter can move the index.
         /// </summary>
-        public static System.Drawing.Color GetColorFromTable(UInt32 i, bool forceSaturation)
+        public static System.Drawing.Color GetColorFromTable(UInt32 i, bool forceSaturation = false)
         {
             List<UInt32> used = new List<UInt32>();
             UInt32 usedIndex = 0;

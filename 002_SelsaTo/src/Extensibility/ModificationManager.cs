@@ -11,7 +11,6 @@ using SelsaTo.Wrappers.V1;
 using System.Windows.Forms;
 using System.Security.AccessControl;
 using System.IO;
-using SpaceClaim.Api.V251.Enums;
 using SystemTask = System.Threading.Tasks.Task;
 using Thread = System.Threading.Thread;
 using System.Linq;
@@ -19,9 +18,7 @@ using SequenceEditor = SelsaTo.TimelineControlImp.SequenceEditor;
 using SelsaTo.Extensibility.SimulationOptions;
 using SelsaTo.Extensibility.SimulationReport;
 using SelsaTo.Extensibility.Render;
-using static SpaceClaim.Api.V251.Identifiables;
 using SelsaTo.Extensibility;
-using agxMath;
 
 namespace SelsaTo.Extensibility
 {
@@ -1237,7 +1234,7 @@ namespace SelsaTo.Extensibility
                                         var cw = DynamicsCustomWrapper<ConstraintWrapper>.TryGetWrapper(co, false);
                                         if (cw != null)
                                         {
-                                            cw.UpdateRendering(); // There seems to be some issues with recalculating and removing when input sets are swapped.
+                                            cw.UpdateRendering(null); // There seems to be some issues with recalculating and removing when input sets are swapped.
                                         }
                                     }
                                 }
@@ -1305,7 +1302,7 @@ namespace SelsaTo.Extensibility
 
                         // Buffer first, then load again, so the sequence and distribution editors
                         // are given the buffered objects rather than the earlier snapshot.
-                        document.BufferDynamicsObjects();
+                        document.BufferDynamicsObjects(true);
 
                         DynamicsObjects docDOs = document.LoadDynamicsObjects();
 

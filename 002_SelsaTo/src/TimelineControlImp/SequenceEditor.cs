@@ -5,7 +5,6 @@ using Windows = System.Windows;
 using WindowsForms = System.Windows.Forms;
 using System.Windows.Forms;
 using System.Windows.Forms.Integration;
-using SpaceClaim.Api.V251.UI;
 using System.Runtime.InteropServices;
 using System.Windows.Controls;
 
@@ -116,6 +115,15 @@ namespace SelsaTo.TimelineControlImp {
                     command.Execute();
                 }
             }
+        }
+
+        private void m_ctrlHost_KeyUp(object sender, KeyEventArgs e) {
+        }
+
+        private void m_ctrlHost_KeyDown(object sender, KeyEventArgs e) {
+        }
+
+        private void m_ctrlHost_KeyPress(object sender, KeyPressEventArgs e) {
         }
 
         private void SetChildSize() {
