@@ -187,6 +187,22 @@ namespace SelsaTo
         }
 
         /// <summary>
+        /// Forgets the mass properties of the component's design bodies and of the sub rigid bodies
+        /// made from it, and with removeRigidBodies those of their rigid bodies.
+        /// </summary>
+        private void RemoveComponent(Component component, DynamicsObjects dos, bool removeRigidBodies)
+        {
+            foreach (DesignBodyMesh bodyMesh in component.Content.BodyMeshes())
+            {
+                m_cache.Remove(new DesignBodyKey(bodyMesh));
+            }
+            foreach (SubRigidBodyWrapper subRigidBody in dos.ICompToSubRigidBodies.Values.Where(sub => sub.Component?.Master == component).ToList())
+            {
+                Remove(subRigidBody, dos, true, removeRigidBodies, false);
+            }
+        }
+
+        /// <summary>
         /// Forgets the mass properties of a rigid body, and with removeSubRigidBodies those of its
         /// sub rigid bodies.
         /// </summary>

@@ -2,6 +2,7 @@ using System.Linq;
 using System.Windows.Forms;
 
 using SpaceClaim.Api.V251;
+using SpaceClaim.Api.V251.Extensibility;
 
 using Application = SpaceClaim.Api.V251.Application;
 using Color = System.Drawing.Color;
