@@ -76,11 +76,9 @@ namespace SelsaTo
                 return;
             }
 
-            Control control = CreateForm(simulationController);
-            WindowTab tab = WindowTab.Create(m_command, control);
+            WindowTab tab = WindowTab.Create(m_command, CreateForm(simulationController));
             m_tab = tab;
-            // The host disposes the control when the user closes its tab.
-            control.Disposed += (object sender, EventArgs e) =>
+            tab.Closed += (object sender, EventArgs e) =>
             {
                 if (m_tab == tab)
                 {
