@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 using SpaceClaim.Api.V251;
 using SelsaTo.Properties;
+using SelsaTo.Wrappers.V1;
 
 namespace SelsaTo
 {

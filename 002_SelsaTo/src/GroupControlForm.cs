@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using SpaceClaim.Api.V251;
 using SelsaTo.Properties;
 using SelsaTo.Wrappers.V1;
+using Panel = System.Windows.Forms.Panel;
 
 namespace SelsaTo
 {
