@@ -7,6 +7,7 @@ namespace SelsaTo.Tests
     /// <summary>
     /// The journal viewer button opens the viewer and closes it again.
     /// </summary>
+    [Collection("WinForms")]
     public class JournalEditorTests
     {
         [Fact]

@@ -9,6 +9,7 @@ namespace SelsaTo.Tests
     /// The simulation structure tree selects with clicks, keeps a multiple selection for the
     /// context menu and drags the whole selection.
     /// </summary>
+    [Collection("WinForms")]
     public class MultipleSelectionTreeViewTests
     {
         private class ClickableTree : MultipleSelectionTreeView

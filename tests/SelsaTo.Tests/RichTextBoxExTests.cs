@@ -7,6 +7,7 @@ namespace SelsaTo.Tests
     /// <summary>
     /// The simulation report writes links whose hidden target tells what a click selects.
     /// </summary>
+    [Collection("WinForms")]
     public class RichTextBoxExTests
     {
         private class ClickableBox : RichTextBoxEx
