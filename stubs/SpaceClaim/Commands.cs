@@ -286,22 +286,10 @@ namespace SpaceClaim.Api.V251
             Run(new Action(task), text);
         }
 
-        /// <summary>Runs the action in a new undo step with the given text (inside a running block: as part of it).</summary>
-        internal static void ExecuteTask(string text, Action action)
-        {
-            Run(action, text);
-        }
-
         /// <summary>Runs the task as part of the latest undo step.</summary>
         public static void AppendTask(Task task)
         {
-            AppendTaskAction(new Action(task));
-        }
-
-        /// <summary>Runs the action as part of the latest undo step.</summary>
-        internal static void AppendTaskAction(Action action)
-        {
-            Run(action, null);
+            Run(new Action(task), null);
         }
 
         private static void Run(Action action, string undoText)
