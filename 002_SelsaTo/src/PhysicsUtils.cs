@@ -5,6 +5,7 @@ using System.Text;
 using System.Threading.Tasks;
 using System.IO;
 using SpaceClaim.Api.V251.Geometry;
+using SelsaTo.Wrappers.V1;
 using static SelsaTo.Extensibility.ModificationManager;
 
 namespace SelsaTo
