@@ -257,17 +257,19 @@ namespace SelsaTo.CustomUI
 	public static class Extensions
 	{
 		/// <summary>
-		/// The XML text of a custom UI object, without an XML declaration.
+		/// The XML text of a custom UI object in the custom UI namespace, without an XML
+		/// declaration.
 		/// </summary>
 		public static string SerializeToString<T>(this T value)
 		{
 			XmlSerializer serializer = new XmlSerializer(typeof(T));
+			XmlSerializerNamespaces namespaces = new XmlSerializerNamespaces(new[] { new XmlQualifiedName("", "http://schemas.spaceclaim.com/customui") });
 			XmlWriterSettings settings = new XmlWriterSettings { OmitXmlDeclaration = true, Indent = true };
 			using (StringWriter text = new StringWriter())
 			{
 				using (XmlWriter writer = XmlWriter.Create(text, settings))
 				{
-					serializer.Serialize(writer, value);
+					serializer.Serialize(writer, value, namespaces);
 				}
 				return text.ToString();
 			}
