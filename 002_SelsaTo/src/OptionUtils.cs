@@ -1,7 +1,6 @@
 using System;
 
 using SpaceClaim.Api.V251;
-using SpaceClaim.Api.V251.Extensibility;
 
 using SelsaTo.Properties;
 using SelsaTo.Utils.Physics;

@@ -6,17 +6,12 @@ using System;
 [AttributeUsage(AttributeTargets.Assembly, Inherited = false)]
 public sealed class PluginAttribute : Attribute
 {
-    private readonly string m_name;
-
+    /// <summary>
+    /// name is the name of the add-in.
+    /// </summary>
     public PluginAttribute(string name)
     {
-        m_name = name;
     }
-
-    /// <summary>
-    /// Name of the add-in.
-    /// </summary>
-    public string Name => m_name;
 
     public string Author { get; set; }
 
