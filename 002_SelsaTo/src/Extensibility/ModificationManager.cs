@@ -125,7 +125,8 @@ namespace SelsaTo.Extensibility
             new MpyzFileSaveHandler(),
             new AAgxFileSaveHandler(),
             new FbxFileSaveHandler(),
-            new BipFileSaveHandler()
+            new BipFileSaveHandler(),
+            new FMUFileSaveHandler()
         };
         private static readonly SpaceClaim.Api.V251.FileOpenHandler[] openHandlers = new SpaceClaim.Api.V251.FileOpenHandler[]
         {
