@@ -87,10 +87,13 @@ namespace SelsaTo
             base.OnTextChanged(e);
         }
 
-        protected override void OnMouseClick(MouseEventArgs e)
+        /// <summary>
+        /// A left click that selects no text and lands on a link raises LinkClickedEx.
+        /// </summary>
+        protected override void OnMouseUp(MouseEventArgs e)
         {
-            base.OnMouseClick(e);
-            if (e.Button != MouseButtons.Left || LinkClickedEx == null || TextLength == 0)
+            base.OnMouseUp(e);
+            if (e.Button != MouseButtons.Left || LinkClickedEx == null || TextLength == 0 || SelectionLength > 0)
             {
                 return;
             }

@@ -15,7 +15,7 @@ namespace SelsaTo.Tests
             public void ClickAt(int charIndex)
             {
                 Point point = GetPositionFromCharIndex(charIndex);
-                OnMouseClick(new MouseEventArgs(MouseButtons.Left, 1, point.X + 1, point.Y + 2, 0));
+                OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, point.X + 1, point.Y + 2, 0));
             }
         }
 

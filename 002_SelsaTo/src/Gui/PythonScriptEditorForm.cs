@@ -79,13 +79,21 @@ namespace SelsaTo.Gui
             toolStrip.Items.Add(clearButton);
             toolStrip.Items.Add(m_clearOnNewSimulationButton);
 
-            SplitContainer split = new SplitContainer { Dock = DockStyle.Fill, Orientation = Orientation.Horizontal, SplitterDistance = 300 };
+            SplitContainer split = new SplitContainer { Dock = DockStyle.Fill, Orientation = Orientation.Horizontal };
             split.Panel1.Controls.Add(m_completionList);
             split.Panel1.Controls.Add(m_scriptBox);
             split.Panel1.Controls.Add(m_errorLabel);
             split.Panel2.Controls.Add(m_outputTabs);
             split.Panel2.Controls.Add(toolStrip);
             Controls.Add(split);
+            // The script gets two thirds of the height once the editor has its size in the tab.
+            Load += (sender, e) =>
+            {
+                if (split.Height > 0)
+                {
+                    split.SplitterDistance = split.Height * 2 / 3;
+                }
+            };
 
             try
             {
