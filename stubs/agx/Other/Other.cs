@@ -1,5 +1,5 @@
 // Stands in for the physics engine's .NET bindings: the remaining small pieces (configuration script
-// selection, power line lookup table, storage agent pointer) and the namespaces the callers import.
+// selection, power line lookup table, storage agent pointer).
 namespace agxCFG
 {
     public class ConfigScript
@@ -48,18 +48,4 @@ namespace agxCallable
     }
 }
 
-namespace agxDotNet
-{
-    /// <summary>The bindings' own namespace, imported by callers.</summary>
-    public static class NamespaceMarker
-    {
-    }
-}
 
-namespace agxMath
-{
-    /// <summary>The math namespace, imported by callers.</summary>
-    public static class NamespaceMarker
-    {
-    }
-}
