@@ -28,25 +28,33 @@ namespace SelsaTo.Tests
         [Fact]
         public void OkAddsANewModelWithTheTypedNameAndDiameter()
         {
+            Window previousWindow = Window.ActiveWindow;
             Document document = Document.Create();
-            Window.ActiveWindow = Window.Create(document);
+            Window.Create(document);
             ParticleDistributionWrapper distribution = ParticleDistributionWrapper.Create(document.MainPart, "Gravel", ParticleDistributionWrapper.ProbabilityQualtity.QUANTITY_MASS);
-
-            using (ParticleDistributionEditor owner = new ParticleDistributionEditor())
+            try
             {
-                owner.Show();
-                EditParticleModel.LaunchModelEditingForm(owner, distribution, null, new Point(0, 0));
-                EditParticleModel form = System.Windows.Forms.Application.OpenForms.OfType<EditParticleModel>().Single();
-                TextBox[] boxes = AllControls(form).OfType<TextBox>().ToArray();
-                boxes[0].Text = "Pebble";
-                // The diameter is typed in the document's length unit.
-                boxes[1].Text = new DistanceMeasurementUnit(document.Units).Format(0.02);
+                using (ParticleDistributionEditor owner = new ParticleDistributionEditor())
+                {
+                    owner.Show();
+                    EditParticleModel.LaunchModelEditingForm(owner, distribution, null, new Point(0, 0));
+                    EditParticleModel form = System.Windows.Forms.Application.OpenForms.OfType<EditParticleModel>().Single();
+                    TextBox[] boxes = AllControls(form).OfType<TextBox>().ToArray();
+                    boxes[0].Text = "Pebble";
+                    // The diameter is typed in the document's length unit.
+                    boxes[1].Text = new DistanceMeasurementUnit(document.Units).Format(0.02);
 
-                ((Button)form.AcceptButton).PerformClick();
+                    ((Button)form.AcceptButton).PerformClick();
 
-                ParticleModelWrapper model = ParticleDistributionWrapper.GetWrapper(distribution.Subject).ParticleModels.Single();
-                Assert.Equal("Pebble", model.Name);
-                Assert.Equal(0.01, model.ParticleRadius, 9);
+                    ParticleModelWrapper model = ParticleDistributionWrapper.GetWrapper(distribution.Subject).ParticleModels.Single();
+                    Assert.Equal("Pebble", model.Name);
+                    Assert.Equal(0.01, model.ParticleRadius, 9);
+                }
+            }
+            finally
+            {
+                // Other tests read the units of the active window.
+                Window.ActiveWindow = previousWindow;
             }
         }
     }
