@@ -14,15 +14,14 @@ namespace SelsaTo.Tests
         [Fact]
         public void EditingAVariableDropsTheVariablesOfDeletedBodies()
         {
-            Document document = SimulatedBodies.CreateDocument();
-            RigidBodyWrapper kept = SimulatedBodies.AddBox(document, "Kept", 0);
-            RigidBodyWrapper deleted = SimulatedBodies.AddBox(document, "Deleted", 3);
+            Document document = Document.Create();
+            RigidBodyWrapper[] bodies = SimulatedBodies.AddBoxes(document, 2);
             ExcelWrapper excel = ExcelWrapper.Create(document.MainPart);
-            IExcelVariable speed = excel.CreateExcelVariable("Speed (x)", "RigidBody.velocity.x", kept.Subject);
-            excel.CreateExcelVariable("Height", "RigidBody.position.z", deleted.Subject);
+            IExcelVariable speed = excel.CreateExcelVariable("Speed (x)", "RigidBody.velocity.x", bodies[0].Subject);
+            excel.CreateExcelVariable("Height", "RigidBody.position.z", bodies[1].Subject);
             speed.Direction = ExcelWrapper.Direction.FROM_DOCUMENT;
 
-            deleted.Subject.Delete();
+            bodies[1].Subject.Delete();
             speed.ValueType = ExcelWrapper.ValueType.REAL;
 
             IExcelVariable stored = StructureUtils.LoadDynamicsObjects(document).Excel.Variables.Single();

@@ -16,28 +16,27 @@ namespace SelsaTo.Tests
         [Fact]
         public void VariablesOfADeletedBodyAreDroppedFromTheDocument()
         {
-            Document document = SimulatedBodies.CreateDocument();
-            RigidBodyWrapper kept = SimulatedBodies.AddBox(document, "Kept", 0);
-            RigidBodyWrapper deleted = SimulatedBodies.AddBox(document, "Deleted", 3);
+            Document document = Document.Create();
+            RigidBodyWrapper[] bodies = SimulatedBodies.AddBoxes(document, 2);
             FMIWrapper fmi = FMIWrapper.Create(document.MainPart);
-            fmi.CreateFMIVariable("speed", "velocity.x", FMIWrapper.Causality.INPUT, FMIWrapper.Variability.CONTINUOUS, "", kept.Subject);
-            fmi.CreateFMIVariable("height", "position.z", FMIWrapper.Causality.OUTPUT, FMIWrapper.Variability.CONTINUOUS, "", deleted.Subject);
+            fmi.CreateFMIVariable("speed", "velocity.x", FMIWrapper.Causality.INPUT, FMIWrapper.Variability.CONTINUOUS, "", bodies[0].Subject);
+            fmi.CreateFMIVariable("height", "position.z", FMIWrapper.Causality.OUTPUT, FMIWrapper.Variability.CONTINUOUS, "", bodies[1].Subject);
 
-            deleted.Subject.Delete();
+            bodies[1].Subject.Delete();
             fmi.DynamicsObjectRemoved();
 
             FMIWrapper stored = StructureUtils.LoadDynamicsObjects(document).FMI;
             IFMIVariable variable = stored.Variables.Single();
             Assert.Equal("speed", variable.Name);
             Assert.Equal("velocity.x", variable.CallString);
-            Assert.Equal(kept.Subject, variable.Object);
+            Assert.Equal(bodies[0].Subject, variable.Object);
         }
 
         [Fact]
         public void BindingsNameTheExportedBodyAndTheMethodOfEachVariable()
         {
-            Document document = SimulatedBodies.CreateDocument();
-            RigidBodyWrapper body = SimulatedBodies.AddBox(document, "Block", 0);
+            Document document = Document.Create();
+            RigidBodyWrapper body = SimulatedBodies.AddBoxes(document, 1)[0];
             FMIWrapper fmi = FMIWrapper.Create(document.MainPart);
             fmi.ModelDescription = "Falling block";
             fmi.CreateFMIVariable("height", "position.z", FMIWrapper.Causality.OUTPUT, FMIWrapper.Variability.CONTINUOUS, "Block height", body.Subject);

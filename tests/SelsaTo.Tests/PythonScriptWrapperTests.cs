@@ -15,7 +15,7 @@ namespace SelsaTo.Tests
         [Fact]
         public void CreatedScriptsHoldTheSimulationTemplateUnderNamesOfTheirOwn()
         {
-            Document document = SimulatedBodies.CreateDocument();
+            Document document = Document.Create();
             PythonScriptWrapper.Create(document.MainPart, false);
             PythonScriptWrapper.Create(document.MainPart, false);
 

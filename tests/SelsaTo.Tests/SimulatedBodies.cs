@@ -7,28 +7,28 @@ using SpaceClaim.Api.V251.Modeler;
 namespace SelsaTo.Tests
 {
     /// <summary>
-    /// A document in an active window holding box components, each made a rigid body the way the
-    /// structure synchronisation makes them (sub rigid body, geometry, rigid body).
+    /// Box components of a document, each made a rigid body the way the structure synchronisation
+    /// makes them (sub rigid body, geometry, rigid body).
     /// </summary>
     internal static class SimulatedBodies
     {
-        public static Document CreateDocument()
+        /// <summary>
+        /// Adds unit boxes along X, three metres apart, and returns their rigid bodies.
+        /// </summary>
+        public static RigidBodyWrapper[] AddBoxes(Document document, int count)
         {
-            Document document = Document.Create();
-            Window.Create(document);
-            return document;
-        }
-
-        public static RigidBodyWrapper AddBox(Document document, string name, double x)
-        {
-            Part template = Part.Create(document, name);
-            DesignBody.Create(template, "Solid", Body.CreateBox(Frame.Create(Point.Create(x, 0, 0), Direction.DirX, Direction.DirY), 1, 1, 1));
-            Component component = Component.Create(document.MainPart, template);
-            SubRigidBodyWrapper subRigidBody = SubRigidBodyWrapper.Create(document.MainPart, component);
-            GeometryWrapper.Create(document.MainPart, component.Content.BodyMeshes().Single());
-            RigidBodyWrapper rigidBody = RigidBodyWrapper.Create(document.MainPart);
-            rigidBody.AddSubRigidBody(subRigidBody.Subject, StructureUtils.LoadDynamicsObjects(document));
-            return StructureUtils.LoadDynamicsObjects(document).GetBufferedRigidBodyWrapper(rigidBody.Subject);
+            var rigidBodies = new RigidBodyWrapper[count];
+            for (int i = 0; i < count; i++)
+            {
+                Part template = Part.Create(document, "Box" + i);
+                DesignBody.Create(template, "Solid", Body.CreateBox(Frame.Create(Point.Create(3 * i, 0, 0), Direction.DirX, Direction.DirY), 1, 1, 1));
+                Component component = Component.Create(document.MainPart, template);
+                SubRigidBodyWrapper subRigidBody = SubRigidBodyWrapper.Create(document.MainPart, component);
+                GeometryWrapper.Create(document.MainPart, component.Content.BodyMeshes().Single());
+                rigidBodies[i] = RigidBodyWrapper.Create(document.MainPart);
+                rigidBodies[i].AddSubRigidBody(subRigidBody.Subject, StructureUtils.LoadDynamicsObjects(document));
+            }
+            return rigidBodies;
         }
     }
 }
