@@ -404,19 +404,15 @@ namespace SpaceClaim.Api.V251
         public static string Type => typeof(T).FullName;
 
         /// <summary>
-        /// The wrapper of a custom object, master or occurrence, with its committed state; null for null. Throws
-        /// ArgumentException when the object belongs to another wrapper type or has no committed state.
+        /// The wrapper of a custom object, master or occurrence, with its committed state; null for null and for an
+        /// object of another wrapper type. Throws ArgumentException when the object has no committed state.
         /// </summary>
         public static T GetWrapper(ICustomObject customObject)
         {
-            if (customObject == null)
+            CustomObject master = customObject?.Master;
+            if (master == null || master.Type != Type)
             {
                 return null;
-            }
-            CustomObject master = customObject.Master;
-            if (master.Type != Type)
-            {
-                throw new ArgumentException("The custom object is a '" + master.Type + "', not a '" + Type + "'.", nameof(customObject));
             }
             if (master.State == null)
             {
