@@ -45,6 +45,7 @@ namespace SpaceClaim.Api.V251
         private static readonly List<PropertyDisplay> s_propertyDisplays = new List<PropertyDisplay>();
         private static readonly List<OptionsPage> s_optionsPages = new List<OptionsPage>();
         private static readonly List<object> s_fileHandlers = new List<object>();
+        private static Form s_mainWindow;
 
         /// <summary>Raised after a write block changed the session.</summary>
         public static event EventHandler<SessionChangedEventArgs> SessionChanged;
@@ -58,8 +59,8 @@ namespace SpaceClaim.Api.V251
         /// <summary>Raised while a context menu opens, so add-ins can add entries.</summary>
         public static event EventHandler<ContextMenuEventArgs> ContextMenuOpening;
 
-        /// <summary>The main window, as an owner for dialogs.</summary>
-        public static IWin32Window MainWindow { get; } = new MainWindowHandle();
+        /// <summary>The main window, as an owner for dialogs: a hidden form.</summary>
+        public static IWin32Window MainWindow => s_mainWindow ?? (s_mainWindow = new Form { ShowInTaskbar = false, Text = "Host" });
 
         /// <summary>The undo steps, most recent first.</summary>
         public static IList<string> UndoSteps => s_undoSteps.AsReadOnly();
@@ -146,10 +147,6 @@ namespace SpaceClaim.Api.V251
             ContextMenuOpening?.Invoke(null, new ContextMenuEventArgs(menu));
         }
 
-        private sealed class MainWindowHandle : IWin32Window
-        {
-            public IntPtr Handle => IntPtr.Zero;
-        }
     }
 
     /// <summary>
