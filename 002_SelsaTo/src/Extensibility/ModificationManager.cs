@@ -685,6 +685,7 @@ namespace SelsaTo.Extensibility
                 m_addCurveToFigureCapsule,
                 m_addToFigureSubMenuCapsule,
                 m_plotSetupCapsule,
+                new PlotSelectedCapsule(),
                 new ShowPlotDevToolsCapsule(),
                 m_fmiSetupCapsule,
                 m_excelCapsule,
