@@ -58,8 +58,10 @@ namespace SpaceClaim.Api.V251
         /// <summary>Raised while a context menu opens, so add-ins can add entries.</summary>
         public static event EventHandler<ContextMenuEventArgs> ContextMenuOpening;
 
-        /// <summary>The main window, as an owner for dialogs.</summary>
-        public static IWin32Window MainWindow { get; } = new MainWindowHandle();
+        private static Form s_mainWindow;
+
+        /// <summary>The main window, as an owner for dialogs and tool windows (a hidden top-level window).</summary>
+        public static IWin32Window MainWindow => s_mainWindow ?? (s_mainWindow = new Form { ShowInTaskbar = false });
 
         /// <summary>The undo steps, most recent first.</summary>
         public static IList<string> UndoSteps => s_undoSteps.AsReadOnly();
@@ -144,11 +146,6 @@ namespace SpaceClaim.Api.V251
         internal static void OnContextMenuOpening(ContextMenu menu)
         {
             ContextMenuOpening?.Invoke(null, new ContextMenuEventArgs(menu));
-        }
-
-        private sealed class MainWindowHandle : IWin32Window
-        {
-            public IntPtr Handle => IntPtr.Zero;
         }
     }
 
