@@ -253,9 +253,8 @@ namespace SelsaTo
         info.UseParticleTriangleRendering = agxDynamicsObject.ParticleSystems[0].UseParticleTriangleRendering;
       }
 
-      // UseAgxOnly is read here before it is assigned below, so the pause time depends on its
-      // value from Create.
-      if (info.UseAgxOnly)
+      // A run without the display window (agx only, set below) does not pause.
+      if (!UseDisplayWindow)
       {
         info.SimulationPauseAt = -1.0;
       }

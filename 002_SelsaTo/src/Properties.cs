@@ -517,6 +517,7 @@ namespace SelsaTo
         }
 
         var body = BodyModelWrapper.Create(part, modelSpec.Name, template);
+        body.ProbabilityWeight = (int)modelSpec.ProbabilityWeight;
         bodyDist.AddBodyModel(body);
       }
 

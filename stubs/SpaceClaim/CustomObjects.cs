@@ -191,6 +191,30 @@ namespace SpaceClaim.Api.V251
         /// <summary>The custom object.</summary>
         public CustomObject Subject => m_subject;
 
+        /// <summary>Wrappers are equal when they wrap the same custom object.</summary>
+        public override bool Equals(object obj)
+        {
+            return obj is CustomWrapper other && Equals(other.m_subject, m_subject);
+        }
+
+        /// <inheritdoc/>
+        public override int GetHashCode()
+        {
+            return m_subject.GetHashCode();
+        }
+
+        /// <summary>True when both wrap the same custom object (or both are null).</summary>
+        public static bool operator ==(CustomWrapper a, CustomWrapper b)
+        {
+            return ReferenceEquals(a, b) || (!ReferenceEquals(a, null) && a.Equals(b));
+        }
+
+        /// <summary>True unless both wrap the same custom object.</summary>
+        public static bool operator !=(CustomWrapper a, CustomWrapper b)
+        {
+            return !(a == b);
+        }
+
         /// <summary>True once the custom object is deleted.</summary>
         public bool IsDeleted => m_subject.IsDeleted;
 

@@ -652,8 +652,8 @@ namespace SpaceClaim.Api.V251
         /// <summary>The components.</summary>
         public IList<Component> Components => m_components.AsReadOnly();
 
-        /// <summary>The custom objects.</summary>
-        public IList<CustomObject> CustomObjects => m_customObjects.AsReadOnly();
+        /// <summary>The custom objects (an object shows once its wrapper has committed a state).</summary>
+        public IList<CustomObject> CustomObjects => m_customObjects.Where(c => c.State != null).ToList().AsReadOnly();
 
         /// <summary>The mating conditions (this stand-in keeps none).</summary>
         public IList<IMatingCondition> MatingConditions => new List<IMatingCondition>().AsReadOnly();
@@ -764,7 +764,7 @@ namespace SpaceClaim.Api.V251
 
         IList<IComponent> IPart.Components => m_components.Cast<IComponent>().ToList().AsReadOnly();
 
-        IList<ICustomObject> IPart.CustomObjects => m_customObjects.Cast<ICustomObject>().ToList().AsReadOnly();
+        IList<ICustomObject> IPart.CustomObjects => CustomObjects.Cast<ICustomObject>().ToList().AsReadOnly();
 
         IList<IDesignBody> IPart.Bodies => m_bodies.Cast<IDesignBody>().ToList().AsReadOnly();
 

@@ -91,6 +91,8 @@ namespace SelsaTo.Extensibility
                     new Extensibility.GranularOptions.UseParallelPGSCapsule(),
                     new Extensibility.GranularOptions.UseGranularWarmStartingCapsule(),
                     new Extensibility.GranularOptions.UseFloatSolverCapsule(),
+                    new Extensibility.GranularOptions.UseRollingResistanceCapsule(),
+                    new Extensibility.GranularOptions.UseTwistingResistanceCapsule(),
                     new Extensibility.GranularOptions.UseTemplateConvexDetection(),
                     new Extensibility.GranularOptions.EnableTaskProfilingCapsule(),
                     new Extensibility.GranularOptions.EnableParticleTriangleRendering(),
@@ -165,6 +167,7 @@ namespace SelsaTo.Extensibility
                 new EmitterProperties.EmitterPropertyMaterialDensityReadOnly(),
                 new EmitterProperties.EmitterPropertyParticleDiameter(),
                 new EmitterProperties.EmitterPropertyParticleMass(),
+                new EmitterProperties.EmitterPropertyEnableParticleMoisture(),
                 new EmitterProperties.EmitterPropertyDefaultMoisture(),
 
                 new AdvancedEmitterGroupProperty(),
@@ -220,6 +223,7 @@ namespace SelsaTo.Extensibility
                 new SensorProperties.SensorEnableStoreParticleJournalProperty(),
                 new SensorProperties.SensorEnableStoreParticleJournalAfterContactProperty(),
                 new SensorProperties.SensorStoreParticleJournalAdvancedProperty(),
+                new SensorProperties.SensorEnableFMIDataFilterProperty(),
 
                 // Surface
                 new SurfaceModifierProperties.SurfaceModifierDensityProperty(),

@@ -245,7 +245,10 @@ namespace agxModel
         internal RealMatrix(IEnumerable<RealVector> rows) : base(rows) { }
     }
 
-    /// <summary>Sums Gaussian bumps of random place, width and height over an area, sampled on a grid.</summary>
+    /// <summary>
+    /// Sums Gaussian bumps of random place, width and height over an area, sampled on a grid; heights are capped at
+    /// the maximum total height when it is positive.
+    /// </summary>
     public class GaussianHeightMapGenerator
     {
         private readonly uint m_resX, m_resY;
@@ -285,7 +288,7 @@ namespace agxModel
             {
                 List<double> row = new List<double>();
                 for (uint j = 0; j < m_resY; j++)
-                    row.Add(Math.Min(h[i, j], s.MaxTotalHeight));
+                    row.Add(s.MaxTotalHeight > 0 ? Math.Min(h[i, j], s.MaxTotalHeight) : h[i, j]);
                 rows.Add(new RealVector(row));
             }
             return new RealMatrix(rows);

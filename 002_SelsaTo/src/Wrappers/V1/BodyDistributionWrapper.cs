@@ -50,7 +50,7 @@ namespace SelsaTo.Wrappers.V1
             var bdw = new BodyDistributionWrapper (part);
             var dynamicsObjects = StructureUtils.LoadDynamicsObjects (part.Document);
 
-            bdw.Name = GenerateName (dynamicsObjects);
+            bdw.Name = name;
 
             bdw.SafeCommit();
             // Set after the first commit; its own setter commits again.
