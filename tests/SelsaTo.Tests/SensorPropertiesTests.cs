@@ -1,0 +1,33 @@
+using System.Linq;
+using SelsaTo.Wrappers.V1;
+using SpaceClaim.Api.V251;
+using SpaceClaim.Api.V251.Geometry;
+using SpaceClaim.Api.V251.Modeler;
+using Xunit;
+
+namespace SelsaTo.Tests
+{
+    /// <summary>
+    /// A sensor's execution order in the property panel is the inverse of its stored priority;
+    /// orders outside 0..100 are refused.
+    /// </summary>
+    [Collection("WinForms")]
+    public class SensorPropertiesTests
+    {
+        [Fact]
+        public void ExecutionOrderIsStoredAsInvertedPriorityWithinRange()
+        {
+            Document document = Document.Create();
+            Component component = TestParts.CreateComponent(document, "Block", Body.CreateBox(Frame.World, 1, 1, 1));
+            ICustomObject sensor = SensorWrapper.Create(document.MainPart, component.Content.BodyMeshes().Single()).Subject;
+            var order = new SensorProperties.SensorExecutionOrderProperty();
+
+            Assert.True(order.SetValue(sensor, "30"));
+            Assert.Equal(70, SensorWrapper.GetWrapper(sensor).SensorPriority);
+            Assert.Equal("30", order.GetValue(sensor));
+
+            Assert.False(order.SetValue(sensor, "101"));
+            Assert.Equal("30", order.GetValue(sensor));
+        }
+    }
+}
