@@ -290,11 +290,7 @@ namespace SelsaTo.Extensibility
         public static CreateEmitterCapsule CreateEmitterCapsule { get { return m_createEmitterCapsule; } }
 
         public static AddToDistributionCapsule AddToDistributionCapsule { get { return m_addToDistCapsule; } }
-        /// <summary>
-        /// This getter returns the distribution capsule, not the submenu capsule stored in
-        /// m_addToDistSubMenuCapsule, even though their names match.
-        /// </summary>
-        public static AddToDistributionCapsule AddToDistributionSubMenuCapsule { get { return m_addToDistCapsule; } }
+        public static AddToDistributionSubMenuCapsule AddToDistributionSubMenuCapsule { get { return m_addToDistSubMenuCapsule; } }
 
         public static AddToTemplateCapsule AddToTemplateCapsule { get { return m_addToTemplateCapsule; } }
         public static RemoveFromTemplateCapsule RemoveFromTemplateCapsule { get { return m_removeFromTemplateCapsule; } }

@@ -797,7 +797,7 @@ namespace SelsaTo.Extensibility
                     contextMenu.AddSubMenu(m_addToGroupSubMenuCapsule.Command, submenuAddToGroup);
                 }
 
-                AddToDistributionCapsule addToDistributionCapsule = GranularModificationManager.AddToDistributionSubMenuCapsule; 
+                AddToDistributionSubMenuCapsule addToDistributionCapsule = GranularModificationManager.AddToDistributionSubMenuCapsule; 
                 addToDistributionCapsule.ExternalUpdate();
 
                 if (addToDistributionCapsule.Command.IsVisible)
