@@ -13,20 +13,15 @@ namespace SelsaTo.Tests
         public void ActivationCreatesTheParticleSystem()
         {
             Document document = Document.Create();
-            Window window = Window.Create(document);
             var capsule = new ActivateGranularCapsule();
             capsule.Initialize();
-            try
+            using (new TestWindow(document))
             {
                 CapsuleGate.Execute(capsule);
+            }
 
-                Assert.Single(StructureUtils.LoadDynamicsObjects(document).ParticleSystems);
-                Assert.Equal(Properties.Resources.ActivateGranularText, Application.UndoSteps[0]);
-            }
-            finally
-            {
-                window.Close();
-            }
+            Assert.Single(StructureUtils.LoadDynamicsObjects(document).ParticleSystems);
+            Assert.Equal(Properties.Resources.ActivateGranularText, Application.UndoSteps[0]);
         }
     }
 }

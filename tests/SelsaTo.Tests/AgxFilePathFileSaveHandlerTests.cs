@@ -19,20 +19,15 @@ namespace SelsaTo.Tests
             {
                 DesignCurve.Create(document.MainPart, CurveSegment.Create(Point.Create(i, 0, 0), Point.Create(1, 2, 3))).Name = curveNames[i];
             }
-            Window window = Window.Create(document);
             string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             Directory.CreateDirectory(folder);
-            try
+            using (new TestWindow(document))
             {
                 new AgxFilePathFileSaveHandler().SaveFile(Path.Combine(folder, "sim.agx"));
-                // The handler joins folder and name with the host platform's backslash.
-                string pathFile = folder + "\\sim.path";
-                return File.Exists(pathFile) ? File.ReadAllLines(pathFile) : null;
             }
-            finally
-            {
-                window.Close();
-            }
+            // The handler joins folder and name with the host platform's backslash.
+            string pathFile = folder + "\\sim.path";
+            return File.Exists(pathFile) ? File.ReadAllLines(pathFile) : null;
         }
 
         [Fact]

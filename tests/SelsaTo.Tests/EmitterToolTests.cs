@@ -13,17 +13,18 @@ namespace SelsaTo.Tests
         public void TheDiameterBoxSetsHalfOfItAsTheParticleRadius()
         {
             double radius = EmitterTool.ParticleRadius;
-            Window window = Window.Create(Document.Create());
             try
             {
-                window.SetTool(new EmitterTool());
-                Command.GetCommand("SelsaTo.Granular.EmitterTool.ParticleDiameterTextBox").EditText("4 mm");
+                using (var window = new TestWindow(Document.Create()))
+                {
+                    window.Window.SetTool(new EmitterTool());
+                    Command.GetCommand("SelsaTo.Granular.EmitterTool.ParticleDiameterTextBox").EditText("4 mm");
+                }
 
                 Assert.Equal(0.002, EmitterTool.ParticleRadius, 9);
             }
             finally
             {
-                window.Close();
                 EmitterTool.ParticleRadius = radius;
             }
         }

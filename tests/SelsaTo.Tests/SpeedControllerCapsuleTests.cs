@@ -14,22 +14,23 @@ namespace SelsaTo.Tests
         [Fact]
         public void TypedPercentSetsTheFactorAndAnOutOfRangeValueKeepsIt()
         {
-            Window window = Window.Create(Document.Create());
             var capsule = new SpeedControllerCapsule();
             capsule.Initialize();
             try
             {
-                capsule.Command.EditText("200 %");
-                Assert.Equal(2.0, RenderOptions.RealtimeFactor, 9);
+                using (new TestWindow(Document.Create()))
+                {
+                    capsule.Command.EditText("200 %");
+                    Assert.Equal(2.0, RenderOptions.RealtimeFactor, 9);
 
-                capsule.Command.EditText("5000 %");
-                Assert.Equal(2.0, RenderOptions.RealtimeFactor, 9);
-                Assert.StartsWith("200", capsule.Command.Text);
+                    capsule.Command.EditText("5000 %");
+                    Assert.Equal(2.0, RenderOptions.RealtimeFactor, 9);
+                    Assert.StartsWith("200", capsule.Command.Text);
+                }
             }
             finally
             {
                 RenderOptions.RealtimeFactor = 1.0;
-                window.Close();
             }
         }
     }

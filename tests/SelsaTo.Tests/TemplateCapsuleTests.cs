@@ -17,15 +17,14 @@ namespace SelsaTo.Tests
         public void SelectedBodyIsAddedToANewTemplateOnceAndRemovedAgain()
         {
             Document document = Document.Create();
-            RigidBodyWrapper rock = TestParts.CreateRigidBlock(document, "Rock");
-            Window window = Window.Create(document);
+            RigidBodyWrapper rock = SimulatedBodies.AddBoxes(document, 1)[0];
             var add = new AddToTemplateCapsule();
             var remove = new RemoveFromTemplateCapsule();
             add.Initialize();
             remove.Initialize();
-            try
+            using (var window = new TestWindow(document))
             {
-                window.ActiveContext.Selection = new IDocObject[] { rock.Subject };
+                window.Window.ActiveContext.Selection = new IDocObject[] { rock.Subject };
                 CapsuleGate.Execute(add);
                 CapsuleGate.Execute(add);
 
@@ -34,10 +33,6 @@ namespace SelsaTo.Tests
 
                 CapsuleGate.Execute(remove);
                 Assert.False(StructureUtils.RigidBodyIsInTemplate(rock, StructureUtils.LoadDynamicsObjects(document)));
-            }
-            finally
-            {
-                window.Close();
             }
         }
     }
