@@ -106,6 +106,9 @@ namespace SpaceClaim.Api.V251
         /// <summary>The committed wrapper state.</summary>
         internal CustomWrapper State { get; set; }
 
+        /// <summary>The wrapper that created the object, read as its state until the first commit.</summary>
+        internal CustomWrapper Creator { get; set; }
+
         /// <summary>The graphic the wrapper gave the object.</summary>
         internal Graphic Rendering { get; set; }
 
@@ -145,7 +148,8 @@ namespace SpaceClaim.Api.V251
         /// <summary>The object's wrapper as T; null when the object belongs to another wrapper type or has no state.</summary>
         public T TryGetWrapper<T>() where T : CustomWrapper<T>
         {
-            return Type == CustomWrapper<T>.Type && State != null ? (T)State.Restore(this) : null;
+            CustomWrapper state = State ?? Creator;
+            return Type == CustomWrapper<T>.Type && state != null ? (T)state.Restore(this) : null;
         }
 
         /// <summary>The master object: the object itself.</summary>
@@ -389,6 +393,7 @@ namespace SpaceClaim.Api.V251
         protected CustomWrapper(ICustomObjectParentMaster parent)
             : base(CreateSubject(parent))
         {
+            Subject.Creator = this;
         }
 
         private static CustomObject CreateSubject(ICustomObjectParentMaster parent)
@@ -404,8 +409,9 @@ namespace SpaceClaim.Api.V251
         public static string Type => typeof(T).FullName;
 
         /// <summary>
-        /// The wrapper of a custom object, master or occurrence, with its committed state; null for null. Throws
-        /// ArgumentException when the object belongs to another wrapper type or has no committed state.
+        /// The wrapper of a custom object, master or occurrence, with its committed state (before the first commit: the
+        /// state its creating wrapper has so far); null for null. Throws ArgumentException when the object belongs to
+        /// another wrapper type or has no state.
         /// </summary>
         public static T GetWrapper(ICustomObject customObject)
         {
@@ -418,11 +424,12 @@ namespace SpaceClaim.Api.V251
             {
                 throw new ArgumentException("The custom object is a '" + master.Type + "', not a '" + Type + "'.", nameof(customObject));
             }
-            if (master.State == null)
+            CustomWrapper state = master.State ?? master.Creator;
+            if (state == null)
             {
                 throw new ArgumentException("The custom object has no committed state.", nameof(customObject));
             }
-            return (T)master.State.Restore(master);
+            return (T)state.Restore(master);
         }
     }
 }

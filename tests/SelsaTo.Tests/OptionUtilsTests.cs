@@ -8,6 +8,7 @@ namespace SelsaTo.Tests
     /// box's unit and checked against its interval, a range keeps its minimum at or below its
     /// maximum, and a check box toggles its value.
     /// </summary>
+    [Collection("WinForms")]
     public class OptionUtilsTests
     {
         [Fact]
