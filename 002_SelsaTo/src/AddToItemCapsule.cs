@@ -13,7 +13,7 @@ namespace SelsaTo
         public static uint CommandNameCounter = 1;
         private T m_identifier;
 
-        public AddToItemCapsule(string commandName) : base(commandName)
+        public AddToItemCapsule(string commandName) : base(commandName + CommandNameCounter++)
         { }
 
         public T Identifier

@@ -8,8 +8,8 @@ using Xunit;
 namespace SelsaTo.Tests
 {
     /// <summary>
-    /// Creating a group: a new group goes under the selected group, or under the group that
-    /// holds every selected rigid body, and at the top level otherwise.
+    /// Groups: a new group goes under the selected group, and the add-to-group sub-menu has one
+    /// command for each group.
     /// </summary>
     [Collection("WinForms")]
     public class BodyGroupTests : SimulatedDocument.WindowTests
@@ -31,6 +31,17 @@ namespace SelsaTo.Tests
             DynamicsObjects dos = document.LoadDynamicsObjects();
             BodyGroupWrapper created = dos.BodyGroups.Single(g => g.Subject != parent.Subject);
             Assert.Equal(new[] { created.Subject }, dos.GetBufferedBodyGroupWrapper(parent.Subject).GetGroups().Select(g => g.Subject).ToArray());
+        }
+
+        [Fact]
+        public void EveryPooledGroupItemHasItsOwnCommand()
+        {
+            var first = new AddToGroupItemCapsule();
+            var second = new AddToGroupItemCapsule();
+            first.Initialize();
+            second.Initialize();
+
+            Assert.NotEqual(first.Command.Name, second.Command.Name);
         }
     }
 }
