@@ -481,26 +481,27 @@ namespace SelsaTo
 
 
             /// <summary>
-            /// Formats the matrix row by row, using ";" between rows and "," between columns. For
-            /// example, the identity matrix becomes "[ 1, 0, 0, 0; 0, 1, 0, 0; ... ]".
+            /// Formats the matrix in the engine's layout that the parser below and the editing control
+            /// read, the translation in the last row, using ";" between rows and "," between columns.
+            /// For example, the identity matrix becomes "[ 1, 0, 0, 0; 0, 1, 0, 0; ... ]".
             /// </summary>
             public string GetDynamicsValue(Matrix mat)
             {
                 string mats = "[ " + mat[0, 0].ToString()
-                    + ", " + mat[0, 1].ToString()
-                    + ", " + mat[0, 2].ToString()
-                    + ", " + mat[0, 3].ToString()
-                    + "; " + mat[1, 0].ToString()
+                    + ", " + mat[1, 0].ToString()
+                    + ", " + mat[2, 0].ToString()
+                    + ", " + mat[3, 0].ToString()
+                    + "; " + mat[0, 1].ToString()
                     + ", " + mat[1, 1].ToString()
-                    + ", " + mat[1, 2].ToString()
-                    + ", " + mat[1, 3].ToString()
-                    + "; " + mat[2, 0].ToString()
                     + ", " + mat[2, 1].ToString()
-                    + ", " + mat[2, 2].ToString()
-                    + ", " + mat[2, 3].ToString()
-                    + "; " + mat[3, 0].ToString()
                     + ", " + mat[3, 1].ToString()
+                    + "; " + mat[0, 2].ToString()
+                    + ", " + mat[1, 2].ToString()
+                    + ", " + mat[2, 2].ToString()
                     + ", " + mat[3, 2].ToString()
+                    + "; " + mat[0, 3].ToString()
+                    + ", " + mat[1, 3].ToString()
+                    + ", " + mat[2, 3].ToString()
                     + ", " + mat[3, 3].ToString()
                     + " ]";
                 return mats;
