@@ -6,8 +6,9 @@ using Xunit;
 namespace SelsaTo.Tests
 {
     /// <summary>
-    /// The initial velocity of a rigid body is edited in the property grid: an axis component is
-    /// typed in the document's speed unit, and the magnitude scales the axis it has.
+    /// Rigid-body entries of the property grid: an initial velocity component is typed in the
+    /// document's speed unit and the magnitude scales the axis it has; the inertia tensor text
+    /// reads back as the numbers shown, and text of another size changes nothing.
     /// </summary>
     [Collection("WinForms")]
     public class RigidBodyPropertiesTests : SimulatedDocument.WindowTests
@@ -33,6 +34,19 @@ namespace SelsaTo.Tests
 
             RigidBodyWrapper stored = document.LoadDynamicsObjects().RigidBodies.Single();
             Assert.Equal(new[] { 0.0, 8.0, 0.0 }, stored.InitialVelocityAxis);
+        }
+
+        [Fact]
+        public void InertiaTensorTextReadsBackAndOtherSizesAreRefused()
+        {
+            var tensor = new RigidBodyPropertyInertiaTensor();
+            double[] shown = { 2, 0.5, 0, 0.5, 3, 0, 0, 0, 4.25 };
+
+            Assert.Equal(shown, tensor.GetDynamicsValue(tensor.GetDynamicsValue(shown), null, out bool changed));
+            Assert.True(changed);
+
+            tensor.GetDynamicsValue("[ 2, 0, 0; 0, 3, 0; 0, 0 ]", shown, out changed);
+            Assert.False(changed);
         }
     }
 }
