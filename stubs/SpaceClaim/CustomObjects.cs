@@ -410,19 +410,15 @@ namespace SpaceClaim.Api.V251
 
         /// <summary>
         /// The wrapper of a custom object, master or occurrence, with its committed state (before the first commit: the
-        /// state its creating wrapper has so far); null for null. Throws ArgumentException when the object belongs to
-        /// another wrapper type or has no state.
+        /// state its creating wrapper has so far); null for null and for an object of another wrapper type. Throws
+        /// ArgumentException when the object has no state.
         /// </summary>
         public static T GetWrapper(ICustomObject customObject)
         {
-            if (customObject == null)
+            CustomObject master = customObject?.Master;
+            if (master == null || master.Type != Type)
             {
                 return null;
-            }
-            CustomObject master = customObject.Master;
-            if (master.Type != Type)
-            {
-                throw new ArgumentException("The custom object is a '" + master.Type + "', not a '" + Type + "'.", nameof(customObject));
             }
             CustomWrapper state = master.State ?? master.Creator;
             if (state == null)

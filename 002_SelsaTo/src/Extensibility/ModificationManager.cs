@@ -125,7 +125,8 @@ namespace SelsaTo.Extensibility
             new MpyzFileSaveHandler(),
             new AAgxFileSaveHandler(),
             new FbxFileSaveHandler(),
-            new BipFileSaveHandler()
+            new BipFileSaveHandler(),
+            new FMUFileSaveHandler()
         };
         private static readonly SpaceClaim.Api.V251.FileOpenHandler[] openHandlers = new SpaceClaim.Api.V251.FileOpenHandler[]
         {
@@ -798,7 +799,7 @@ namespace SelsaTo.Extensibility
                     contextMenu.AddSubMenu(m_addToGroupSubMenuCapsule.Command, submenuAddToGroup);
                 }
 
-                AddToDistributionCapsule addToDistributionCapsule = GranularModificationManager.AddToDistributionSubMenuCapsule; 
+                AddToDistributionSubMenuCapsule addToDistributionCapsule = GranularModificationManager.AddToDistributionSubMenuCapsule; 
                 addToDistributionCapsule.ExternalUpdate();
 
                 if (addToDistributionCapsule.Command.IsVisible)
