@@ -65,15 +65,6 @@ namespace SpaceClaim.Api.V251
         /// <summary>The undo steps, most recent first.</summary>
         public static IList<string> UndoSteps => s_undoSteps.AsReadOnly();
 
-        /// <summary>The registered property displays.</summary>
-        public static IList<PropertyDisplay> PropertyDisplays => s_propertyDisplays.AsReadOnly();
-
-        /// <summary>The registered options pages.</summary>
-        public static IList<OptionsPage> OptionsPages => s_optionsPages.AsReadOnly();
-
-        /// <summary>The registered file handlers (save and open).</summary>
-        public static IList<object> FileHandlers => s_fileHandlers.AsReadOnly();
-
         /// <summary>Registers a File > Save As handler.</summary>
         public static void AddFileHandler(FileSaveHandler handler)
         {
@@ -116,22 +107,6 @@ namespace SpaceClaim.Api.V251
             return false;
         }
 
-        /// <summary>Undoes the latest step as the host does: raises SessionRolled.</summary>
-        public static void Undo()
-        {
-            if (s_undoSteps.Count > 0)
-            {
-                s_undoSteps.RemoveAt(0);
-            }
-            SessionRolled?.Invoke(null, EventArgs.Empty);
-        }
-
-        /// <summary>Exits as the host does once the user agreed: raises ExitAgreed.</summary>
-        public static void Exit()
-        {
-            ExitAgreed?.Invoke(null, EventArgs.Empty);
-        }
-
         internal static void AddUndoStep(string text)
         {
             s_undoSteps.Insert(0, text);
@@ -140,11 +115,6 @@ namespace SpaceClaim.Api.V251
         internal static void OnSessionChanged(string name)
         {
             SessionChanged?.Invoke(null, new SessionChangedEventArgs { Name = name });
-        }
-
-        internal static void OnContextMenuOpening(ContextMenu menu)
-        {
-            ContextMenuOpening?.Invoke(null, new ContextMenuEventArgs(menu));
         }
 
     }
@@ -156,13 +126,6 @@ namespace SpaceClaim.Api.V251
     {
         /// <summary>Raised when the user interface language changed.</summary>
         public static event EventHandler<EventArgs> CultureChanged;
-
-        /// <summary>Changes the user interface language as the host does: raises CultureChanged.</summary>
-        public static void SetCulture(System.Globalization.CultureInfo culture)
-        {
-            System.Threading.Thread.CurrentThread.CurrentUICulture = culture;
-            CultureChanged?.Invoke(null, EventArgs.Empty);
-        }
     }
 
     /// <summary>
@@ -244,9 +207,6 @@ namespace SpaceClaim.Api.V251
             return tab;
         }
 
-        /// <summary>The open tabs.</summary>
-        public static IList<PanelTab> AllTabs => s_tabs.AsReadOnly();
-
         /// <summary>The command giving the title.</summary>
         public Command Command { get; }
 
@@ -305,9 +265,6 @@ namespace SpaceClaim.Api.V251
         /// <summary>The active tab, or null.</summary>
         public static WindowTab ActiveTab { get; private set; }
 
-        /// <summary>The open tabs.</summary>
-        public static IList<WindowTab> AllTabs => s_tabs.AsReadOnly();
-
         /// <summary>The command giving the title.</summary>
         public Command Command { get; }
 
@@ -327,22 +284,6 @@ namespace SpaceClaim.Api.V251
             {
                 ActiveTab = this;
             }
-        }
-
-        /// <summary>Removes the tab.</summary>
-        public void Close()
-        {
-            if (IsDeleted)
-            {
-                return;
-            }
-            IsDeleted = true;
-            s_tabs.Remove(this);
-            if (ActiveTab == this)
-            {
-                ActiveTab = s_tabs.LastOrDefault();
-            }
-            Closed?.Invoke(this, EventArgs.Empty);
         }
     }
 
@@ -813,21 +754,6 @@ namespace SpaceClaim.Api.V251
     /// </summary>
     public abstract class FileOpenHandler
     {
-        /// <summary>Creates a format with its name and file extension.</summary>
-        protected FileOpenHandler(string formatName, string extension)
-        {
-            FormatName = formatName;
-            Extension = extension;
-        }
-
-        /// <summary>The format's name.</summary>
-        public string FormatName { get; }
-
-        /// <summary>The file extension.</summary>
-        public string Extension { get; }
-
-        /// <summary>Opens the file.</summary>
-        public abstract void OpenFile(string path);
     }
 
     /// <summary>
@@ -888,29 +814,6 @@ namespace SpaceClaim.Api.V251
             AllowedCommands = (allowedCommands ?? new Command[0]).ToList().AsReadOnly();
             s_frame = 1;
             s_animator = animator ?? throw new ArgumentNullException(nameof(animator));
-        }
-
-        /// <summary>Runs one frame as the host does; returns whether the animation goes on.</summary>
-        public static bool Step()
-        {
-            Animator animator = s_animator;
-            if (animator == null)
-            {
-                return false;
-            }
-            int next = animator.Advance(s_frame);
-            if (s_animator != animator)
-            {
-                return IsAnimating;
-            }
-            if (next <= s_frame)
-            {
-                s_animator = null;
-                animator.Complete(false);
-                return false;
-            }
-            s_frame = next;
-            return true;
         }
 
         /// <summary>Ends the running animation.</summary>

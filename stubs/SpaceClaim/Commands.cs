@@ -13,8 +13,6 @@ namespace SpaceClaim.Api.V251
     /// </summary>
     public enum UpdateFrequency
     {
-        /// <summary>When the host's state changes.</summary>
-        Default,
         /// <summary>On every animation step as well.</summary>
         AnimationStep
     }
@@ -354,24 +352,8 @@ namespace SpaceClaim.Api.V251
     {
         private readonly List<object> m_items = new List<object>();
 
-        private ContextMenu(ContextMenuId id)
-        {
-            Id = id;
-        }
-
-        /// <summary>Opens the menu as the host does: raises Application.ContextMenuOpening and returns the filled menu.</summary>
-        public static ContextMenu Open(ContextMenuId id)
-        {
-            var menu = new ContextMenu(id);
-            Application.OnContextMenuOpening(menu);
-            return menu;
-        }
-
         /// <summary>Which menu this is.</summary>
         public ContextMenuId Id { get; }
-
-        /// <summary>The entries: command groups, separators (null) and sub menus.</summary>
-        public IList<object> Items => m_items.AsReadOnly();
 
         /// <summary>Adds a group of commands.</summary>
         public void AddGroup(IEnumerable<Command> commands)
@@ -397,11 +379,6 @@ namespace SpaceClaim.Api.V251
     /// </summary>
     public sealed class ContextMenuEventArgs : EventArgs
     {
-        internal ContextMenuEventArgs(ContextMenu contextMenu)
-        {
-            ContextMenu = contextMenu;
-        }
-
         /// <summary>The menu.</summary>
         public ContextMenu ContextMenu { get; }
     }
@@ -412,9 +389,6 @@ namespace SpaceClaim.Api.V251
     public sealed class ToolGuideLayout
     {
         private readonly List<IList<Command>> m_groups = new List<IList<Command>>();
-
-        /// <summary>The button groups in order.</summary>
-        public IList<IList<Command>> Groups => m_groups.AsReadOnly();
 
         /// <summary>Adds one button.</summary>
         public void AddButton(Command command)

@@ -36,9 +36,6 @@ namespace SpaceClaim.Api.V251
         /// <summary>Deletes the (master) object.</summary>
         void Delete();
 
-        /// <summary>Whether the object is shown in the context.</summary>
-        bool IsVisible(IAppearanceContext context);
-
         /// <summary>Shows or hides the object; null restores the default (shown).</summary>
         void SetVisibility(IAppearanceContext context, bool? visible);
     }
@@ -174,8 +171,6 @@ namespace SpaceClaim.Api.V251
         public IDocObject DocObject => this;
 
         public void Delete() => CustomMaster.Delete();
-
-        public bool IsVisible(IAppearanceContext context) => CustomMaster.IsVisible(context);
 
         public void SetVisibility(IAppearanceContext context, bool? visible) => CustomMaster.SetVisibility(context, visible);
     }

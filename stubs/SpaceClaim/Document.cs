@@ -162,9 +162,6 @@ namespace SpaceClaim.Api.V251
 
         /// <summary>The faces sharing an edge with this one.</summary>
         IList<IDesignFace> AdjacentFaces { get; }
-
-        /// <summary>Maps this object's coordinates to its master's.</summary>
-        Matrix TransformToMaster { get; }
     }
 
     /// <summary>
@@ -214,9 +211,6 @@ namespace SpaceClaim.Api.V251
     /// </summary>
     public interface IDesignCurve : IDocObject, IHasTrimmedCurve
     {
-        /// <summary>The master curve.</summary>
-        new DesignCurve Master { get; }
-
         /// <summary>Deletes the (master) curve.</summary>
         void Delete();
     }
@@ -235,12 +229,6 @@ namespace SpaceClaim.Api.V251
     /// </summary>
     public sealed class AxisShape
     {
-        /// <summary>Creates the shape on a line.</summary>
-        public AxisShape(Line geometry)
-        {
-            Geometry = geometry;
-        }
-
         /// <summary>The line.</summary>
         public Line Geometry { get; }
     }
@@ -875,12 +863,6 @@ namespace SpaceClaim.Api.V251
         /// <summary>The template part as seen through this component.</summary>
         public IPart Content => (IPart)m_cache.Get(this, Template);
 
-        /// <summary>Deletes the component.</summary>
-        public void Delete()
-        {
-            DeleteObject();
-        }
-
         /// <summary>The master object: the object itself.</summary>
         public new Component Master => this;
 
@@ -972,22 +954,10 @@ namespace SpaceClaim.Api.V251
             return m_isVisible;
         }
 
-        /// <summary>Shows or hides the body.</summary>
-        public void SetVisibility(IAppearanceContext context, bool? visible)
-        {
-            m_isVisible = visible ?? true;
-        }
-
         /// <summary>The display tessellation of the given faces (all when null).</summary>
         public IDictionary<Face, FaceTessellation> GetTessellation(ICollection<Face> faces)
         {
             return Shape.GetTessellation(faces, null);
-        }
-
-        /// <summary>Deletes the body.</summary>
-        public void Delete()
-        {
-            DeleteObject();
         }
 
         internal DesignFace FaceOf(Face face) => m_faces.FirstOrDefault(f => f.Shape == face);
@@ -1044,8 +1014,6 @@ namespace SpaceClaim.Api.V251
 
         IList<IDesignFace> IDesignFace.AdjacentFaces => AdjacentFaces.Cast<IDesignFace>().ToList().AsReadOnly();
 
-        Matrix IDesignFace.TransformToMaster => Matrix.Identity;
-
         ITrimmedSurface IHasTrimmedSurface.Shape => Shape;
     }
 
@@ -1097,15 +1065,6 @@ namespace SpaceClaim.Api.V251
             Shape = shape;
         }
 
-        /// <summary>Adds a mesh body to the part.</summary>
-        public static DesignMesh Create(Part parent, string name, Mesh shape)
-        {
-            parent.CheckModifiable();
-            var mesh = new DesignMesh(parent, name, shape);
-            parent.Add(mesh);
-            return mesh;
-        }
-
         /// <summary>The mesh.</summary>
         public Mesh Shape { get; }
 
@@ -1131,12 +1090,6 @@ namespace SpaceClaim.Api.V251
         public bool IsVisible(IAppearanceContext context)
         {
             return m_isVisible;
-        }
-
-        /// <summary>Shows or hides the mesh.</summary>
-        public void SetVisibility(IAppearanceContext context, bool? visible)
-        {
-            m_isVisible = visible ?? true;
         }
 
         /// <summary>The master object: the object itself.</summary>
@@ -1175,9 +1128,6 @@ namespace SpaceClaim.Api.V251
         {
             DeleteObject();
         }
-
-        /// <summary>The master object: the object itself.</summary>
-        public new DesignCurve Master => this;
 
         ITrimmedCurve IHasTrimmedCurve.Shape => Shape;
     }
@@ -1428,8 +1378,6 @@ namespace SpaceClaim.Api.V251
 
         private DesignCurve CurveMaster => (DesignCurve)MasterObject;
 
-        DesignCurve IDesignCurve.Master => CurveMaster;
-
         public void Delete() => CurveMaster.Delete();
 
         ITrimmedCurve IHasTrimmedCurve.Shape => CurveMaster.Shape.CreateTransformedCopy(Source.PlacementToRoot);
@@ -1545,12 +1493,6 @@ namespace SpaceClaim.Api.V251
     /// </summary>
     public sealed class TextureSurfaceMaterial : SurfaceMaterial
     {
-        /// <summary>Creates the material.</summary>
-        public TextureSurfaceMaterial(string fileName)
-        {
-            FileName = fileName;
-        }
-
         /// <summary>The image file.</summary>
         public string FileName { get; }
     }
@@ -1560,12 +1502,6 @@ namespace SpaceClaim.Api.V251
     /// </summary>
     public sealed class KeyShotSurfaceMaterial : SurfaceMaterial
     {
-        /// <summary>Creates the material.</summary>
-        public KeyShotSurfaceMaterial(string bip)
-        {
-            Bip = bip;
-        }
-
         /// <summary>The material description.</summary>
         public string Bip { get; }
     }
@@ -1683,22 +1619,6 @@ namespace SpaceClaim.Api.V251
     {
         private readonly Document m_document;
 
-        private CustomProperty(Document document, string name, object value)
-        {
-            m_document = document;
-            Name = name;
-            Value = value;
-        }
-
-        /// <summary>Stores a named value with the document.</summary>
-        public static CustomProperty Create(Document document, string name, object value)
-        {
-            Document.CheckModifiable(document);
-            var property = new CustomProperty(document, name, value);
-            document.CustomProperties[name] = property;
-            return property;
-        }
-
         /// <summary>The name.</summary>
         public string Name { get; }
 
@@ -1735,8 +1655,6 @@ namespace SpaceClaim.Api.V251
     {
         /// <summary>A save command.</summary>
         UseCommand,
-        /// <summary>A call through the API.</summary>
-        Api
     }
 
     /// <summary>
@@ -1744,13 +1662,6 @@ namespace SpaceClaim.Api.V251
     /// </summary>
     public sealed class SaveDocumentEventArgs : EventArgs
     {
-        internal SaveDocumentEventArgs(Document document, string path, SaveDocumentOriginator originator)
-        {
-            Document = document;
-            Path = path;
-            Originator = originator;
-        }
-
         /// <summary>The document.</summary>
         public Document Document { get; }
 
@@ -1766,12 +1677,6 @@ namespace SpaceClaim.Api.V251
     /// </summary>
     public sealed class DocumentChangedEventArgs : EventArgs
     {
-        internal DocumentChangedEventArgs(IList<DocObject> addedObjects, IList<DocObject> changedObjects)
-        {
-            AddedObjects = addedObjects;
-            ChangedObjects = changedObjects;
-        }
-
         /// <summary>Objects added.</summary>
         public IList<DocObject> AddedObjects { get; }
 
@@ -1883,50 +1788,12 @@ namespace SpaceClaim.Api.V251
             return result;
         }
 
-        /// <summary>Saves the document under the path, raising DocumentSaving and DocumentSaved.</summary>
-        public void Save(string path)
-        {
-            var args = new SaveDocumentEventArgs(this, path, SaveDocumentOriginator.Api);
-            DocumentSaving?.Invoke(this, args);
-            Path = path ?? "";
-            DocumentSaved?.Invoke(this, args);
-        }
-
-        /// <summary>Closes the document and its windows.</summary>
-        public void Close()
-        {
-            if (IsRemoved)
-            {
-                return;
-            }
-            foreach (Window window in Window.GetWindows(this).ToList())
-            {
-                window.Close();
-            }
-            IsRemoved = true;
-            lock (s_documents)
-            {
-                s_documents.Remove(this);
-            }
-            DocumentClosed?.Invoke(this, new SubjectEventArgs<Document>(this));
-        }
-
         internal static void CheckModifiable(Document document)
         {
             if (document != null && document.IsLocked && !ModifyLockedDocumentBlock.IsActive)
             {
                 throw new InvalidOperationException("The document is locked.");
             }
-        }
-
-        /// <summary>Stands for the host's design wrapper, which the add-in only names in a using alias.</summary>
-        public static class DesignWrapper
-        {
-        }
-
-        /// <summary>Stands for the host's design wrapper list, which the add-in only names in a using alias.</summary>
-        public static class DesignWrappers
-        {
         }
     }
 }

@@ -105,24 +105,4 @@ namespace SpaceClaim.Api.V251.Extensibility
         {
         }
     }
-
-    /// <summary>Stands for a host type the add-in only names in a using alias.</summary>
-    public static class StepControl
-    {
-    }
-
-    /// <summary>Stands for a host type the add-in only names in a using alias.</summary>
-    public static class StateControl
-    {
-    }
-
-    /// <summary>Stands for a host type the add-in only names in a using alias.</summary>
-    public static class Property
-    {
-    }
-
-    /// <summary>Stands for a host type the add-in only names in a using alias.</summary>
-    public static class PropertyWithDeleter
-    {
-    }
 }

@@ -205,12 +205,6 @@ namespace SpaceClaim.Api.V251.Geometry
             return new Vector(a.m_x - b.m_x, a.m_y - b.m_y, a.m_z - b.m_z);
         }
 
-        /// <summary>Negation.</summary>
-        public static Vector operator -(Vector a)
-        {
-            return new Vector(-a.m_x, -a.m_y, -a.m_z);
-        }
-
         /// <summary>Scaling.</summary>
         public static Vector operator *(Vector a, double s)
         {
@@ -356,12 +350,6 @@ namespace SpaceClaim.Api.V251.Geometry
 
         /// <summary>The vector of the given length along the direction.</summary>
         public static Vector operator *(Direction d, double length)
-        {
-            return Vector.Create(d.m_x * length, d.m_y * length, d.m_z * length);
-        }
-
-        /// <summary>The vector of the given length along the direction.</summary>
-        public static Vector operator *(double length, Direction d)
         {
             return Vector.Create(d.m_x * length, d.m_y * length, d.m_z * length);
         }
@@ -947,9 +935,6 @@ namespace SpaceClaim.Api.V251.Geometry
         /// <summary>The point at the parameter.</summary>
         public abstract CurveEvaluation Evaluate(double param);
 
-        /// <summary>The parameter of the point nearest p.</summary>
-        internal abstract double ProjectParam(Point p);
-
         /// <summary>The curve moved by the transformation.</summary>
         internal abstract Curve CreateTransformedCopy(Matrix trans);
 
@@ -1014,11 +999,6 @@ namespace SpaceClaim.Api.V251.Geometry
             return new CurveEvaluation(param, Origin + Direction * param);
         }
 
-        internal override double ProjectParam(Point p)
-        {
-            return Vector.Dot(p - Origin, Direction.UnitVector);
-        }
-
         internal override Curve CreateTransformedCopy(Matrix trans)
         {
             return trans * this;
@@ -1059,13 +1039,6 @@ namespace SpaceClaim.Api.V251.Geometry
         public override CurveEvaluation Evaluate(double param)
         {
             return new CurveEvaluation(param, Frame.Origin + Frame.DirX * (Radius * Math.Cos(param)) + Frame.DirY * (Radius * Math.Sin(param)));
-        }
-
-        internal override double ProjectParam(Point p)
-        {
-            Vector d = p - Frame.Origin;
-            double angle = Math.Atan2(Vector.Dot(d, Frame.DirY.UnitVector), Vector.Dot(d, Frame.DirX.UnitVector));
-            return angle < 0 ? angle + 2 * Math.PI : angle;
         }
 
         internal override Curve CreateTransformedCopy(Matrix trans)
@@ -1135,25 +1108,6 @@ namespace SpaceClaim.Api.V251.Geometry
             return new CurveEvaluation(param, m_points[0]);
         }
 
-        internal override double ProjectParam(Point p)
-        {
-            double bestParam = 0, bestDistance = double.MaxValue, start = 0;
-            for (int i = 1; i < m_points.Count; i++)
-            {
-                Vector span = m_points[i] - m_points[i - 1];
-                double length = span.Magnitude;
-                double t = length == 0 ? 0 : Math.Max(0, Math.Min(length, Vector.Dot(p - m_points[i - 1], span / length)));
-                double distance = (p - Evaluate(start + t).Point).Magnitude;
-                if (distance < bestDistance)
-                {
-                    bestDistance = distance;
-                    bestParam = start + t;
-                }
-                start += length;
-            }
-            return bestParam;
-        }
-
         internal override Curve CreateTransformedCopy(Matrix trans)
         {
             return new NurbsCurve(m_points.Select(p => trans * p));
@@ -1212,9 +1166,6 @@ namespace SpaceClaim.Api.V251.Geometry
     {
         /// <summary>The underlying curve.</summary>
         Curve Geometry { get; }
-
-        /// <summary>The parameter range on the curve.</summary>
-        Interval Bounds { get; }
 
         /// <summary>True when the piece runs against the curve's parameter direction.</summary>
         bool IsReversed { get; }
@@ -1354,9 +1305,6 @@ namespace SpaceClaim.Api.V251.Geometry
 
         /// <summary>Projects a point onto the surface.</summary>
         internal abstract SurfaceEvaluation ProjectPoint(Point p);
-
-        /// <summary>The surface moved by the transformation.</summary>
-        internal abstract Surface CreateTransformedCopy(Matrix trans);
     }
 
     /// <summary>
@@ -1396,11 +1344,6 @@ namespace SpaceClaim.Api.V251.Geometry
             double u = Vector.Dot(d, Frame.DirX.UnitVector), v = Vector.Dot(d, Frame.DirY.UnitVector);
             return new SurfaceEvaluation(Frame.Origin + Frame.DirX * u + Frame.DirY * v, Frame.DirZ, PointUV.Create(u, v));
         }
-
-        internal override Surface CreateTransformedCopy(Matrix trans)
-        {
-            return new Plane(trans * Frame);
-        }
     }
 
     /// <summary>
@@ -1435,11 +1378,6 @@ namespace SpaceClaim.Api.V251.Geometry
             Direction normal = (Frame.DirX * Math.Cos(u) + Frame.DirY * Math.Sin(u)).Direction;
             return new SurfaceEvaluation(Frame.Origin + Frame.DirZ * v + normal * Radius, normal, PointUV.Create(u < 0 ? u + 2 * Math.PI : u, v));
         }
-
-        internal override Surface CreateTransformedCopy(Matrix trans)
-        {
-            return new Cylinder(trans * Frame, Radius * Math.Abs(trans.Scale));
-        }
     }
 
     /// <summary>
@@ -1447,18 +1385,6 @@ namespace SpaceClaim.Api.V251.Geometry
     /// </summary>
     public sealed class Cone : Surface
     {
-        private Cone(Frame frame, double radius, double halfAngle)
-        {
-            Frame = frame;
-            Radius = radius;
-            HalfAngle = halfAngle;
-        }
-
-        /// <summary>Creates a cone.</summary>
-        public static Cone Create(Frame frame, double radius, double halfAngle)
-        {
-            return new Cone(frame, radius, halfAngle);
-        }
 
         /// <summary>The radius at the frame origin.</summary>
         public double Radius { get; }
@@ -1478,11 +1404,6 @@ namespace SpaceClaim.Api.V251.Geometry
             Direction normal = (radial * Math.Cos(HalfAngle) - Frame.DirZ.UnitVector * Math.Sin(HalfAngle)).Direction;
             return new SurfaceEvaluation(Frame.Origin + Frame.DirZ * v + radial * (Radius + v * Math.Tan(HalfAngle)), normal, PointUV.Create(u, v));
         }
-
-        internal override Surface CreateTransformedCopy(Matrix trans)
-        {
-            return new Cone(trans * Frame, Radius * Math.Abs(trans.Scale), HalfAngle);
-        }
     }
 
     /// <summary>
@@ -1490,17 +1411,6 @@ namespace SpaceClaim.Api.V251.Geometry
     /// </summary>
     public sealed class Sphere : Surface
     {
-        private Sphere(Frame frame, double radius)
-        {
-            Frame = frame;
-            Radius = radius;
-        }
-
-        /// <summary>Creates a sphere.</summary>
-        public static Sphere Create(Frame frame, double radius)
-        {
-            return new Sphere(frame, radius);
-        }
 
         /// <summary>The radius.</summary>
         public double Radius { get; }
@@ -1514,11 +1424,6 @@ namespace SpaceClaim.Api.V251.Geometry
             }
             return new SurfaceEvaluation(Frame.Origin + normal * Radius, normal, PointUV.Origin);
         }
-
-        internal override Surface CreateTransformedCopy(Matrix trans)
-        {
-            return new Sphere(trans * Frame, Radius * Math.Abs(trans.Scale));
-        }
     }
 
     /// <summary>
@@ -1526,18 +1431,6 @@ namespace SpaceClaim.Api.V251.Geometry
     /// </summary>
     public sealed class Torus : Surface
     {
-        private Torus(Frame frame, double majorRadius, double minorRadius)
-        {
-            Frame = frame;
-            MajorRadius = majorRadius;
-            MinorRadius = minorRadius;
-        }
-
-        /// <summary>Creates a torus.</summary>
-        public static Torus Create(Frame frame, double majorRadius, double minorRadius)
-        {
-            return new Torus(frame, majorRadius, minorRadius);
-        }
 
         /// <summary>Distance from the axis to the tube centre.</summary>
         public double MajorRadius { get; }
@@ -1556,11 +1449,6 @@ namespace SpaceClaim.Api.V251.Geometry
             Direction normal = (p - tubeCentre).Direction;
             return new SurfaceEvaluation(tubeCentre + normal * MinorRadius, normal, PointUV.Create(u, 0));
         }
-
-        internal override Surface CreateTransformedCopy(Matrix trans)
-        {
-            return new Torus(trans * Frame, MajorRadius * Math.Abs(trans.Scale), MinorRadius * Math.Abs(trans.Scale));
-        }
     }
 
     /// <summary>
@@ -1576,9 +1464,6 @@ namespace SpaceClaim.Api.V251.Geometry
 
         /// <summary>Projects a point onto the surface.</summary>
         SurfaceEvaluation ProjectPoint(Point point);
-
-        /// <summary>The underlying surface as T, or null when it is of another kind.</summary>
-        T GetGeometry<T>() where T : Surface;
     }
 
     /// <summary>
@@ -1598,8 +1483,6 @@ namespace SpaceClaim.Api.V251.Geometry
     /// </summary>
     public interface IShape
     {
-        /// <summary>True when the shape encloses a volume.</summary>
-        bool IsClosed { get; }
     }
 
     /// <summary>
@@ -1632,10 +1515,4 @@ namespace SpaceClaim.Api.V251.Geometry
 
 namespace SpaceClaim.Api.V251.Geometry.Path
 {
-    /// <summary>
-    /// Marks the path namespace of the geometry API, which the add-in only names in a using alias.
-    /// </summary>
-    public static class PathNamespace
-    {
-    }
 }

@@ -47,9 +47,6 @@ namespace SpaceClaim.Api.V251.Modeler
         /// <summary>The body.</summary>
         public Body Body { get; }
 
-        /// <summary>The faces of the shell.</summary>
-        public IList<Face> Faces => Body.Faces;
-
         /// <summary>The vertices of the shell.</summary>
         public IList<Vertex> Vertices => Body.Vertices;
     }
@@ -131,9 +128,6 @@ namespace SpaceClaim.Api.V251.Modeler
 
         /// <inheritdoc/>
         public Curve Geometry => m_segment.Geometry;
-
-        /// <inheritdoc/>
-        public Interval Bounds => m_segment.Bounds;
 
         /// <inheritdoc/>
         public bool IsReversed => m_segment.IsReversed;
@@ -615,12 +609,6 @@ namespace SpaceClaim.Api.V251.Modeler
             {
                 m_edges[i].Index = i;
             }
-        }
-
-        /// <summary>Creates a mesh from positions and triangles (index triples into positions).</summary>
-        public static Mesh Create(IList<Point> positions, IList<Facet> facets)
-        {
-            return new Mesh(positions, facets);
         }
 
         /// <summary>The vertices.</summary>

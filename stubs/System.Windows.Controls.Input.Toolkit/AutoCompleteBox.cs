@@ -20,9 +20,6 @@ namespace System.Windows.Controls
     /// </summary>
     public enum AutoCompleteFilterMode
     {
-        /// <summary>The item text starts with the search text, ignoring case.</summary>
-        StartsWith,
-
         /// <summary><see cref="AutoCompleteBox.ItemFilter"/> decides.</summary>
         Custom,
     }

@@ -106,7 +106,6 @@ namespace Xilium.CefGlue
     /// </summary>
     public enum CefLogSeverity
     {
-        Default = 0,
         Disable = 99,
     }
 

@@ -87,8 +87,6 @@ namespace ixdedor
     /// <summary>Base of every wrapper.</summary>
     public class CSBase : IDisposable
     {
-        public CSBase() { }
-
         public CSBase(bool unused) { }
 
         public virtual bool isReferencedClass() { return false; }
@@ -139,18 +137,6 @@ namespace ixdedor
                     obj.swigCPtr = new HandleRef(obj, Native.Weak(obj));
             }
             return obj.swigCPtr;
-        }
-
-        public static HandleRef swigRelease(Referenced obj)
-        {
-            if ((object)obj == null)
-                return new HandleRef(null, IntPtr.Zero);
-            if (!obj.swigCMemOwn)
-                throw new ApplicationException("Cannot release ownership as memory is not owned");
-            HandleRef ptr = getCPtr(obj);
-            obj.swigCMemOwn = false;
-            obj.Dispose();
-            return ptr;
         }
 
         protected void ReconfigureSwigPointer(IntPtr cPtr)
@@ -220,10 +206,6 @@ namespace ixdedor
     public class SWIGTYPE_p_double
     {
         private HandleRef swigCPtr;
-
-        public SWIGTYPE_p_double(IntPtr cPtr, bool futureUse) { swigCPtr = new HandleRef(this, cPtr); }
-
-        public SWIGTYPE_p_double() { swigCPtr = new HandleRef(null, IntPtr.Zero); }
 
         public static HandleRef getCPtr(SWIGTYPE_p_double obj)
         {

@@ -40,11 +40,6 @@ namespace agxCallable
         private HandleRef swigCPtr;
 
         public SWIGTYPE_p_agxStream__StorageAgent(IntPtr cPtr, bool futureUse) { swigCPtr = new HandleRef(this, cPtr); }
-
-        public static HandleRef getCPtr(SWIGTYPE_p_agxStream__StorageAgent obj)
-        {
-            return obj == null ? new HandleRef(null, IntPtr.Zero) : obj.swigCPtr;
-        }
     }
 }
 

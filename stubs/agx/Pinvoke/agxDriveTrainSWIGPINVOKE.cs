@@ -8,8 +8,6 @@ namespace agxDriveTrain
 
     public class agxDriveTrainSWIGPINVOKE
     {
-        public class SWIGPendingException : PendingException { }
-
         public static IntPtr TorqueConverterSpeedRatioLookup_SWIGUpcast(IntPtr p) { return p; }
 
         public static IntPtr new_TorqueConverterSpeedRatioLookup() { return Native.Keep(new agxPowerLine.LinearLookupTable.Table()); }

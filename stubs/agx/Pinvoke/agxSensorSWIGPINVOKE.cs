@@ -7,8 +7,6 @@ namespace agxSensor
 
     public class agxSensorSWIGPINVOKE
     {
-        public class SWIGPendingException : ixdedor.PendingException { }
-
         public static IntPtr new_intArray(int nelements) { return Marshal.AllocHGlobal(Math.Max(1, nelements) * sizeof(int)); }
 
         public static unsafe void delete_intArray(ref int ary)

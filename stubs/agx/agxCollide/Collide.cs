@@ -29,8 +29,6 @@ namespace agxCollide
 
         public void setUuid(Uuid uuid) { m_uuid = new Uuid(uuid); }
 
-        public Uuid getUuid() { return new Uuid(m_uuid); }
-
         public void setRenderData(RenderData data) { RenderData = data; }
 
         /// <summary>The centre of the shape's bounds, in shape coordinates.</summary>
@@ -72,8 +70,6 @@ namespace agxCollide
         private readonly double m_radius;
 
         public Sphere(double radius) { m_radius = radius; }
-
-        public double getRadius() { return m_radius; }
 
         internal override double Volume() { return 4.0 / 3.0 * Math.PI * m_radius * m_radius * m_radius; }
 
@@ -185,8 +181,6 @@ namespace agxCollide
             ConvexRef r = Target as ConvexRef;
             m_convex = r == null || ReferenceEquals(r, this) ? null : r.m_convex;
         }
-
-        public Convex get() { return m_convex; }
     }
 
     public class ConvexVector : ixdedor.ListVector<ConvexRef>
@@ -364,10 +358,6 @@ namespace agxCollide
         public enum TextureMode
         {
             DIFFUSE = 0,
-            NORMAL = 1,
-            SPECULAR = 2,
-            EMISSIVE = 3,
-            AMBIENT = 4
         }
 
         private string m_name = "", m_specification = "";

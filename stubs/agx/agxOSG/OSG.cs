@@ -3,7 +3,6 @@ namespace agxOSG
 {
     public enum TextureMode
     {
-        DIFFUSE = 0
     }
 
     /// <summary>Renders bodies in the colours of their colour state; nothing is drawn by the stand-in.</summary>

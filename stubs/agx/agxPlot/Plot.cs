@@ -71,8 +71,6 @@ namespace agxPlot
 
         public void setName(string name) { M.Name = name; }
 
-        public string getName() { return M.Name; }
-
         public void setUnit(string unit) { M.Unit = unit; }
 
         public void setLogarithmic(bool flag) { M.Logarithmic = flag; }

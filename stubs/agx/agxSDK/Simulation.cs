@@ -145,8 +145,6 @@ namespace agxSDK
 
         public void remove(agxControl.Action action) { C.Actions.Remove(action); }
 
-        public void add(ContactMaterial material) { C.Materials.Add(material); }
-
         public void add(EventListener listener)
         {
             C.Others.Add(listener);

@@ -23,8 +23,6 @@ namespace ixdedor
             object v;
             return m_values.TryGetValue(name, out v) ? v as string : null;
         }
-
-        internal IEnumerable<KeyValuePair<string, object>> All { get { return m_values; } }
     }
 
     public class BodyMassProperties
@@ -200,8 +198,6 @@ namespace ixdedor
             S.Geometries.Add(geometry);
         }
 
-        public void add(agxCollide.Geometry geometry) { add(geometry, new AffineMatrix4x4()); }
-
         public List<agxCollide.Geometry> getGeometries() { return new List<agxCollide.Geometry>(S.Geometries); }
 
         /// <summary>Moves the body by its velocities over dt (kinematic and dynamic bodies).</summary>
@@ -291,8 +287,6 @@ namespace ixdedor
         public bool getEnable() { return m_enabled; }
 
         public void setEnable(bool enable) { m_enabled = enable; }
-
-        public string getName() { return m_name; }
 
         public void setName(string name) { m_name = name; }
 

@@ -63,8 +63,6 @@ namespace ixdedor
 
     public class RealVector : ListVector<double>
     {
-        public RealVector() { }
-
         internal RealVector(IEnumerable<double> items) : base(items) { }
     }
 
@@ -76,8 +74,6 @@ namespace ixdedor
     public class NameVector : ListVector<string>
     {
         public NameVector() { }
-
-        internal NameVector(IEnumerable<string> items) : base(items) { }
 
         public List<string> ToList() { return new List<string>(Items); }
     }

@@ -147,7 +147,6 @@ namespace ixdedor
         public enum SolveType
         {
             DIRECT = 1,
-            ITERATIVE = 2,
             DIRECT_AND_ITERATIVE = 3,
             LINEARIZED = 4
         }

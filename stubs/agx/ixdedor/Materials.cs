@@ -12,8 +12,6 @@ namespace ixdedor
 
         public void setDensity(double density) { m_density = density; }
 
-        public double getYoungsModulus() { return m_youngsModulus; }
-
         public void setYoungsModulus(double modulus) { m_youngsModulus = modulus; }
 
         public void setViscosity(double viscosity) { m_viscosity = viscosity; }
@@ -48,8 +46,6 @@ namespace ixdedor
         public string getName() { return m_name; }
 
         public void setName(string name) { m_name = name; }
-
-        public Uuid getUuid() { return new Uuid(m_uuid); }
 
         public void setUuid(Uuid uuid) { m_uuid = new Uuid(uuid); }
     }
@@ -165,12 +161,6 @@ namespace ixdedor
             ContactMaterial c = new ContactMaterial(m1, m2);
             m_contactMaterials.Add(c);
             return c;
-        }
-
-        internal void Add(ContactMaterial cm)
-        {
-            if (!m_contactMaterials.Contains(cm))
-                m_contactMaterials.Add(cm);
         }
 
         internal System.Collections.Generic.IEnumerable<ContactMaterial> All { get { return m_contactMaterials; } }

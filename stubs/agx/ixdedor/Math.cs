@@ -46,15 +46,11 @@ namespace ixdedor
         public float y { get { return m_v[1]; } }
 
         public float z { get { return m_v[2]; } }
-
-        public float this[int i] { get { return m_v[i]; } set { m_v[i] = value; } }
     }
 
     public class Vec4
     {
         private readonly double[] m_v = new double[4];
-
-        public Vec4() { }
 
         public Vec4(double x, double y, double z, double w)
         {
@@ -204,15 +200,6 @@ namespace ixdedor
                 a.W * b.Z + a.X * b.Y - a.Y * b.X + a.Z * b.W,
                 a.W * b.W - a.X * b.X - a.Y * b.Y - a.Z * b.Z);
         }
-
-        internal Quat Conjugate() { return new Quat(-X, -Y, -Z, W); }
-
-        /// <summary>The rotated vector.</summary>
-        internal Vec3 Rotate(Vec3 v)
-        {
-            Quat p = this * new Quat(v.x, v.y, v.z, 0) * Conjugate();
-            return new Vec3(p.X, p.Y, p.Z);
-        }
     }
 
     /// <summary>Euler angles in the static XYZ convention: rotate about x, then y, then z (fixed axes).</summary>
@@ -291,8 +278,6 @@ namespace ixdedor
                     Elements[i * 4 + j] = r[j, i];
             setTranslate(t);
         }
-
-        public double this[int row, int col] { get { return Elements[row * 4 + col]; } set { Elements[row * 4 + col] = value; } }
 
         public double e00 { get { return Elements[0]; } }
         public double e01 { get { return Elements[1]; } }
@@ -527,10 +512,6 @@ namespace ixdedor
         internal double Lower { get; }
 
         internal double Upper { get; }
-
-        public double lower() { return Lower; }
-
-        public double upper() { return Upper; }
     }
 
     /// <summary>Globally unique id, compared by value.</summary>

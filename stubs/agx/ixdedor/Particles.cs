@@ -47,8 +47,6 @@ namespace ixdedor
 
         public void setParticleRadius(double radius) { Radius = radius; }
 
-        public Uuid getUuid() { return new Uuid(m_uuid); }
-
         public void setUuid(Uuid uuid) { m_uuid = new Uuid(uuid); }
 
         internal Particle Create(Vec3 position, Vec3 velocity, double radius, Material material)
@@ -93,8 +91,6 @@ namespace ixdedor
         public Vec3 getVelocity() { return new Vec3(m_p.Velocity); }
 
         public double getRadius() { return m_p.Radius; }
-
-        public double getMass() { return m_p.Mass; }
 
         public Vec4f getColor() { return m_p.Color; }
 
