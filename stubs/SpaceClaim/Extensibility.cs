@@ -1,7 +1,6 @@
 // Stands in for the CAD host's API (SpaceClaim.Api.V251.Extensibility): the add-in base class, the interfaces the
 // host loads add-ins through, and command capsules that register a command and route its events; written from the
 // add-in's callers only.
-using System;
 using System.Drawing;
 using System.Threading;
 

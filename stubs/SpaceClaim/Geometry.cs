@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SpaceClaim.Api.V251.Modeler;
 
 namespace SpaceClaim.Api.V251.Geometry
 {

@@ -2,7 +2,6 @@
 // renderer: this control keeps the address it is pointed at and paints that address as text; it loads
 // and runs no page.
 using System;
-using System.Drawing;
 using System.Windows.Forms;
 
 namespace Xilium.CefGlue.WindowsForms

@@ -4,8 +4,6 @@
 namespace agxCollide
 {
     using System;
-    using System.Collections.Generic;
-    using System.Linq;
     using System.Runtime.InteropServices;
     using ixdedor;
 

@@ -361,29 +361,9 @@ namespace agxControl
     }
 
     /// <summary>Creates, once the time has come, the particles of a particle data file in the frame.</summary>
-    public class LoadParticleAGXFileOperation : SensorOperation
+    public class LoadParticleAGXFileOperation : LoadParticleJournalOperation
     {
-        private readonly string m_path;
-        private readonly double m_time;
-        private readonly Material m_material;
-        private readonly Frame m_frame;
-        private bool m_done;
-
-        public LoadParticleAGXFileOperation(string name, string path, double time, Material material, Frame frame) : base(name)
-        {
-            m_path = path;
-            m_time = time;
-            m_material = material;
-            m_frame = frame ?? new Frame();
-        }
-
-        internal override void Run(MeasurementSensor sensor, agxSDK.Simulation simulation, List<ParticleSystem.Particle> particles, List<RigidBody> bodies)
-        {
-            if (m_done || simulation.getTimeStamp() < m_time - 1e-9)
-                return;
-            m_done = true;
-            Load(m_path, m_frame, m_material, simulation);
-        }
+        public LoadParticleAGXFileOperation(string name, string path, double time, Material material, Frame frame) : base(name, path, time, material, frame) { }
     }
 
     /// <summary>A sensor geometry: each step it finds the particles and bodies inside it and runs its operations.</summary>

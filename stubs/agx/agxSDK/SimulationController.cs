@@ -5,7 +5,6 @@ namespace agxSDK
 {
     using System;
     using System.Collections.Generic;
-    using System.IO;
     using System.Linq;
     using ixdedor;
 

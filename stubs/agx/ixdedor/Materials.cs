@@ -2,7 +2,6 @@
 // of the values they are given.
 namespace ixdedor
 {
-    using System;
 
     public class BulkMaterial
     {
