@@ -349,7 +349,7 @@ namespace SpaceClaim.Api.V251
         private IDocObject m_preselection;
 
         /// <summary>The point under the cursor on the preselected object, if any.</summary>
-        public Geometry.Point? PreselectionPoint { get; set; }
+        public Geometry.Point? PreselectionPoint { get; }
     }
 
     /// <summary>
@@ -427,7 +427,7 @@ namespace SpaceClaim.Api.V251
         public Units Units => Document.Units;
 
         /// <summary>The view orientation.</summary>
-        public Matrix Projection { get; set; } = Matrix.Identity;
+        public Matrix Projection { get; } = Matrix.Identity;
 
         /// <summary>True once closed.</summary>
         public bool IsDeleted { get; private set; }

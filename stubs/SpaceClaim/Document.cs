@@ -626,7 +626,7 @@ namespace SpaceClaim.Api.V251
                 : Name;
 
         /// <summary>The part's material.</summary>
-        public DocumentMaterial Material { get; set; }
+        public DocumentMaterial Material { get; }
 
         /// <summary>The design bodies.</summary>
         public IList<DesignBody> Bodies => m_bodies.AsReadOnly();
@@ -925,13 +925,13 @@ namespace SpaceClaim.Api.V251
         public IList<DesignEdge> Edges => m_edges.AsReadOnly();
 
         /// <summary>The layer the body is on.</summary>
-        public Layer Layer { get; set; }
+        public Layer Layer { get; }
 
         /// <summary>The body's material.</summary>
-        public DocumentMaterial Material { get; set; }
+        public DocumentMaterial Material { get; }
 
         /// <summary>The rendering material of the surface.</summary>
-        public SurfaceMaterial SurfaceMaterial { get; set; }
+        public SurfaceMaterial SurfaceMaterial { get; }
 
         /// <summary>The mass properties for unit density.</summary>
         public MassProperties MassProperties => new MassProperties(Shape);
@@ -1072,7 +1072,7 @@ namespace SpaceClaim.Api.V251
         public new Part Parent => (Part)MasterParent;
 
         /// <summary>The layer the mesh is on.</summary>
-        public Layer Layer { get; set; }
+        public Layer Layer { get; }
 
         /// <summary>The mesh's own colour, or null when it shows its layer's.</summary>
         public Color? GetColor(IAppearanceContext context)
@@ -1473,19 +1473,19 @@ namespace SpaceClaim.Api.V251
     public abstract class SurfaceMaterial
     {
         /// <summary>Texture rotation (radians).</summary>
-        public double TextureAngle { get; set; }
+        public double TextureAngle { get; }
 
         /// <summary>Texture offset along U.</summary>
-        public double TextureOffsetU { get; set; }
+        public double TextureOffsetU { get; }
 
         /// <summary>Texture offset along V.</summary>
-        public double TextureOffsetV { get; set; }
+        public double TextureOffsetV { get; }
 
         /// <summary>Texture scale along U.</summary>
-        public double TextureScaleU { get; set; } = 1;
+        public double TextureScaleU { get; } = 1;
 
         /// <summary>Texture scale along V.</summary>
-        public double TextureScaleV { get; set; } = 1;
+        public double TextureScaleV { get; } = 1;
     }
 
     /// <summary>
@@ -1733,16 +1733,16 @@ namespace SpaceClaim.Api.V251
         public Part MainPart { get; }
 
         /// <summary>The file of the document; empty while unsaved.</summary>
-        public string Path { get; private set; } = "";
+        public string Path { get; } = "";
 
         /// <summary>Whether the main part shows the file name as its name.</summary>
-        public bool MainPartDisplaysFileName { get; set; }
+        public bool MainPartDisplaysFileName { get; }
 
         /// <summary>Whether changes are refused (see ModifyLockedDocumentBlock).</summary>
         public bool IsLocked { get; set; }
 
         /// <summary>True once the document was closed.</summary>
-        public bool IsRemoved { get; private set; }
+        public bool IsRemoved { get; }
 
         /// <summary>True once the document has completed loading.</summary>
         public bool IsComplete { get; private set; }

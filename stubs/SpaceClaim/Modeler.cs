@@ -17,7 +17,7 @@ namespace SpaceClaim.Api.V251.Modeler
         public int Index { get; internal set; }
 
         /// <summary>True once the owner has been dropped.</summary>
-        public bool IsDeleted { get; internal set; }
+        public bool IsDeleted { get; }
     }
 
     /// <summary>

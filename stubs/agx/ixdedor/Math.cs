@@ -68,7 +68,7 @@ namespace ixdedor
 
         public double w { get { return m_v[3]; } set { m_v[3] = value; } }
 
-        public double this[int i] { get { return m_v[i]; } set { m_v[i] = value; } }
+        public double this[int i] { get { return m_v[i]; } }
 
         public double length2() { return m_v.Sum(d => d * d); }
 
@@ -97,7 +97,7 @@ namespace ixdedor
 
         public float w { get { return m_v[3]; } set { m_v[3] = value; } }
 
-        public float this[int i] { get { return m_v[i]; } set { m_v[i] = value; } }
+        public float this[int i] { get { return m_v[i]; } }
 
         public static Vec4f operator *(Vec4f v, float s) { return new Vec4f(v.x * s, v.y * s, v.z * s, v.w * s); }
     }
@@ -445,7 +445,7 @@ namespace ixdedor
             Array.Copy(e, Elements, 9);
         }
 
-        public double this[int row, int col] { get { return Elements[row * 3 + col]; } set { Elements[row * 3 + col] = value; } }
+        public double this[int row, int col] { get { return Elements[row * 3 + col]; } }
 
         public double at(uint row, uint col) { return Elements[row * 3 + col]; }
     }
