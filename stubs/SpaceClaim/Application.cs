@@ -115,7 +115,6 @@ namespace SpaceClaim.Api.V251
         {
             SessionChanged?.Invoke(null, new SessionChangedEventArgs { Name = name });
         }
-
     }
 
     /// <summary>

@@ -1384,7 +1384,6 @@ namespace SpaceClaim.Api.V251.Geometry
     /// </summary>
     public sealed class Cone : Surface
     {
-
         /// <summary>The radius at the frame origin.</summary>
         public double Radius { get; }
 
@@ -1410,7 +1409,6 @@ namespace SpaceClaim.Api.V251.Geometry
     /// </summary>
     public sealed class Sphere : Surface
     {
-
         /// <summary>The radius.</summary>
         public double Radius { get; }
 
@@ -1430,7 +1428,6 @@ namespace SpaceClaim.Api.V251.Geometry
     /// </summary>
     public sealed class Torus : Surface
     {
-
         /// <summary>Distance from the axis to the tube centre.</summary>
         public double MajorRadius { get; }
 

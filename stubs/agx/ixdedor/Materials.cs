@@ -2,7 +2,6 @@
 // of the values they are given.
 namespace ixdedor
 {
-
     public class BulkMaterial
     {
         private double m_density = 1000, m_youngsModulus = 1e8, m_viscosity = 0.5;
