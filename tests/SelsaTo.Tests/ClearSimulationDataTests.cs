@@ -15,7 +15,7 @@ namespace SelsaTo.Tests
         public void ClearingRemovesTheSimulationObjectsAndVersionMarksButKeepsTheDesign()
         {
             Document document = Document.Create();
-            SimulatedBodies.AddBoxes(document, 2);
+            SimulatedDocument.AddBoxes(document, 2);
             FMIWrapper.Create(document.MainPart);
             PythonScriptWrapper.Create(document.MainPart, false);
             VersionUtils.UpdateSerializationVersionsFromDocument(document);

@@ -19,7 +19,7 @@ namespace SelsaTo.Tests
         private static string ExportMix(out Document document, out TemplateWrapper template)
         {
             document = Document.Create();
-            AddToTemplateCapsule.CreateTemplateWrapperFromBody(SimulatedBodies.AddBoxes(document, 1)[0], StructureUtils.LoadDynamicsObjects(document));
+            AddToTemplateCapsule.CreateTemplateWrapperFromBody(SimulatedDocument.AddBoxes(document, 1)[0], StructureUtils.LoadDynamicsObjects(document));
             template = StructureUtils.LoadDynamicsObjects(document).Templates.Single();
             BodyDistributionWrapper mix = BodyDistributionWrapper.Create(document.MainPart, "Mix");
             BodyModelWrapper big = BodyModelWrapper.Create(document.MainPart, "Big", template);

@@ -15,7 +15,7 @@ namespace SelsaTo.Tests
         public void EditingAVariableDropsTheVariablesOfDeletedBodies()
         {
             Document document = Document.Create();
-            RigidBodyWrapper[] bodies = SimulatedBodies.AddBoxes(document, 2);
+            RigidBodyWrapper[] bodies = SimulatedDocument.AddBoxes(document, 2);
             ExcelWrapper excel = ExcelWrapper.Create(document.MainPart);
             IExcelVariable speed = excel.CreateExcelVariable("Speed (x)", "RigidBody.velocity.x", bodies[0].Subject);
             excel.CreateExcelVariable("Height", "RigidBody.position.z", bodies[1].Subject);

@@ -17,7 +17,7 @@ namespace SelsaTo.Tests
         public void VariablesOfADeletedBodyAreDroppedFromTheDocument()
         {
             Document document = Document.Create();
-            RigidBodyWrapper[] bodies = SimulatedBodies.AddBoxes(document, 2);
+            RigidBodyWrapper[] bodies = SimulatedDocument.AddBoxes(document, 2);
             FMIWrapper fmi = FMIWrapper.Create(document.MainPart);
             fmi.CreateFMIVariable("speed", "velocity.x", FMIWrapper.Causality.INPUT, FMIWrapper.Variability.CONTINUOUS, "", bodies[0].Subject);
             fmi.CreateFMIVariable("height", "position.z", FMIWrapper.Causality.OUTPUT, FMIWrapper.Variability.CONTINUOUS, "", bodies[1].Subject);
@@ -36,7 +36,7 @@ namespace SelsaTo.Tests
         public void BindingsNameTheExportedBodyAndTheMethodOfEachVariable()
         {
             Document document = Document.Create();
-            RigidBodyWrapper body = SimulatedBodies.AddBoxes(document, 1)[0];
+            RigidBodyWrapper body = SimulatedDocument.AddBoxes(document, 1)[0];
             FMIWrapper fmi = FMIWrapper.Create(document.MainPart);
             fmi.ModelDescription = "Falling block";
             fmi.CreateFMIVariable("height", "position.z", FMIWrapper.Causality.OUTPUT, FMIWrapper.Variability.CONTINUOUS, "Block height", body.Subject);

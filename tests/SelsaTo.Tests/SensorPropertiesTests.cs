@@ -18,7 +18,7 @@ namespace SelsaTo.Tests
         public void ExecutionOrderIsStoredAsInvertedPriorityWithinRange()
         {
             Document document = Document.Create();
-            Component component = TestParts.CreateComponent(document, "Block", Body.CreateBox(Frame.World, 1, 1, 1));
+            Component component = SimulatedDocument.AddComponent(document, "Block", Body.CreateBox(Frame.World, 1, 1, 1));
             ICustomObject sensor = SensorWrapper.Create(document.MainPart, component.Content.BodyMeshes().Single()).Subject;
             var order = new SensorProperties.SensorExecutionOrderProperty();
 

@@ -37,14 +37,29 @@ namespace SelsaTo.Tests
         public static Document Create(int boxes)
         {
             Document document = Document.Create();
-            for (int i = 0; i < boxes; i++)
-            {
-                Part template = Part.Create(document, "Block" + i);
-                DesignBody.Create(template, "Solid", Body.CreateBox(Frame.Create(Point.Create(2 * i, 0, 0), Direction.DirX, Direction.DirY), 1, 1, 1));
-                Simulate(document, Component.Create(document.MainPart, template));
-            }
+            AddBoxes(document, boxes, 2, "Block");
             Window.Create(document);
             return document;
+        }
+
+        /// <summary>Adds unit-box components, the given spacing apart along X, each simulated as its own rigid body.</summary>
+        public static RigidBodyWrapper[] AddBoxes(Document document, int count, double spacing = 3, string name = "Box")
+        {
+            var rigidBodies = new RigidBodyWrapper[count];
+            for (int i = 0; i < count; i++)
+            {
+                Body box = Body.CreateBox(Frame.Create(Point.Create(spacing * i, 0, 0), Direction.DirX, Direction.DirY), 1, 1, 1);
+                rigidBodies[i] = Simulate(document, AddComponent(document, name + i, box));
+            }
+            return rigidBodies;
+        }
+
+        /// <summary>A component of the main part holding one solid, as the user makes it.</summary>
+        public static Component AddComponent(Document document, string name, Body body)
+        {
+            Part template = Part.Create(document, name);
+            DesignBody.Create(template, name, body);
+            return Component.Create(document.MainPart, template);
         }
 
         /// <summary>Gives the component a sub rigid body, its geometries and a rigid body of its own.</summary>

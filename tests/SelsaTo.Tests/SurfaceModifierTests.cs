@@ -18,7 +18,7 @@ namespace SelsaTo.Tests
         public void TheModifierBumpsTheMeshWithItsHeightTexture()
         {
             Document document = Document.Create();
-            Component component = TestParts.CreateComponent(document, "Drum", Body.CreateCylinder(Frame.World, 0.05, 0.1));
+            Component component = SimulatedDocument.AddComponent(document, "Drum", Body.CreateCylinder(Frame.World, 0.05, 0.1));
             GeometryWrapper geometry = GeometryWrapper.Create(document.MainPart, component.Content.BodyMeshes().Single());
             IDesignFace side = component.Content.Bodies[0].Faces.First(face => face.Shape.Geometry is Cylinder);
             SurfaceModifierWrapper modifier = SurfaceModifierWrapper.Create(document.MainPart, side.ToDesignBodyMeshFace());

@@ -17,7 +17,7 @@ namespace SelsaTo.Tests
         public void SelectedBodyIsAddedToANewTemplateOnceAndRemovedAgain()
         {
             Document document = Document.Create();
-            RigidBodyWrapper rock = SimulatedBodies.AddBoxes(document, 1)[0];
+            RigidBodyWrapper rock = SimulatedDocument.AddBoxes(document, 1)[0];
             var add = new AddToTemplateCapsule();
             var remove = new RemoveFromTemplateCapsule();
             add.Initialize();
