@@ -74,23 +74,24 @@ namespace SelsaTo.Tests
             }
         }
 
-        [Theory]
-        [InlineData("ConstraintToolOptionsHinge")]
-        [InlineData("ConstraintToolOptionsPrismatic")]
-        [InlineData("Constraint2DOFToolOptions")]
-        [InlineData("ConstraintLockToolOptions")]
-        [InlineData("ConstraintBallToolOptions")]
-        [InlineData("ConstraintSpringToolOptions")]
-        [InlineData("ConveyorBeltToolOptions")]
-        [InlineData("DetectConstraintsOptions")]
-        [InlineData("EmitterToolOptions")]
-        public void PanelNamesOnlyRegisteredCommands(string resource)
+        [Fact]
+        public void PanelsNameOnlyRegisteredCommands()
         {
-            XDocument panel = XDocument.Parse(Properties.Resources.ResourceManager.GetString(resource));
-            List<string> commands = panel.Descendants().Select(e => (string)e.Attribute("command")).Where(c => c != null).ToList();
+            HashSet<string> registered = RegisteredNames();
+            string[] panels =
+            {
+                "ConstraintToolOptionsHinge", "ConstraintToolOptionsPrismatic", "Constraint2DOFToolOptions",
+                "ConstraintLockToolOptions", "ConstraintBallToolOptions", "ConstraintSpringToolOptions",
+                "ConveyorBeltToolOptions", "DetectConstraintsOptions", "EmitterToolOptions"
+            };
+            foreach (string resource in panels)
+            {
+                XDocument panel = XDocument.Parse(Properties.Resources.ResourceManager.GetString(resource));
+                List<string> commands = panel.Descendants().Select(e => (string)e.Attribute("command")).Where(c => c != null).ToList();
 
-            Assert.NotEmpty(commands);
-            Assert.Empty(commands.Except(RegisteredNames()));
+                Assert.NotEmpty(commands);
+                Assert.Empty(commands.Except(registered));
+            }
         }
     }
 }

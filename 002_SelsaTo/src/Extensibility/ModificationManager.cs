@@ -660,7 +660,6 @@ namespace SelsaTo.Extensibility
                 m_selectAllComponentsCapsule,
                 m_selectAllDesignBodiesCapsule,
                 m_selectAllRigidBodiesCapsule,
-                new SelectDependentComponentsCapsule(),
                 m_createGroupCapsule,
                 m_addToGroupCapsule,
                 m_addToGroupSubMenuCapsule,
