@@ -13,18 +13,6 @@ namespace SelsaTo.Tests
     [Collection("WinForms")]
     public class EditParticleModelTests
     {
-        private static IEnumerable<Control> AllControls(Control control)
-        {
-            foreach (Control child in control.Controls)
-            {
-                yield return child;
-                foreach (Control grandChild in AllControls(child))
-                {
-                    yield return grandChild;
-                }
-            }
-        }
-
         [Fact]
         public void OkAddsANewModelWithTheTypedNameAndDiameter()
         {
@@ -39,7 +27,7 @@ namespace SelsaTo.Tests
                     owner.Show();
                     EditParticleModel.LaunchModelEditingForm(owner, distribution, null, new Point(0, 0));
                     EditParticleModel form = System.Windows.Forms.Application.OpenForms.OfType<EditParticleModel>().Single();
-                    TextBox[] boxes = AllControls(form).OfType<TextBox>().ToArray();
+                    TextBox[] boxes = WinFormsCollection.AllControls(form).OfType<TextBox>().ToArray();
                     boxes[0].Text = "Pebble";
                     // The diameter is typed in the document's length unit.
                     boxes[1].Text = new DistanceMeasurementUnit(document.Units).Format(0.02);

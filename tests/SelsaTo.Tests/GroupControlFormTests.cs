@@ -15,18 +15,6 @@ namespace SelsaTo.Tests
     [Collection("WinForms")]
     public class GroupControlFormTests
     {
-        private static IEnumerable<Control> AllControls(Control control)
-        {
-            foreach (Control child in control.Controls)
-            {
-                yield return child;
-                foreach (Control grandChild in AllControls(child))
-                {
-                    yield return grandChild;
-                }
-            }
-        }
-
         [Fact]
         public void CheckingAGroupAddsItToTheGeometry()
         {
@@ -40,7 +28,7 @@ namespace SelsaTo.Tests
             using (GroupControlForm form = new GroupControlForm(groupManager, new List<ICustomObject> { geometry.Subject }))
             {
                 form.Show();
-                CheckedListBox groups = AllControls(form).OfType<CheckedListBox>().Single(list => list.Items.OfType<GroupWrapper>().Any());
+                CheckedListBox groups = WinFormsCollection.AllControls(form).OfType<CheckedListBox>().Single(list => list.Items.OfType<GroupWrapper>().Any());
                 Assert.Equal(CheckState.Unchecked, groups.GetItemCheckState(0));
 
                 groups.SetItemChecked(0, true);

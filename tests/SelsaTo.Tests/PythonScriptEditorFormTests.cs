@@ -14,18 +14,6 @@ namespace SelsaTo.Tests
     [Collection("WinForms")]
     public class PythonScriptEditorFormTests
     {
-        private static IEnumerable<Control> AllControls(Control control)
-        {
-            foreach (Control child in control.Controls)
-            {
-                yield return child;
-                foreach (Control grandChild in AllControls(child))
-                {
-                    yield return grandChild;
-                }
-            }
-        }
-
         [Fact]
         public void SavedTextIsTheScriptOfTheWrapper()
         {
@@ -39,7 +27,7 @@ namespace SelsaTo.Tests
                 form.Controls.Add(editor);
                 form.Show();
                 // The script box is the one rich text box the user can type in.
-                RichTextBox scriptBox = AllControls(editor).OfType<RichTextBox>().Single(box => !box.ReadOnly);
+                RichTextBox scriptBox = WinFormsCollection.AllControls(editor).OfType<RichTextBox>().Single(box => !box.ReadOnly);
                 Assert.Equal("print(1)\n", scriptBox.Text);
 
                 scriptBox.Text = "print(2)\n";

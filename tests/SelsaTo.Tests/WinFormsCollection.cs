@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Windows.Forms;
 using Xunit;
 
 namespace SelsaTo.Tests
@@ -9,5 +11,17 @@ namespace SelsaTo.Tests
     [CollectionDefinition("WinForms", DisableParallelization = true)]
     public class WinFormsCollection
     {
+        /// <summary>Every control of a form, depth first.</summary>
+        public static IEnumerable<Control> AllControls(Control control)
+        {
+            foreach (Control child in control.Controls)
+            {
+                yield return child;
+                foreach (Control grandChild in AllControls(child))
+                {
+                    yield return grandChild;
+                }
+            }
+        }
     }
 }
