@@ -2,6 +2,9 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using Xunit;
 
+// The add-in keeps much static state (settings, registered commands, the host's active window): tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace SelsaTo.Tests
 {
     /// <summary>
