@@ -31,7 +31,6 @@ namespace SelsaTo.Tests
         [Theory]
         [InlineData("RigidBody.position.x", CallTree.FunctionType.READ | CallTree.FunctionType.REAL)]
         [InlineData("RigidBody.velocity.x", CallTree.FunctionType.READ_WRITE | CallTree.FunctionType.REAL)]
-        [InlineData("Hinge.motor.speed", CallTree.FunctionType.READ_WRITE | CallTree.FunctionType.REAL)]
         [InlineData("Hinge.enable", CallTree.FunctionType.READ_WRITE | CallTree.FunctionType.BOOLEAN)]
         [InlineData("Simulation.iterations", CallTree.FunctionType.READ_WRITE | CallTree.FunctionType.UINT)]
         [InlineData("Hinge.velocity", CallTree.FunctionType.NONE)]

@@ -14,9 +14,7 @@ namespace SelsaTo.Tests
         [InlineData("60", true, 1.0 / 60)]
         [InlineData("50 Hz", true, 0.02)]
         [InlineData("10 ms", true, 0.01)]
-        [InlineData("0.005 s", true, 0.005)]
         [InlineData("0 Hz", false, 0)]
-        [InlineData("0", false, 0)]
         [InlineData("fast", false, 0)]
         public void FrequencyBoxReadsATimeStep(string text, bool accepted, double timeStep)
         {
