@@ -190,6 +190,8 @@ namespace SelsaTo
                 m_licenseView = new LicenseControlView(m_host);
                 m_licenseModel = new LicenseViewModel();
                 m_licenseView.DataContext = m_licenseModel;
+                // The view model's Closing event (Cancel) is what closes the form.
+                m_licenseModel.Closing += (sender, e) => m_licenseForm?.Close();
 
                 m_host.Child = m_licenseView;
 

@@ -12,23 +12,24 @@ namespace SelsaTo.Tests
         [Fact]
         public void AHelpTopicPointsAtItsPageInTheShippedManual()
         {
-            string documentation = Path.Combine(Path.GetDirectoryName(typeof(HelpUtils).Assembly.Location), "documentation");
-            string pages = Path.Combine(documentation, "UserManual", "source");
-            Assert.Equal("", HelpUtils.GetHelpId("Add-In Options", "simulation-recording"));
+            // A page that does not ship, so the test controls whether it is there.
+            string pages = Path.Combine(Path.GetDirectoryName(typeof(HelpUtils).Assembly.Location), "documentation", "UserManual", "source");
+            string page = Path.Combine(pages, "Test Page.html");
+            Assert.Equal("", HelpUtils.GetHelpId("Test Page", "simulation-recording"));
 
             Directory.CreateDirectory(pages);
-            File.WriteAllText(Path.Combine(pages, "Add-In Options.html"), "<html></html>");
+            File.WriteAllText(page, "<html></html>");
             try
             {
-                string address = HelpUtils.GetHelpId("Add-In Options", "simulation-recording");
+                string address = HelpUtils.GetHelpId("Test Page", "simulation-recording");
 
                 Assert.StartsWith("file:///", address);
-                Assert.EndsWith("/documentation/UserManual/source/Add-In Options.html#simulation-recording", address);
+                Assert.EndsWith("/documentation/UserManual/source/Test Page.html#simulation-recording", address);
                 Assert.DoesNotContain("\\", address);
             }
             finally
             {
-                Directory.Delete(documentation, true);
+                File.Delete(page);
             }
         }
     }

@@ -27,7 +27,9 @@ namespace SelsaTo.Tests
                 Logger.Init(Path.Combine(workingDirectory, "without log folder"));
                 Directory.Delete(workingDirectory, true);
             }
-            Assert.EndsWith("AlgoryxMomentum.log", ixdedor.Logger.instance().getLogFilename());
+            string fallbackLog = ixdedor.Logger.instance().getLogFilename();
+            Assert.StartsWith(Path.GetTempPath(), fallbackLog);
+            Assert.DoesNotContain(workingDirectory, fallbackLog);
         }
     }
 }
