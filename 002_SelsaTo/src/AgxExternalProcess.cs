@@ -90,10 +90,14 @@ namespace SelsaTo
 
     public void CloseAllActiveProcesses()
     {
-      // Only ends when ShutDown removes the process from m_agxProcesses; otherwise First() returns
-      // the same entry on every pass.
+      // Each process is shut down and then removed from m_agxProcesses, so First() returns the
+      // next entry on every pass.
       while (m_agxProcesses.Count > 0)
-        m_agxProcesses.First().ShutDown();
+      {
+        var proc = m_agxProcesses.First();
+        proc.ShutDown();
+        m_agxProcesses.Remove(proc);
+      }
 
       if (m_agxProcesses.Count > 0)
         Logger.Error(null, "All active processes should be closed! There are still some remaining");
