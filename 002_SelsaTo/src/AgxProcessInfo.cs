@@ -328,9 +328,9 @@ namespace SelsaTo
                 commandString += " --taskProfile ";
             }
 
-            // A null XmlPlotFile leaves the option out, but the constructor default "" still emits
-            // --xmlPlot with no value.
-            if (info.XmlPlotFile != null)
+            // A null or empty XmlPlotFile leaves the option out, so the constructor default ""
+            // emits no --xmlPlot.
+            if (!string.IsNullOrEmpty(info.XmlPlotFile))
             {
                 commandString += " --xmlPlot " + info.XmlPlotFile;
             }
@@ -381,9 +381,8 @@ namespace SelsaTo
 
                 if (info.SimulationPauseAt > 0.0)
                 {
-                    // This value is formatted without replacing commas, unlike the other numbers
-                    // above.
-                    commandString += " --pauseAfter " + info.SimulationPauseAt.ToString() + "";
+                    // This value has decimal commas replaced, like the other numbers above.
+                    commandString += " --pauseAfter " + info.SimulationPauseAt.ToString().Replace(",", ".") + "";
                 }
             }
 

@@ -38,5 +38,12 @@ namespace SelsaTo.Tests
             Assert.DoesNotContain("--numIterations", playback);
             Assert.DoesNotContain("--pauseAfter", playback);
         }
+
+        [Fact]
+        public void NoPlotFileGivesNoPlotOption()
+        {
+            string record = AgxExternalProcessInfo.ToAgxArgumentString(Launch(AgxJournalState.JOURNALRECORD));
+            Assert.DoesNotContain("--xmlPlot", record);
+        }
     }
 }
