@@ -13,8 +13,8 @@ namespace SelsaTo
     /// </summary>
     public static class ApplicationValues
     {
-        public const string MeshSurfaceDeviationKey = "DefaultAngleDeviation";
-        public const string MeshAngleDeviationKey = "DefaultSurfaceDeviation";
+        public const string MeshSurfaceDeviationKey = "DefaultSurfaceDeviation";
+        public const string MeshAngleDeviationKey = "DefaultAngleDeviation";
         public const string MeshAspectRatioKey = "DefaultMaxAspectRatio";
         public const string MeshMaxEdgeLengthKey = "DefaultMaxEdgeLength";
         public const string MaxNumberOfVerticesKey = "DefaultMaxNumberOfVertices";
