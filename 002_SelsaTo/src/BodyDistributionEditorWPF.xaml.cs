@@ -164,7 +164,7 @@ namespace SelsaTo
             // The model is pushed to the CAD selection only when it still exists and belongs to
             // the active simulation's document. This keeps a model from another document from
             // being selected in the active window.
-            if (wrapper != null && !wrapper.IsDeleted && SimulationController.ActiveSimulationOrNull.Document == wrapper.Subject.Document)
+            if (wrapper != null && !wrapper.IsDeleted && SimulationController.ActiveSimulationOrNull != null && SimulationController.ActiveSimulationOrNull.Document == wrapper.Subject.Document)
             {
                 Collection<IDocObject> selection = new Collection<IDocObject>();
                 selection.Add(wrapper.Subject);
