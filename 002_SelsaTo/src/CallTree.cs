@@ -28,6 +28,7 @@ namespace SelsaTo
 
         IDictionary<string, Unit> m_objectUnitMap;
         IDictionary<string, CallTreeNode> m_objectNodes;
+        HashSet<CallTreeNode> m_traversalPath = new HashSet<CallTreeNode>();
 
         [Flags]
         public enum FunctionType
@@ -365,7 +366,13 @@ namespace SelsaTo
                     }
 
 
+                    if (!m_traversalPath.Add(node))
+                    {
+                        continue;
+                    }
+
                     TraverseNodes(node, callstring, callStrings);
+                    m_traversalPath.Remove(node);
                 }
             }
         }
@@ -397,9 +404,9 @@ namespace SelsaTo
         }
 
         /// <summary>
-        /// The first segment must be the object type name. The last segment is matched by prefix
-        /// and the first child in document order wins, so a name that prefixes another can resolve
-        /// to the wrong function. callChain holds every function walked, even when null is
+        /// The first segment must be the object type name. The last segment resolves to the child
+        /// with that exact name when one exists; otherwise it is matched by prefix and the first
+        /// child in document order wins. callChain holds every function walked, even when null is
         /// returned.
         /// </summary>
         FunctionTreeNode FindFunctionTreeNodeFromCallString(string callstring, out IList<FunctionTreeNode> callChain)
@@ -461,7 +468,7 @@ namespace SelsaTo
             foreach (var node in treeNode.ChildNodes)
             {
                 var functionNode = node as FunctionTreeNode;
-                if (node.Name.StartsWith(lastWord))
+                if (node.Name == lastWord || (node.Name.StartsWith(lastWord) && !treeNode.ChildNodes.Any(n => n.Name == lastWord)))
                 {
                     callChain.Add(functionNode);
                     return functionNode;
