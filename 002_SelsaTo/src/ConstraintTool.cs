@@ -622,7 +622,7 @@ namespace SelsaTo
 
             // These checks are not else-if chains, so a later match replaces the name and task
             // from an earlier one.
-            if (selObj is IDesignFace)
+            if (selObj is IDesignFace || selObj is IDesignAxis)
             {
                 // m_line is set only when AdjustSelection accepted a face with a cylinder, cone,
                 // torus or sphere, so a non-null line means the face has an axis.
