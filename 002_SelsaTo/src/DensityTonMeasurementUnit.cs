@@ -55,8 +55,8 @@ namespace SelsaTo
 				if (unit.ToLower() == "g/mm^3")
 				{
 					// 1 g/mm^3 is 0.001 kg per 1e-9 m^3, which is 1e6 kg/m^3; this line yields
-					// integerValue, which differs.
-					resultM = integerValue / (kilo / inverseMilli);
+					// integerValue * 1e6.
+					resultM = integerValue / kilo * inverseMilli * inverseMilli * inverseMilli;
 				}
 				else if (unit.ToLower() == "kg/m^3")
 				{
@@ -68,11 +68,11 @@ namespace SelsaTo
 				}
 				else if (unit.ToLower() == "ton/mm^3")
 				{
-					resultM = integerValue * inverseMilli;
+					resultM = integerValue * ton * inverseMilli * inverseMilli * inverseMilli;
 				}
 				else if (unit.ToLower() == "kg/mm^3")
 				{
-					resultM = integerValue * inverseMilli;
+					resultM = integerValue * inverseMilli * inverseMilli * inverseMilli;
 				}
 				else
 				{
