@@ -53,9 +53,9 @@ namespace SelsaTo
     /// </summary>
     public override int GetHashCode()
     {
-      // A key without a mesh hashes by its own identity.
+      // All keys without a mesh share one hash.
       if (DesignBodyMesh == null)
-        return base.GetHashCode();
+        return 0;
       if (DesignBodyMesh.IsDesignBody)
         return DesignBodyMesh.DesignBody.GetHashCode();
       else
