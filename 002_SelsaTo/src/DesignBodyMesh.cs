@@ -487,7 +487,11 @@ namespace SelsaTo
         public override int GetHashCode()
         {
             if (IsDesignBody)
-                return DesignBody.GetHashCode();
+            {
+                // hash on the Master of the original body so that bodies considered equal share a hash
+                IDesignBody originalBody = DesignBody.Original ?? DesignBody;
+                return originalBody.Master?.GetHashCode() ?? 0;
+            }
 
             if (IsDesignMesh)
                 return DesignMesh.GetHashCode();
