@@ -81,10 +81,9 @@ namespace SelsaTo
         {
             get
             {
-                // The vertices come from the whole shell of the master shape, not only from this
-                // edge's two ends.
+                // The vertices are this edge's two ends; a closed edge yields its single vertex once.
                 if (IsBodyEdge)
-                    return (new List<Vertex>(BodyEdge.Master.Shape.Shell.Vertices)).Select(v => v.ToDesignBodyMeshVertex()).ToList();
+                    return (new List<Vertex> { BodyEdge.Master.Shape.StartVertex, BodyEdge.Master.Shape.EndVertex }).Distinct().Select(v => v.ToDesignBodyMeshVertex()).ToList();
                 if (IsMeshEdge)
                     return (new List<MeshVertex>(MeshEdge.Vertices)).Select(v => v.ToDesignBodyMeshVertex()).ToList();
                 return new List<DesignBodyMeshVertex>();
@@ -160,10 +159,9 @@ namespace SelsaTo
 
         public override int GetHashCode()
         {
-            // This hashes the edge itself, not its master. Edges equal through a shared master may
-            // hash differently.
+            // This hashes the master of the resolved original, matching Equals.
             if (IsBodyEdge)
-                return BodyEdge.GetHashCode();
+                return (BodyEdge.Original == null ? BodyEdge : (IDesignEdge)BodyEdge.Original).Master.GetHashCode();
             if (IsMeshEdge)
                 return MeshEdge.GetHashCode();
 
