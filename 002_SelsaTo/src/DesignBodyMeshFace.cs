@@ -75,10 +75,9 @@ namespace SelsaTo
         {
             get
             {
-                // The vertices come from the whole shell of the master shape, not only from this
-                // face's own boundary.
+                // The vertices are the ends of the master face's bounding edges, each listed once.
                 if(IsBodyFace)
-                    return (new List<Vertex>(BodyFace.Master.Shape.Shell.Vertices)).Select(v => v.ToDesignBodyMeshVertex()).ToList();
+                    return BodyFace.Master.Shape.Edges.SelectMany(e => new[] { e.StartVertex, e.EndVertex }).Distinct().Select(v => v.ToDesignBodyMeshVertex()).ToList();
                 if (IsMeshFace)
                     return (new List<MeshVertex>(MeshFace.Vertices)).Select(v => v.ToDesignBodyMeshVertex()).ToList();
                 return new List<DesignBodyMeshVertex>();
@@ -191,10 +190,9 @@ namespace SelsaTo
 
         public override int GetHashCode()
         {
-            // This hashes the face itself, not its master. Two occurrences that Equals treats as
-            // equal can therefore get different hash codes.
+            // This hashes the master of the original face, matching the comparison in Equals.
             if (IsBodyFace)
-                return BodyFace.GetHashCode();
+                return (BodyFace.Original == null ? BodyFace : (IDesignFace)BodyFace.Original).Master.GetHashCode();
             if (IsMeshFace)
                 return MeshFace.GetHashCode();
 
