@@ -652,9 +652,9 @@ namespace SelsaTo
 
                 if (customObj.Type == CustomWrapper<HookWrapper>.Type)
                 {
-                    // Passed on without a null check, so AddHook throws if TryGetWrapper returns
-                    // null.
+                    // TryGetWrapper may return null, in which case the hook is skipped.
                     HookWrapper hook = DynamicsCustomWrapper<HookWrapper>.TryGetWrapper(customObj, false);
+                    if (hook == null) { continue; }
                     AddHook(hook);
                     continue;
                 }
@@ -848,8 +848,9 @@ namespace SelsaTo
 
                 if (customObj.Type == CustomWrapper<SensorWrapper>.Type)
                 {
-                    // TryGetWrapper may return null, and the next line would then throw.
+                    // TryGetWrapper may return null, in which case the sensor is skipped.
                     SensorWrapper sensorWrapper = DynamicsCustomWrapper<SensorWrapper>.TryGetWrapper(customObj, false);
+                    if (sensorWrapper == null) { continue; }
                     var designBodyMesh = sensorWrapper.DesignBodyMesh;
                     if (designBodyMesh.IsValid() && designBodyMesh.Parent.IsValid())
                     {
@@ -866,8 +867,9 @@ namespace SelsaTo
                 if (customObj.Type == CustomWrapper<ParticleSystemWrapper>.Type)
                 {
                     ParticleSystemWrapper particleSystemWrapper = DynamicsCustomWrapper<ParticleSystemWrapper>.TryGetWrapper(customObj, false);
-                    // Particle systems are added to both the list and the buffered lookup with no
-                    // validity check.
+                    if (particleSystemWrapper == null) { continue; }
+                    // Particle systems that have a wrapper are added to both the list and the
+                    // buffered lookup with no further validity check.
                     ParticleSystems.Add(particleSystemWrapper);
                     AddParticleSystemWrapper(particleSystemWrapper);
                     continue;
@@ -877,6 +879,7 @@ namespace SelsaTo
                 if (customObj.Type == CustomWrapper<SurfaceModifierWrapper>.Type)
                 {
                     SurfaceModifierWrapper surfaceModifierWrapper = DynamicsCustomWrapper<SurfaceModifierWrapper>.TryGetWrapper(customObj, false);
+                    if (surfaceModifierWrapper == null) { continue; }
                     DesignBodyMeshFace designBodyMeshFace = surfaceModifierWrapper.DesignBodyMeshFace;
                     // Only a valid face on a body is accepted. Modifiers that fail this are
                     // flagged Invalid.
