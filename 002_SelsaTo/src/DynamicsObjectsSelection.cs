@@ -262,8 +262,12 @@ namespace SelsaTo
                     CustomObjectsWithCustomObjectsFromDesignObjects.Add(master);
                 }
 
-                // master may be null here; every lookup below then receives null, and the
-                // master.Type checks further down would dereference it.
+                // A null master has no wrapper to look up, so nothing more is added for it.
+                if (master == null)
+                {
+                    return;
+                }
+
                 var bodyGroup = dos.GetBufferedBodyGroupWrapper(master);
                 if (bodyGroup != null)
                 {
