@@ -1528,11 +1528,13 @@ namespace SelsaTo
         }
 
         /// <summary>
-        /// Pushes spreadsheet values into the model; no controller check is made here.
+        /// Pushes spreadsheet values into the model; does nothing when no simulation is active.
         /// </summary>
         private void UpdateButton_Click(object sender, RoutedEventArgs e)
         {
             SimulationController sc = this.SimulationController;
+            if (sc == null)
+                return;
             DynamicsObjects dos = StructureUtils.LoadDynamicsObjects(sc.Document);
 
             dos.Excel.ToDocument();
