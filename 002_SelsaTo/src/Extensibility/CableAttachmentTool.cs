@@ -142,7 +142,7 @@ namespace SelsaTo.Extensibility
             s_selectedAttachmentType = CheckedAttachmentType;
             // An existing attachment changes type at once; an unattached segment only records the
             // choice.
-            if (m_selectedSegment.AttachmentType != AttachmentType.None)
+            if (m_selectedSegment != null && m_selectedSegment.AttachmentType != AttachmentType.None)
             {
                 m_selectedSegment.AttachmentType = CheckedAttachmentType;
             }
@@ -174,7 +174,7 @@ namespace SelsaTo.Extensibility
 
             // An attached segment shows its own type; an unattached one shows the last type
             // chosen.
-            if (m_selectedSegment.AttachmentType == AttachmentType.None)
+            if (m_selectedSegment == null || m_selectedSegment.AttachmentType == AttachmentType.None)
             {
                 CheckedAttachmentType = s_selectedAttachmentType;
             }
