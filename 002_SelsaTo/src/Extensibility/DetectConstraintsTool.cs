@@ -120,6 +120,23 @@ namespace SelsaTo.Extensibility
             UpdateRendering();
         }
 
+        private void SetMenuAndCommandHandlers(bool attach)
+        {
+            m_menu.SelectionChanged -= M_menu_SelectionChanged;
+            ModificationManager.CreateHingeFromSelectionCapsule.Command.Executed -= Command_Executed;
+            ModificationManager.CreatePrismaticFromSelectionCapsule.Command.Executed -= Command_Executed;
+            ModificationManager.CreateCylindricalFromSelectionCapsule.Command.Executed -= Command_Executed;
+            ModificationManager.CreateLockJointFromSelectionCapsule.Command.Executed -= Command_Executed;
+            if (attach)
+            {
+                m_menu.SelectionChanged += M_menu_SelectionChanged;
+                ModificationManager.CreateHingeFromSelectionCapsule.Command.Executed += Command_Executed;
+                ModificationManager.CreatePrismaticFromSelectionCapsule.Command.Executed += Command_Executed;
+                ModificationManager.CreateCylindricalFromSelectionCapsule.Command.Executed += Command_Executed;
+                ModificationManager.CreateLockJointFromSelectionCapsule.Command.Executed += Command_Executed;
+            }
+        }
+
         private Dictionary<IDynamicsTextBox, EventHandler<CommandTextChangedEventArgs> > m_doubleTextChangedEventHandles = new Dictionary<IDynamicsTextBox, EventHandler<CommandTextChangedEventArgs>>();
 
         /// <summary>
@@ -529,6 +546,7 @@ namespace SelsaTo.Extensibility
         /// </summary>
         protected override void OnEnable(bool enable)
         {
+            SetMenuAndCommandHandlers(enable);
             if (enable)
             {
 
