@@ -23,12 +23,13 @@ namespace SelsaTo.Extensibility.GranularOptions
             if (controller != null)
             {
                 var wrapper = StructureUtils.LoadSimulationWrapper(controller.Document);
-                // Uses the lock state from the line above, before visibility overwrites IsEnabled,
+                // Uses the lock state from the line above, before the threshold narrows IsEnabled,
                 // so a locked document shows unchecked.
                 command.IsChecked = command.IsEnabled && StructureUtils.LoadSimulationWrapper(controller.Document).EstimateCharacteristicDiameter;
-                // Overwrites the lock-based IsEnabled. With the threshold on, the box stays
-                // enabled even on a locked document.
-                command.IsVisible = command.IsEnabled = wrapper.EnableManualImpactThreshold;
+                // Combines the lock-based IsEnabled with the threshold, so the box stays
+                // disabled on a locked document.
+                command.IsVisible = wrapper.EnableManualImpactThreshold;
+                command.IsEnabled = command.IsEnabled && wrapper.EnableManualImpactThreshold;
             }
         }
 
