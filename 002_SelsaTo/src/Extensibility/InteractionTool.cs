@@ -41,8 +41,12 @@ namespace SelsaTo.Extensibility
       {
         var dos = StructureUtils.LoadDynamicsObjectsPreselection(Window);
 
-        // First() throws if the preselection holds no rigid body.
-        var rigidBody = dos.RigidBodiesWithRigidBodiesFromDesignObjects.First();
+        // The click is ignored if the preselection holds no rigid body.
+        var rigidBody = dos.RigidBodiesWithRigidBodiesFromDesignObjects.FirstOrDefault();
+        if(rigidBody == null)
+        {
+          return false;
+        }
         SimulationController simulationController = SimulationController.ActiveSimulationOrNull;
         if(simulationController != null)
         {
