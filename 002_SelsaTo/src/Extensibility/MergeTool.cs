@@ -162,6 +162,8 @@ namespace SelsaTo.Extensibility
                 // Subscribed on enable and removed on disable so repeated activation does not
                 // stack handlers.
                 InteractionContext.Window.SelectionChanged += Window_SelectionChanged;
+                Window.WindowSelectionChanged -= Window_WindowSelectionChanged;
+                Window.WindowSelectionChanged += Window_WindowSelectionChanged;
                 ResetTool();
             }
             else
@@ -169,6 +171,7 @@ namespace SelsaTo.Extensibility
                 Controller.RenderRigidBodies = false;
                 Controller.ColorByType = m_lastMode;
                 InteractionContext.Window.SelectionChanged -= Window_SelectionChanged;
+                Window.WindowSelectionChanged -= Window_WindowSelectionChanged;
             }
         }
 
