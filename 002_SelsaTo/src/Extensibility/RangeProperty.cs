@@ -70,9 +70,11 @@ namespace SelsaTo.Extensibility
 
         protected sealed override bool SetDoubleValue(ConstraintWrapper wrapper, double value)
         {
-            // The new value is checked against the motor's max force before anything is written,
+            // The resulting min/max pair is checked before anything is written,
             // so a rejected value changes nothing.
-            if (BadForceValues(value, wrapper.MotorMaxForce, wrapper))
+            double newMin = m_isMin ? value : Math.Min(value, GetMinDoubleValue(wrapper));
+            double newMax = m_isMin ? Math.Max(value, GetMaxDoubleValue(wrapper)) : value;
+            if (BadForceValues(newMin, newMax, wrapper))
             {
                 return false;
             }
