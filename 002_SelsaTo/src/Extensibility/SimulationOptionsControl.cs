@@ -639,7 +639,7 @@ namespace SelsaTo.Extensibility
             if (value > 0.0)
             {
                 // Journaling with higher frequency than required doesn't make any sense
-                DefaultJournalFrequency = Math.Min(value, CurrentFrequency);
+                DefaultJournalFrequency = Math.Min(value, DefaultFrequency);
             }
             JournalFrequencyTextBox.Text = UnitHelper.Frequency.Format(DefaultJournalFrequency);
         }
