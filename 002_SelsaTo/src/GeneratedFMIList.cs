@@ -87,6 +87,10 @@ namespace SelsaTo
         public void SelectWithCallstring(string callstring)
         {
             ListBox lb = FMIControlUtils.FindListBox(this);
+            if (lb == null)
+            {
+                return;
+            }
             foreach (DependencyObject item in lb.Items)
             {
                 var item2 = item as FMITextBoxWithCallstring;
@@ -107,7 +111,7 @@ namespace SelsaTo
         public string GetSelectedCallstring()
         {
             ListBox lb = FMIControlUtils.FindListBox(this);
-            FMITextBoxWithCallstring item = lb.SelectedItem as FMITextBoxWithCallstring;
+            FMITextBoxWithCallstring item = lb?.SelectedItem as FMITextBoxWithCallstring;
             if (item != null)
             {
                 return item.Callstring;
