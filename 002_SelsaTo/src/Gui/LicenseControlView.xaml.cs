@@ -82,10 +82,13 @@ namespace SelsaTo.Gui
                 return size;
             }
             double deltaHeight = size.Height - previousSize.Height;
+            var source = PresentationSource.FromVisual(this);
+            if (source == null || source.CompositionTarget == null)
+                return size;
             previousSize = size;
             // WPF units are device independent, while the host size is in pixels, so the change is
             // scaled: 100 units at 1.5 gives 150 pixels.
-            Matrix m = PresentationSource.FromVisual(this).CompositionTarget.TransformToDevice;
+            Matrix m = source.CompositionTarget.TransformToDevice;
             var dpiW = m.M11;
 
             // A hidden host or an unchanged height leaves the host size alone.
