@@ -21,8 +21,8 @@ namespace SelsaTo.Gui
             public void Set(double value)
             {
                 // IsSet becomes true even when the value is unchanged. IsUpdated is set only when
-                // the value really differs.
-                if (Value != value)
+                // the value really differs or the cell was blank.
+                if (Value != value || !IsSet)
                 {
                     this.Value = value;
                     IsUpdated = true;
@@ -121,13 +121,21 @@ namespace SelsaTo.Gui
         {
             // Commits the text in the active editor when focus leaves. Otherwise an edit still in
             // progress would be lost.
+            bool isChanged = false;
             foreach (var i in m_indicesBeingEditted)
             {
                 double newValue;
                 if (Matrix.EditingControl != null && double.TryParse(Matrix.EditingControl.Text, out newValue) )
                 {
+                    if (newValue != m_values[i].Value || !m_values[i].IsSet)
+                        isChanged = true;
                     m_values[i].Set(newValue);
                 }
+            }
+
+            if (isChanged && Changed != null)
+            {
+                Changed(this, EventArgs.Empty);
             }
         }
 
@@ -154,7 +162,7 @@ namespace SelsaTo.Gui
             var val = Matrix.Rows[e.RowIndex].Cells[e.ColumnIndex].Value as string;
             bool isChanged = false;
             // Text that does not parse, or an unchanged number, leaves the element as it is.
-            if(val!= null && double.TryParse(val, out newValue) && newValue != m_values[e.RowIndex * 3 + e.ColumnIndex].Value)
+            if(val!= null && double.TryParse(val, out newValue) && (newValue != m_values[e.RowIndex * 3 + e.ColumnIndex].Value || !m_values[e.RowIndex * 3 + e.ColumnIndex].IsSet))
             {
                 m_values[e.RowIndex * 3 + e.ColumnIndex].Set(newValue);
                 isChanged = true;
