@@ -116,12 +116,12 @@ namespace SelsaTo.Gui
 					// Adds the parent of the stub root to the front of the AGX resource search
 					// path.
 					agxIO.Environment.instance().getFilePath(agxIO.Environment.Type.RESOURCE_PATH).pushfrontPath(Path.GetDirectoryName(stubRoot));
-					// The path is placed in a raw Python string, with backslashes doubled and
+					// The path is placed in a Python string literal, with backslashes doubled and
 					// quotes escaped. The module is inserted into sys.path only once, even if
 					// several editors are created.
 					scriptManagerInstance.doString(
 						"import os, sys\n" +
-						"stub_root = r'" + stubRoot.Replace("\\", "\\\\").Replace("'", "\\'") + "'\n" +
+						"stub_root = '" + stubRoot.Replace("\\", "\\\\").Replace("'", "\\'") + "'\n" +
 						"os.environ['MOMENTUM_JEDI_STUB_ROOT'] = stub_root\n" +
 						"if stub_root not in sys.path: sys.path.insert(0, stub_root)",
 						"momentum-jedi-stubs");
