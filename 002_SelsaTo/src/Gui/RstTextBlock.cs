@@ -139,10 +139,10 @@ namespace SelsaTo.Gui
             foreach (KeyValuePair<string, Markup> pair in markups)
             {
                 int indexPair = rstText.IndexOf(pair.Key, startIndex);
-                if (indexPair >= 0)
+                if (indexPair >= 0 && (index == -1 || indexPair < index))
                 {
                     markup = pair.Value;
-                    index = index == -1 ? indexPair : Math.Min(index, indexPair);
+                    index = indexPair;
                 }
             }
             return index;
