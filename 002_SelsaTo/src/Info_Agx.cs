@@ -23,6 +23,7 @@ namespace SelsaTo
             textBoxDescription.Text = "Simulation info text will go here";
 
             m_timer.Tick += new EventHandler(TimerEventProcessor);
+            Disposed += (sender, e) => m_timer.Tick -= new EventHandler(TimerEventProcessor);
             // 250 ms gives four refreshes per second.
             m_timer.Interval = 250;
         }
