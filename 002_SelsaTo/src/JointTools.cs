@@ -836,7 +836,7 @@ namespace SelsaTo
                 pos = origin;
 
                 // Determine edge tangent direction
-                dir = (endPoint - startPoint).Direction;
+                dir = edge.Shape.ProjectPoint(origin).Tangent;
 
                 var faces = edge.Faces;
 

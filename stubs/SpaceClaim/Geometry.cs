@@ -891,10 +891,11 @@ namespace SpaceClaim.Api.V251.Geometry
     /// </summary>
     public sealed class CurveEvaluation
     {
-        internal CurveEvaluation(double param, Point point)
+        internal CurveEvaluation(double param, Point point, Direction tangent)
         {
             Param = param;
             Point = point;
+            Tangent = tangent;
         }
 
         /// <summary>The parameter.</summary>
@@ -902,6 +903,9 @@ namespace SpaceClaim.Api.V251.Geometry
 
         /// <summary>The point at the parameter.</summary>
         public Point Point { get; }
+
+        /// <summary>The unit tangent at the parameter.</summary>
+        public Direction Tangent { get; }
     }
 
     /// <summary>
@@ -936,6 +940,9 @@ namespace SpaceClaim.Api.V251.Geometry
 
         /// <summary>The curve moved by the transformation.</summary>
         internal abstract Curve CreateTransformedCopy(Matrix trans);
+
+        /// <summary>The parameter of the curve point nearest to the given point.</summary>
+        internal abstract double ProjectParam(Point point);
 
         /// <summary>Arc length per unit parameter.</summary>
         internal virtual double Speed => 1.0;
@@ -995,7 +1002,12 @@ namespace SpaceClaim.Api.V251.Geometry
         /// <inheritdoc/>
         public override CurveEvaluation Evaluate(double param)
         {
-            return new CurveEvaluation(param, Origin + Direction * param);
+            return new CurveEvaluation(param, Origin + Direction * param, Direction);
+        }
+
+        internal override double ProjectParam(Point point)
+        {
+            return Vector.Dot(point - Origin, Direction.UnitVector);
         }
 
         internal override Curve CreateTransformedCopy(Matrix trans)
@@ -1037,7 +1049,15 @@ namespace SpaceClaim.Api.V251.Geometry
         /// <inheritdoc/>
         public override CurveEvaluation Evaluate(double param)
         {
-            return new CurveEvaluation(param, Frame.Origin + Frame.DirX * (Radius * Math.Cos(param)) + Frame.DirY * (Radius * Math.Sin(param)));
+            return new CurveEvaluation(param, Frame.Origin + Frame.DirX * (Radius * Math.Cos(param)) + Frame.DirY * (Radius * Math.Sin(param)),
+                (Frame.DirY * Math.Cos(param) - Frame.DirX * Math.Sin(param)).Direction);
+        }
+
+        internal override double ProjectParam(Point point)
+        {
+            Vector offset = point - Frame.Origin;
+            double angle = Math.Atan2(Vector.Dot(offset, Frame.DirY.UnitVector), Vector.Dot(offset, Frame.DirX.UnitVector));
+            return angle < 0 ? angle + 2 * Math.PI : angle;
         }
 
         internal override Curve CreateTransformedCopy(Matrix trans)
@@ -1100,11 +1120,32 @@ namespace SpaceClaim.Api.V251.Geometry
                 double length = span.Magnitude;
                 if (remaining <= length || i == m_points.Count - 1)
                 {
-                    return new CurveEvaluation(param, length == 0 ? m_points[i - 1] : m_points[i - 1] + span * (remaining / length));
+                    return new CurveEvaluation(param, length == 0 ? m_points[i - 1] : m_points[i - 1] + span * (remaining / length), span.Direction);
                 }
                 remaining -= length;
             }
-            return new CurveEvaluation(param, m_points[0]);
+            return new CurveEvaluation(param, m_points[0], Direction.Create(0, 0, 0));
+        }
+
+        internal override double ProjectParam(Point point)
+        {
+            double bestParam = 0;
+            double bestDistance = double.MaxValue;
+            double start = 0;
+            for (int i = 1; i < m_points.Count; i++)
+            {
+                Vector span = m_points[i] - m_points[i - 1];
+                double length = span.Magnitude;
+                double along = length == 0 ? 0 : Math.Max(0, Math.Min(length, Vector.Dot(point - m_points[i - 1], span) / length));
+                double distance = (point - Evaluate(start + along).Point).Magnitude;
+                if (distance < bestDistance)
+                {
+                    bestDistance = distance;
+                    bestParam = start + along;
+                }
+                start += length;
+            }
+            return bestParam;
         }
 
         internal override Curve CreateTransformedCopy(Matrix trans)
@@ -1186,6 +1227,9 @@ namespace SpaceClaim.Api.V251.Geometry
 
         /// <summary>The bounding box after the given transformation.</summary>
         Box GetBoundingBox(Matrix trans);
+
+        /// <summary>The nearest point of the piece to the given point; the tangent runs from start to end.</summary>
+        CurveEvaluation ProjectPoint(Point point);
     }
 
     /// <summary>
@@ -1286,6 +1330,14 @@ namespace SpaceClaim.Api.V251.Geometry
         public Box GetBoundingBox(Matrix trans)
         {
             return Box.Create(GetPolyline(new PolylineOptions(Accuracy.LinearResolution * 1000, 0.01, 0)).Select(p => trans * p));
+        }
+
+        /// <inheritdoc/>
+        public CurveEvaluation ProjectPoint(Point point)
+        {
+            double param = Math.Max(Bounds.Start, Math.Min(Bounds.End, Geometry.ProjectParam(point)));
+            CurveEvaluation evaluation = Geometry.Evaluate(param);
+            return IsReversed ? new CurveEvaluation(param, evaluation.Point, -evaluation.Tangent) : evaluation;
         }
 
         internal CurveSegment CreateTransformedCopy(Matrix trans)

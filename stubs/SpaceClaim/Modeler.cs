@@ -158,6 +158,12 @@ namespace SpaceClaim.Api.V251.Modeler
         {
             return m_segment.GetBoundingBox(trans);
         }
+
+        /// <inheritdoc/>
+        public CurveEvaluation ProjectPoint(Point point)
+        {
+            return m_segment.ProjectPoint(point);
+        }
     }
 
     /// <summary>
