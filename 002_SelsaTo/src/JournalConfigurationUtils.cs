@@ -207,11 +207,10 @@ namespace SelsaTo
 		/// <returns>The filename on the format journalConfig.json</returns>
 		public static string GetDefaultJournalConfigurationFilePath(Document document)
 		{
-			// A saved document gets a bare filename, which resolves against the process working
-			// directory.
+			// A saved document gets the file placed in the directory of the document.
 			if (document.Path != "")
 			{
-				return "journalConfig.json";
+				return Path.Combine(Path.GetDirectoryName(document.Path), "journalConfig.json");
 			}
 
 			// Ignore empty paths, use temp instead since they could be documents that have not been saved yet (closing the documents will remove these plot configuration files from disk)
