@@ -291,7 +291,8 @@ namespace SelsaTo
             var a = RecordStartTextBox.Text;
             var timeUnit = new TimeMeasurementUnit(this.Controller.Document.Units, false);
             double timeValue = 0;
-            bool parsed = UnitHelper.TryParse(a, timeUnit, out timeValue, new Interval(0, StructureUtils.LoadSimulationWrapper(this.Controller.Document).Duration, true, true));
+            SimulationWrapper simulationWrapper = StructureUtils.LoadSimulationWrapper(this.Controller.Document);
+            bool parsed = simulationWrapper != null && UnitHelper.TryParse(a, timeUnit, out timeValue, new Interval(0, simulationWrapper.Duration, true, true));
 
             // When parsing fails, the old start time stays and the box is reformatted to show it,
             // so invalid input is silently dropped.
@@ -330,7 +331,8 @@ namespace SelsaTo
             var a = PauseAtTextBox.Text;
             var timeUnit = new TimeMeasurementUnit(this.Controller.Document.Units, false);
             double timeValue = 0;
-            bool parsed = UnitHelper.TryParse(a, timeUnit, out timeValue, new Interval(0, StructureUtils.LoadSimulationWrapper(this.Controller.Document).Duration, true, true));
+            SimulationWrapper simulationWrapper = StructureUtils.LoadSimulationWrapper(this.Controller.Document);
+            bool parsed = simulationWrapper != null && UnitHelper.TryParse(a, timeUnit, out timeValue, new Interval(0, simulationWrapper.Duration, true, true));
 
             // The value must parse in document time units within [0, Duration] of the loaded
             // simulation. If parsing fails and the text is not blank, the earlier pause value is
