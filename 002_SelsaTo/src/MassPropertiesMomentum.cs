@@ -348,10 +348,10 @@ public class MassPropertiesMomentum
             Matrix rotation = mapping2.Rotation * mapping1.Rotation;
 
             // Original principal axes
-            Point center = massProperties.PrincipleAxes.Origin;
-            Vector dirX = massProperties.PrincipleAxes.DirX.UnitVector;
-            Vector dirY = massProperties.PrincipleAxes.DirY.UnitVector;
-            Vector dirZ = massProperties.PrincipleAxes.DirZ.UnitVector;
+            Point center = this.PrincipalAxis.Origin;
+            Vector dirX = this.PrincipalAxis.DirX.UnitVector;
+            Vector dirY = this.PrincipalAxis.DirY.UnitVector;
+            Vector dirZ = this.PrincipalAxis.DirZ.UnitVector;
 
             // calculate new translation and rotation
             Vector newDirX = rotation * dirX;
@@ -495,8 +495,8 @@ public class MassPropertiesMomentum
             // The axis is expressed in principal-frame coordinates. Only its direction is used, so
             // the moment is about a parallel axis through the centre of mass.
             Vector coord = principalFrame.Inverse * direction;
-            double denom = coord.X * this.PrincipalMoments.X + coord.Y * this.PrincipalMoments.Y + coord.Z * this.PrincipalMoments.Z;
-            return denom * coord.X + denom * coord.Y + denom * coord.Z;
+            double denom = coord.X * coord.X * this.PrincipalMoments.X + coord.Y * coord.Y * this.PrincipalMoments.Y + coord.Z * coord.Z * this.PrincipalMoments.Z;
+            return denom;
         }
         /// <summary>
         /// Combines two MassPropertiesMomentum objects 
