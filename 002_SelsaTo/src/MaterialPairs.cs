@@ -860,7 +860,10 @@ namespace SelsaTo
       m_adhesiveOverlapCommand.ExecuteWithData(AdhesiveOverlapTextBox.Text);
       // The enum name is sent, for example "ST_SPLIT". The solve type handler matches it against
       // SolveType.ToString().
-      m_solveTypeCommand.ExecuteWithData(SolveTypeComboBox.SelectedValue.ToString());
+      if (SolveTypeComboBox.SelectedValue != null)
+      {
+        m_solveTypeCommand.ExecuteWithData(SolveTypeComboBox.SelectedValue.ToString());
+      }
       m_directSolveCommand.ExecuteWithData(DirectSolverCheckBox.Checked.ToString());
       m_maxElasticityRestLengthCommand.ExecuteWithData(MaximumRestElasticityTextBox.Text);
       m_rollingResistanceCommand.ExecuteWithData(RollingResistanceTextBox.Text);
@@ -1162,7 +1165,7 @@ namespace SelsaTo
     private void SolveTypeComboBox_SelectedValueChanged(object sender, EventArgs e)
     {
       // Make sure this callback is not a result of the UI being initialized
-      if (Created)
+      if (Created && SolveTypeComboBox.SelectedValue != null)
       {
         // Binding the DataSource in the constructor raises this event before the form is created.
         // The Created check keeps that initial binding from running a command.
