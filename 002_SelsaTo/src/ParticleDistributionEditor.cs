@@ -561,7 +561,7 @@ namespace SelsaTo
                 {
                     SpaceClaimUtils.AppendTask(new Task(() =>
                     {
-                        ParticleModelWrapper newModel = ParticleModelWrapper.Create(m_copiedDistributionWrapper.Subject.Document.MainPart, model.Name, model.ParticleRadius, model.Weight, model.Material);
+                        ParticleModelWrapper newModel = ParticleModelWrapper.Create(controller.Document.MainPart, model.Name, model.ParticleRadius, model.Weight, model.Material);
                         ww.AddOrUpdateParticleModel(newModel);
                     }));
                 }
@@ -750,6 +750,11 @@ namespace SelsaTo
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+            {
+                SimulationController.ActiveSimulationControllerChanged -= SimulationController_ActiveSimulationControllerChanged;
+                SpaceClaim.Api.V251.Application.SessionRolled -= Application_SessionRolled;
+            }
             if (disposing && (components != null))
             {
                 components.Dispose();
