@@ -322,6 +322,7 @@ namespace SelsaTo {
           // Builds a WinForms key value from the key plus the tracked modifiers, because host
           // commands are looked up by Forms.Keys. For example, Ctrl held and S pressed gives
           // Keys.S | Keys.Control.
+          if (e.OriginalSource is TextBoxBase && !m_ctrlHeld && !m_altHeld) return;
           Forms.Keys keys = (Forms.Keys) KeyInterop.VirtualKeyFromKey(key);
           if (m_ctrlHeld) keys |= Forms.Keys.Control;
           if (m_altHeld) keys |= Forms.Keys.Alt;
