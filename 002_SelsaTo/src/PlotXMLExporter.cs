@@ -177,7 +177,7 @@ namespace SelsaTo
         {
             if (document.Path != "")
             {
-                return "plotConfiguration.xml";
+                return Path.Combine(Path.GetDirectoryName(document.Path), "plotConfiguration.xml");
             }
 
             // Ignore empty paths, use temp instead since they could be documents that have not been saved yet (closing the documents will remove these plot configuration files from disk)
