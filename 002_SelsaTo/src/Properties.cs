@@ -459,7 +459,7 @@ namespace SelsaTo
             ProbabilityWeight = templateSpec.ProbabilityWeight,
             Name = templateSpec.Name,
             Material = "None",
-            Template = templateSpec.TemplateWrapper.Name
+            Template = templateSpec.TemplateWrapper?.Name
           });
       }
 

@@ -58,5 +58,19 @@ namespace SelsaTo.Tests
             Assert.Equal(ImportResult.FAIL, ImportDistributionToDocument(text, other, out imported));
             Assert.Null(imported);
         }
+
+        [Fact]
+        public void AModelWithoutTemplateIsExportedAndImportedWithAWarning()
+        {
+            Document document = Document.Create();
+            BodyDistributionWrapper mix = BodyDistributionWrapper.Create(document.MainPart, "Mix");
+            mix.AddBodyModel(BodyModelWrapper.Create(document.MainPart, "Loose", null));
+            string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".json");
+
+            Assert.True(ExportDistributionJSON(mix, file));
+
+            Assert.Equal(ImportResult.WARNING, ImportDistributionToDocument(file, document, out BodyDistributionWrapper imported));
+            Assert.Equal("Loose", imported.BodyModels.Single().Name);
+        }
     }
 }
