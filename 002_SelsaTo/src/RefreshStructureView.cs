@@ -37,7 +37,8 @@ namespace SelsaTo
         {
             // Builds the button here rather than in the constructor, so nothing exists until
             // Initialize runs.
-            InitializeComponent();
+            if (RefreshButton == null)
+                InitializeComponent();
 
             // In the first execution of this method the parent will be null.
             // This still required to set other values, so the parent will be checked here.
