@@ -117,9 +117,9 @@ namespace SelsaTo
                 // The key wasn't available in the 64-bit partition of the (top-level) registry, so we check in what 
                 // could be a leftover from an install of Dynamics.
                 keyValue = Registry.GetValue(REGISTRY_KEY64_DYNAMICS + keyDir, valueName, null);
-                // No bitness check here: SetRegistryValue chooses the 64-bit or WOW64 target by
-                // process bitness, so a 32-bit process on a 64-bit OS writes to the 32-bit view.
-                if (keyValue != null)
+                // A 32-bit process on a 64-bit OS would write back into the same WOW64 location it
+                // just read from, so migration is skipped there; the value found is still returned.
+                if (keyValue != null && (Environment.Is64BitProcess || !Environment.Is64BitOperatingSystem))
                 {
                     // Migrate value to (original though) install in registry
                     if (SetRegistryValue(valueName, (string)keyValue, keyDir))
