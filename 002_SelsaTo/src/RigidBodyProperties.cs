@@ -452,7 +452,7 @@ namespace SelsaTo
 
             if (!hasSubRbInCache)
             {
-                return new List<RigidBodyWrapper>();
+                return rigidBodies;
             }
 
             return rigidBodies;
