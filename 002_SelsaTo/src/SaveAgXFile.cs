@@ -43,9 +43,9 @@ namespace SelsaTo
                 // Equality here decides which holders CreateGeometryDictionary puts in one list,
                 // and so which meshes MergeRenderData joins into a single vertex buffer.
                 return RenderMaterial == meshObj.RenderMaterial && rbVisibility == otherRbVisibility &&
-                       RigidBody != null && meshObj.RigidBody != null
+                       (RigidBody != null && meshObj.RigidBody != null
                            ? RigidBody == meshObj.RigidBody
-                           : DbodyMesh.Parent == meshObj.DbodyMesh.Parent;
+                           : DbodyMesh.Parent == meshObj.DbodyMesh.Parent);
             }
         }
 
