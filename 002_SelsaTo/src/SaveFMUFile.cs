@@ -91,10 +91,11 @@ namespace SelsaTo
             {
               process.StartInfo = processInfo;
               process.Start();
-              // Standard output is read to the end before standard error, and both before
-              // WaitForExit.
+              // Standard error is read in the background while standard output is read to the
+              // end, and both before WaitForExit.
+              System.Threading.Tasks.Task<string> stderrTask = process.StandardError.ReadToEndAsync();
               stdout = process.StandardOutput.ReadToEnd();
-              stderr = process.StandardError.ReadToEnd();
+              stderr = stderrTask.Result;
               process.WaitForExit();
               processExitCode = process.ExitCode;
             }
