@@ -404,13 +404,13 @@ namespace SelsaTo
 					lastFrameLength = currentFrameLength;
 				}
 
-                // A callback set Stopping to ask for a halt. It is cleared here and the frame is
-                // returned unchanged, which lets the animation end without applying further
+                // A callback set Stopping to ask for a halt. It is cleared here and 0 is
+                // returned, which ends the animation without applying further
                 // transforms.
                 if(Stopping)
 				{
 					Stopping = false;
-					return frame;
+					return 0;
 				}
 
 				DynamicsObjects dos = Document.LoadDynamicsObjects();
@@ -1094,7 +1094,7 @@ namespace SelsaTo
 					double acceptableEndTime = Math.Min(StoredAcceptableEndTime, dos.SimWrapper.AcceptableEndTime);
 					if (acceptableEndTime < EndTime)
 					{
-						uint lastValidFrame = Convert.ToUInt32(Math.Ceiling(acceptableEndTime * dos.SimWrapper.Frequency));
+						uint lastValidFrame = Convert.ToUInt32(Math.Ceiling(acceptableEndTime * dos.SimWrapper.Frequency / dos.SimWrapper.Stride));
 						Truncate(lastValidFrame, true);
 					}
 					StoredAcceptableEndTime = dos.SimWrapper.AcceptableEndTime;
@@ -2074,8 +2074,8 @@ namespace SelsaTo
                     truncated = m_simulationData.SimulationController.truncate((ulong)(lastValidFrame + m_cachedStride));
                     if (trackRunning)
                         m_simulationData.SimulationController.startTrack();
-                    if (currentFrame > lastValidFrame)
-                        JumpToFrame(lastValidFrame, true);
+                    if (currentFrame > lastValidFrame / m_cachedStride)
+                        JumpToFrame(lastValidFrame / m_cachedStride, true);
                 }
                 if (truncated && raiseEvent)
                     OnTruncated();
@@ -3188,7 +3188,7 @@ namespace SelsaTo
             }
             m_simulationData.SimulationController.resumeRecording(m_currentSession, "JournalConfigurations/SpaceClaim.json");
             m_simulationData.SimulationController.getJournal().setEnableIncrementalStructure(StructureUtils.HasRigidBodyEmitter(Document));
-            agxModel.ContactMeasurement.getListener(Simulation)?.journalAttachedCallback(Simulation, Simulation.getJournal());
+            agxSDK.SimulationAddEventListener.getListener(Simulation)?.journalAttachedCallback(Simulation, Simulation.getJournal());
         }
 
         /// <summary>
