@@ -363,13 +363,12 @@ namespace SelsaTo
                 {
                     // A curve without both axes cannot be drawn and is skipped.
                     if (curve.XAxis == null || curve.YAxis == null) continue;
-                    // Reads the cached store; only curves that already have stored data are
-                    // recreated here, so curves without stored data are left out of the reloaded
-                    // window.
+                    // Reads the cached store; every curve is recreated here, and curves that
+                    // already have stored data also get their stored points.
                     CurvesStorage curvesStorage = ReadStorage();
-                    if (curvesStorage.Curves.ContainsKey(curve.Id))
                     {
-                        CurveStorage curveStorage = curvesStorage.Curves[curve.Id];
+                        CurveStorage curveStorage;
+                        curvesStorage.Curves.TryGetValue(curve.Id, out curveStorage);
                         agxPlot.Curve curve2 = PhysicsUtils.CreateCurve(curve, this, false);
                         if (curve2 != null)
                         {
@@ -380,7 +379,7 @@ namespace SelsaTo
                             // Stored points are only pushed into a curve whose series are both
                             // empty, so reloading a plot that already holds live data does not
                             // duplicate its points.
-                            if (num2 == 0 && num == 0)
+                            if (curveStorage != null && num2 == 0 && num == 0)
                             {
                                 for (int i = 0; i < curveStorage.xValues.Count && i < curveStorage.yValues.Count; i++)
                                 {
@@ -1049,10 +1048,9 @@ namespace SelsaTo
                             curveStorage.yValues = new List<double>();
                             curvesStorage.Curves.Add(keyValuePair.Key, curveStorage);
                         }
-                        // Stored data is replaced only when a length differs, so a curve whose
-                        // point counts match what was stored keeps its stored values even if
-                        // individual values changed.
-                        if (curveStorage.xValues.Count != list.Count || curveStorage.yValues.Count != list2.Count)
+                        // Stored data is replaced whenever the lengths or any values differ, so
+                        // the store always holds the latest run.
+                        if (!curveStorage.xValues.SequenceEqual(list) || !curveStorage.yValues.SequenceEqual(list2))
                         {
                             curveStorage.xValues = list;
                             curveStorage.yValues = list2;
