@@ -427,6 +427,11 @@ namespace SelsaTo
                 }
 
                 firstReference = false;
+
+                if (simulationController is null && (refType == "Geometry" || refType == "RigidBody" || refType == "Time" || refType == "Joint"))
+                {
+                    return;
+                }
                 
 
                 if (refType == "Frequency")
