@@ -74,7 +74,10 @@ namespace SelsaTo
             }
             else
             {
-                m_simulationReport.Hide();
+                AddIn.ExecuteWindowsFormsCode(new System.Threading.ThreadStart(() =>
+                {
+                    m_simulationReport.Hide();
+                }));
                 Command.IsChecked = false;
             }
         }
