@@ -386,6 +386,8 @@ namespace SelsaTo
             Window.WindowPreselectionChanged -= WindowPreselectionChanged;
             m_structureTreeView.SelectionsChanged -= TreeViewSelectionChanged;
             Options.CultureChanged -= Options_CultureChanged;
+            SimulationController.ActiveSimulationControllerChanged -= OnControllerChanged;
+            this.SimulationController = null;
         }
 
         /// <summary>
@@ -639,7 +641,8 @@ namespace SelsaTo
             textBounds.X = x + 4;
 
             // Fonts are provided to the node proper
-            using (Font font = e.Node.NodeFont) {
+            Font font = e.Node.NodeFont;
+            {
                 Rectangle bounds = textBounds;
                 bounds.Width -= (6 + 2 * economy);
 
