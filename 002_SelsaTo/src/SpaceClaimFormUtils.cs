@@ -18,16 +18,11 @@ namespace SelsaTo
             if (!IsContainedInScreen(form))
             {
                 Screen scScreen = Screen.FromHandle(SpaceClaim.Api.V251.Application.MainWindow.Handle);
-                Rectangle clippedRect = new Rectangle(form.Left, form.Top, form.Width, form.Height);
-                var clippedWidth = clippedRect.Width;
-                clippedRect.Intersect(scScreen.WorkingArea);
-                // Example: a 400-wide form with 150 px past the screen edge intersects to 250, so
-                // the correction is 150; an intersection that is empty gives 0 width and the full
-                // width.
-                var correctionWidth = clippedWidth - clippedRect.Width;
-                // The shift is always leftward and Y never changes, so clipping on the left or
-                // bottom is not corrected.
-                form.Location = new Point(form.Location.X - correctionWidth, form.Location.Y);
+                // The form is placed inside the main window screen's working area on both axes.
+                Rectangle area = scScreen.WorkingArea;
+                int newX = System.Math.Max(area.Left, System.Math.Min(form.Location.X, area.Right - form.Width));
+                int newY = System.Math.Max(area.Top, System.Math.Min(form.Location.Y, area.Bottom - form.Height));
+                form.Location = new Point(newX, newY);
             }
         }
     }
