@@ -241,6 +241,9 @@ namespace SelsaTo {
             // Any group entry that was not visited makes the group update true.
             if(notUpdatedGroups.Count > 0) {
                 groupUpdate = true;
+                foreach (var staleGroup in notUpdatedGroups) {
+                    oldGroupStates.Remove(staleGroup);
+                }
             }
 
             nonDestructiveChangesToStructure = groupUpdate;
@@ -269,7 +272,7 @@ namespace SelsaTo {
             bool contentMasterUpdated = false;
             foreach (Component contentMaster in part.Master.Components) {
                 if (contentMaster.Content?.Components?.Count > 0) {
-                    CheckUpdateStatesInPart(contentMaster.Content, data, massPropertiesManager, dos, onUpdateRemoveRigidBody);
+                    contentMasterUpdated = CheckUpdateStatesInPart(contentMaster.Content, data, massPropertiesManager, dos, onUpdateRemoveRigidBody) || contentMasterUpdated;
                 }
                 if (!oldStates.ContainsKey(contentMaster)) {
                     oldStates[contentMaster] = contentMaster.UpdateState;
@@ -660,7 +663,7 @@ namespace SelsaTo {
                     if (cObj.Type == CustomWrapper<ConstraintWrapper>.Type && !cObj.IsDeleted) {
                         ConstraintWrapper constraint = CustomWrapper<ConstraintWrapper>.GetWrapper(cObj);
                         IComponent constraintBase = constraint.Base;
-                        if (component == constraintBase.Master) {
+                        if (constraintBase != null && component == constraintBase.Master) {
                             attachedConstraints.Add(constraint);
                         }
                         IComponent constraintBaseAttach = constraint.Attachment;
