@@ -218,6 +218,11 @@ namespace SelsaTo
         {
             if (s_structureView != null)
             {
+                SimulationController.ActiveSimulationControllerChanged -= s_structureView.OnNewSimulation;
+                if (s_structureView.SimStructure.SimulationController != null)
+                {
+                    s_structureView.SimStructure.SimulationController.SynchronizedChanged -= new EventHandler(s_structureView.OnSyncChanged);
+                }
                 s_structureView.m_simStructure?.CleanUp();
                 s_structureView = null;
             }
