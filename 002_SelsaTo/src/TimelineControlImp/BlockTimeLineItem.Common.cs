@@ -108,17 +108,21 @@ namespace SelsaTo.TimelineControlImp
                 DragEnd();
                 e.Handled = true;
             }
-            else if (e.ChangedButton == MouseButton.Left && m_clicking)
+            else if (m_clicking)
             {
                 // Released before the timer fired, so this is a click. The timer is dropped so
                 // that it cannot turn this press into a drag later.
-                IsSelected = true;
+                // Only a left click selects; other buttons stay unhandled so the context menu opens.
+                if (e.ChangedButton == MouseButton.Left)
+                {
+                    IsSelected = true;
+                    e.Handled = true;
+                }
                 m_dragging = false;
                 m_clicking = false;
                 //cancel the flicking thought.
                 m_dragTimer.Stop();
                 m_dragTimer = null;
-                e.Handled = true;
             }
         }
 
