@@ -126,6 +126,10 @@ namespace SelsaTo.TimelineControlImp
                 // The offset from time zero, formatted in the document's time unit. For example,
                 // Start 2.5 s after m_fixedTime gives 2.5 seconds.
                 TimeSpan timeSinceStart = Start - m_fixedTime;
+                if (timeUnit == null)
+                {
+                    return timeSinceStart.TotalSeconds.ToString();
+                }
                 return timeUnit.Format(timeSinceStart.TotalSeconds);
             }
         }
@@ -349,6 +353,13 @@ namespace SelsaTo.TimelineControlImp
                 {
                     m_recentClickTimer.Stop();
                     m_doubleClick = false;
+                    m_dragging = false;
+                    m_clicking = false;
+                    if (m_dragTimer != null)
+                    {
+                        m_dragTimer.Stop();
+                    }
+                    m_dragTimer = null;
 
                     m_owner.SelectedOperation = this;
                     Point p = e.GetPosition(m_timeline);
