@@ -145,19 +145,22 @@ namespace SelsaTo.TimelineControlImp
 		}
 
 		/// <summary>
-		/// Shows the stored step in the controls, looked up from a constraint, emitter or sensor
-		/// wrapper in that order.
+		/// Shows the stored step in the controls, looked up from a constraint, conveyor, emitter or
+		/// sensor wrapper in that order.
 		/// </summary>
 		protected override void UpdateTextBoxes()
 		{
 			// We need to update the text boxes however performing "text"  formatting based on the data
             ConstraintWrapper constraint = CustomWrapper<ConstraintWrapper>.GetWrapper(Constraint.Master);
+            ConveyorBeltWrapper conveyor = CustomWrapper<ConveyorBeltWrapper>.GetWrapper(Constraint.Master);
             EmitterWrapper multifunctional = DynamicsCustomWrapper<EmitterWrapper>.TryGetWrapper(Constraint.Master, false);
             SensorWrapper sensor = DynamicsCustomWrapper<SensorWrapper>.TryGetWrapper(Constraint.Master, false);
 
             ConstraintWrapper.Operation operation = null;
             if (constraint != null)
                 operation = constraint.GetOperation(this.OperationIndex);
+            else if (conveyor != null)
+                operation = conveyor.GetOperation(this.OperationIndex);
             else if (multifunctional != null)
                 operation = multifunctional.GetOperation(this.OperationIndex);
             else if (sensor != null)
