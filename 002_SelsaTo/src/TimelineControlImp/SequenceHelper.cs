@@ -443,7 +443,7 @@ namespace SelsaTo.TimelineControlImp
     /// <summary>
     /// Represents a operation item, which will be displayed in sequence editor.
     /// </summary>
-    public class FieldAttribute
+    public class FieldAttribute : INotifyPropertyChanged
     {
         #region Constructor
         /// <summary>
