@@ -1196,7 +1196,10 @@ namespace SelsaTo.TimelineControlImp
                 var dos = StructureUtils.LoadDynamicsObjects(sc.Document);
                 WriteBlock.AppendTask(() =>
                 {
-                    dos.SimWrapper.SequenceEditorZoom = Slid.Value;
+                    if (dos.SimWrapper != null)
+                    {
+                        dos.SimWrapper.SequenceEditorZoom = Slid.Value;
+                    }
                 });
             }
         }
