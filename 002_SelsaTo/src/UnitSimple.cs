@@ -510,7 +510,7 @@ namespace SelsaTo
             }
             else
             {
-                factor = value;
+                factor = value / ConversionFactor;
             }
 
             result = factor;
