@@ -373,11 +373,11 @@ namespace SelsaTo.Utils.Physics
         }
 
         /// <summary>
-        /// Computes A − d, not d − A.
+        /// Computes d − A.
         /// </summary>
         public static MatrixHermitian operator -(double d, MatrixHermitian A)
         {
-            return Add(-d, A);
+            return Add(d, Mul(-1.0, A));
         }
 
         /// <summary>
