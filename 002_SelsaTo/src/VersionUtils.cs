@@ -141,7 +141,7 @@ namespace SelsaTo
         public const String DYNAMICS_ADDIN_SERIALIZATION_KEY = "DynamicsForSpaceClaim.Serialization";
 
         /// <summary>
-        /// Documents written by a newer add-in are left untouched apart from the version stamps.
+        /// Documents written by a newer add-in are left untouched, version stamps included.
         /// Unparsable stamps cause all simulation objects to be cleared and recreated. Documents
         /// without stamps get a fresh simulation.
         /// </summary>
@@ -170,6 +170,7 @@ namespace SelsaTo
                         Logger.ErrorUser(document, Properties.Resources.NewerDynamicsObjectsNotDowngradedText, dynamicsVersion, CURRENT_VERSION);
                         // NoPopups suppresses the dialog; the error is still logged.
                         if(!SelsaToPlugin.NoPopups) CustomMessageBox.ShowOkDialog(Properties.Resources.DocumentSavedInNewerVersionCaption, Logger.SafeFormat(Properties.Resources.NewerDynamicsObjectsNotDowngradedText, dynamicsVersion, CURRENT_VERSION));
+                        return;
                     }
                     else
                     {
@@ -236,8 +237,8 @@ namespace SelsaTo
                 // saved direction.
                 simulation.GuessGravityDir();
             }
-            // Runs on every path, including the newer-version path. The document is therefore
-            // restamped with the current version even when its objects were not downgraded.
+            // Runs on every path except the newer-version path, which returns early so that the
+            // newer stamps are kept.
             UpdateSerializationVersionsFromDocument(document);
         }
 
