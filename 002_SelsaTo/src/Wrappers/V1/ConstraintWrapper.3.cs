@@ -501,10 +501,11 @@ namespace SelsaTo.Wrappers.V1
         SubRigidBodyWrapper attachmentSRB = dos.GetSubRigidBodyFromComponent(Attachment);
         if (attachmentSRB != null)
         {
-          CustomObject rigidParentBase = dos.GetRigidBodyWrapperFromSubRigidBody(baseSRB).Subject;
+          RigidBodyWrapper rbBase = dos.GetRigidBodyWrapperFromSubRigidBody(baseSRB);
           RigidBodyWrapper rbAttachment = dos.GetRigidBodyWrapperFromSubRigidBody(attachmentSRB);
-          if (rbAttachment == null)
+          if (rbBase == null || rbAttachment == null)
             return false;
+          CustomObject rigidParentBase = rbBase.Subject;
           // A deleted rigid body on either side is treated the same as sharing one rigid body,
           // which makes the constraint invalid.
           return rigidParentBase.IsDeleted || rbAttachment.Subject.IsDeleted || rigidParentBase == rbAttachment.Subject;
