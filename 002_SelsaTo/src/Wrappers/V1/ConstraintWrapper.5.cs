@@ -222,10 +222,10 @@ namespace SelsaTo.Wrappers.V1
             beta = (k[i1] * u[i2] - k[i2] * u[i1]) * tmp_a;
 
             // v is the residual on the third axis, loc. The return value is only whether it
-            // exceeds 1e-6, so a caller gets no other information about how far off that axis is.
+            // stays within 1e-6, so a caller gets no other information about how far off that axis is.
             double v = k[loc] * alpha - l[loc] * beta - u[loc];
             tmp_b = 1E-6;
-            return Math.Abs(v) > tmp_b;
+            return Math.Abs(v) <= tmp_b;
         }
 
         void TempLineTransform(Matrix transformation)
