@@ -224,13 +224,13 @@ namespace SelsaTo.Wrappers.V1
 
             /// <summary>
             /// Operations arrive newest first, so currTime is never greater than oldTime. The
-            /// difference is therefore at most zero and passes the threshold. The previously kept
-            /// operation of the same kind is queued for removal whenever one exists (lastIndex
+            /// previously kept operation of the same kind is queued for removal only when it has
+            /// the same time as this one and one exists (lastIndex
             /// &gt;= 0).
             /// </summary>
             private void AddIfShouldRemove(double currTime, double oldTime, int lastIndex, System.Collections.Generic.List<int> toRemove)
             {
-                if (currTime - oldTime < 1E+10 && lastIndex >= 0)
+                if (Math.Abs(currTime - oldTime) < 1E-10 && lastIndex >= 0)
                 {
                     toRemove.Add(lastIndex);
                 }
@@ -339,8 +339,8 @@ namespace SelsaTo.Wrappers.V1
 
                 // Worked example: MOTOR_FORCE -5 at t=2 and MOTOR_FORCE_MAX 7 at t=1. The t=2
                 // operation is visited first and receives (-5, stored max). The t=1 operation is
-                // visited next: t=2 is queued for removal, and t=1 receives (-5, 7) and is
-                // relabelled MOTOR_FORCE. Only the earliest operation of each kind survives.
+                // visited next: t=2 is kept because the times differ, and t=1 receives (-5, 7) and
+                // is relabelled MOTOR_FORCE. Operations of one kind merge only at the same time.
                 foreach (Operation operation in sorted)
                 {
                     switch (operation.Attribute)
