@@ -669,7 +669,7 @@ namespace SelsaTo.Wrappers.V1
                // center of mass.
                torque = mass * (BaseHookPoint - baseBody.GetWorldCenterOfMass(dos)).Vector.Magnitude;
             }
-            else if(attachmentBody != null)
+            else if(attachmentBody != null && baseBody != null)
             {
                // With two bodies each is measured about its own hook, and the weaker side sets the
                // limit so the motor can always lift the lighter one.
