@@ -562,11 +562,14 @@ namespace SelsaTo.Wrappers.V1
         {
             using (new ScopeDocumentUnlocker(Controller))
             {
+                double value = GetValueFromAttribute(attribute);
+                double secondaryValue = GetSecondaryValueFromAttribute(attribute);
+
                 m_sequenceAttributes.Add(attribute);
                 m_sequenceTimes.Add(time);
 
-                m_sequenceValues.Add(GetValueFromAttribute(attribute));
-                m_sequenceSecondaryValues.Add(GetSecondaryValueFromAttribute(attribute));
+                m_sequenceValues.Add(value);
+                m_sequenceSecondaryValues.Add(secondaryValue);
                 m_sequenceUseStates.Add(false);
 
                 Commit();
