@@ -220,16 +220,11 @@ namespace SelsaTo.Wrappers.V1
             }
             else if(cObj.Type == CustomWrapper<BodyDistributionWrapper>.Type)
             {
-                // Objects of this kind are looked up and deleted through the TemplateWrapper
-                // branch; the lookup goes by the type argument rather than by the type tested
-                // here.
-                DynamicsCustomWrapper<TemplateWrapper>.TryToCall(ido, (TemplateWrapper w) => w.Delete());
+                DynamicsCustomWrapper<BodyDistributionWrapper>.TryToCall(ido, (BodyDistributionWrapper w) => w.Delete());
             }
             else if(cObj.Type == CustomWrapper<BodyModelWrapper>.Type)
             {
-                // This branch also goes through TemplateWrapper, so what it deletes depends on
-                // TryGetWrapper for that type, not on the type tested above.
-                DynamicsCustomWrapper<TemplateWrapper>.TryToCall(ido, (TemplateWrapper w) => w.Delete());
+                DynamicsCustomWrapper<BodyModelWrapper>.TryToCall(ido, (BodyModelWrapper w) => w.Delete());
             }
             
         }
@@ -493,7 +488,7 @@ namespace SelsaTo.Wrappers.V1
         {
             foreach (GroupPairWrapper gpw in GroupPairWrappers)
             {
-                if (!SpaceClaimUtils.IsValid(gpw.Group1) || !SpaceClaimUtils.IsValid(gpw.Group2))
+                if (gpw != null && (!SpaceClaimUtils.IsValid(gpw.Group1) || !SpaceClaimUtils.IsValid(gpw.Group2)))
                 {
                     // Deleting a pair here does not take it out of m_GroupPairs; the call to
                     // RemoveDeadGroupPairs afterwards prunes it.
