@@ -91,8 +91,8 @@ public class EmitterWrapper : DynamicsCustomWrapper<EmitterWrapper>
     private double m_emittedMass = 0.0;
     private int m_numEmittedBodies = 0;
     private double m_massMaximum = DEFAULT_EMITTER_MAX_MASS;
-    private double[] m_emitterFlowVelocity = DEFAULT_EMITTER_FLOW_VELOCITY;
-    private  double[] m_createdParticlesColor = DEFAULT_PARTICLE_COLOR;
+    private double[] m_emitterFlowVelocity = (double[])DEFAULT_EMITTER_FLOW_VELOCITY.Clone();
+    private  double[] m_createdParticlesColor = (double[])DEFAULT_PARTICLE_COLOR.Clone();
     private double m_particleRadius = ParticleSystemWrapper.DEFAULT_PARTICLE_DIAMETER / 2;
     private bool m_useRandomDistributionSeed = DEFAULT_USE_RANDOM_DISTRIBUTION_SEED;
     private uint m_distributionSeed = DEFAULT_DISTRIBUTION_SEED;
@@ -153,8 +153,8 @@ public class EmitterWrapper : DynamicsCustomWrapper<EmitterWrapper>
     protected EmitterWrapper(Part parent, DesignBodyMesh body) : base(parent)
     {
         m_collisionGroups = new List<ICustomObject>();
-        m_emitterFlowVelocity = DEFAULT_EMITTER_FLOW_VELOCITY;
-        m_createdParticlesColor = DEFAULT_PARTICLE_COLOR;
+        m_emitterFlowVelocity = (double[])DEFAULT_EMITTER_FLOW_VELOCITY.Clone();
+        m_createdParticlesColor = (double[])DEFAULT_PARTICLE_COLOR.Clone();
         m_emitterRate = DEFAULT_FLOW_RATE;
         m_ParticleLifetime = DEFAULT_PARTICLE_LIFETIME;
         m_isEnabled = true;
