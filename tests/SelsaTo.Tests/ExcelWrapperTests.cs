@@ -31,5 +31,22 @@ namespace SelsaTo.Tests
             Assert.Equal(ExcelWrapper.ValueType.REAL, stored.ValueType);
             Assert.True(stored.IsCompleteAndValid());
         }
+
+        [Fact]
+        public void AVariableAddedAfterABodyIsDeletedKeepsItsOwnEntry()
+        {
+            Document document = Document.Create();
+            RigidBodyWrapper[] bodies = SimulatedDocument.AddBoxes(document, 2);
+            ExcelWrapper excel = ExcelWrapper.Create(document.MainPart);
+            excel.CreateExcelVariable("Height", "RigidBody.position.z", bodies[0].Subject);
+            bodies[0].Subject.Delete();
+
+            IExcelVariable speed = excel.CreateExcelVariable("Speed (x)", "RigidBody.velocity.x", bodies[1].Subject);
+            speed.Direction = ExcelWrapper.Direction.FROM_DOCUMENT;
+
+            IExcelVariable stored = StructureUtils.LoadDynamicsObjects(document).Excel.Variables.Single();
+            Assert.Equal("Speed (x)", stored.Name);
+            Assert.Equal(ExcelWrapper.Direction.FROM_DOCUMENT, stored.Direction);
+        }
     }
 }

@@ -188,9 +188,10 @@ namespace SelsaTo.Wrappers.V1
 			{
 				IExcelVariable remove = FindVariableFromName(variableName);
 				// FindVariableFromName returns null for an unknown or duplicate-removed name, and
-				// Index is read without a check. Each removal also shifts later indexes, which is
+				// such names are skipped. Each removal also shifts later indexes, which is
 				// why lookup is by name on every pass.
-				RemoveVariableDataNoCommit(remove.Index);
+				if (remove != null)
+					RemoveVariableDataNoCommit(remove.Index);
 			}
 			// Validate may itself find dead objects and call back into RemoveExcelVariables. The
 			// list of names is built before any removal, so the recursion works on a fresh scan.
@@ -408,6 +409,7 @@ namespace SelsaTo.Wrappers.V1
 
                 // Revalidate and commit
                 m_excelWrapper.Validate(true);
+                m_index = m_excelWrapper.m_variableNames.Count() - 1;
                 m_excelWrapper.ValidateExcelWrapper();
             }
 
