@@ -426,13 +426,9 @@ namespace SelsaTo.Wrappers.V1
 			if ( !result.IsComplete )
 				return null;
 
-			// The axis is created inside a task appended to the SpaceClaim task queue, so GetAxis
-			// below may run before the task does and return the axis from an earlier call or null.
-			SpaceClaimUtils.AppendTask( new Task( () =>
-			{
-				m_lastIndex = PlotAxis.Create( this, result.Name, result.Unit, false, shortenedCall, co, isContactForces ).Index;
-				CommitWithoutDestroyingUpdateState();
-			} ), false );
+			// The axis is created before GetAxis below, so the axis of this call is returned.
+			m_lastIndex = PlotAxis.Create( this, result.Name, result.Unit, false, shortenedCall, co, isContactForces ).Index;
+			CommitWithoutDestroyingUpdateState();
 
 			return GetAxis( m_lastIndex );
 
@@ -550,7 +546,7 @@ namespace SelsaTo.Wrappers.V1
 		{
 			if ( plotCurve.YAxis != null ) {
 
-				if ( plotCurve.YAxis.Object.Master.Name != "" )
+				if ( plotCurve.YAxis.Object != null && plotCurve.YAxis.Object.Master.Name != "" )
 					return plotCurve.YAxis.Object.Master.Name + " " + plotCurve.YAxis.Name;
 				else if ( plotCurve.YAxis.ContactForces && plotCurve.YAxis.FirstContact != null ) {
 					if ( plotCurve.YAxis.SecondContact == null )
@@ -1631,8 +1627,8 @@ namespace SelsaTo.Wrappers.V1
 		#endregion
 
 		/// <summary>
-		/// Written by the task queued in GetOrCreateAxis and read right after queuing it, so the
-		/// returned axis is whichever index the last completed task stored.
+		/// Written by GetOrCreateAxis when it creates an axis and read right after, so the
+		/// returned axis is the one just created.
 		/// </summary>
 		[NonSerialized]
 		private int m_lastIndex;
