@@ -13,6 +13,7 @@ namespace SelsaTo.Wrappers.V1
     public PositionDirection(Point position)
     {
       Position = position;
+      Direction = default(Direction);
     }
 
     /// <summary>
