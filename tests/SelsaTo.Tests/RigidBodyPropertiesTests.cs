@@ -23,6 +23,22 @@ namespace SelsaTo.Tests
             public bool Set(RigidBodyWrapper wrapper, string value) => SetDynamicsValue(wrapper, value, null);
         }
 
+        private class Name : RigidBodyPropertyName
+        {
+            public bool Set(RigidBodyWrapper wrapper, string value) => SetDynamicsValue(wrapper, value, null);
+        }
+
+        [Fact]
+        public void TypedNameRenamesTheRigidBody()
+        {
+            Document document = SimulatedDocument.Create(1);
+            RigidBodyWrapper rigidBody = document.LoadDynamicsObjects().RigidBodies.Single();
+
+            Assert.True(new Name().Set(rigidBody, "Arm"));
+
+            Assert.Equal("Arm", document.LoadDynamicsObjects().RigidBodies.Single().Name);
+        }
+
         [Fact]
         public void TypedVelocityComponentAndMagnitudeSetTheInitialVelocity()
         {

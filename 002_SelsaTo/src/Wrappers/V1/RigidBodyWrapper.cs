@@ -908,9 +908,9 @@ namespace SelsaTo.Wrappers.V1
                     {
                         Subject.Name = value;
 
-                        // Controller is dereferenced here without a null check. During simulation,
-                        // the native body's name is kept in sync.
-                        if (Controller.IsSimulating)
+                        // When a controller exists and is simulating, the native body's name is
+                        // kept in sync.
+                        if (Controller != null && Controller.IsSimulating)
                         {
                             RigidBody body = Controller.SimulationData.GetAgxBody(Subject);
                             if (body != null)
@@ -1133,7 +1133,7 @@ namespace SelsaTo.Wrappers.V1
         {
             // While a journal is loading, the stored start transform is used instead of computing
             // the pose.
-            if ( Controller.LoadingJournal )
+            if ( Controller != null && Controller.LoadingJournal )
             {
                 return StartTransform;
             }
