@@ -169,8 +169,8 @@ namespace SelsaTo.Wrappers.V1
                 m_frequency = 1f / simulation.getTimeStep();
                 // Duration is set straight on the fields here. This skips the clamp and the
                 // controller notices that the Duration setter sends.
-                m_duration = 5;
-                m_durationSeconds = 1;
+                m_durationSeconds = Duration;
+                m_duration = SimulationEndFrame;
                 m_realTime = true;
             }
             // The rendering is rebuilt before Commit, so the saved state holds the new graphics.
@@ -634,8 +634,8 @@ namespace SelsaTo.Wrappers.V1
             get
             {
                 // While simulating, the stride last set by SetStride is used instead of the
-                // estimate. Controller must not be null here.
-                if (Controller.IsSimulating)
+                // estimate. Without a controller, the estimate is used.
+                if (Controller != null && Controller.IsSimulating)
                     return (uint)m_stride;
                 else
                     return GuessStride;
