@@ -110,10 +110,12 @@ namespace SelsaTo.Wrappers.V1
             if (subBody == null)
                SetChildDeltaTransform(childSBody, bodyDeltaWorld, dos);
             else
+            {
                subBody.m_antiParentTransform = bodyDeltaWorld.Inverse * subBody.m_antiParentTransform;
+               subBody.m_changedTransform = true;
+            }
 
-            // This flags the parent itself, not the child, and only when at least one child
-            // exists.
+            // This also flags the parent itself, only when at least one child exists.
             m_changedTransform = true;
          }
       }
@@ -194,7 +196,7 @@ namespace SelsaTo.Wrappers.V1
 
       public void CacheComponentMaterial()
       {
-         m_cachedMaterialName = Material.NameOrEmptyString(m_component?.Content?.Master?.Material);
+         m_cachedMaterialName = Material.NameOrEmptyString(Component?.Content?.Master?.Material);
       }
       public override void UpdateWithCO(DynamicsObjects dos)
       {
