@@ -249,7 +249,14 @@ namespace SelsaTo.Wrappers.V1
             // An invalid wrapper keeps its previous rendering.
             if (!m_isInvalid)
             {
-                UpdateRendering();
+                if (m_isAlive)
+                {
+                    UpdateRendering();
+                }
+                else
+                {
+                    this.Rendering = null;
+                }
             }
         }
 
@@ -306,6 +313,11 @@ namespace SelsaTo.Wrappers.V1
                 // This must run before the points below are read, because it refreshes m_tempStart
                 // and m_tempEnd.
                 GenerateLinePoints();
+                if (Accuracy.EqualLengths((this.m_tempEnd - this.m_tempStart).Magnitude, 0.0))
+                {
+                    this.Rendering = null;
+                    return;
+                }
                 // Rounds each coordinate to 15 decimal places before building the line.
                 Point start = Point.Create(System.Math.Round(this.m_tempStart.X, 15), System.Math.Round(this.m_tempStart.Y, 15), System.Math.Round(this.m_tempStart.Z, 15));
                 Point end = Point.Create(System.Math.Round(this.m_tempEnd.X, 15), System.Math.Round(this.m_tempEnd.Y, 15), System.Math.Round(this.m_tempEnd.Z, 15));
