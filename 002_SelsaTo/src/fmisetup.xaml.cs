@@ -332,9 +332,12 @@ namespace SelsaTo
             if (sc == null)
                 return;
             var fmi = StructureUtils.LoadDynamicsObjects(sc.Document).FMI;
-            // The default name uses the current count. Names are not unique after a delete: with
-            // variables fmiVar0 and fmiVar2 the count is 2, so this proposes fmiVar2 again.
-            IFMIVariable var = CreateFMIVariable(fmi, "fmiVar" + fmi.Variables.Count().ToString(), "", FMIWrapper.DefaultCausality, FMIWrapper.DefaultVariability, "", null);
+            // The default name starts at the current count and counts up past any name already in
+            // use, so it stays unique after a delete.
+            int n = fmi.Variables.Count();
+            while (fmi.VariableExists("fmiVar" + n.ToString()))
+                n++;
+            IFMIVariable var = CreateFMIVariable(fmi, "fmiVar" + n.ToString(), "", FMIWrapper.DefaultCausality, FMIWrapper.DefaultVariability, "", null);
             SetVariables(fmi.Variables.ToList());
             SetSelectedFMIVariable(var);
 
