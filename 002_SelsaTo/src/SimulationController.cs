@@ -3514,7 +3514,7 @@ namespace SelsaTo
             public override Boolean Equals(IComponent c1, IComponent c2) 
 			{
 				// Components count as equal when they share a master, with the original of each
-				// used when it exists. The hash is taken from the instance.
+				// used when it exists. The hash is taken from that master too.
 				if (Object.ReferenceEquals(c1, c2))
 				{
 					return true;
@@ -3525,7 +3525,7 @@ namespace SelsaTo
 			}
             public override int GetHashCode(IComponent obj) 
 			{
-				return obj.GetHashCode();
+				return ((obj.Original == null) ? obj : obj.Original).Master.GetHashCode();
 			}
         }
 
