@@ -584,16 +584,15 @@ namespace SelsaTo
         /// <summary>
         /// Appends one operation to each of the four parallel lists and returns its index, which is
         /// the new last position. The stored value is the attribute's current state, so an
-        /// attribute not handled by GetValueFromAttribute throws after the attribute and time are
-        /// already added, leaving the lists with unequal lengths.
+        /// attribute not handled by GetValueFromAttribute throws before any list grows.
         /// </summary>
         public int AddOperation(DynamicsObjects co, int attribute, double time)
         {
             using (var scopeunlocker = new ScopeDocumentUnlocker(Controller))
             {
+                m_sequenceValues.Add(GetValueFromAttribute(attribute));
                 m_sequenceAttributes.Add(attribute);
                 m_sequenceTimes.Add(time);
-                m_sequenceValues.Add(GetValueFromAttribute(attribute));
                 m_sequenceUseStates.Add(false);
                 SafeCommit();
                 Controller?.AcceptableEndTimeCalculate(co, time);

@@ -316,12 +316,12 @@ namespace SelsaTo.Wrappers.V1
         {
             using (new ScopeDocumentUnlocker(Controller))
             {
-                m_sequenceAttributes.Add(attribute);
-                m_sequenceTimes.Add(time);
                 // The current setting is captured as the operation's starting value, so a new step
                 // first repeats what the joint already does. GetValueFromAttribute throws for
                 // attribute codes it does not list.
                 m_sequenceValues.Add(GetValueFromAttribute(attribute));
+                m_sequenceAttributes.Add(attribute);
+                m_sequenceTimes.Add(time);
                 // Only ranged attributes (min/max force, range min/max) carry a second value; all
                 // others store 0.
                 m_sequenceSecondaryValues.Add(GetSecondaryValueFromAttribute(attribute));
@@ -784,7 +784,7 @@ namespace SelsaTo.Wrappers.V1
             Matrix mat;
             // During simulation, the original transform gives a fixed handle frame; otherwise the
             // transformation is read from the document.
-            if (Controller.IsSimulating)
+            if (Controller != null && Controller.IsSimulating)
             {
                 mat = OriginalTransform;
             }

@@ -492,8 +492,7 @@ public class EmitterWrapper : DynamicsCustomWrapper<EmitterWrapper>
 
     /// <summary>
     /// Only GENERAL_ENABLED and RATE_MASSFLOW map to a live value. RATE_MAXMASS and any other code
-    /// throw, so AddOperation with such an attribute throws before the values list grows, leaving
-    /// the attributes and times lists one entry longer.
+    /// throw, so AddOperation with such an attribute throws before any list grows.
     /// </summary>
     private double GetValueFromAttribute(int attribute)
     {
@@ -507,9 +506,9 @@ public class EmitterWrapper : DynamicsCustomWrapper<EmitterWrapper>
         {
             // The new operation starts with the emitter's current value for that attribute and its
             // use state off. Its index is the last position, and that index is returned.
+            m_sequenceValues.Add(GetValueFromAttribute(attribute));
             m_sequenceAttributes.Add(attribute);
             m_sequenceTimes.Add(time);
-            m_sequenceValues.Add(GetValueFromAttribute(attribute));
             m_sequenceUseStates.Add(false);
             SafeCommit();
 
