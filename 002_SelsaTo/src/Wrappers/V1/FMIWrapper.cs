@@ -191,9 +191,10 @@ namespace SelsaTo.Wrappers.V1
             foreach(string variableName in variableNames)
 			{
                 IFMIVariable remove = FindVariableFromName(variableName);
-                // An unknown name makes this lookup return null, and Index then throws. Lookup is
+                // An unknown name makes this lookup return null and is skipped. Lookup is
                 // repeated by name because each removal shifts later indexes.
-                RemoveVariableDataNoCommit(remove.Index);
+                if (remove != null)
+                    RemoveVariableDataNoCommit(remove.Index);
 			}
 			// Unlike ExcelWrapper, this only commits and does not run Validate, so dead objects
 			// are not cleaned here.
