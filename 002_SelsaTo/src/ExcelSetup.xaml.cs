@@ -724,8 +724,8 @@ namespace SelsaTo
         }
 
         /// <summary>
-        /// The default name counts existing variables, e.g. with 3 variables it is "ExcelVar3";
-        /// that can clash after deletions.
+        /// The default name starts at the count of existing variables, e.g. with 3 variables it is
+        /// "ExcelVar3", and counts up past any name already in use.
         /// </summary>
         public void CreateEmptyVariable()
         {
@@ -735,7 +735,10 @@ namespace SelsaTo
             DynamicsObjects dos = StructureUtils.LoadDynamicsObjects(sc.Document);
             ExcelWrapper excel = dos.Excel;
 
-            SelsaTo.Wrappers.V1.IExcelVariable var = CreateExcelVariable(excel, "ExcelVar" + excel.Variables.Count().ToString(), "", null);
+            int n = excel.Variables.Count();
+            while (excel.VariableExists("ExcelVar" + n.ToString()))
+                n++;
+            SelsaTo.Wrappers.V1.IExcelVariable var = CreateExcelVariable(excel, "ExcelVar" + n.ToString(), "", null);
             SetVariables( excel.Variables.ToList() );
             SetSelectedExcelVariable(var);
 
