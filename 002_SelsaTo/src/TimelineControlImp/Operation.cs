@@ -393,6 +393,14 @@ namespace SelsaTo.TimelineControlImp
 
                 e.Handled = true;
             }
+            else if (m_clicking)
+            {
+                // Any other button: the pending drag timer is dropped so the press cannot become a
+                // drag later.
+                m_clicking = false;
+                m_dragTimer.Stop();
+                m_dragTimer = null;
+            }
 
 
         }
