@@ -95,7 +95,11 @@ namespace SelsaTo
               0 will be a border, and not a ScrollViewer if its the settings panel. */
             List<T> items = new List<T>();
             ListBox listBox = FindListBox(rootObject);
-            // Throws if FindListBox returned null; items that are not StackPanels are skipped.
+            if (listBox == null)
+            {
+                return items;
+            }
+            // Items that are not StackPanels are skipped.
             foreach (var item in listBox.Items)
             {
                 var stackPanel = item as StackPanel;
