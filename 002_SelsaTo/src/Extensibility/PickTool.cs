@@ -53,9 +53,13 @@ namespace SelsaTo.Extensibility
             {
                 m_point = (Point)pointOpt;
 
-                // Takes the first rigid body under the cursor; this assumes the preselection
-                // resolves to at least one body.
-                m_rigidBody = StructureUtils.LoadDynamicsObjectsPreselection(Window).RigidBodiesWithRigidBodiesFromDesignObjects.First();
+                // Takes the first rigid body under the cursor; the drag is ignored if the
+                // preselection holds no rigid body.
+                m_rigidBody = StructureUtils.LoadDynamicsObjectsPreselection(Window).RigidBodiesWithRigidBodiesFromDesignObjects.FirstOrDefault();
+                if (m_rigidBody == null)
+                {
+                    return false;
+                }
 
                 SimulationController simulation = SimulationController.ActiveSimulationOrNull;
                 if (simulation != null)
