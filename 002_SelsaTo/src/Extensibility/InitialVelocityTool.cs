@@ -61,10 +61,20 @@ namespace SelsaTo.Extensibility
       // Selecting rigid bodies elsewhere (e.g. in a tree) also fills m_selected and skips straight
       // to the axis step.
       Window.SelectionChanged += new EventHandler<EventArgs>(Window_SelectionChanged);
-      // Handlers on this static event are never removed here, so each initialized tool stays
-      // subscribed.
+      // Both handlers are removed when the tool is disabled and attached again when it is enabled.
       LinearChanged += InitialVelocityTool_LinearChanged;
       UpdateRendering();
+    }
+
+    protected override void OnEnable(bool enable)
+    {
+      Window.SelectionChanged -= Window_SelectionChanged;
+      LinearChanged -= InitialVelocityTool_LinearChanged;
+      if(enable)
+      {
+        Window.SelectionChanged += Window_SelectionChanged;
+        LinearChanged += InitialVelocityTool_LinearChanged;
+      }
     }
 
     void InitialVelocityTool_LinearChanged(object sender, EventArgs e)
