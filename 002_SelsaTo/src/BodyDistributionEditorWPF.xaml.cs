@@ -630,6 +630,7 @@ namespace SelsaTo
             {
                 var key = e.Key == Key.System ? e.SystemKey : e.Key;
                 if (ToggleAlternateKeys(key, true)) return;
+                if (e.OriginalSource is TextBoxBase && !m_ctrlHeld && !m_altHeld) return;
 
                 // The WPF key is converted to a virtual key code and then combined with the
                 // tracked modifier flags. For example, Ctrl+Z becomes Keys.Z | Keys.Control, which

@@ -117,6 +117,9 @@ namespace SelsaTo
 				return;
 			}
 
+			if (args.OriginalSource is TextBoxBase && !m_ctrlHeld && !m_altHeld)
+				return;
+
 			// Convert key to Keys
 			System.Windows.Forms.Keys sckey = (System.Windows.Forms.Keys)KeyInterop.VirtualKeyFromKey(key);
 
