@@ -3238,7 +3238,7 @@ namespace SelsaTo
 				}
 				else
 				{
-					Logger.WarnUser((SpaceClaim.Api.V251.Document)null, "Modelwrapper {0} did not have a valid Template {1}, skipping.", model.Name, model.TemplateWrapper.Name);
+					Logger.WarnUser((SpaceClaim.Api.V251.Document)null, "Modelwrapper {0} did not have a valid Template {1}, skipping.", model.Name, model.TemplateWrapper?.Name);
 				}
 			}
 			return table;
