@@ -164,7 +164,7 @@ namespace SelsaTo
             // The model is pushed to the CAD selection only when it still exists and belongs to
             // the active simulation's document. This keeps a model from another document from
             // being selected in the active window.
-            if (wrapper != null && !wrapper.IsDeleted && SimulationController.ActiveSimulationOrNull.Document == wrapper.Subject.Document)
+            if (wrapper != null && !wrapper.IsDeleted && SimulationController.ActiveSimulationOrNull != null && SimulationController.ActiveSimulationOrNull.Document == wrapper.Subject.Document)
             {
                 Collection<IDocObject> selection = new Collection<IDocObject>();
                 selection.Add(wrapper.Subject);
@@ -630,6 +630,7 @@ namespace SelsaTo
             {
                 var key = e.Key == Key.System ? e.SystemKey : e.Key;
                 if (ToggleAlternateKeys(key, true)) return;
+                if (e.OriginalSource is TextBoxBase && !m_ctrlHeld && !m_altHeld) return;
 
                 // The WPF key is converted to a virtual key code and then combined with the
                 // tracked modifier flags. For example, Ctrl+Z becomes Keys.Z | Keys.Control, which

@@ -91,8 +91,8 @@ public class EmitterWrapper : DynamicsCustomWrapper<EmitterWrapper>
     private double m_emittedMass = 0.0;
     private int m_numEmittedBodies = 0;
     private double m_massMaximum = DEFAULT_EMITTER_MAX_MASS;
-    private double[] m_emitterFlowVelocity = DEFAULT_EMITTER_FLOW_VELOCITY;
-    private  double[] m_createdParticlesColor = DEFAULT_PARTICLE_COLOR;
+    private double[] m_emitterFlowVelocity = (double[])DEFAULT_EMITTER_FLOW_VELOCITY.Clone();
+    private  double[] m_createdParticlesColor = (double[])DEFAULT_PARTICLE_COLOR.Clone();
     private double m_particleRadius = ParticleSystemWrapper.DEFAULT_PARTICLE_DIAMETER / 2;
     private bool m_useRandomDistributionSeed = DEFAULT_USE_RANDOM_DISTRIBUTION_SEED;
     private uint m_distributionSeed = DEFAULT_DISTRIBUTION_SEED;
@@ -153,8 +153,8 @@ public class EmitterWrapper : DynamicsCustomWrapper<EmitterWrapper>
     protected EmitterWrapper(Part parent, DesignBodyMesh body) : base(parent)
     {
         m_collisionGroups = new List<ICustomObject>();
-        m_emitterFlowVelocity = DEFAULT_EMITTER_FLOW_VELOCITY;
-        m_createdParticlesColor = DEFAULT_PARTICLE_COLOR;
+        m_emitterFlowVelocity = (double[])DEFAULT_EMITTER_FLOW_VELOCITY.Clone();
+        m_createdParticlesColor = (double[])DEFAULT_PARTICLE_COLOR.Clone();
         m_emitterRate = DEFAULT_FLOW_RATE;
         m_ParticleLifetime = DEFAULT_PARTICLE_LIFETIME;
         m_isEnabled = true;
@@ -492,8 +492,7 @@ public class EmitterWrapper : DynamicsCustomWrapper<EmitterWrapper>
 
     /// <summary>
     /// Only GENERAL_ENABLED and RATE_MASSFLOW map to a live value. RATE_MAXMASS and any other code
-    /// throw, so AddOperation with such an attribute throws before the values list grows, leaving
-    /// the attributes and times lists one entry longer.
+    /// throw, so AddOperation with such an attribute throws before any list grows.
     /// </summary>
     private double GetValueFromAttribute(int attribute)
     {
@@ -507,9 +506,9 @@ public class EmitterWrapper : DynamicsCustomWrapper<EmitterWrapper>
         {
             // The new operation starts with the emitter's current value for that attribute and its
             // use state off. Its index is the last position, and that index is returned.
+            m_sequenceValues.Add(GetValueFromAttribute(attribute));
             m_sequenceAttributes.Add(attribute);
             m_sequenceTimes.Add(time);
-            m_sequenceValues.Add(GetValueFromAttribute(attribute));
             m_sequenceUseStates.Add(false);
             SafeCommit();
 
