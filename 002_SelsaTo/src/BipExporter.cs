@@ -3,7 +3,7 @@ using System.Linq;
 using System.IO;
 using System.Windows.Media.Media3D;
 
-using ixdedor;
+using agx;
 using agxCollide;
 
 using SpaceClaim.Api.V251;
@@ -41,7 +41,7 @@ namespace SelsaTo {
         /// Rotates by textureAngle, then scales, then offsets; changing this order changes the
         /// result whenever the angle or offset is non-zero.
         /// </summary>
-        public static void transformTextureCoordinate(ixdedor.Vec2 coord, TextureTransform tm,
+        public static void transformTextureCoordinate(agx.Vec2 coord, TextureTransform tm,
             out double coordX, out double coordY)
         {
             double cx = coord.x;
@@ -65,7 +65,7 @@ namespace SelsaTo {
         /// otherwise the drawing colour or a default green is used.
         /// </summary>
         public static RenderMaterial GetRenderMaterial(GeometryWrapper geometryWrapper, DesignBodyMesh dBodyMesh, out TextureTransform tm) {
-            var diffuseColor = new ixdedor.Vec4f(0.5607843f, 0.6862745f, 0.5607843f, 1);
+            var diffuseColor = new agx.Vec4f(0.5607843f, 0.6862745f, 0.5607843f, 1);
             // The body's own colour wins; the layer colour is only a fallback.
             var drawingColor = dBodyMesh.GetColor() ?? dBodyMesh.Layer.GetColor();
             var matName = "MomentumMaterial";
@@ -135,11 +135,11 @@ namespace SelsaTo {
                 float ambient = 0.3f;
                 // Ambient is 30% of diffuse with the same alpha, so diffuse 0.5 gives ambient
                 // 0.15.
-                var ambientColor = new ixdedor.Vec4f(diffuseColor[0] * ambient, diffuseColor[1] * ambient, diffuseColor[2] * ambient, diffuseColor[3]);
+                var ambientColor = new agx.Vec4f(diffuseColor[0] * ambient, diffuseColor[1] * ambient, diffuseColor[2] * ambient, diffuseColor[3]);
                 rm.setAmbientColor(ambientColor);
                 // Transparency is the inverse of alpha: alpha 1 gives 0, fully opaque.
                 rm.setTransparency((float)(1.0f - diffuseColor.w));
-                rm.setSpecularColor(new ixdedor.Vec4f(0.9f, 0.9f, 0.9f, 1.0f));
+                rm.setSpecularColor(new agx.Vec4f(0.9f, 0.9f, 0.9f, 1.0f));
             }
 
             if (rm != null)
@@ -162,7 +162,7 @@ namespace SelsaTo {
         /// Derives the uuid from the material's contents, so equal materials get equal uuids; with
         /// no material the string "0" is used.
         /// </summary>
-        static private ixdedor.Uuid GenerateUuid(RenderMaterial rm)
+        static private agx.Uuid GenerateUuid(RenderMaterial rm)
         {
             string s = "0";
             if (rm != null)
@@ -179,7 +179,7 @@ namespace SelsaTo {
                     s += rm.getTexturePath((agxCollide.RenderMaterial.TextureMode)i);
                 }
             }
-            return ixdedor.Uuid.generateFromString(s);
+            return agx.Uuid.generateFromString(s);
         }
 
         /// <summary>
@@ -239,7 +239,7 @@ namespace SelsaTo {
                 // Append the vertices and triangles of each DesignBodyMesh transformed with the placement chain as SubRigidBodies.
                 for (uint ibody = 0; ibody < exporter.getNumBodies(); ibody++)
                 {
-                    ixdedor.RigidBody body = exporter.getBody(ibody);
+                    agx.RigidBody body = exporter.getBody(ibody);
                     // Journal bodies with no matching custom object or wrapper are skipped without
                     // a warning.
                     var co_rigidBody = simulationData.GetRigidBodyCustomObject(body);
@@ -266,10 +266,10 @@ namespace SelsaTo {
                                 TextureTransform tm = null;
                                 var shaderMaterial = GetRenderMaterial(geometryWrapper, dBodyMesh, out tm);
 
-                                var verticesCache = new ixdedor.Vec3Vector();
-                                var indicesCache = new ixdedor.UInt32Vector();
-                                var normalsCache = new ixdedor.Vec3Vector();
-                                var texturesCache = new ixdedor.Vec2Vector();
+                                var verticesCache = new agx.Vec3Vector();
+                                var indicesCache = new agx.UInt32Vector();
+                                var normalsCache = new agx.Vec3Vector();
+                                var texturesCache = new agx.Vec2Vector();
                                 // Rebuilds vertices, normals, indices and texture coordinates into
                                 // new buffers; on failure the buffers are still used after the
                                 // warning.
@@ -291,7 +291,7 @@ namespace SelsaTo {
 
                                         // Coordinates are copied, changed and written back by
                                         // index so the vector itself holds the transformed values.
-                                        ixdedor.Vec2 newCoord = coord;
+                                        agx.Vec2 newCoord = coord;
                                         newCoord.x = x;
                                         newCoord.y = y;
                                         texturesCache[texIdx++] = newCoord;

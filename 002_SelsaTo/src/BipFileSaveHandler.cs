@@ -1,5 +1,5 @@
 using SpaceClaim.Api.V251;
-using ixdedor;
+using agx;
 using agxCollide;
 
 namespace SelsaTo

@@ -4,7 +4,7 @@ using System.Linq;
 using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Geometry;
 
-using ixdedor;
+using agx;
 using SelsaTo.Properties;
 
 using Point = SpaceClaim.Api.V251.Geometry.Point;
@@ -187,7 +187,7 @@ namespace SelsaTo
 		/// <param name="scMatrix">spaceclaim.Matrix to convert.</param>
 		/// <param name="success">bool indicating if matrix was valid and conversion worked.</param>
 		/// <returns>An AGX 4x4 affine rigid body transform matrix.</returns>
-		public static ixdedor.AffineMatrix4x4 ConvertMatrix( Matrix scMatrix, out bool success )
+		public static agx.AffineMatrix4x4 ConvertMatrix( Matrix scMatrix, out bool success )
 		{
 			// Scale must be stripped first, or isRigidTransformation below would reject matrices
 			// that carry only a negligible scale.
@@ -213,13 +213,13 @@ namespace SelsaTo
 		/// <param name="scMatrix">spaceclaim.Matrix to convert.</param>
 		/// <param name="success">bool indicating if matrix was valid and conversion worked.</param>
 		/// <returns>An AGX 4x4 affine rigid body transform matrix.</returns>
-		public static ixdedor.Matrix4x4 ConvertMatrix4x4( Matrix scMatrix, out bool success )
+		public static agx.Matrix4x4 ConvertMatrix4x4( Matrix scMatrix, out bool success )
 		{
 			scMatrix = RemoveSmallScaleFromMatrix( scMatrix );
 
 			// Same transposed copy as ConvertMatrix, producing a general 4x4 instead of an affine
 			// type.
-			var agxMatrix = new ixdedor.Matrix4x4(
+			var agxMatrix = new agx.Matrix4x4(
 				 scMatrix[ 0, 0 ], scMatrix[ 1, 0 ], scMatrix[ 2, 0 ], scMatrix[ 3, 0 ],
 				 scMatrix[ 0, 1 ], scMatrix[ 1, 1 ], scMatrix[ 2, 1 ], scMatrix[ 3, 1 ],
 				 scMatrix[ 0, 2 ], scMatrix[ 1, 2 ], scMatrix[ 2, 2 ], scMatrix[ 3, 2 ],
@@ -312,7 +312,7 @@ namespace SelsaTo
 		public static Matrix ConvertQuatToMatrix( Quat quaternion )
 		{
 			double angle = 0;
-			ixdedor.Vec3 axis = default( ixdedor.Vec3 );
+			agx.Vec3 axis = default( agx.Vec3 );
 
 			// The quaternion's axis-angle form is rebuilt as a rotation about a line through the
 			// origin, so no translation is added.

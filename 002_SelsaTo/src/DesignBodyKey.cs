@@ -3,7 +3,7 @@ using System.Windows.Forms;
 using SpaceClaim.Api.V251.Extensibility;
 using SpaceClaim.Api.V251.Geometry;
 
-using ixdedor;
+using agx;
 
 namespace SelsaTo
 {

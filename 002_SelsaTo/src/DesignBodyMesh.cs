@@ -596,7 +596,7 @@ namespace SelsaTo
             SpaceClaim.Api.V251.Geometry.Vector center = SpaceClaim.Api.V251.Geometry.Vector.Create(sizeX, sizeY, sizeZ);
             // Rows 1 to 3 hold the local X, Y and Z axes, and row 4 holds the translation to the
             // centroid.
-            ixdedor.AffineMatrix4x4 transform = new ixdedor.AffineMatrix4x4(edgeVectors[0][0], edgeVectors[0][1], edgeVectors[0][2],
+            agx.AffineMatrix4x4 transform = new agx.AffineMatrix4x4(edgeVectors[0][0], edgeVectors[0][1], edgeVectors[0][2],
                 0.0, edgeVectors[1][0], edgeVectors[1][1], edgeVectors[1][2], 0.0, edgeVectors[2][0], edgeVectors[2][1],
                 edgeVectors[2][2], 0.0, centerX, centerY, centerZ, 1.0);
 
@@ -712,7 +712,7 @@ namespace SelsaTo
             
             // The cylinder is placed at the midpoint between the two cap centres.
             Vector center = 0.5 * (points[0].Vector + points[1].Vector);
-            ixdedor.AffineMatrix4x4 transform = new ixdedor.AffineMatrix4x4(edgeVectors[1][0], edgeVectors[1][1], edgeVectors[1][2], 0.0,
+            agx.AffineMatrix4x4 transform = new agx.AffineMatrix4x4(edgeVectors[1][0], edgeVectors[1][1], edgeVectors[1][2], 0.0,
                 edgeVectors[0][0], edgeVectors[0][1], edgeVectors[0][2], 0.0,
                 -edgeVectors[2][0], -edgeVectors[2][1], -edgeVectors[2][2], 0.0,
                 center.X, center.Y, center.Z, 1.0);

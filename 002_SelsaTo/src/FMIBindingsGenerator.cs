@@ -4,7 +4,7 @@ using System.Linq;
 using SpaceClaim.Api.V251.Extensibility;
 using System.Xml.Linq;
 
-using ixdedor;
+using agx;
 using SelsaTo.Wrappers.V1;
 
 namespace SelsaTo
@@ -36,7 +36,7 @@ namespace SelsaTo
             // The UUID comes from the first custom wrapper of the variable's object; the sequence
             // must not be empty or First throws.
             IDynamicsCustomWrapper obj = Enumerable.First(StructureUtils.LoadDynamicsObjectsSingleSelection(fmiVar.Object).IDynamicsCustomWrappers);        
-            variable.Add(new XAttribute(FMIWrapper.UUID, ixdedor.Uuid.generateFromString(obj.GetExportUUID()).str()));      
+            variable.Add(new XAttribute(FMIWrapper.UUID, agx.Uuid.generateFromString(obj.GetExportUUID()).str()));      
             variable.Add(new XAttribute(FMIWrapper.METHOD, fmiVar.CallString));
             variable.Add(new XAttribute(FMIWrapper.CAUSALITY, FMIUtils.GetFMIStringAttribute<FMIWrapper.Causality>(fmiVar.Causality)));
             variable.Add(new XAttribute(FMIWrapper.VARIABILITY, FMIUtils.GetFMIStringAttribute<FMIWrapper.Variability>(fmiVar.Variability)));

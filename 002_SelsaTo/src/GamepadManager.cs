@@ -15,7 +15,7 @@ namespace SelsaTo
 		/// Keyed by the zero-based SDK button index. Several motors may share one button, and all
 		/// of them toggle together.
 		/// </summary>
-		Dictionary<int, List<ixdedor.TargetSpeedController>> m_buttons = new Dictionary<int, List<ixdedor.TargetSpeedController>>();
+		Dictionary<int, List<agx.TargetSpeedController>> m_buttons = new Dictionary<int, List<agx.TargetSpeedController>>();
 		/// <summary>
 		/// Keyed by the zero-based SDK axis index. Each entry keeps the configured speed that the
 		/// normalized axis value scales.
@@ -31,17 +31,17 @@ namespace SelsaTo
 
 		private class MaxSpeedTargetSpeedControllerPair
 		{
-			public MaxSpeedTargetSpeedControllerPair(double maxSpeed, ixdedor.TargetSpeedController targetSpeedController)
+			public MaxSpeedTargetSpeedControllerPair(double maxSpeed, agx.TargetSpeedController targetSpeedController)
 			{
 				m_maxSpeed = maxSpeed;
 				m_targetSpeedController = targetSpeedController;
 			}
 
 			double m_maxSpeed;
-			ixdedor.TargetSpeedController m_targetSpeedController;
+			agx.TargetSpeedController m_targetSpeedController;
 
 			public double MaxSpeed { get { return m_maxSpeed; } }
-			public ixdedor.TargetSpeedController TargetSpeedController { get { return m_targetSpeedController; } }
+			public agx.TargetSpeedController TargetSpeedController { get { return m_targetSpeedController; } }
 		}
 
 		public void AddManager(SimulationController controller, DynamicsObjects dos)
@@ -70,8 +70,8 @@ namespace SelsaTo
 				foreach (var c in dos.Constraints)
 				{
 					var constraint = controller.SimulationData.GetConstraint(c);
-					var c1dof = constraint as ixdedor.Constraint1DOF;
-					var c2dof = constraint as ixdedor.Constraint2DOF;
+					var c1dof = constraint as agx.Constraint1DOF;
+					var c2dof = constraint as agx.Constraint2DOF;
 
 					if (c.HasMotor1D)
 					{
@@ -98,12 +98,12 @@ namespace SelsaTo
 						if (c2dof != null) {
 							if (c.LinearMotorGamepadButton > 0)
 							{
-								AddGamepadButtonForTargetSpeedController(c2dof.getMotor1D(ixdedor.Constraint2DOF.DOF.FIRST), c.LinearMotorGamepadButton);
+								AddGamepadButtonForTargetSpeedController(c2dof.getMotor1D(agx.Constraint2DOF.DOF.FIRST), c.LinearMotorGamepadButton);
 							}
 
 							if (c.LinearMotorGamepadAxis > 0)
 							{
-								AddGamepadAxisForTargetSpeedController(c2dof.getMotor1D(ixdedor.Constraint2DOF.DOF.FIRST), c.LinearMotorGamepadAxis, c.LinearMotorSpeed);
+								AddGamepadAxisForTargetSpeedController(c2dof.getMotor1D(agx.Constraint2DOF.DOF.FIRST), c.LinearMotorGamepadAxis, c.LinearMotorSpeed);
 							}
 						}
 					}
@@ -113,12 +113,12 @@ namespace SelsaTo
 						if(c2dof != null) {
                             if (c.AngularMotorGamepadButton > 0)
                             {
-                                AddGamepadButtonForTargetSpeedController(c2dof.getMotor1D(ixdedor.Constraint2DOF.DOF.SECOND), c.AngularMotorGamepadButton);
+                                AddGamepadButtonForTargetSpeedController(c2dof.getMotor1D(agx.Constraint2DOF.DOF.SECOND), c.AngularMotorGamepadButton);
                             }
 
                             if (c.AngularMotorGamepadAxis > 0)
                             {
-                                AddGamepadAxisForTargetSpeedController(c2dof.getMotor1D(ixdedor.Constraint2DOF.DOF.SECOND), c.AngularMotorGamepadAxis, c.AngularMotorSpeed);
+                                AddGamepadAxisForTargetSpeedController(c2dof.getMotor1D(agx.Constraint2DOF.DOF.SECOND), c.AngularMotorGamepadAxis, c.AngularMotorSpeed);
                             }
                         }
 
@@ -150,24 +150,24 @@ namespace SelsaTo
 			get { return m_initialized; }
 		}
 
-		public void AddGamepadButtonForTargetSpeedController(ixdedor.TargetSpeedController controller, int button)
+		public void AddGamepadButtonForTargetSpeedController(agx.TargetSpeedController controller, int button)
 		{
 			--button; // The SDK buttons are zero-based while the gamepad buttons are 1-based.
 
-            List<ixdedor.TargetSpeedController> controllers;
+            List<agx.TargetSpeedController> controllers;
 			if (m_buttons.TryGetValue(button, out controllers))
 			{
 				controllers.Add(controller);
 			}
 			else
 			{
-				controllers = new List<ixdedor.TargetSpeedController>();
+				controllers = new List<agx.TargetSpeedController>();
 				controllers.Add(controller);
 				m_buttons.Add(button, controllers);
 			}
 		}
 
-		public void AddGamepadAxisForTargetSpeedController(ixdedor.TargetSpeedController controller, int axis, double maxSpeed)
+		public void AddGamepadAxisForTargetSpeedController(agx.TargetSpeedController controller, int axis, double maxSpeed)
 		{
 			--axis; // The SDK axis are zero-based while the gamepad axis are 1-based.
 
@@ -192,7 +192,7 @@ namespace SelsaTo
 		/// </summary>
 		public override bool buttonChanged(agxIO.JoystickState state, int button, bool pushed)
 		{
-			List<ixdedor.TargetSpeedController> controllers;
+			List<agx.TargetSpeedController> controllers;
 			if (m_buttons.TryGetValue (button, out controllers)) {
 				foreach (var c in controllers) {
 					// Only toggle the enabled-flag on changes and not on every buttonChanged call.

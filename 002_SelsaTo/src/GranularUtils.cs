@@ -148,7 +148,7 @@ namespace SelsaTo
 
             // A pair is kept when either material comes from a rigid-body emitter template and its
             // solve type is anything but ITERATIVE.
-            return dos.MaterialPairs.Where(cm => nssMaterials.Contains(cm.MaterialA) || nssMaterials.Contains(cm.MaterialB)).Where(cm => cm.SolveType != ixdedor.FrictionModel.SolveType.ITERATIVE).ToList();
+            return dos.MaterialPairs.Where(cm => nssMaterials.Contains(cm.MaterialA) || nssMaterials.Contains(cm.MaterialB)).Where(cm => cm.SolveType != agx.FrictionModel.SolveType.ITERATIVE).ToList();
         }
 
         /// <summary>

@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using ixdedor;
+using agx;
 using agxCollide;
 
 namespace SelsaTo

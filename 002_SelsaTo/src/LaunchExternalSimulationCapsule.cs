@@ -7,7 +7,7 @@ using System.Drawing;
 
 using SelsaTo.Properties;
 using System.IO;
-using ixdedor;
+using agx;
 using System.Windows.Forms;
 using static SelsaTo.UpdaterUtils;
 using SelsaTo.Extensibility;

@@ -300,7 +300,7 @@ namespace SelsaTo
             {
                 var installationId = "";
                 if (Instance?.m_licenseControl != null)
-                    installationId = ixdedor.Runtime.instance()?.readValue("InstallationID");   // Can fail
+                    installationId = agx.Runtime.instance()?.readValue("InstallationID");   // Can fail
                 if (string.IsNullOrEmpty(installationId))
                     LicenseControlUtils.LogAndStore(LogLevel.Warning, $"Can't read InstallationID from AGX. License type is {(Instance?.m_licenseControl is LicenseControlLegacy ? "Legacy" : Instance?.m_licenseControl is LicenseControlLaaS ? "Laas" : "unknown")}", new List<string>());
                 return installationId ?? "";
@@ -452,7 +452,7 @@ namespace SelsaTo
             LicenseControlLaaS.RemoveFloatingLicensePath();
             // The network session is closed after the stored path is removed and before
             // re-initialising, so the new control does not keep using the old floating session.
-            ixdedor.Runtime.instance().closeNetworkSession();
+            agx.Runtime.instance().closeNetworkSession();
             // This could potentually change the license control if legacy floating is used
             Instance.InitLaasOrLegacy();
 
@@ -544,7 +544,7 @@ namespace SelsaTo
             // The network session is closed only for floating LaaS licences.
             if (IsFloating && IsLaasLicense)
             {
-                ixdedor.Runtime.instance().closeNetworkSession();
+                agx.Runtime.instance().closeNetworkSession();
             }
         }
     }

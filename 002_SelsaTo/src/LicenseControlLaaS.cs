@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using SpaceClaim.Api.V251;
-using ixdedor;
+using agx;
 
 namespace SelsaTo
 {
@@ -27,9 +27,9 @@ namespace SelsaTo
       if(LicenseControl.IsFloating && LicenseControl.IsLaasLicense)
       {
         // Open a floating license session.
-        ixdedor.Runtime.instance().openNetworkSession(LoadFloatingLicensePath());
+        agx.Runtime.instance().openNetworkSession(LoadFloatingLicensePath());
         // A missing or non-numeric AvailableSeats value gives 0 seats.
-        if(int.TryParse(ixdedor.Runtime.instance().readValue("AvailableSeats"), out int license_seats))
+        if(int.TryParse(agx.Runtime.instance().readValue("AvailableSeats"), out int license_seats))
           return license_seats;
 
         return 0;
@@ -56,18 +56,18 @@ namespace SelsaTo
       {
         // License controlled by a floating licencse reader.
         LicenseKey = "FLOATING";
-        EndDate = ixdedor.Runtime.instance().readValue("EndDate");
-        User = ixdedor.Runtime.instance().readValue("User");
-        Contact = ixdedor.Runtime.instance().readValue("Contact");
+        EndDate = agx.Runtime.instance().readValue("EndDate");
+        User = agx.Runtime.instance().readValue("User");
+        Contact = agx.Runtime.instance().readValue("Contact");
 
         string messageForUserOnOldMomVersion;
-        if(!LicenseControlUtils.CheckLicenseVersion(ixdedor.Runtime.instance().readValue("Id1"), out messageForUserOnOldMomVersion))
+        if(!LicenseControlUtils.CheckLicenseVersion(agx.Runtime.instance().readValue("Id1"), out messageForUserOnOldMomVersion))
         {
           StatusMessage = messageForUserOnOldMomVersion;
           LicenseControlUtils.LogAndStore(LogLevel.Warning, messageForUserOnOldMomVersion, m_activationLog, !noLicenseWarningLogs);
           // The session is closed on rejection so that a seat is not left held by a licence this
           // add-in refuses.
-          ixdedor.Runtime.instance().closeNetworkSession();
+          agx.Runtime.instance().closeNetworkSession();
           return false;
         }
 
@@ -76,10 +76,10 @@ namespace SelsaTo
         if(!IsCreativeEnabled)
         {
           LicenseControlUtils.LogAndStore(LogLevel.Warning, "LaaS floating license is not valid.", m_activationLog, !noLicenseWarningLogs);
-          string numTotalSeats = ixdedor.Runtime.instance().readValue("NumTotalSeats");
-          string availableSeats = ixdedor.Runtime.instance().readValue("AvailableSeats");
+          string numTotalSeats = agx.Runtime.instance().readValue("NumTotalSeats");
+          string availableSeats = agx.Runtime.instance().readValue("AvailableSeats");
           LicenseControlUtils.LogAndStore(LogLevel.Info, "Floating License (available " + availableSeats + " of " + numTotalSeats + ")", m_activationLog, !noLicenseWarningLogs);
-          ixdedor.Runtime.instance().closeNetworkSession();
+          agx.Runtime.instance().closeNetworkSession();
           StatusMessage = "LaaS floating license is not valid. \nCreative/Pro/Unlimited is not available. Available " + availableSeats + " of " + numTotalSeats + ".";
           return false;
         }
@@ -111,18 +111,18 @@ namespace SelsaTo
       // detected below through isLicenseRefreshed.
       if(!Runtime.instance().loadLicenseString(license, forceRefresh))
       {
-        StatusMessage = string.Join("\n", StatusMessage, ixdedor.Runtime.instance().getStatus());
+        StatusMessage = string.Join("\n", StatusMessage, agx.Runtime.instance().getStatus());
         LicenseControlUtils.LogAndStore(LogLevel.Warning, StatusMessage, m_activationLog, !noLicenseWarningLogs);
-        LicenseControlUtils.LogAndStore(LogLevel.Info, ixdedor.Runtime.instance().getStatus(), m_activationLog, true);
-        if(!string.IsNullOrEmpty(ixdedor.Runtime.instance().getExtendedStatus()))
+        LicenseControlUtils.LogAndStore(LogLevel.Info, agx.Runtime.instance().getStatus(), m_activationLog, true);
+        if(!string.IsNullOrEmpty(agx.Runtime.instance().getExtendedStatus()))
         {
-          LicenseControlUtils.LogAndStore(LogLevel.Warning, ixdedor.Runtime.instance().getExtendedStatus(), m_activationLog, !noLicenseWarningLogs);
+          LicenseControlUtils.LogAndStore(LogLevel.Warning, agx.Runtime.instance().getExtendedStatus(), m_activationLog, !noLicenseWarningLogs);
         }
         return false;
       }
 
       LicenseControlUtils.LogAndStore(LogLevel.Info, "LaaS license is loaded.", m_activationLog, !noLicenseWarningLogs);
-      LicenseControlUtils.LogAndStore(LogLevel.Info, "LaaS license ID " + ixdedor.Runtime.instance().readValue("LicenseID") + ".", m_activationLog, !noLicenseWarningLogs);
+      LicenseControlUtils.LogAndStore(LogLevel.Info, "LaaS license ID " + agx.Runtime.instance().readValue("LicenseID") + ".", m_activationLog, !noLicenseWarningLogs);
 
       StatusMessage = "";
       LicenseKey = license;
@@ -131,12 +131,12 @@ namespace SelsaTo
       bool licenseStoredInSettings = true;
 
       // Check for updated license (time expirations).
-      if(ixdedor.Runtime.instance().isLicenseRefreshed())
+      if(agx.Runtime.instance().isLicenseRefreshed())
       {
         LicenseControlUtils.LogAndStore(LogLevel.Info, "LaaS license is refreshed.", m_activationLog, !noLicenseWarningLogs);
         // The refreshed encrypted licence replaces the old string and has to be persisted, or the
         // next start would load the stale key.
-        license = ixdedor.Runtime.instance().readEncryptedLicense();
+        license = agx.Runtime.instance().readEncryptedLicense();
 
         // A storage failure makes Init return false even though the runtime has already accepted
         // the licence, and LicenseKey then keeps the pre-refresh value.
@@ -149,21 +149,21 @@ namespace SelsaTo
       }
 
       // These values are read after any refresh so that the end date reflects the renewed licence.
-      EndDate = ixdedor.Runtime.instance().readValue("EndDate");
-      User = ixdedor.Runtime.instance().readValue("User");
-      Contact = ixdedor.Runtime.instance().readValue("Contact");
+      EndDate = agx.Runtime.instance().readValue("EndDate");
+      User = agx.Runtime.instance().readValue("User");
+      Contact = agx.Runtime.instance().readValue("Contact");
 
       string messageForUserOnOldMomVersionWithLicense;
       // A licence that is otherwise loaded is still rejected if its Id1 version check fails.
       // StatusMessage carries the reason for the user.
-      if(!LicenseControlUtils.CheckLicenseVersion(ixdedor.Runtime.instance().readValue("Id1"), out messageForUserOnOldMomVersionWithLicense))
+      if(!LicenseControlUtils.CheckLicenseVersion(agx.Runtime.instance().readValue("Id1"), out messageForUserOnOldMomVersionWithLicense))
       {
         StatusMessage = messageForUserOnOldMomVersionWithLicense;
         LicenseControlUtils.LogAndStore(LogLevel.Warning, messageForUserOnOldMomVersionWithLicense, m_activationLog, !noLicenseWarningLogs);
-        LicenseControlUtils.LogAndStore(LogLevel.Info, ixdedor.Runtime.instance().getStatus(), m_activationLog, true);
-        if(!string.IsNullOrEmpty(ixdedor.Runtime.instance().getExtendedStatus()))
+        LicenseControlUtils.LogAndStore(LogLevel.Info, agx.Runtime.instance().getStatus(), m_activationLog, true);
+        if(!string.IsNullOrEmpty(agx.Runtime.instance().getExtendedStatus()))
         {
-          LicenseControlUtils.LogAndStore(LogLevel.Warning, ixdedor.Runtime.instance().getExtendedStatus(), m_activationLog, !noLicenseWarningLogs);
+          LicenseControlUtils.LogAndStore(LogLevel.Warning, agx.Runtime.instance().getExtendedStatus(), m_activationLog, !noLicenseWarningLogs);
         }
         return false; // Does not accept the license
       }
@@ -186,7 +186,7 @@ namespace SelsaTo
 
     public static int LicenseId()
     {
-      string license_id_str = ixdedor.Runtime.instance().readValue("LicenseID");
+      string license_id_str = agx.Runtime.instance().readValue("LicenseID");
 
       if(string.IsNullOrEmpty(license_id_str))
         return 0;
@@ -204,27 +204,27 @@ namespace SelsaTo
     internal string TryActivate(int licenseId, string activationPassword, bool noLicenseWarningLogs, out bool success)
     {
       LicenseControlUtils.LogAndStore(LogLevel.Info, "Activate LaaS license", m_activationLog, !noLicenseWarningLogs);
-      success = ixdedor.Runtime.instance().activateAgxLicense(licenseId, activationPassword);
+      success = agx.Runtime.instance().activateAgxLicense(licenseId, activationPassword);
       if(success)
       {
         StatusMessage = "";
       }
       else
       {
-        StatusMessage = ixdedor.Runtime.instance().getStatus();
+        StatusMessage = agx.Runtime.instance().getStatus();
         LicenseControlUtils.LogAndStore(LogLevel.Warning, StatusMessage, m_activationLog, !noLicenseWarningLogs);
-        LicenseControlUtils.LogAndStore(LogLevel.Info, ixdedor.Runtime.instance().getStatus(), m_activationLog, true);
-        if(!string.IsNullOrEmpty(ixdedor.Runtime.instance().getExtendedStatus()))
+        LicenseControlUtils.LogAndStore(LogLevel.Info, agx.Runtime.instance().getStatus(), m_activationLog, true);
+        if(!string.IsNullOrEmpty(agx.Runtime.instance().getExtendedStatus()))
         {
-          LicenseControlUtils.LogAndStore(LogLevel.Warning, ixdedor.Runtime.instance().getExtendedStatus(), m_activationLog, !noLicenseWarningLogs);
+          LicenseControlUtils.LogAndStore(LogLevel.Warning, agx.Runtime.instance().getExtendedStatus(), m_activationLog, !noLicenseWarningLogs);
         }
       }
       // Missing-module warnings are only emitted for Developer licences and only when warning logs
       // are wanted.
       if(IsDeveloperEnabled && !noLicenseWarningLogs)
       {
-        bool hasParticles = ixdedor.Runtime.instance().isModuleEnabled("AgX-Particles");
-        bool hasCable = ixdedor.Runtime.instance().isModuleEnabled("AgX-Cable");
+        bool hasParticles = agx.Runtime.instance().isModuleEnabled("AgX-Particles");
+        bool hasCable = agx.Runtime.instance().isModuleEnabled("AgX-Cable");
         if(!hasParticles)
         {
           LicenseControlUtils.LogAndStore(LogLevel.Warning, "DraneMex license: Developer license found, but without AgX-Particles.", m_activationLog, !noLicenseWarningLogs);
@@ -236,7 +236,7 @@ namespace SelsaTo
       }
       // The key is read back from the runtime whether or not activation succeeded, so on failure
       // it holds whatever the runtime currently reports.
-      LicenseKey = ixdedor.Runtime.instance().readEncryptedLicense();
+      LicenseKey = agx.Runtime.instance().readEncryptedLicense();
       return LicenseKey;
     }
 
@@ -248,27 +248,27 @@ namespace SelsaTo
       // stored node-locked key remains available.
       if(IsFloating)
       {
-        bool success = ixdedor.Runtime.instance().closeNetworkSession();
-        LicenseControlUtils.LogAndStore(LogLevel.Info, ixdedor.Runtime.instance().getStatus(), m_activationLog, true);
-        if(!string.IsNullOrEmpty(ixdedor.Runtime.instance().getExtendedStatus()))
+        bool success = agx.Runtime.instance().closeNetworkSession();
+        LicenseControlUtils.LogAndStore(LogLevel.Info, agx.Runtime.instance().getStatus(), m_activationLog, true);
+        if(!string.IsNullOrEmpty(agx.Runtime.instance().getExtendedStatus()))
         {
-          LicenseControlUtils.LogAndStore(LogLevel.Info, ixdedor.Runtime.instance().getExtendedStatus(), m_activationLog, true);
+          LicenseControlUtils.LogAndStore(LogLevel.Info, agx.Runtime.instance().getExtendedStatus(), m_activationLog, true);
         }
 
         if(success)
           return true;
         else
         {
-          StatusMessage = ixdedor.Runtime.instance().getStatus();
+          StatusMessage = agx.Runtime.instance().getStatus();
           return false;
         }
       }
       else
       {
-        if(ixdedor.Runtime.instance().deactivateAgxLicense())
+        if(agx.Runtime.instance().deactivateAgxLicense())
         {
-          LicenseControlUtils.LogAndStore(LogLevel.Spam, ixdedor.Runtime.instance().getStatus(), m_activationLog, true);
-          LicenseControlUtils.LogAndStore(LogLevel.Spam, ixdedor.Runtime.instance().getExtendedStatus(), m_activationLog, true);
+          LicenseControlUtils.LogAndStore(LogLevel.Spam, agx.Runtime.instance().getStatus(), m_activationLog, true);
+          LicenseControlUtils.LogAndStore(LogLevel.Spam, agx.Runtime.instance().getExtendedStatus(), m_activationLog, true);
 
           // The stored key is removed only after the runtime confirms deactivation, so a failed
           // deactivation keeps the local key usable.
@@ -278,9 +278,9 @@ namespace SelsaTo
         }
         else
         {
-          LicenseControlUtils.LogAndStore(LogLevel.Info, ixdedor.Runtime.instance().getStatus(), m_activationLog, true);
-          LicenseControlUtils.LogAndStore(LogLevel.Info, ixdedor.Runtime.instance().getExtendedStatus(), m_activationLog, true);
-          StatusMessage = ixdedor.Runtime.instance().getStatus();
+          LicenseControlUtils.LogAndStore(LogLevel.Info, agx.Runtime.instance().getStatus(), m_activationLog, true);
+          LicenseControlUtils.LogAndStore(LogLevel.Info, agx.Runtime.instance().getExtendedStatus(), m_activationLog, true);
+          StatusMessage = agx.Runtime.instance().getStatus();
           return false;
         }
       }
@@ -360,34 +360,34 @@ namespace SelsaTo
       LicenseControlUtils.LogAndStore(LogLevel.Info, "Floating license file (floating.lfx): " + floatingPath, m_activationLog, !noLicenseWarningLogs);
       // If a floating session is already open, it is reused rather than opened a second time,
       // which would take another seat.
-      if(ixdedor.Runtime.instance().isFloatingLicense())
+      if(agx.Runtime.instance().isFloatingLicense())
       {
         LicenseControlUtils.LogAndStore(LogLevel.Info, "LaaS floating license session using file: " + floatingPath, m_activationLog, !noLicenseWarningLogs);
         return true;
       }
 
       // Open a floating license session.
-      if(!ixdedor.Runtime.instance().openNetworkSession(floatingLicenseFile))
+      if(!agx.Runtime.instance().openNetworkSession(floatingLicenseFile))
       {// Check license status.
         // After a failed open, the licence file is queried directly so that the user still sees
         // the end date, user and contact of the expired or unavailable licence.
-        var license_info = ixdedor.Runtime.instance().queryLicenseInformation(File.ReadAllText(floatingLicenseFile));
+        var license_info = agx.Runtime.instance().queryLicenseInformation(File.ReadAllText(floatingLicenseFile));
         EndDate = license_info.endDate;
         User = license_info.user;
         Contact = license_info.contact;
         // This status code is mapped to a plain expiry message. Any other failure shows the
         // runtime status verbatim.
-        if(ixdedor.Runtime.instance().getStatus().Contains("5019/200"))
+        if(agx.Runtime.instance().getStatus().Contains("5019/200"))
         {
           StatusMessage = "Floating license have expired";
         }
         else
         {
-          StatusMessage = ixdedor.Runtime.instance().getStatus();
+          StatusMessage = agx.Runtime.instance().getStatus();
         }
 
-        string numTotalSeats = ixdedor.Runtime.instance().readValue("NumTotalSeats");
-        string availableSeats = ixdedor.Runtime.instance().readValue("AvailableSeats");
+        string numTotalSeats = agx.Runtime.instance().readValue("NumTotalSeats");
+        string availableSeats = agx.Runtime.instance().readValue("AvailableSeats");
         // A seat count is appended only when the server reported a total, so the text is left out
         // when no server was reached.
         if(!string.IsNullOrWhiteSpace(numTotalSeats))
@@ -396,9 +396,9 @@ namespace SelsaTo
         }
 
         LicenseControlUtils.LogAndStore(LogLevel.Warning, StatusMessage, m_activationLog, !noLicenseWarningLogs);
-        if(!string.IsNullOrEmpty(ixdedor.Runtime.instance().getExtendedStatus()))
+        if(!string.IsNullOrEmpty(agx.Runtime.instance().getExtendedStatus()))
         {
-          LicenseControlUtils.LogAndStore(LogLevel.Warning, ixdedor.Runtime.instance().getExtendedStatus(), m_activationLog, !noLicenseWarningLogs);
+          LicenseControlUtils.LogAndStore(LogLevel.Warning, agx.Runtime.instance().getExtendedStatus(), m_activationLog, !noLicenseWarningLogs);
         }
         return false;
       }
@@ -484,8 +484,8 @@ namespace SelsaTo
         if(IsFloating)
         {
           // Seat counts are read live from the runtime each time Name is evaluated.
-          string numTotalSeats = ixdedor.Runtime.instance().readValue("NumTotalSeats");
-          string availableSeats = ixdedor.Runtime.instance().readValue("AvailableSeats");
+          string numTotalSeats = agx.Runtime.instance().readValue("NumTotalSeats");
+          string availableSeats = agx.Runtime.instance().readValue("AvailableSeats");
           name += " Floating License (available " + availableSeats + " of " + numTotalSeats + ")";
         }
 
@@ -507,11 +507,11 @@ namespace SelsaTo
       {
         // Every tier property goes through this check, so a failed version check disables all
         // features and not only the upper tiers.
-        bool isValid = ixdedor.Runtime.instance().isValid() && HaveBasicModules();
+        bool isValid = agx.Runtime.instance().isValid() && HaveBasicModules();
         if(isValid)
         {
           string messageForUserOnOldMomVersion;
-          isValid = LicenseControlUtils.CheckLicenseVersion(ixdedor.Runtime.instance().readValue("Id1"), out messageForUserOnOldMomVersion);
+          isValid = LicenseControlUtils.CheckLicenseVersion(agx.Runtime.instance().readValue("Id1"), out messageForUserOnOldMomVersion);
         }
 
         return isValid;
@@ -522,7 +522,7 @@ namespace SelsaTo
     {
       get
       {
-        return ixdedor.Runtime.instance().isFloatingLicense();
+        return agx.Runtime.instance().isFloatingLicense();
       }
     }
 
@@ -532,7 +532,7 @@ namespace SelsaTo
       {
         // Creative is implied by Pro, and Pro is implied by Unlimited, so each higher tier also
         // reports the lower ones as enabled. IsBasicEnabled and Name depend on this chain.
-        bool isCreative = IsValidLicense && (ixdedor.Runtime.instance().isModuleEnabled("MomentumCreative") && HaveBasicModules() || IsProEnabled);
+        bool isCreative = IsValidLicense && (agx.Runtime.instance().isModuleEnabled("MomentumCreative") && HaveBasicModules() || IsProEnabled);
         return isCreative;
       }
     }
@@ -543,7 +543,7 @@ namespace SelsaTo
       {
         if(IsValidLicense)
         {
-          bool isPro = ixdedor.Runtime.instance().isModuleEnabled("DynamicsPro") || ixdedor.Runtime.instance().isModuleEnabled("MomentumPro");
+          bool isPro = agx.Runtime.instance().isModuleEnabled("DynamicsPro") || agx.Runtime.instance().isModuleEnabled("MomentumPro");
           bool haveGranularModule = HaveParticleAndGranularModules();
           bool isLicenseLimited = !HaveUnlimitedParticles();
 
@@ -573,9 +573,9 @@ namespace SelsaTo
       {
         if(IsValidLicense)
         {
-          bool isDeveloper = ixdedor.Runtime.instance().isModuleEnabled("DynamicsDeveloper");
-          bool isGranular = (ixdedor.Runtime.instance().isModuleEnabled("DynamicsGranular") && HaveParticleAndGranularModules());
-          bool isMomUnlimited = ixdedor.Runtime.instance().isModuleEnabled("MomentumUnlimited");
+          bool isDeveloper = agx.Runtime.instance().isModuleEnabled("DynamicsDeveloper");
+          bool isGranular = (agx.Runtime.instance().isModuleEnabled("DynamicsGranular") && HaveParticleAndGranularModules());
+          bool isMomUnlimited = agx.Runtime.instance().isModuleEnabled("MomentumUnlimited");
           bool hasUnlimitedParticles = HaveUnlimitedParticles();
 
           // Developer counts as unlimited even when the particle limits are finite. The granular
@@ -596,7 +596,7 @@ namespace SelsaTo
 
     bool HaveBasicModules()
     {
-      bool hasAgxModule = ixdedor.Runtime.instance().isModuleEnabled("AgX");
+      bool hasAgxModule = agx.Runtime.instance().isModuleEnabled("AgX");
       if(!hasAgxModule)
       {
         LicenseControlUtils.LogAndStore(LogLevel.Warning, "Incorrect license. The license is missing the AGX module.", m_activationLog, true);
@@ -620,7 +620,7 @@ namespace SelsaTo
 
     static bool HaveParticleAndGranularModules()
     {
-      return ixdedor.Runtime.instance().isModuleEnabled("AgX-Particles") && ixdedor.Runtime.instance().isModuleEnabled("AgX-Granular");
+      return agx.Runtime.instance().isModuleEnabled("AgX-Particles") && agx.Runtime.instance().isModuleEnabled("AgX-Granular");
     }
 
     public bool IsBasicEnabled
@@ -636,7 +636,7 @@ namespace SelsaTo
     {
       get
       {
-        bool isDeveloper = IsValidLicense && ixdedor.Runtime.instance().isModuleEnabled("DynamicsDeveloper");
+        bool isDeveloper = IsValidLicense && agx.Runtime.instance().isModuleEnabled("DynamicsDeveloper");
         return isDeveloper;
       }
     }
@@ -645,7 +645,7 @@ namespace SelsaTo
     {
       get
       {
-        bool isCableSupport = IsValidLicense && ixdedor.Runtime.instance().isModuleEnabled("AgX-Cable");
+        bool isCableSupport = IsValidLicense && agx.Runtime.instance().isModuleEnabled("AgX-Cable");
         return isCableSupport;
       }
     }
@@ -678,7 +678,7 @@ namespace SelsaTo
 
         // The granular flag comes either from DynamicsGranular or from the two particle modules
         // together, and also needs Creative.
-        bool isGranular = (ixdedor.Runtime.instance().isModuleEnabled("DynamicsGranular") || HaveParticleAndGranularModules());
+        bool isGranular = (agx.Runtime.instance().isModuleEnabled("DynamicsGranular") || HaveParticleAndGranularModules());
         return isGranular && IsCreativeEnabled;
       }
     }
@@ -692,7 +692,7 @@ namespace SelsaTo
           return false;
         }
 
-        bool isAcademic = ixdedor.Runtime.instance().isModuleEnabled("MomentumAcademic");
+        bool isAcademic = agx.Runtime.instance().isModuleEnabled("MomentumAcademic");
         return isAcademic && IsCreativeEnabled;
       }
     }
@@ -710,13 +710,13 @@ namespace SelsaTo
     {
       get
       {
-        if(ixdedor.Runtime.instance().hasKey(LICENSE_PARAMETER_MAX_EMITTED_PARTICLES))
+        if(agx.Runtime.instance().hasKey(LICENSE_PARAMETER_MAX_EMITTED_PARTICLES))
         {
-          if(int.TryParse(ixdedor.Runtime.instance().readValue(LICENSE_PARAMETER_MAX_EMITTED_PARTICLES), out int value))
+          if(int.TryParse(agx.Runtime.instance().readValue(LICENSE_PARAMETER_MAX_EMITTED_PARTICLES), out int value))
             return value;
 
           LicenseControlUtils.LogAndStore(LogLevel.Warning, "Can't convert the key " + LICENSE_PARAMETER_MAX_EMITTED_PARTICLES + " to an integer. Cant parse '"
-            + ixdedor.Runtime.instance().readValue(LICENSE_PARAMETER_MAX_EMITTED_PARTICLES) + "'", m_activationLog, true);
+            + agx.Runtime.instance().readValue(LICENSE_PARAMETER_MAX_EMITTED_PARTICLES) + "'", m_activationLog, true);
         }
         // A missing key or a value that will not parse falls back to int.MaxValue, which means no
         // limit. An unparsable value therefore gives no limit rather than a restrictive one, and
@@ -730,13 +730,13 @@ namespace SelsaTo
     {
       get
       {
-        if(ixdedor.Runtime.instance().hasKey(LICENSE_PARAMETER_MAX_ACTIVE_PARTICLES))
+        if(agx.Runtime.instance().hasKey(LICENSE_PARAMETER_MAX_ACTIVE_PARTICLES))
         {
-          if(int.TryParse(ixdedor.Runtime.instance().readValue(LICENSE_PARAMETER_MAX_ACTIVE_PARTICLES), out int value))
+          if(int.TryParse(agx.Runtime.instance().readValue(LICENSE_PARAMETER_MAX_ACTIVE_PARTICLES), out int value))
             return value;
 
           LicenseControlUtils.LogAndStore(LogLevel.Warning, "Can't convert the key " + LICENSE_PARAMETER_MAX_ACTIVE_PARTICLES + " to an integer. Cant parse '"
-            + ixdedor.Runtime.instance().readValue(LICENSE_PARAMETER_MAX_ACTIVE_PARTICLES) + "'", m_activationLog, true);
+            + agx.Runtime.instance().readValue(LICENSE_PARAMETER_MAX_ACTIVE_PARTICLES) + "'", m_activationLog, true);
         }
         return int.MaxValue;
 
@@ -747,13 +747,13 @@ namespace SelsaTo
     {
       get
       {
-        if(ixdedor.Runtime.instance().hasKey(LICENSE_PARAMETER_MAX_EMITTED_NSS))
+        if(agx.Runtime.instance().hasKey(LICENSE_PARAMETER_MAX_EMITTED_NSS))
         {
-          if(int.TryParse(ixdedor.Runtime.instance().readValue(LICENSE_PARAMETER_MAX_EMITTED_NSS), out int value))
+          if(int.TryParse(agx.Runtime.instance().readValue(LICENSE_PARAMETER_MAX_EMITTED_NSS), out int value))
             return value;
 
           LicenseControlUtils.LogAndStore(LogLevel.Warning, "Can't convert the key " + LICENSE_PARAMETER_MAX_EMITTED_NSS + " to an integer. Cant parse '"
-            + ixdedor.Runtime.instance().readValue(LICENSE_PARAMETER_MAX_EMITTED_NSS) + "'", m_activationLog, true);
+            + agx.Runtime.instance().readValue(LICENSE_PARAMETER_MAX_EMITTED_NSS) + "'", m_activationLog, true);
         }
         return int.MaxValue;
 
@@ -764,13 +764,13 @@ namespace SelsaTo
     {
       get
       {
-        if(ixdedor.Runtime.instance().hasKey(LICENSE_PARAMETER_MAX_ACTIVE_NSS))
+        if(agx.Runtime.instance().hasKey(LICENSE_PARAMETER_MAX_ACTIVE_NSS))
         {
-          if(int.TryParse(ixdedor.Runtime.instance().readValue(LICENSE_PARAMETER_MAX_ACTIVE_NSS), out int value))
+          if(int.TryParse(agx.Runtime.instance().readValue(LICENSE_PARAMETER_MAX_ACTIVE_NSS), out int value))
             return value;
 
           LicenseControlUtils.LogAndStore(LogLevel.Warning, "Can't convert the key " + LICENSE_PARAMETER_MAX_ACTIVE_NSS + " to an integer. Cant parse '"
-            + ixdedor.Runtime.instance().readValue(LICENSE_PARAMETER_MAX_ACTIVE_NSS) + "'", m_activationLog, true);
+            + agx.Runtime.instance().readValue(LICENSE_PARAMETER_MAX_ACTIVE_NSS) + "'", m_activationLog, true);
         }
         return int.MaxValue;
 

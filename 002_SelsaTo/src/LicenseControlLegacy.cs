@@ -265,18 +265,18 @@ namespace SelsaTo
         private bool ValidateUnlockedLicenseData(License lic, bool useLicenseWarningLogs, out LicenseValidationResult result)
         {
             result = new LicenseValidationResult();
-            result.EndDate = ixdedor.Runtime.instance().readValue("EndDate");
+            result.EndDate = agx.Runtime.instance().readValue("EndDate");
             // Floating licenses have no end date, so Resources.None stands in for it and CheckDate
             // treats it as never expiring.
             if (CheckForFloating() && lic.Location == LicenseLocation.FLOATING)
                 result.EndDate = Resources.None;
             result.Location = lic.Location;
             result.ValidLicenseFile = true;
-            result.User = ixdedor.Runtime.instance().readValue("User");
-            result.Contact = ixdedor.Runtime.instance().readValue("Contact");
-            result.D4scVersion = ixdedor.Runtime.instance().readValue("Id1");
+            result.User = agx.Runtime.instance().readValue("User");
+            result.Contact = agx.Runtime.instance().readValue("Contact");
+            result.D4scVersion = agx.Runtime.instance().readValue("Id1");
 
-            if (result.ValidLicenseFile && !ixdedor.Runtime.instance().isModuleEnabled("AgX"))
+            if (result.ValidLicenseFile && !agx.Runtime.instance().isModuleEnabled("AgX"))
             {
                 result.ValidLicenseFile = false;
                 LicenseControlUtils.LogAndStore(LogLevel.Warning, "The AGX module is not in the license", m_activationLog, useLicenseWarningLogs);
@@ -284,13 +284,13 @@ namespace SelsaTo
 
             if (!result.ValidLicenseFile)
             {
-                result.StatusMessage = ixdedor.Runtime.instance()?.getStatus();
+                result.StatusMessage = agx.Runtime.instance()?.getStatus();
                 string errorText = Resources.InvalidLicenseText + ".\n" + result.StatusMessage;
                 LicenseControlUtils.LogAndStore(LogLevel.Warning, errorText, m_activationLog, useLicenseWarningLogs);
                 // Log the status message from agx to Momentum log
                 LicenseControlUtils.LogAndStore(LogLevel.Warning, result.StatusMessage, m_activationLog, useLicenseWarningLogs);
 
-                string extendedStatus = ixdedor.Runtime.instance()?.getExtendedStatus();
+                string extendedStatus = agx.Runtime.instance()?.getExtendedStatus();
                 if (!string.IsNullOrEmpty(extendedStatus))
                 {
                     LicenseControlUtils.LogAndStore(LogLevel.Warning, extendedStatus, m_activationLog, useLicenseWarningLogs);
@@ -300,12 +300,12 @@ namespace SelsaTo
                 return false;
             }
 
-            result.HaveDeveloperLicense = ixdedor.Runtime.instance().isModuleEnabled("DynamicsDeveloper");
-            result.HaveBasicLicense = ixdedor.Runtime.instance().isModuleEnabled("DynamicsBasic");
-            result.HaveProLicense = ixdedor.Runtime.instance().isModuleEnabled("DynamicsPro");
-            result.HaveParticlesLicense = ixdedor.Runtime.instance().isModuleEnabled("AgX-Particles");
-            result.HaveCableLicense = ixdedor.Runtime.instance().isModuleEnabled("AgX-Cable");
-            result.HaveGranularLicense = ixdedor.Runtime.instance().isModuleEnabled("DynamicsGranular");
+            result.HaveDeveloperLicense = agx.Runtime.instance().isModuleEnabled("DynamicsDeveloper");
+            result.HaveBasicLicense = agx.Runtime.instance().isModuleEnabled("DynamicsBasic");
+            result.HaveProLicense = agx.Runtime.instance().isModuleEnabled("DynamicsPro");
+            result.HaveParticlesLicense = agx.Runtime.instance().isModuleEnabled("AgX-Particles");
+            result.HaveCableLicense = agx.Runtime.instance().isModuleEnabled("AgX-Cable");
+            result.HaveGranularLicense = agx.Runtime.instance().isModuleEnabled("DynamicsGranular");
 
             // Pro implies basic and basic implies pro, so after these two steps the two flags are
             // always equal.
@@ -315,7 +315,7 @@ namespace SelsaTo
             if (result.HaveBasicLicense)
             {
                 result.HaveProLicense = true;
-                result.LicenseKey = ixdedor.Runtime.instance().readValue("License");
+                result.LicenseKey = agx.Runtime.instance().readValue("License");
             }
 
             // Developer turns on both basic and pro even when those modules are missing. Missing
@@ -343,9 +343,9 @@ namespace SelsaTo
                 LicenseControlUtils.LogAndStore(LogLevel.Warning, errorText, m_activationLog, useLicenseWarningLogs);
                 LicenseControlUtils.LogAndStore(LogLevel.Warning, "The license is missing the basic and/or pro module", m_activationLog, useLicenseWarningLogs);
                 // Log the status message from agx to Momentum log
-                LicenseControlUtils.LogAndStore(LogLevel.Warning, ixdedor.Runtime.instance()?.getStatus(), m_activationLog, useLicenseWarningLogs);
+                LicenseControlUtils.LogAndStore(LogLevel.Warning, agx.Runtime.instance()?.getStatus(), m_activationLog, useLicenseWarningLogs);
                 // Get any additional status information
-                string extendedStatus = ixdedor.Runtime.instance()?.getExtendedStatus();
+                string extendedStatus = agx.Runtime.instance()?.getExtendedStatus();
                 if (!string.IsNullOrEmpty(extendedStatus))
                 {
                     LicenseControlUtils.LogAndStore(LogLevel.Warning, extendedStatus, m_activationLog, useLicenseWarningLogs);
@@ -380,9 +380,9 @@ namespace SelsaTo
             return Init(null, true);
         }
 
-        public ixdedor.UniqueIdVector GetHardwareIDs()
+        public agx.UniqueIdVector GetHardwareIDs()
         {
-            return ixdedor.Runtime.instance().getUniqueIds();
+            return agx.Runtime.instance().getUniqueIds();
         }
 
         /// <summary>
@@ -517,13 +517,13 @@ namespace SelsaTo
         {
             if (license.IsStructured)
             {
-                return ixdedor.Runtime.instance().unlock(license.LicenseString);
+                return agx.Runtime.instance().unlock(license.LicenseString);
             }
             else
             {
                 // Setting legacy license as a registry value is not supported. It needs to be a struct.
                 // So we have to rely on verifyAndUnlock() for a legacy floating license through SpaceClaim.
-                return (CheckForFloating() && license.Location == LicenseLocation.FLOATING && ixdedor.Runtime.instance().verifyAndUnlock(license.LicenseString));
+                return (CheckForFloating() && license.Location == LicenseLocation.FLOATING && agx.Runtime.instance().verifyAndUnlock(license.LicenseString));
             }
         }
 
@@ -533,7 +533,7 @@ namespace SelsaTo
             RemoveLicenseKey();
             // The runtime is cleared before Init, so the earlier unlock cannot satisfy the
             // re-check.
-            ixdedor.Runtime.instance().clear();
+            agx.Runtime.instance().clear();
             Init(null, true);
             return true;
         }

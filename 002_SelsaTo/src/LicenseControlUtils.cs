@@ -20,7 +20,7 @@ namespace SelsaTo
             var sdkMinor = int.Parse(SelsaTo.Gui.Main.Version.MINOR);
             var sdkPatch = int.Parse(SelsaTo.Gui.Main.Version.PATCH);
 
-            if (!(ixdedor.Runtime.instance().checkVersion(licenseVersionNumber, sdkMajor, sdkMinor, sdkPatch) || 
+            if (!(agx.Runtime.instance().checkVersion(licenseVersionNumber, sdkMajor, sdkMinor, sdkPatch) || 
                 (licenseVersionNumber.Length >= "1.2".Length && licenseVersionNumber.Substring(0, "1.2".Length) == "1.2" && sdkMajor == 1 && sdkMinor == 3)) )
             {
                 // The separator is "\n\r" as written, not "\r\n".

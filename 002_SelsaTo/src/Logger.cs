@@ -81,10 +81,10 @@ namespace SelsaTo
 
 		static private bool OpenLogFile(string path)
 		{
-			bool open_status = ixdedor.Logger.instance().openLogfile(path, false, true);
-			ixdedor.Logger.instance().setLogNotifyLevel(ixdedor.Notify.NotifyLevel.NOTIFY_WARNING);
+			bool open_status = agx.Logger.instance().openLogfile(path, false, true);
+			agx.Logger.instance().setLogNotifyLevel(agx.Notify.NotifyLevel.NOTIFY_WARNING);
 
-			string actual_name = ixdedor.Logger.instance().getLogFilename();
+			string actual_name = agx.Logger.instance().getLogFilename();
 
 			return open_status && System.IO.File.Exists(actual_name);
 		}
@@ -115,9 +115,9 @@ namespace SelsaTo
 			{
 				lock (s_lock)
 				{
-					ixdedor.Logger.instance().info("\n");
-					ixdedor.Logger.instance().info(Prefix(document) + "-------------------------------------------------------------------- " + SafeFormat(format, args) + "\n");
-					ixdedor.Logger.instance().info("\n");
+					agx.Logger.instance().info("\n");
+					agx.Logger.instance().info(Prefix(document) + "-------------------------------------------------------------------- " + SafeFormat(format, args) + "\n");
+					agx.Logger.instance().info("\n");
 				}
 			}
 		}
@@ -155,7 +155,7 @@ namespace SelsaTo
 					using (new RegisterThread())
 					{
 						if (s_hasAgxLogger)
-							ixdedor.Logger.instance().info(Prefix(document) + msg + "\n");
+							agx.Logger.instance().info(Prefix(document) + msg + "\n");
 					}
 				}
 			}
@@ -173,7 +173,7 @@ namespace SelsaTo
 				using (new RegisterThread())
 				{
 					if (s_hasAgxLogger)
-						ixdedor.Logger.instance().info(Prefix(document) + msg + "\n");
+						agx.Logger.instance().info(Prefix(document) + msg + "\n");
 				}
 			}
 		}
@@ -193,7 +193,7 @@ namespace SelsaTo
 				using (new RegisterThread())
 				{
 					if (s_hasAgxLogger)
-						ixdedor.Logger.instance().warning(Prefix(document) + msg + "\n");
+						agx.Logger.instance().warning(Prefix(document) + msg + "\n");
 				}
 			}
 		}
@@ -216,7 +216,7 @@ namespace SelsaTo
 				using (new RegisterThread())
 				{
 					if (s_hasAgxLogger)
-						ixdedor.Logger.instance().warning(Prefix(document) + "ERROR: " + msg + "\n");
+						agx.Logger.instance().warning(Prefix(document) + "ERROR: " + msg + "\n");
 				}
 			}
 		}
@@ -338,16 +338,16 @@ namespace SelsaTo
 			private bool m_shouldUnregister;
 			public RegisterThread()
 			{
-				if (ixdedor.Thread.getCurrentThread() == null)
+				if (agx.Thread.getCurrentThread() == null)
 				{
 					m_shouldUnregister = true;
-					ixdedor.Thread.registerAsAgxThread();
+					agx.Thread.registerAsAgxThread();
 				}
 			}
 			public void Dispose()
 			{
 				if (m_shouldUnregister)
-					ixdedor.Thread.unregisterAsAgxThread();
+					agx.Thread.unregisterAsAgxThread();
 			}
 		}
 	}

@@ -30,15 +30,15 @@ namespace SelsaTo
 		public const double DEFAULT_TWISTING_RESISTANCE_COEFFICIENT = 0.001;
 		public const double DEFAULT_ROLLING_RESISTANCE_COMPLIANCE = 0.0000001;
 		public const double DEFAULT_TWISTING_RESISTANCE_COMPLIANCE = 0.0000001;
-		public const ixdedor.FrictionModel.SolveType DEFAULT_SOLVE_TYPE = ixdedor.FrictionModel.SolveType.SPLIT;
+		public const agx.FrictionModel.SolveType DEFAULT_SOLVE_TYPE = agx.FrictionModel.SolveType.SPLIT;
 
 		/// <summary>
 		/// This is static but reassigned by every constructor call, so all instances share the
 		/// default material of the most recently created manager.
 		/// </summary>
-		private static ixdedor.Material m_defaultMaterial = null;
+		private static agx.Material m_defaultMaterial = null;
 
-		private Dictionary<Material, ixdedor.Material> m_scMaterials;
+		private Dictionary<Material, agx.Material> m_scMaterials;
 
 		// Maps the contact material UUID string to the material pair it was created from.
 		// We use contact material ID/UUID stored in MaterialPairWrapper.
@@ -313,9 +313,9 @@ namespace SelsaTo
 		/// Gets the bulk material used by RE and AGX given an SC material. Useful
 		/// for particles and non-contact or non-RE created materials.
 		/// </summary>
-		private ixdedor.Material CreateAgXMaterial( string name )
+		private agx.Material CreateAgXMaterial( string name )
 		{
-			var m = new ixdedor.Material( name );
+			var m = new agx.Material( name );
 
 			// Note: This value is always overwritigten by the documents material density if it exists, otherwise 1000.0 is used.
 			m.getBulkMaterial().setDensity( DEFAULT_GRANULAR_DENSITY );
@@ -369,11 +369,11 @@ namespace SelsaTo
 			return material.DocumentMaterial.Density;
 		}
 
-		public ixdedor.Material GetOrCreateAgXMaterial(Material material)
+		public agx.Material GetOrCreateAgXMaterial(Material material)
 		{
 			string name = Material.NameOrDefaultMaterialName(material);
 
-			ixdedor.Material agxMaterial = m_defaultMaterial;
+			agx.Material agxMaterial = m_defaultMaterial;
 			// A null material never gets an entry in the cache and always resolves to the shared
 			// default agx material.
 			if (material != null && !m_scMaterials.TryGetValue(material, out agxMaterial))
@@ -419,7 +419,7 @@ namespace SelsaTo
 			return doc + name + "BULK_MATERIAL" + density;
 		}
 
-		private void SetContactMaterial(ixdedor.ContactMaterial contactMaterial, MaterialPairWrapper materialPair, ixdedor.IterativeProjectedConeFriction direct, ixdedor.IterativeProjectedConeFriction split, ixdedor.IterativeProjectedConeFriction iterative, DynamicsObjects dos)
+		private void SetContactMaterial(agx.ContactMaterial contactMaterial, MaterialPairWrapper materialPair, agx.IterativeProjectedConeFriction direct, agx.IterativeProjectedConeFriction split, agx.IterativeProjectedConeFriction iterative, DynamicsObjects dos)
 		{
 			contactMaterial.setRestitution( materialPair.Restitution );
 			contactMaterial.setFrictionCoefficient( materialPair.Friction );
@@ -441,15 +441,15 @@ namespace SelsaTo
 			contactMaterial.setDamping( dampingValue );
 
 			// Note: This value is always overwritigten by the default contact material in the SC material pair GUI, otherwise 'SPLIT' is used here.
-			if ( materialPair.SolveType == ixdedor.FrictionModel.SolveType.DIRECT || materialPair.DirectSolve )
+			if ( materialPair.SolveType == agx.FrictionModel.SolveType.DIRECT || materialPair.DirectSolve )
 			{
 				contactMaterial.setFrictionModel( direct );
 			}
-			else if ( materialPair.SolveType == ixdedor.FrictionModel.SolveType.SPLIT )
+			else if ( materialPair.SolveType == agx.FrictionModel.SolveType.SPLIT )
 			{
 				contactMaterial.setFrictionModel( split );
 			}
-			else if ( materialPair.SolveType == ixdedor.FrictionModel.SolveType.ITERATIVE )
+			else if ( materialPair.SolveType == agx.FrictionModel.SolveType.ITERATIVE )
 			{
 				contactMaterial.setFrictionModel( iterative );
 			}
@@ -457,18 +457,18 @@ namespace SelsaTo
 
 		public void Initialize(agxSDK.Simulation simulation, Document document)
 		{
-			m_scMaterials = new Dictionary<Material, ixdedor.Material>();
+			m_scMaterials = new Dictionary<Material, agx.Material>();
 
 			var mainPart = document.MainPart;
 
-			ixdedor.IterativeProjectedConeFriction directSolveContactModel = new ixdedor.IterativeProjectedConeFriction();
-			directSolveContactModel.setSolveType( ixdedor.FrictionModel.SolveType.DIRECT );
+			agx.IterativeProjectedConeFriction directSolveContactModel = new agx.IterativeProjectedConeFriction();
+			directSolveContactModel.setSolveType( agx.FrictionModel.SolveType.DIRECT );
 
-			ixdedor.IterativeProjectedConeFriction splitSolveContactModel = new ixdedor.IterativeProjectedConeFriction();
-			splitSolveContactModel.setSolveType( ixdedor.FrictionModel.SolveType.SPLIT );
+			agx.IterativeProjectedConeFriction splitSolveContactModel = new agx.IterativeProjectedConeFriction();
+			splitSolveContactModel.setSolveType( agx.FrictionModel.SolveType.SPLIT );
 
-			ixdedor.IterativeProjectedConeFriction iterativeSolveContactModel = new ixdedor.IterativeProjectedConeFriction();
-			iterativeSolveContactModel.setSolveType( ixdedor.FrictionModel.SolveType.ITERATIVE );
+			agx.IterativeProjectedConeFriction iterativeSolveContactModel = new agx.IterativeProjectedConeFriction();
+			iterativeSolveContactModel.setSolveType( agx.FrictionModel.SolveType.ITERATIVE );
 
 			// The default material name is always the first key and maps to null. Because of that,
 			// every material also gets a pair with the default agx material.
@@ -500,8 +500,8 @@ namespace SelsaTo
 				if( materialPair == null )
 					continue;
 
-				ixdedor.Material reMaterial1 = m_defaultMaterial;
-				ixdedor.Material reMaterial2 = m_defaultMaterial;
+				agx.Material reMaterial1 = m_defaultMaterial;
+				agx.Material reMaterial2 = m_defaultMaterial;
 
 				if (materialPair.MaterialA != null)
 					reMaterial1 = m_scMaterials.ContainsKey(materialPair.MaterialA) ? m_scMaterials[materialPair.MaterialA] : null;
@@ -518,7 +518,7 @@ namespace SelsaTo
 						// The UUID is derived from the main part display name and both material
 						// names, so the same pair gives the same UUID on every run. The UUID
 						// lookup in GetMaterialPair depends on this.
-						ixdedor.Uuid uniqueUuid = ixdedor.Uuid.generateFromString(GenerateIdentifier(materialPair));
+						agx.Uuid uniqueUuid = agx.Uuid.generateFromString(GenerateIdentifier(materialPair));
 						contactMaterial.setUuid(uniqueUuid);
 					}
 					catch (TypeInitializationException)
@@ -526,7 +526,7 @@ namespace SelsaTo
 						Logger.Warning(document, "Can't create a new UUID for material pair " + reMaterial1.getName() + " and " + reMaterial2.getName() + ". Use existing contact material UUID " + contactMaterial.getUuid().str());
 					}
 
-					ixdedor.Uuid id = contactMaterial.getUuid();
+					agx.Uuid id = contactMaterial.getUuid();
 					string strId = id.str();
 					// Pairs whose identifier produces the same UUID share one contact material.
 					// Only the first pair found configures it and is recorded, and later ones are
@@ -544,7 +544,7 @@ namespace SelsaTo
 		/// Returns the MaterialPair (if any) of the incoming AGX ContactMaterial.
 		/// </summary>
 		/// <returns>MaterialPair or null if the contact material was created via a script.</returns>
-		public MaterialPairWrapper GetMaterialPair( ixdedor.ContactMaterial agxMaterial )
+		public MaterialPairWrapper GetMaterialPair( agx.ContactMaterial agxMaterial )
 		{
 			if( m_contactsToMaterialPairs.ContainsKey( agxMaterial.getUuid().str() ))
 				return m_contactsToMaterialPairs[ agxMaterial.getUuid().str() ];

@@ -243,17 +243,17 @@ namespace SelsaTo
       m_rollingResistanceCommand.IsWriteBlock = false;
       m_twistingResistanceCommand.IsWriteBlock = false;
 
-      Dictionary<string, ixdedor.FrictionModel.SolveType> list = new Dictionary<string, ixdedor.FrictionModel.SolveType>
+      Dictionary<string, agx.FrictionModel.SolveType> list = new Dictionary<string, agx.FrictionModel.SolveType>
       {
-        { Properties.Resources.MaterialPairsIterativeText, ixdedor.FrictionModel.SolveType.ITERATIVE },
-        { Properties.Resources.MaterialPairsSplitText, ixdedor.FrictionModel.SolveType.SPLIT },
+        { Properties.Resources.MaterialPairsIterativeText, agx.FrictionModel.SolveType.ITERATIVE },
+        { Properties.Resources.MaterialPairsSplitText, agx.FrictionModel.SolveType.SPLIT },
       };
 
       // The direct solver is offered only with the developer license. The solve type handler
       // enforces the same rule.
       if (LicenseControl.IsDeveloperEnabled)
       {
-        list.Add(Properties.Resources.MaterialPairsDirectText, ixdedor.FrictionModel.SolveType.DIRECT);
+        list.Add(Properties.Resources.MaterialPairsDirectText, agx.FrictionModel.SolveType.DIRECT);
       }
 
       // Items is cleared first to drop the designer's fixed strings before binding the dictionary.
@@ -834,7 +834,7 @@ namespace SelsaTo
         RollingResistanceTextBox.Text = RollingResistanceUnit.Format(0.2);
         TwistingResistanceTextBox.Text = TwistingResistanceUnit.Format(0.001);
 
-        SolveTypeComboBox.SelectedValue = ixdedor.FrictionModel.SolveType.SPLIT;
+        SolveTypeComboBox.SelectedValue = agx.FrictionModel.SolveType.SPLIT;
         DirectSolverCheckBox.Checked = false;
         SolveTypeComboBox.Enabled = true;
         MaximumRestElasticityTextBox.Text = ElasticityRestLengthUnit.Format(0.01);
@@ -1234,26 +1234,26 @@ namespace SelsaTo
     {
       if (GetMaterialPairWrapper(out MaterialPairWrapper materialPair))
       {
-        ixdedor.FrictionModel.SolveType newSolveType;
+        agx.FrictionModel.SolveType newSolveType;
         // Direct is accepted only with the developer license, matching the combo box entries built
         // in the constructor.
-        if (LicenseControl.IsDeveloperEnabled && e.Context.Data == ixdedor.FrictionModel.SolveType.DIRECT.ToString())
+        if (LicenseControl.IsDeveloperEnabled && e.Context.Data == agx.FrictionModel.SolveType.DIRECT.ToString())
         {
-          newSolveType = ixdedor.FrictionModel.SolveType.DIRECT;
+          newSolveType = agx.FrictionModel.SolveType.DIRECT;
         }
-        else if (e.Context.Data == ixdedor.FrictionModel.SolveType.ITERATIVE.ToString())
+        else if (e.Context.Data == agx.FrictionModel.SolveType.ITERATIVE.ToString())
         {
-          newSolveType = ixdedor.FrictionModel.SolveType.ITERATIVE;
+          newSolveType = agx.FrictionModel.SolveType.ITERATIVE;
         }
-        else if (e.Context.Data == ixdedor.FrictionModel.SolveType.SPLIT.ToString())
+        else if (e.Context.Data == agx.FrictionModel.SolveType.SPLIT.ToString())
         {
-          newSolveType = ixdedor.FrictionModel.SolveType.SPLIT;
+          newSolveType = agx.FrictionModel.SolveType.SPLIT;
         }
         else
         {
           // Any other text maps to NOT_DEFINED, and that value is written when it differs from the
           // current one.
-          newSolveType = ixdedor.FrictionModel.SolveType.NOT_DEFINED;
+          newSolveType = agx.FrictionModel.SolveType.NOT_DEFINED;
         }
 
         if (materialPair.SolveType != newSolveType)

@@ -1,4 +1,4 @@
-using ixdedor;
+using agx;
 using System;
 using Func = System.Func<string>;
 using System.Collections.Generic;
@@ -18,8 +18,8 @@ namespace SelsaTo
   class MaterialPairsReaderWriter
   {
 
-    private static IList<ixdedor.Material> m_materials = new List<ixdedor.Material>();
-    private static IList<ixdedor.ContactMaterial> m_contactMaterials = new List<ixdedor.ContactMaterial>();
+    private static IList<agx.Material> m_materials = new List<agx.Material>();
+    private static IList<agx.ContactMaterial> m_contactMaterials = new List<agx.ContactMaterial>();
 
     private static System.Globalization.NumberFormatInfo formatter = new System.Globalization.NumberFormatInfo();
 
@@ -97,7 +97,7 @@ namespace SelsaTo
       }
       catch (Exception e)
       {
-        ixdedor.Logger.instance().warning("Parsing XML-file threw exception: " + e.Message);
+        agx.Logger.instance().warning("Parsing XML-file threw exception: " + e.Message);
         return false;
       }
 
@@ -108,7 +108,7 @@ namespace SelsaTo
     /// Missing fields keep defaults: restitution 0, friction 0, name "material". A malformed number
     /// throws and fails the whole load.
     /// </summary>
-    private static ixdedor.Material ParseMaterialNode(XmlNode matNode)
+    private static agx.Material ParseMaterialNode(XmlNode matNode)
     {
       double resitution = 0;
       double friction = 0;
@@ -129,12 +129,12 @@ namespace SelsaTo
       if (node != null)
         friction = Convert.ToDouble(node.InnerText, formatter);
 
-      ixdedor.Material mat = new ixdedor.Material(name, resitution, friction);
+      agx.Material mat = new agx.Material(name, resitution, friction);
 
       XmlNode bulkMatNode = matNode.SelectSingleNode(BULK_MATERIAL_MODEL_PARAMETER);
       if (bulkMatNode != null)
       {
-        ixdedor.BulkMaterial bulkMat = mat.getBulkMaterial();
+        agx.BulkMaterial bulkMat = mat.getBulkMaterial();
 
         node = bulkMatNode.SelectSingleNode(YM_PARAMETER);
         if (node != null)
@@ -158,7 +158,7 @@ namespace SelsaTo
     /// Returns null, and the pair is skipped, when either named material was not loaded earlier;
     /// with two materials of the same name the first one wins.
     /// </summary>
-    private static ixdedor.ContactMaterial ParseContatMaterialNode(XmlNode cmNode)
+    private static agx.ContactMaterial ParseContatMaterialNode(XmlNode cmNode)
     {
       string mat1Name = "defautlMat1";
       string mat2Name = "defautlMat2";
@@ -170,11 +170,11 @@ namespace SelsaTo
       if (node != null)
         mat2Name = Convert.ToString(node.InnerText);
 
-      ixdedor.Material mat1 = GetMaterialFromName(mat1Name);
-      ixdedor.Material mat2 = GetMaterialFromName(mat2Name);
+      agx.Material mat1 = GetMaterialFromName(mat1Name);
+      agx.Material mat2 = GetMaterialFromName(mat2Name);
       if (mat1 == null || mat2 == null)
         return null;
-      ixdedor.ContactMaterial cm = new ixdedor.ContactMaterial(mat1, mat2);
+      agx.ContactMaterial cm = new agx.ContactMaterial(mat1, mat2);
 
       node = cmNode.SelectSingleNode(YM_PARAMETER);
       if (node != null)
@@ -190,24 +190,24 @@ namespace SelsaTo
         string solveType = Convert.ToString(node.InnerText);
         // An unknown solve type still installs this friction model, leaving its own default solve
         // type.
-        ixdedor.IterativeProjectedConeFriction fm = new ixdedor.IterativeProjectedConeFriction();
+        agx.IterativeProjectedConeFriction fm = new agx.IterativeProjectedConeFriction();
 
         if (solveType == "ITERATIVE")
         {
-          fm.setSolveType(ixdedor.FrictionModel.SolveType.ITERATIVE);
+          fm.setSolveType(agx.FrictionModel.SolveType.ITERATIVE);
         }
 
         else if (solveType == "DIRECT_AND_ITERATIVE")
         {
-          fm.setSolveType(ixdedor.FrictionModel.SolveType.DIRECT_AND_ITERATIVE);
+          fm.setSolveType(agx.FrictionModel.SolveType.DIRECT_AND_ITERATIVE);
         }
         else if (solveType == "DIRECT")
         {
-          fm.setSolveType(ixdedor.FrictionModel.SolveType.DIRECT);
+          fm.setSolveType(agx.FrictionModel.SolveType.DIRECT);
         }
         else if (solveType == "SPLIT")
         {
-          fm.setSolveType(ixdedor.FrictionModel.SolveType.SPLIT);
+          fm.setSolveType(agx.FrictionModel.SolveType.SPLIT);
         }
 
         cm.setFrictionModel(fm);
@@ -372,7 +372,7 @@ namespace SelsaTo
     /// <summary>
     /// Linear search by exact, case-sensitive name; returns null when no material matches.
     /// </summary>
-    private static ixdedor.Material GetMaterialFromName(string name)
+    private static agx.Material GetMaterialFromName(string name)
     {
       for (int i = 0; i < m_materials.Count; i++)
       {
@@ -384,7 +384,7 @@ namespace SelsaTo
       return null;
     }
 
-    public static IList<ixdedor.Material> Materials { get { return m_materials; } }
-    public static IList<ixdedor.ContactMaterial> ContactMaterials { get { return m_contactMaterials; } }
+    public static IList<agx.Material> Materials { get { return m_materials; } }
+    public static IList<agx.ContactMaterial> ContactMaterials { get { return m_contactMaterials; } }
   };
 }

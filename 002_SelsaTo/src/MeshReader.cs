@@ -36,8 +36,8 @@ namespace SelsaTo
 					
 				var positionNormals = new List<PositionNormal>();
 				var facets = new List<Facet>();
-				ixdedor.Vec3Vector vertices = m_meshReader.getVertices();
-				ixdedor.UInt32Vector indices = m_meshReader.getIndices();
+				agx.Vec3Vector vertices = m_meshReader.getVertices();
+				agx.UInt32Vector indices = m_meshReader.getIndices();
 				facets.Capacity = (int)numTriangles;
 				using (var scopedTimer = new TimedLog(null, LogLevel.Info, "MeshPrimitive.ConvertingData - Num Vertices: " + vertices.Count + " Num Indices: " + indices.Count + " Num triangles: " + numTriangles ))
 				{

@@ -241,15 +241,15 @@ namespace SelsaTo
 		public interface INonMeshAgxShape : IToAgxShape
 		{
 			agxCollide.Shape CreateShape();
-			ixdedor.AffineMatrix4x4 CenterMatrix { get; }
+			agx.AffineMatrix4x4 CenterMatrix { get; }
 		}
 
 		public class Mesh : IToAgxShape
 		{
-			ixdedor.Vec3Vector m_vertices = new ixdedor.Vec3Vector();
-			ixdedor.Vec3Vector m_normals = new ixdedor.Vec3Vector();
-			ixdedor.Vec2Vector m_texCoords = new ixdedor.Vec2Vector();
-			ixdedor.UInt32Vector m_triangles = new ixdedor.UInt32Vector();
+			agx.Vec3Vector m_vertices = new agx.Vec3Vector();
+			agx.Vec3Vector m_normals = new agx.Vec3Vector();
+			agx.Vec2Vector m_texCoords = new agx.Vec2Vector();
+			agx.UInt32Vector m_triangles = new agx.UInt32Vector();
 
 			/// <summary>
 			/// Concatenates all face tessellations into one mesh. Each face's facet indices are
@@ -278,10 +278,10 @@ namespace SelsaTo
 					}
 				}
 			}
-			public ixdedor.Vec3Vector Vertices { get { return m_vertices; } }
-			public ixdedor.Vec3Vector Normals { get { return m_normals; } }
-			public ixdedor.UInt32Vector TriangleIndices { get { return m_triangles; } }
-			public ixdedor.Vec2Vector TextureCoordinates { get { return m_texCoords; } }
+			public agx.Vec3Vector Vertices { get { return m_vertices; } }
+			public agx.Vec3Vector Normals { get { return m_normals; } }
+			public agx.UInt32Vector TriangleIndices { get { return m_triangles; } }
+			public agx.Vec2Vector TextureCoordinates { get { return m_texCoords; } }
 
 			/// <summary>
 			/// The index list holds three entries per triangle.
@@ -343,15 +343,15 @@ namespace SelsaTo
 			/// <summary>
 			/// A sphere needs only a translation to its center, with no rotation.
 			/// </summary>
-			public ixdedor.AffineMatrix4x4 CenterMatrix { get { bool convert; return ConversionUtils.ConvertMatrix(SpaceClaim.Api.V251.Geometry.Matrix.CreateTranslation(m_center.Vector), out convert); } }
+			public agx.AffineMatrix4x4 CenterMatrix { get { bool convert; return ConversionUtils.ConvertMatrix(SpaceClaim.Api.V251.Geometry.Matrix.CreateTranslation(m_center.Vector), out convert); } }
 		}
 
 		public class Box : INonMeshAgxShape
 		{
 			private SpaceClaim.Api.V251.Geometry.Vector m_halfVector;
-			private ixdedor.AffineMatrix4x4 m_matrix;
+			private agx.AffineMatrix4x4 m_matrix;
 
-			public Box(SpaceClaim.Api.V251.Geometry.Vector halfVector, ixdedor.AffineMatrix4x4 mat)
+			public Box(SpaceClaim.Api.V251.Geometry.Vector halfVector, agx.AffineMatrix4x4 mat)
 			{
 				m_halfVector = halfVector;
 				m_matrix = mat;
@@ -364,16 +364,16 @@ namespace SelsaTo
 				return new agxCollide.Box(ConversionUtils.ConvertVector(HalfVector));
 			}
 
-			public ixdedor.AffineMatrix4x4 CenterMatrix { get { return m_matrix; } }
+			public agx.AffineMatrix4x4 CenterMatrix { get { return m_matrix; } }
 		}
 
 		public class Cylinder : INonMeshAgxShape
 		{
 			private double m_radius;
 			private double m_height;
-			private ixdedor.AffineMatrix4x4 m_matrix;
+			private agx.AffineMatrix4x4 m_matrix;
 
-			public Cylinder(double rad, double height, ixdedor.AffineMatrix4x4 mat)
+			public Cylinder(double rad, double height, agx.AffineMatrix4x4 mat)
 			{
 				m_radius = rad;
 				m_height = height;
@@ -385,7 +385,7 @@ namespace SelsaTo
 				return new agxCollide.Cylinder(m_radius, m_height);
 			}
 
-			public ixdedor.AffineMatrix4x4 CenterMatrix { get { return m_matrix; } }
+			public agx.AffineMatrix4x4 CenterMatrix { get { return m_matrix; } }
 		}
 	}
 
@@ -449,7 +449,7 @@ namespace SelsaTo
 			}
 		}
 
-		public agxCollide.Shape GetShapeAndMatrix(out ixdedor.AffineMatrix4x4 outCenterMatrix, BadShapes badShapes,
+		public agxCollide.Shape GetShapeAndMatrix(out agx.AffineMatrix4x4 outCenterMatrix, BadShapes badShapes,
 												  DynamicsObjects dos, bool shouldUseConvexDetection = false)
 		{
 			// Primitive shapes create a new collision shape on every call.
@@ -463,7 +463,7 @@ namespace SelsaTo
 			var mesh = m_shape as MeshUtils.Mesh;
 			if (mesh == null)
 			{
-				outCenterMatrix = default(ixdedor.AffineMatrix4x4);
+				outCenterMatrix = default(agx.AffineMatrix4x4);
 				return null;
 			}
 
@@ -473,7 +473,7 @@ namespace SelsaTo
 				m_hasAgxTrimesh = true;
 			}
 			// Mesh vertices are already in body coordinates, so the matrix is the identity.
-			outCenterMatrix = ixdedor.AffineMatrix4x4.identity();
+			outCenterMatrix = agx.AffineMatrix4x4.identity();
 			if (m_agxTrimesh == null) return null;
 
 			try

@@ -41,7 +41,7 @@ namespace SelsaTo
 			if (!DiffValues(inertia[2], inertia[6], 1e-9)) return false;
 			if (!DiffValues(inertia[5], inertia[7], 1e-9)) return false;
 
-			var spdInertia = new ixdedor.SPDMatrix3x3(inertia[0], inertia[1], inertia[2],
+			var spdInertia = new agx.SPDMatrix3x3(inertia[0], inertia[1], inertia[2],
 					inertia[3], inertia[4], inertia[5],
 					inertia[6], inertia[7], inertia[8]);
 			// The symmetry check alone is not enough: the engine also rejects matrices that are
@@ -55,11 +55,11 @@ namespace SelsaTo
 		{
 			// Each level is created before it is pushed, because pushing a structure that does not
 			// exist yet would leave the config cursor in the wrong place.
-			if (!ixdedor.ConfigSingleton.settings().exist("AgX")) ixdedor.ConfigSingleton.settings().add("AgX");
-			ixdedor.ConfigSingleton.settings().push("AgX");
+			if (!agx.ConfigSingleton.settings().exist("AgX")) agx.ConfigSingleton.settings().add("AgX");
+			agx.ConfigSingleton.settings().push("AgX");
 
-			if (!ixdedor.ConfigSingleton.settings().exist("GranularBodySystem")) ixdedor.ConfigSingleton.settings().add("GranularBodySystem");
-			ixdedor.ConfigSingleton.settings().push("GranularBodySystem");
+			if (!agx.ConfigSingleton.settings().exist("GranularBodySystem")) agx.ConfigSingleton.settings().add("GranularBodySystem");
+			agx.ConfigSingleton.settings().push("GranularBodySystem");
 
 			var hasRollingResistance = settings.UseRollingResistance;
 			var hasTwistingResistance = settings.UseTwistingResistance;
@@ -71,11 +71,11 @@ namespace SelsaTo
 
 			// The key is added with the mode when it is missing and then always set, so a stale
 			// value from an earlier run is overwritten.
-			if (!ixdedor.ConfigSingleton.settings().exist("ContactMode")) ixdedor.ConfigSingleton.settings().add("ContactMode", mode);
-			ixdedor.ConfigSingleton.settings().set("ContactMode", mode);
+			if (!agx.ConfigSingleton.settings().exist("ContactMode")) agx.ConfigSingleton.settings().add("ContactMode", mode);
+			agx.ConfigSingleton.settings().set("ContactMode", mode);
 			// This pops the structure pushed by the two push calls above, so the config cursor
 			// returns to where it started.
-			ixdedor.ConfigSingleton.settings().pop(agxCFG.ConfigScript.StructSelection.JSON_STRUCTURE);
+			agx.ConfigSingleton.settings().pop(agxCFG.ConfigScript.StructSelection.JSON_STRUCTURE);
 		}
 
 		public static void SetupCollisionGroupManager(SimulationData simulationData, Wrappers.V1.SimulationWrapper settings, DynamicsObjects dos)
@@ -97,7 +97,7 @@ namespace SelsaTo
 		{
 			simulationData.Simulation.getDynamicsSystem().setEnableContactWarmstarting(true);
 
-			simulationData.Simulation.setUniformGravity(new ixdedor.Vec3(settings.Gravity[0],
+			simulationData.Simulation.setUniformGravity(new agx.Vec3(settings.Gravity[0],
 											   settings.Gravity[1],
 											   settings.Gravity[2]));
 
@@ -202,7 +202,7 @@ namespace SelsaTo
 				{
 					// A null body means the wrapper was empty. It is skipped, so no entry for it
 					// is added to simulationData.
-					ixdedor.RigidBody agxRB = CreateAgxRigidBody(simulationData, progressTracker, subOS, materialManager, badShapes, dos,
+					agx.RigidBody agxRB = CreateAgxRigidBody(simulationData, progressTracker, subOS, materialManager, badShapes, dos,
 								isUndoOrRedoStep);
 					if (agxRB != null)
 						simulationData.AddRigidBody(subOS.Subject, agxRB);
@@ -417,7 +417,7 @@ namespace SelsaTo
 							CallableWithObserverFrameDataSeries(simulationData.ContactForces, curve.XAxis.CallString,
 								simulationData.GetAgxBody(curve.XAxis.FirstContact),
 								simulationData.GetAgxBody(curve.XAxis.SecondContact),
-								ixdedor.ContactForceReader.ContactType.NORMAL, curve.XAxis.Name);
+								agx.ContactForceReader.ContactType.NORMAL, curve.XAxis.Name);
 						((agxPlot.DataSeries)retval1).setStatistic(agxUtil.MedianStatistic.make_statistic(6));
 						if (curve.XAxis.RelativeObserver != null)
             			{
@@ -431,7 +431,7 @@ namespace SelsaTo
 							CallableWithObserverFrameDataSeries(simulationData.ContactForces, curve.XAxis.CallString,
 								simulationData.GetAgxBody(curve.XAxis.FirstContact),
 								simulationData.GetAgxBody(curve.XAxis.SecondContact),
-								ixdedor.ContactForceReader.ContactType.TANGENTIAL, curve.XAxis.Name);
+								agx.ContactForceReader.ContactType.TANGENTIAL, curve.XAxis.Name);
 						if (curve.XAxis.RelativeObserver != null)
 						{
 							retval2.setRelativeFunction(GetRelativeCallString(curve.XAxis.CallString), simulationData.GetAgxObserverFrame(curve.XAxis.RelativeObserver.Subject), observerFrame);
@@ -544,7 +544,7 @@ namespace SelsaTo
 							CallableWithObserverFrameDataSeries(simulationData.ContactForces, curve.YAxis.CallString,
 								simulationData.GetAgxBody(curve.YAxis.FirstContact),
 								simulationData.GetAgxBody(curve.YAxis.SecondContact),
-								ixdedor.ContactForceReader.ContactType.NORMAL, curve.YAxis.Name);
+								agx.ContactForceReader.ContactType.NORMAL, curve.YAxis.Name);
 						((agxPlot.DataSeries)retval1).setStatistic(agxUtil.MedianStatistic.make_statistic(6));
 						if (curve.YAxis.RelativeObserver != null)
 						{
@@ -558,7 +558,7 @@ namespace SelsaTo
 							CallableWithObserverFrameDataSeries(simulationData.ContactForces, curve.YAxis.CallString,
 								simulationData.GetAgxBody(curve.YAxis.FirstContact),
 								simulationData.GetAgxBody(curve.YAxis.SecondContact),
-								ixdedor.ContactForceReader.ContactType.TANGENTIAL, curve.YAxis.Name);
+								agx.ContactForceReader.ContactType.TANGENTIAL, curve.YAxis.Name);
 						if (curve.YAxis.RelativeObserver != null)
 						{
 							retval2.setRelativeFunction(GetRelativeCallString(curve.YAxis.CallString), simulationData.GetAgxObserverFrame(curve.YAxis.RelativeObserver.Subject), observerFrame);
@@ -702,7 +702,7 @@ namespace SelsaTo
 		{
 			foreach (var constraint in dos.Constraints)
 			{
-				ixdedor.Constraint agxConstraint = CreateAgxConstraint(simulationData, constraint, dos, isUndoOrRedoStep);
+				agx.Constraint agxConstraint = CreateAgxConstraint(simulationData, constraint, dos, isUndoOrRedoStep);
 				if (agxConstraint != null)
 					simulationData.AddConstraint(constraint.Subject, agxConstraint);
 			}
@@ -716,7 +716,7 @@ namespace SelsaTo
 		{
 			foreach (var observer in dos.Observers)
 			{
-				ixdedor.ObserverFrame agxObserver = CreateAgxObserverFrame(simulationData, observer, dos, isUndoOrRedoStep);
+				agx.ObserverFrame agxObserver = CreateAgxObserverFrame(simulationData, observer, dos, isUndoOrRedoStep);
 				if (agxObserver != null)
 				{
 					simulationData.AddObserver(observer.Subject, agxObserver);
@@ -871,7 +871,7 @@ namespace SelsaTo
 		{
 			foreach (var constraint in constraints)
 			{
-				ixdedor.Constraint agxConstraint = simulationData.GetConstraint(constraint);
+				agx.Constraint agxConstraint = simulationData.GetConstraint(constraint);
 				if (agxConstraint != null)
 				{
 					AddControllers(simulationData, constraint, agxConstraint);
@@ -934,7 +934,7 @@ namespace SelsaTo
 			}
 		}
 
-		public static void AddControllers(SimulationData simulationData, Wrappers.V1.ConstraintWrapper wrapper, ixdedor.Constraint constraint)
+		public static void AddControllers(SimulationData simulationData, Wrappers.V1.ConstraintWrapper wrapper, agx.Constraint constraint)
 		{
 			var operations = wrapper.GetOperations(false);
 			switch (wrapper.CType)
@@ -944,7 +944,7 @@ namespace SelsaTo
 					{
 						// Hinges and prismatic joints share the 1-DOF action set. casted is the
 						// same constraint seen as a 1-DOF type.
-						ixdedor.Constraint1DOF casted = constraint as ixdedor.Constraint1DOF;
+						agx.Constraint1DOF casted = constraint as agx.Constraint1DOF;
 						foreach (Wrappers.V1.ConstraintWrapper.Operation operation in operations)
 						{
 							if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.GENERAL_ENABLED)
@@ -1061,7 +1061,7 @@ namespace SelsaTo
 					{
 						// For cylindrical joints, DOF.FIRST is the linear axis and DOF.SECOND the
 						// angular axis, matching the Linear/Angular operation names.
-						ixdedor.Constraint2DOF casted = constraint as ixdedor.Constraint2DOF;
+						agx.Constraint2DOF casted = constraint as agx.Constraint2DOF;
 						foreach (Wrappers.V1.ConstraintWrapper.Operation operation in operations)
 						{
 							if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.GENERAL_ENABLED)
@@ -1073,70 +1073,70 @@ namespace SelsaTo
 							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.LOCK_ELASTICITY_LINEAR)
 							{
 								simulationData.AddAction(agxControl.Action.setLockCompliance(
-															   operation.Time, casted, ixdedor.Constraint2DOF.DOF.FIRST,
+															   operation.Time, casted, agx.Constraint2DOF.DOF.FIRST,
 															   Wrappers.V1.ConstraintWrapper.
 							ElasticityToCompliance(operation.Value)));
 							}
 							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.LOCK_DAMPING_LINEAR)
 							{
 								simulationData.AddAction(
-									agxControl.Action.setLockDamping(operation.Time, casted, ixdedor.Constraint2DOF.DOF.FIRST,
+									agxControl.Action.setLockDamping(operation.Time, casted, agx.Constraint2DOF.DOF.FIRST,
 														 agxUtil.agxUtilSWIG.convertDampingCoefficientToSpookDamping(
 															 operation.Value, wrapper.GetLinearLockElasticityAtTime(operation.Time))));
 							}
 							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.LOCK_ELASTICITY_ANGULAR)
 							{
 								simulationData.AddAction(agxControl.Action.setLockCompliance(
-															   operation.Time, casted, ixdedor.Constraint2DOF.DOF.SECOND,
+															   operation.Time, casted, agx.Constraint2DOF.DOF.SECOND,
 															   Wrappers.V1.ConstraintWrapper.
 							ElasticityToCompliance(operation.Value)));
 							}
 							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.LOCK_DAMPING_ANGULAR)
 							{
 								simulationData.AddAction(
-									agxControl.Action.setLockDamping(operation.Time, casted, ixdedor.Constraint2DOF.DOF.SECOND,
+									agxControl.Action.setLockDamping(operation.Time, casted, agx.Constraint2DOF.DOF.SECOND,
 														 agxUtil.agxUtilSWIG.convertDampingCoefficientToSpookDamping(
 															 operation.Value, wrapper.GetAngularLockElasticityAtTime(operation.Time))));
 							}
 							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.LOCK_ENABLED_LINEAR)
 							{
-								simulationData.AddAction(agxControl.Action.enableLock(operation.Time, casted, ixdedor.Constraint2DOF.DOF.FIRST,
+								simulationData.AddAction(agxControl.Action.enableLock(operation.Time, casted, agx.Constraint2DOF.DOF.FIRST,
 																  Wrappers.V1.ConstraintWrapper.
 							BoolAttribute.Convert(operation.Value)));
 							}
 							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.LOCK_ENABLED_ANGULAR)
 							{
 								simulationData.AddAction(agxControl.Action.enableLock(
-															   operation.Time, casted, ixdedor.Constraint2DOF.DOF.SECOND,
+															   operation.Time, casted, agx.Constraint2DOF.DOF.SECOND,
 															   Wrappers.V1.ConstraintWrapper.BoolAttribute.Convert(operation.Value)));
 							}
 							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.LOCK_FORCE_LINEAR)
 							{
 								simulationData.AddAction(
-									agxControl.Action.setLockMinForceRange(operation.Time, casted, ixdedor.Constraint2DOF.DOF.FIRST, operation.Value));
+									agxControl.Action.setLockMinForceRange(operation.Time, casted, agx.Constraint2DOF.DOF.FIRST, operation.Value));
 								simulationData.AddAction(agxControl.Action.
 									setLockMaxForceRange(operation.Time, casted,
-														 ixdedor.Constraint2DOF.DOF.FIRST, operation.SecondaryValue));
+														 agx.Constraint2DOF.DOF.FIRST, operation.SecondaryValue));
 							}
 							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.LOCK_FORCE_ANGULAR)
 							{
 								simulationData.AddAction(
-									agxControl.Action.setLockMinForceRange(operation.Time, casted, ixdedor.Constraint2DOF.DOF.SECOND, operation.Value));
+									agxControl.Action.setLockMinForceRange(operation.Time, casted, agx.Constraint2DOF.DOF.SECOND, operation.Value));
 								simulationData.AddAction(agxControl.Action.
 									setLockMaxForceRange(operation.Time, casted,
-														 ixdedor.Constraint2DOF.DOF.SECOND, operation.SecondaryValue));
+														 agx.Constraint2DOF.DOF.SECOND, operation.SecondaryValue));
 							}
 							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.LOCK_POSITION_LINEAR)
 							{
 								if (operation.UseState)
 								{
 									simulationData.AddAction(agxControl.Action.setLockPositionToCurrent(
-																   operation.Time, casted, ixdedor.Constraint2DOF.DOF.FIRST));
+																   operation.Time, casted, agx.Constraint2DOF.DOF.FIRST));
 								}
 								else
 								{
 									simulationData.AddAction(agxControl.Action.
-										setLockPosition(operation.Time, casted, ixdedor.Constraint2DOF.
+										setLockPosition(operation.Time, casted, agx.Constraint2DOF.
 																		DOF.FIRST, operation.Value));
 								}
 							}
@@ -1145,152 +1145,152 @@ namespace SelsaTo
 								if (operation.UseState)
 								{
 									simulationData.AddAction(agxControl.Action.setLockPositionToCurrent(
-																   operation.Time, casted, ixdedor.Constraint2DOF.DOF.SECOND));
+																   operation.Time, casted, agx.Constraint2DOF.DOF.SECOND));
 								}
 								else
 								{
 									simulationData.AddAction(agxControl.Action.
-										setLockPosition(operation.Time, casted, ixdedor.Constraint2DOF.
+										setLockPosition(operation.Time, casted, agx.Constraint2DOF.
 																		DOF.SECOND, operation.Value));
 								}
 							}
 							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.MOTOR_ELASTICITY_LINEAR)
 							{
 								simulationData.AddAction(agxControl.Action.setMotorCompliance(
-															   operation.Time, casted, ixdedor.Constraint2DOF.DOF.FIRST,
+															   operation.Time, casted, agx.Constraint2DOF.DOF.FIRST,
 															   Wrappers.V1.ConstraintWrapper.
 							ElasticityToCompliance(operation.Value)));
 							}
 							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.MOTOR_DAMPING_LINEAR)
 							{
 								simulationData.AddAction(
-									agxControl.Action.setMotorDamping(operation.Time, casted, ixdedor.Constraint2DOF.DOF.FIRST,
+									agxControl.Action.setMotorDamping(operation.Time, casted, agx.Constraint2DOF.DOF.FIRST,
 														  agxUtil.agxUtilSWIG.convertDampingCoefficientToSpookDamping(
 															  operation.Value, wrapper.GetLinearMotorElasticityAtTime(operation.Time))));
 							}
 							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.MOTOR_ELASTICITY_ANGULAR)
 							{
 								simulationData.AddAction(agxControl.Action.setMotorCompliance(
-															   operation.Time, casted, ixdedor.Constraint2DOF.DOF.SECOND,
+															   operation.Time, casted, agx.Constraint2DOF.DOF.SECOND,
 															   Wrappers.V1.ConstraintWrapper.
 							ElasticityToCompliance(operation.Value)));
 							}
 							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.MOTOR_DAMPING_ANGULAR)
 							{
 								simulationData.AddAction(
-									agxControl.Action.setMotorDamping(operation.Time, casted, ixdedor.Constraint2DOF.DOF.SECOND,
+									agxControl.Action.setMotorDamping(operation.Time, casted, agx.Constraint2DOF.DOF.SECOND,
 														  agxUtil.agxUtilSWIG.convertDampingCoefficientToSpookDamping(
 															  operation.Value, wrapper.GetAngularMotorElasticityAtTime(operation.Time))));
 							}
 							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.MOTOR_ENABLED_LINEAR)
 							{
-								simulationData.AddAction(agxControl.Action.enableMotor(operation.Time, casted, ixdedor.Constraint2DOF.DOF.FIRST,
+								simulationData.AddAction(agxControl.Action.enableMotor(operation.Time, casted, agx.Constraint2DOF.DOF.FIRST,
 																   Wrappers.V1.ConstraintWrapper.
 							BoolAttribute.Convert(operation.Value)));
 							}
 							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.MOTOR_ENABLED_ANGULAR)
 							{
 								simulationData.AddAction(agxControl.Action.enableMotor(
-															   operation.Time, casted, ixdedor.Constraint2DOF.DOF.SECOND,
+															   operation.Time, casted, agx.Constraint2DOF.DOF.SECOND,
 															   Wrappers.V1.ConstraintWrapper.BoolAttribute.Convert(operation.Value)));
 							}
 							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.MOTOR_FORCE_LINEAR)
 							{
 								simulationData.AddAction(
-									agxControl.Action.setMotorMinForceRange(operation.Time, casted, ixdedor.Constraint2DOF.DOF.FIRST, operation.Value));
+									agxControl.Action.setMotorMinForceRange(operation.Time, casted, agx.Constraint2DOF.DOF.FIRST, operation.Value));
 								simulationData.AddAction(agxControl.Action.
 									setMotorMaxForceRange(operation.Time, casted,
-														  ixdedor.Constraint2DOF.DOF.FIRST, operation.SecondaryValue));
+														  agx.Constraint2DOF.DOF.FIRST, operation.SecondaryValue));
 							}
 							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.MOTOR_FORCE_ANGULAR)
 							{
 								simulationData.AddAction(
-									agxControl.Action.setMotorMinForceRange(operation.Time, casted, ixdedor.Constraint2DOF.DOF.SECOND, operation.Value));
+									agxControl.Action.setMotorMinForceRange(operation.Time, casted, agx.Constraint2DOF.DOF.SECOND, operation.Value));
 								simulationData.AddAction(agxControl.Action.
 									setMotorMaxForceRange(operation.Time, casted,
-														  ixdedor.Constraint2DOF.DOF.SECOND, operation.SecondaryValue));
+														  agx.Constraint2DOF.DOF.SECOND, operation.SecondaryValue));
 							}
 							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.MOTOR_VELOCITY_LINEAR)
 							{
 								simulationData.AddAction(agxControl.Action.setMotorSpeed(
-															   operation.Time, casted, ixdedor.Constraint2DOF.DOF.FIRST, operation.Value));
+															   operation.Time, casted, agx.Constraint2DOF.DOF.FIRST, operation.Value));
 							}
 							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.MOTOR_VELOCITY_ANGULAR)
 							{
 								simulationData.AddAction(agxControl.Action.setMotorSpeed(
-															   operation.Time, casted, ixdedor.Constraint2DOF.DOF.SECOND, operation.Value));
+															   operation.Time, casted, agx.Constraint2DOF.DOF.SECOND, operation.Value));
 							}
 							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.RANGE_ELASTICITY_LINEAR)
 							{
 								simulationData.AddAction(agxControl.Action.setRangeCompliance(
-															   operation.Time, casted, ixdedor.Constraint2DOF.DOF.FIRST,
+															   operation.Time, casted, agx.Constraint2DOF.DOF.FIRST,
 															   Wrappers.V1.ConstraintWrapper.
 							ElasticityToCompliance(operation.Value)));
 							}
 							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.RANGE_ELASTICITY_ANGULAR)
 							{
 								simulationData.AddAction(agxControl.Action.setRangeCompliance(
-															   operation.Time, casted, ixdedor.Constraint2DOF.DOF.SECOND,
+															   operation.Time, casted, agx.Constraint2DOF.DOF.SECOND,
 															   Wrappers.V1.ConstraintWrapper.
 							ElasticityToCompliance(operation.Value)));
 							}
 							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.RANGE_DAMPING_LINEAR)
 							{
 								simulationData.AddAction(
-									agxControl.Action.setRangeDamping(operation.Time, casted, ixdedor.Constraint2DOF.DOF.FIRST,
+									agxControl.Action.setRangeDamping(operation.Time, casted, agx.Constraint2DOF.DOF.FIRST,
 														  agxUtil.agxUtilSWIG.convertDampingCoefficientToSpookDamping(
 															  operation.Value, wrapper.GetLinearRangeElasticityAtTime(operation.Time))));
 							}
 							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.RANGE_DAMPING_ANGULAR)
 							{
 								simulationData.AddAction(
-									agxControl.Action.setRangeDamping(operation.Time, casted, ixdedor.Constraint2DOF.DOF.SECOND,
+									agxControl.Action.setRangeDamping(operation.Time, casted, agx.Constraint2DOF.DOF.SECOND,
 														  agxUtil.agxUtilSWIG.convertDampingCoefficientToSpookDamping(
 															  operation.Value, wrapper.GetAngularRangeElasticityAtTime(operation.Time))));
 							}
 							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.RANGE_ENABLED_LINEAR)
 							{
-								simulationData.AddAction(agxControl.Action.enableRange(operation.Time, casted, ixdedor.Constraint2DOF.DOF.FIRST,
+								simulationData.AddAction(agxControl.Action.enableRange(operation.Time, casted, agx.Constraint2DOF.DOF.FIRST,
 																   Wrappers.V1.ConstraintWrapper.
 							BoolAttribute.Convert(operation.Value)));
 							}
 							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.RANGE_ENABLED_ANGULAR)
 							{
 								simulationData.AddAction(agxControl.Action.enableRange(
-															   operation.Time, casted, ixdedor.Constraint2DOF.DOF.SECOND,
+															   operation.Time, casted, agx.Constraint2DOF.DOF.SECOND,
 															   Wrappers.V1.ConstraintWrapper.BoolAttribute.Convert(operation.Value)));
 							}
 							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.RANGE_FORCE_LINEAR)
 							{
 								simulationData.AddAction(
-									agxControl.Action.setRangeMinForceRange(operation.Time, casted, ixdedor.Constraint2DOF.DOF.FIRST, operation.Value));
+									agxControl.Action.setRangeMinForceRange(operation.Time, casted, agx.Constraint2DOF.DOF.FIRST, operation.Value));
 								simulationData.AddAction(agxControl.Action.
 									setRangeMaxForceRange(operation.Time, casted,
-														  ixdedor.Constraint2DOF.DOF.FIRST, operation.SecondaryValue));
+														  agx.Constraint2DOF.DOF.FIRST, operation.SecondaryValue));
 							}
 							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.RANGE_FORCE_ANGULAR)
 							{
 								simulationData.AddAction(
-									agxControl.Action.setRangeMinForceRange(operation.Time, casted, ixdedor.Constraint2DOF.DOF.SECOND, operation.Value));
+									agxControl.Action.setRangeMinForceRange(operation.Time, casted, agx.Constraint2DOF.DOF.SECOND, operation.Value));
 								simulationData.AddAction(agxControl.Action.
 									setRangeMaxForceRange(operation.Time, casted,
-														  ixdedor.Constraint2DOF.DOF.SECOND, operation.SecondaryValue));
+														  agx.Constraint2DOF.DOF.SECOND, operation.SecondaryValue));
 							}
 							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.RANGE_RANGE_LINEAR)
 							{
 								simulationData.AddAction(
-									agxControl.Action.setRangeMinRange(operation.Time, casted, ixdedor.Constraint2DOF.DOF.FIRST, operation.Value));
+									agxControl.Action.setRangeMinRange(operation.Time, casted, agx.Constraint2DOF.DOF.FIRST, operation.Value));
 								simulationData.AddAction(agxControl.Action.
 									setRangeMaxRange(operation.Time, casted,
-													 ixdedor.Constraint2DOF.DOF.FIRST, operation.SecondaryValue));
+													 agx.Constraint2DOF.DOF.FIRST, operation.SecondaryValue));
 							}
 							else if (operation.Attribute == Wrappers.V1.ConstraintWrapper.SequenceAttributes.RANGE_RANGE_ANGULAR)
 							{
 								simulationData.AddAction(
-									agxControl.Action.setRangeMinRange(operation.Time, casted, ixdedor.Constraint2DOF.DOF.SECOND, operation.Value));
+									agxControl.Action.setRangeMinRange(operation.Time, casted, agx.Constraint2DOF.DOF.SECOND, operation.Value));
 								simulationData.AddAction(agxControl.Action.
 									setRangeMaxRange(operation.Time, casted,
-													 ixdedor.Constraint2DOF.DOF.SECOND, operation.SecondaryValue));
+													 agx.Constraint2DOF.DOF.SECOND, operation.SecondaryValue));
 							}
 						}
 						break;
@@ -1300,7 +1300,7 @@ namespace SelsaTo
 
 
 		public static void AddControllers(SimulationData simulationData,
-						  Wrappers.V1.EmitterWrapper wrapper, ixdedor.Emitter emitter)
+						  Wrappers.V1.EmitterWrapper wrapper, agx.Emitter emitter)
 		{
 			var operations = wrapper.GetOperations();
 			foreach (Wrappers.V1.ConstraintWrapper.Operation operation in operations)
@@ -1380,10 +1380,10 @@ namespace SelsaTo
 			// object in two different root documents therefore gets two different UUIDs, while
 			// reloading the same document reproduces the same one. A missing document or main part
 			// adds nothing to the prefix.
-			return ixdedor.Uuid.generateFromString((docObject.Document?.MainPart?.DisplayName ?? "") + candidate).ToString();
+			return agx.Uuid.generateFromString((docObject.Document?.MainPart?.DisplayName ?? "") + candidate).ToString();
 		}
 
-		public static ixdedor.RigidBody CreateAgxRigidBody(SimulationData simulationData, SharedProgressTracker progressTracker,
+		public static agx.RigidBody CreateAgxRigidBody(SimulationData simulationData, SharedProgressTracker progressTracker,
 								   Wrappers.V1.RigidBodyWrapper rigidBody, MaterialManager materialManager,
 								   BadShapes badShapes, DynamicsObjects dos, bool isUndoOrRedoStep)
 		{
@@ -1393,13 +1393,13 @@ namespace SelsaTo
 
 			var rbMatrix = rigidBody.GetRigidBodyTransform(dos);
 			bool hasDisabledOrSensorGeometries = false;
-			var agxRigidBody = new ixdedor.RigidBody();
+			var agxRigidBody = new agx.RigidBody();
 
 			// We have to store how you were defined, not where you happen to be.
 			var candidate = GetUuidFromMonikerAndRoot(rigidBody.Subject);
 			// The UUID comes from how the body is defined, not from its current pose, so it is
 			// stable across moves.
-			agxRigidBody.setUuid(ixdedor.Uuid.generateFromString(candidate));
+			agxRigidBody.setUuid(agx.Uuid.generateFromString(candidate));
 
 			agxRigidBody.getPropertyContainer().addPropertyString("uuid", ExtractUuid(rigidBody.Subject));
 
@@ -1413,7 +1413,7 @@ namespace SelsaTo
 			foreach (var subRigidBodyObject in subRigidBodies)
 			{
 				var subRigidBodyWrapper = SpaceClaim.Api.V251.CustomWrapper<Wrappers.V1.SubRigidBodyWrapper>.GetWrapper(subRigidBodyObject.Master);
-				ixdedor.AffineMatrix4x4 subRB = ixdedor.AffineMatrix4x4.identity();
+				agx.AffineMatrix4x4 subRB = agx.AffineMatrix4x4.identity();
 				try
 				{
 					bool mirrored;
@@ -1586,8 +1586,8 @@ namespace SelsaTo
 
 			// The node is rotated so its Z axis points along the segment and is then placed at the
 			// segment's start.
-			var rot = ixdedor.AffineMatrix4x4.rotate(ixdedor.Vec3.Z_AXIS(), ConversionUtils.ToAgxVector(pivotDirection));
-			var translent = ixdedor.AffineMatrix4x4.translate(ConversionUtils.ToVector(freeEnd));
+			var rot = agx.AffineMatrix4x4.rotate(agx.Vec3.Z_AXIS(), ConversionUtils.ToAgxVector(pivotDirection));
+			var translent = agx.AffineMatrix4x4.translate(ConversionUtils.ToVector(freeEnd));
 			agxModel.Deformable1DNodeRef node = new agxModel.Deformable1DNodeRef(
 				new agxModel.Deformable1DNode(rot * translent));
 			route.add(node, cable.SegmentLength);
@@ -1628,7 +1628,7 @@ namespace SelsaTo
 			simulationData.AddCableNode(cable.Subject, node, currentSegment.Index);
 		}
 
-		private static bool MatrixClose(double[] matrixA, ixdedor.SPDMatrix3x3 matrixB)
+		private static bool MatrixClose(double[] matrixA, agx.SPDMatrix3x3 matrixB)
 		{
 			var biggestDiff = 0.0;
 			var biggestVal = 0.0;
@@ -1652,7 +1652,7 @@ namespace SelsaTo
 			return biggestDiff < biggestVal / 10;
 		}
 
-		private static void SetRigidBodySettings(Wrappers.V1.RigidBodyWrapper wrapper, ixdedor.RigidBody rigidBody,
+		private static void SetRigidBodySettings(Wrappers.V1.RigidBodyWrapper wrapper, agx.RigidBody rigidBody,
 							 bool hasDisabledOrSensorGeometries, Matrix rbMatrix, bool isUndoOrRedoStep, DynamicsObjects dos, out Wrappers.V1.RigidBodyWrapper mirroredRigidBody)
 		{
 			mirroredRigidBody = null;
@@ -1660,21 +1660,21 @@ namespace SelsaTo
 			// A motion-control value not listed here leaves the engine's default in place.
 			if (wrapper.MotionControl == Wrappers.V1.RigidBodyWrapper.MOTIONCONTROL_DYNAMICS)
 			{
-				rigidBody.setMotionControl(ixdedor.RigidBody.MotionControl.DYNAMICS);
+				rigidBody.setMotionControl(agx.RigidBody.MotionControl.DYNAMICS);
 			}
 			else if (wrapper.MotionControl == Wrappers.V1.RigidBodyWrapper.MOTIONCONTROL_STATIC)
 			{
-				rigidBody.setMotionControl(ixdedor.RigidBody.MotionControl.STATIC);
+				rigidBody.setMotionControl(agx.RigidBody.MotionControl.STATIC);
 			}
 			else if (wrapper.MotionControl == Wrappers.V1.RigidBodyWrapper.MOTIONCONTROL_KINEMATICS)
 			{
-				rigidBody.setMotionControl(ixdedor.RigidBody.MotionControl.KINEMATICS);
+				rigidBody.setMotionControl(agx.RigidBody.MotionControl.KINEMATICS);
 			}
 
 			var velocity = wrapper.InitialVelocityAxis;
-			var initVelocity = new ixdedor.Vec3(velocity[0], velocity[1], velocity[2]);
+			var initVelocity = new agx.Vec3(velocity[0], velocity[1], velocity[2]);
 			var initAngVelocity = wrapper.InitialAngularVelocityAxis;
-			var initAngV = new ixdedor.Vec3(initAngVelocity[0], initAngVelocity[1], initAngVelocity[2]);
+			var initAngV = new agx.Vec3(initAngVelocity[0], initAngVelocity[1], initAngVelocity[2]);
 
 			rigidBody.setVelocity(initVelocity);
 			rigidBody.setAngularVelocity(initAngV);
@@ -1720,16 +1720,16 @@ namespace SelsaTo
 				// inertia is kept in that case.
 				if (isntDefaultIdentity)
 				{
-					var matrixNoRotation = new ixdedor.Matrix3x3(matrix[0], matrix[1], matrix[2],
+					var matrixNoRotation = new agx.Matrix3x3(matrix[0], matrix[1], matrix[2],
 															 matrix[3], matrix[4], matrix[5],
 															 matrix[6], matrix[7], matrix[8]);
-					rigidBody.getMassProperties().setInertiaTensor(new ixdedor.SPDMatrix3x3(matrixNoRotation));
+					rigidBody.getMassProperties().setInertiaTensor(new agx.SPDMatrix3x3(matrixNoRotation));
 				}
 			}
 			else
 			{
 				SpaceClaimUtils.ReportDocObj(wrapper.Controller, wrapper.Subject, SpaceClaim.Api.V251.StatusMessageType.Warning, Properties.Resources.BodyHasNoMassMessage, wrapper.Name);
-				rigidBody.setMotionControl(ixdedor.RigidBody.MotionControl.KINEMATICS);
+				rigidBody.setMotionControl(agx.RigidBody.MotionControl.KINEMATICS);
 			}
 
 			// The start pose is stored only on a fresh setup. Undo and redo keep the earlier
@@ -1776,7 +1776,7 @@ namespace SelsaTo
 				}
 			}
 
-			ixdedor.AffineMatrix4x4 shapeMatrix;
+			agx.AffineMatrix4x4 shapeMatrix;
 			var agxGeometry = shapeInfo.GetShapeAndMatrix(out shapeMatrix, badShapes, dos, shouldUseConvexDetection);
 			if (agxGeometry == null)
 				return null;
@@ -1791,7 +1791,7 @@ namespace SelsaTo
 			if (conveyorBelt != null && conveyorBelt.Enable)
 			{
 				//A conveyor only has one DBM so no ordinal needed
-				var points = new ixdedor.Vec3Vector();
+				var points = new agx.Vec3Vector();
 				points.Capacity = conveyorBelt.Points.Count;
 				foreach (Point point in conveyorBelt.Points)
 					points.Add(ConversionUtils.ToVector(point));
@@ -1825,7 +1825,7 @@ namespace SelsaTo
 
 			agxGeom.getPropertyContainer().addPropertyString("uuid", ExtractUuid(shapeInfo.DesignBodyMesh.DocObject));
 			// Conveyor geometry takes the conveyor's UUID, and plain geometry takes its own.
-			agxGeom.setUuid(ixdedor.Uuid.generateFromString(candidate));
+			agxGeom.setUuid(agx.Uuid.generateFromString(candidate));
 			if (addToSimulation)
 			{
 				simulationData.Simulation.add(agxGeom);
@@ -1833,7 +1833,7 @@ namespace SelsaTo
 
 			// The shape gets a separate UUID object with the same value as its geometry, so both
 			// share one identifier.
-			var uuidCopy = ixdedor.Uuid.generateFromString(agxGeom.getUuid().str());
+			var uuidCopy = agx.Uuid.generateFromString(agxGeom.getUuid().str());
 			agxGeometry.setUuid(uuidCopy);
 
 			return agxGeom;
@@ -1851,14 +1851,14 @@ namespace SelsaTo
 				geometry.setSensor(wrapper.IsSensor);
 				if (adaptSurfaceVelocity)
 				{
-					geometry.setSurfaceVelocity(new ixdedor.Vec3f((float)wrapper.SurfaceVelocityX, (float)wrapper.SurfaceVelocityY, (float)wrapper.SurfaceVelocityZ));
+					geometry.setSurfaceVelocity(new agx.Vec3f((float)wrapper.SurfaceVelocityX, (float)wrapper.SurfaceVelocityY, (float)wrapper.SurfaceVelocityZ));
 				}
 
 				var material = MaterialManager.GetMaterialFromDesignBodyMesh(mesh);
 				var agxMaterial = materialManager.GetOrCreateAgXMaterial(material);
 				// The material UUID comes from the mesh and the material together, so one material
 				// on two meshes can get two identifiers.
-				var uuidCopy = ixdedor.Uuid.generateFromString(materialManager.GenerateIdentifier(mesh.DocObject, material));
+				var uuidCopy = agx.Uuid.generateFromString(materialManager.GenerateIdentifier(mesh.DocObject, material));
 				agxMaterial.setUuid(uuidCopy);
 				geometry.setMaterial(agxMaterial);
 				geometry.setName(mesh.Name);
@@ -1876,7 +1876,7 @@ namespace SelsaTo
 			}
 		}
 
-		public static Matrix GetConstraintBaseTransform(ixdedor.Constraint constraint)
+		public static Matrix GetConstraintBaseTransform(agx.Constraint constraint)
 		{
 			var worldBaseRotation = constraint.getBodyAt(0).getTransform();
 			// The frame matrix is multiplied by the body transform on the right, which is the
@@ -1885,7 +1885,7 @@ namespace SelsaTo
 			return ConversionUtils.ConvertMatrix(constraint.getAttachment(0).getFrame().getMatrix() * worldBaseRotation);
 		}
 
-		public static Matrix GetConstraintAttachmentTransform(ixdedor.Constraint constraint)
+		public static Matrix GetConstraintAttachmentTransform(agx.Constraint constraint)
 		{
 			var worldAttachRotation = constraint.getBodyAt(1).getTransform();
 			return ConversionUtils.ConvertMatrix(constraint.getAttachment(1).getFrame().getMatrix() * worldAttachRotation);
@@ -1976,22 +1976,22 @@ namespace SelsaTo
 			return agxPythonScript;
 		}
 
-		public static ixdedor.ObserverFrame CreateAgxObserverFrame(SimulationData simulationData,
+		public static agx.ObserverFrame CreateAgxObserverFrame(SimulationData simulationData,
 								   Wrappers.V1.ObserverWrapper wrapper, DynamicsObjects dos, bool isUndoOrRedoStep)
 		{
 			if (wrapper.IsDeleted)
 				return null;
 
-			ixdedor.ObserverFrame agxObserver = null;
+			agx.ObserverFrame agxObserver = null;
 
-			agxObserver = new ixdedor.ObserverFrame();
+			agxObserver = new agx.ObserverFrame();
 			// Values are set before the UUID below, which then replaces any UUID set while the
 			// values were applied.
 			SetObserverValues(wrapper, agxObserver, simulationData, dos);
 
 			// We have to store how you were defined, not where you ended up.
 			var candidate = GetUuidFromMonikerAndRoot(wrapper.Subject);
-			agxObserver.setUuid(ixdedor.Uuid.generateFromString(candidate));
+			agxObserver.setUuid(agx.Uuid.generateFromString(candidate));
 
 			simulationData.Simulation.getDynamicsSystem().add(agxObserver);
 
@@ -2141,13 +2141,13 @@ namespace SelsaTo
 			}
 		}
 
-		public static ixdedor.Constraint CreateAgxConstraint(SimulationData simulationData, Wrappers.V1.ConstraintWrapper wrapper, DynamicsObjects dos,
+		public static agx.Constraint CreateAgxConstraint(SimulationData simulationData, Wrappers.V1.ConstraintWrapper wrapper, DynamicsObjects dos,
 							bool isUndoOrRedoStep)
 		{
 			if (wrapper.IsDeleted)
 				return null;
 
-			ixdedor.Constraint agxJoint = null;
+			agx.Constraint agxJoint = null;
 			var rigidBody1 = wrapper.GetRigidBodyBase(dos);
 			Wrappers.V1.RigidBodyWrapper rigidBody2 = null;
 			// A constraint with an attachment object is skipped when that object has no engine
@@ -2162,7 +2162,7 @@ namespace SelsaTo
 			// Only its placement is recorded, in the else branch.
 			if (wrapper.Attachment == null || rigidBody1.Subject != rigidBody2.Subject)
 			{
-				ixdedor.RigidBody agxBody1 = simulationData.GetAgxBody(rigidBody1.Subject);
+				agx.RigidBody agxBody1 = simulationData.GetAgxBody(rigidBody1.Subject);
 
 				if (agxBody1 == null)
 					return null;
@@ -2181,41 +2181,41 @@ namespace SelsaTo
 				var baseWorldMatrix = baseTransformMatrix * ConversionUtils.ConvertMatrix(rigidBody1.GetRigidBodyTransform(dos).Inverse, out mirrored);
 				if (!mirrored)
 					throw new Utils.Physics.PhysicsUtilsException(rigidBody1, Properties.Resources.MirroredObjectMessage);
-				ixdedor.Frame agxFrame = new ixdedor.Frame(baseWorldMatrix);
+				agx.Frame agxFrame = new agx.Frame(baseWorldMatrix);
 
 				var attachTransformMatrix = ConversionUtils.ConvertMatrix(isUndoOrRedoStep
 															  ? wrapper.AttachOriginalHookTransformation
 															  : wrapper.AttachHookTransformation, out mirrored);
 				var agxBody2 = (wrapper.Attachment == null) ? null : simulationData.GetAgxBody(rigidBody2.Subject);
 				// Without a second body, the attachment frame stays in world coordinates.
-				ixdedor.Frame agxFrame2 = (agxBody2 == null)
-						? new ixdedor.Frame(attachTransformMatrix)
-						: new ixdedor.Frame(attachTransformMatrix *
+				agx.Frame agxFrame2 = (agxBody2 == null)
+						? new agx.Frame(attachTransformMatrix)
+						: new agx.Frame(attachTransformMatrix *
 										ConversionUtils.ConvertMatrix(rigidBody2.GetRigidBodyTransform(dos).Inverse, out mirrored));
 				if (!mirrored)
 					throw new Utils.Physics.PhysicsUtilsException(rigidBody2, Properties.Resources.MirroredObjectMessage);
 
 				if (wrapper.CType == Wrappers.V1.ConstraintWrapper.ConstraintType.HINGE)
 				{
-					agxJoint = new ixdedor.Hinge(agxBody1, agxFrame, agxBody2, agxFrame2);
+					agxJoint = new agx.Hinge(agxBody1, agxFrame, agxBody2, agxFrame2);
 				}
 				else if (wrapper.CType == Wrappers.V1.ConstraintWrapper.ConstraintType.CYLINDRICAL)
 				{
-					agxJoint = new ixdedor.CylindricalJoint(agxBody1, agxFrame, agxBody2, agxFrame2);
+					agxJoint = new agx.CylindricalJoint(agxBody1, agxFrame, agxBody2, agxFrame2);
 				}
 				else if (wrapper.CType == Wrappers.V1.ConstraintWrapper.ConstraintType.PRISMATIC)
 				{
-					agxJoint = new ixdedor.Prismatic(agxBody1, agxFrame, agxBody2, agxFrame2);
+					agxJoint = new agx.Prismatic(agxBody1, agxFrame, agxBody2, agxFrame2);
 				}
 				else if (wrapper.CType == Wrappers.V1.ConstraintWrapper.ConstraintType.LOCK)
 				{
 					// A lock joint is set to use linearization.
-					agxJoint = new ixdedor.LockJoint(agxBody1, agxFrame, agxBody2, agxFrame2);
-					(agxJoint as ixdedor.LockJoint).setEnableLinearization(true);
+					agxJoint = new agx.LockJoint(agxBody1, agxFrame, agxBody2, agxFrame2);
+					(agxJoint as agx.LockJoint).setEnableLinearization(true);
 				}
 				else if (wrapper.CType == Wrappers.V1.ConstraintWrapper.ConstraintType.BALL)
 				{
-					agxJoint = new ixdedor.BallJoint(agxBody1, agxFrame, agxBody2, agxFrame2);
+					agxJoint = new agx.BallJoint(agxBody1, agxFrame, agxBody2, agxFrame2);
 				}
 				else if (wrapper.CType == Wrappers.V1.ConstraintWrapper.ConstraintType.DISTANCE)
 				{
@@ -2237,41 +2237,41 @@ namespace SelsaTo
 					var halfLength = wrapper.RestingLength / 2;
 					var position = center + direction * halfLength;
 					var otherposition = center - direction * halfLength;
-					var frame1 = ixdedor.AffineMatrix4x4.translate(ConversionUtils.ConvertVector(position)) * ConversionUtils.ConvertMatrix(rigidBody1.GetRigidBodyTransform(dos).Inverse, out mirrored);
+					var frame1 = agx.AffineMatrix4x4.translate(ConversionUtils.ConvertVector(position)) * ConversionUtils.ConvertMatrix(rigidBody1.GetRigidBodyTransform(dos).Inverse, out mirrored);
 					if (!mirrored) return null;
 
-					agxFrame = new ixdedor.Frame(frame1);
+					agxFrame = new agx.Frame(frame1);
 
-					ixdedor.AffineMatrix4x4 frame2;
+					agx.AffineMatrix4x4 frame2;
 					if (agxBody2 != null)
 					{
-						frame2 = ixdedor.AffineMatrix4x4.translate(ConversionUtils.ConvertVector(otherposition)) * ConversionUtils.ConvertMatrix(rigidBody2.GetRigidBodyTransform(dos).Inverse, out mirrored);
+						frame2 = agx.AffineMatrix4x4.translate(ConversionUtils.ConvertVector(otherposition)) * ConversionUtils.ConvertMatrix(rigidBody2.GetRigidBodyTransform(dos).Inverse, out mirrored);
 						if (!mirrored) return null;
 					}
 					else
 					{
-						frame2 = ixdedor.AffineMatrix4x4.translate(ConversionUtils.ConvertVector(otherposition));
+						frame2 = agx.AffineMatrix4x4.translate(ConversionUtils.ConvertVector(otherposition));
 					}
-					agxFrame2 = new ixdedor.Frame(frame2);
-					agxJoint = new ixdedor.DistanceJoint(agxBody1, agxFrame, agxBody2, agxFrame2);
+					agxFrame2 = new agx.Frame(frame2);
+					agxJoint = new agx.DistanceJoint(agxBody1, agxFrame, agxBody2, agxFrame2);
 
 					// Overwritting default attachment frames to keep original ones for the view
-					frame1 = ixdedor.AffineMatrix4x4.translate(ConversionUtils.ToVector(wrapper.BaseOriginalHookPoint)) * ConversionUtils.ConvertMatrix(rigidBody1.GetRigidBodyTransform(dos).Inverse, out mirrored);
+					frame1 = agx.AffineMatrix4x4.translate(ConversionUtils.ToVector(wrapper.BaseOriginalHookPoint)) * ConversionUtils.ConvertMatrix(rigidBody1.GetRigidBodyTransform(dos).Inverse, out mirrored);
 					if (!mirrored) return null;
 
-					agxFrame = new ixdedor.Frame(frame1);
+					agxFrame = new agx.Frame(frame1);
 					agxJoint.getAttachment(0).setFrame(agxFrame);
 
 					if (agxBody2 != null)
 					{
-						frame2 = ixdedor.AffineMatrix4x4.translate(ConversionUtils.ToVector(wrapper.AttachOriginalHookPoint)) * ConversionUtils.ConvertMatrix(rigidBody2.GetRigidBodyTransform(dos).Inverse, out mirrored);
+						frame2 = agx.AffineMatrix4x4.translate(ConversionUtils.ToVector(wrapper.AttachOriginalHookPoint)) * ConversionUtils.ConvertMatrix(rigidBody2.GetRigidBodyTransform(dos).Inverse, out mirrored);
 						if (!mirrored) return null;
 					}
 					else
 					{
-						frame2 = ixdedor.AffineMatrix4x4.translate(ConversionUtils.ToVector(wrapper.AttachOriginalHookPoint));
+						frame2 = agx.AffineMatrix4x4.translate(ConversionUtils.ToVector(wrapper.AttachOriginalHookPoint));
 					}
-					agxFrame2 = new ixdedor.Frame(frame2);
+					agxFrame2 = new agx.Frame(frame2);
 					agxJoint.getAttachment(1).setFrame(agxFrame2);
 				}
 
@@ -2311,7 +2311,7 @@ namespace SelsaTo
 				agxJoint.getPropertyContainer().addPropertyString("uuid",
 								  ExtractUuid(wrapper.Subject));
 				var candidate = GetUuidFromMonikerAndRoot(wrapper.Subject);
-				agxJoint.setUuid(ixdedor.Uuid.generateFromString(candidate));
+				agxJoint.setUuid(agx.Uuid.generateFromString(candidate));
 			}
 			else
 			{
@@ -2325,9 +2325,9 @@ namespace SelsaTo
 		}
 
 		private static void SetObserverValues(Wrappers.V1.ObserverWrapper observerWrapper,
-											  ixdedor.ObserverFrame agxObserver, SimulationData simulationData, DynamicsObjects dos)
+											  agx.ObserverFrame agxObserver, SimulationData simulationData, DynamicsObjects dos)
 		{
-			ixdedor.RigidBody agxBody2 = null;
+			agx.RigidBody agxBody2 = null;
 			if (observerWrapper.Attachment != null)
 			{
 				Wrappers.V1.RigidBodyWrapper rigidBody2 = observerWrapper.GetRigidBodyAttachment(dos);
@@ -2344,28 +2344,28 @@ namespace SelsaTo
 			agxObserver.setName(observerWrapper.Name);
 			// The export UUID set here is overwritten by the moniker-based UUID in
 			// CreateAgxObserverFrame.
-			agxObserver.setUuid(ixdedor.Uuid.generateFromString(observerWrapper.GetExportUUID()));
+			agxObserver.setUuid(agx.Uuid.generateFromString(observerWrapper.GetExportUUID()));
 		}
 
-		private static void SetConstraintValues(Wrappers.V1.ConstraintWrapper constraintWrapper, ixdedor.Constraint agxConstraint, DynamicsObjects dos)
+		private static void SetConstraintValues(Wrappers.V1.ConstraintWrapper constraintWrapper, agx.Constraint agxConstraint, DynamicsObjects dos)
 		{
 			agxConstraint.setName(constraintWrapper.Name);
 			agxConstraint.setEnable(constraintWrapper.GetHierarchicalEnable(dos));
 			agxConstraint.setEnableComputeForces(true);
 
 			if (constraintWrapper.SolverType == Wrappers.V1.ConstraintWrapper.SolverTypes.DIRECT)
-				agxConstraint.setSolveType(ixdedor.Constraint.SolveType.DIRECT);
+				agxConstraint.setSolveType(agx.Constraint.SolveType.DIRECT);
 			else if (constraintWrapper.SolverType == Wrappers.V1.ConstraintWrapper.SolverTypes.DIRECT_AND_ITERATIVE)
-				agxConstraint.setSolveType(ixdedor.Constraint.SolveType.DIRECT_AND_ITERATIVE);
+				agxConstraint.setSolveType(agx.Constraint.SolveType.DIRECT_AND_ITERATIVE);
 			else if (constraintWrapper.SolverType == Wrappers.V1.ConstraintWrapper.SolverTypes.ITERATIVE)
-				agxConstraint.setSolveType(ixdedor.Constraint.SolveType.LINEARIZED);
+				agxConstraint.setSolveType(agx.Constraint.SolveType.LINEARIZED);
 			else
 				throw new Exception("Unknown solve type");
 
 			// Only one of these casts succeeds. The Has... flags decide which one is used, so a
 			// 1-D flag must only be set on a 1-DOF joint.
-			ixdedor.Constraint1DOF d1 = agxConstraint as ixdedor.Constraint1DOF;
-			ixdedor.Constraint2DOF d2 = agxConstraint as ixdedor.Constraint2DOF;
+			agx.Constraint1DOF d1 = agxConstraint as agx.Constraint1DOF;
+			agx.Constraint2DOF d2 = agxConstraint as agx.Constraint2DOF;
 			if (constraintWrapper.HasMotor1D)
 			{
 				d1.getMotor1D().setEnable(constraintWrapper.MotorEnabled);
@@ -2393,7 +2393,7 @@ namespace SelsaTo
 				d1.getFrictionController().setEnable(constraintWrapper.FrictionControllerEnabled);
 				d1.getFrictionController().setFrictionCoefficient(constraintWrapper.FrictionCoefficient);
 				d1.getFrictionController().setEnableNonLinearDirectSolveUpdate(constraintWrapper.FrictionControllerEnableNonLinearDirectSolveUpdate);
-				d1.getFrictionController().setMinimumStaticFrictionForceRange(new ixdedor.RangeReal(constraintWrapper.FrictionControllerMinStaticForce, constraintWrapper.FrictionControllerMaxStaticForce));
+				d1.getFrictionController().setMinimumStaticFrictionForceRange(new agx.RangeReal(constraintWrapper.FrictionControllerMinStaticForce, constraintWrapper.FrictionControllerMaxStaticForce));
 			}
 
 			if (constraintWrapper.HasRange1D)
@@ -2407,74 +2407,74 @@ namespace SelsaTo
 
 			if (constraintWrapper.HasLinearMotor1D)
 			{
-				d2.getMotor1D(ixdedor.Constraint2DOF.DOF.FIRST).setEnable(constraintWrapper.LinearMotorEnabled);
-				d2.getMotor1D(ixdedor.Constraint2DOF.DOF.FIRST).setLockedAtZeroSpeed(constraintWrapper.LinearMotorLockAtZeroSpeed);
-				d2.getMotor1D(ixdedor.Constraint2DOF.DOF.FIRST).setSpeed(constraintWrapper.LinearMotorSpeed);
-				d2.getMotor1D(ixdedor.Constraint2DOF.DOF.FIRST).setForceRange(constraintWrapper.LinearMotorMinForce, constraintWrapper.LinearMotorMaxForce);
-				d2.getMotor1D(ixdedor.Constraint2DOF.DOF.FIRST).setCompliance(constraintWrapper.LinearMotorCompliance);
-				d2.getMotor1D(ixdedor.Constraint2DOF.DOF.FIRST).setDamping(agxUtil.agxUtilSWIG.convertDampingCoefficientToSpookDamping(constraintWrapper.LinearMotorDamping, agxUtil.agxUtilSWIG.convertComplianceToSpringConstant(constraintWrapper.LinearMotorCompliance)));
+				d2.getMotor1D(agx.Constraint2DOF.DOF.FIRST).setEnable(constraintWrapper.LinearMotorEnabled);
+				d2.getMotor1D(agx.Constraint2DOF.DOF.FIRST).setLockedAtZeroSpeed(constraintWrapper.LinearMotorLockAtZeroSpeed);
+				d2.getMotor1D(agx.Constraint2DOF.DOF.FIRST).setSpeed(constraintWrapper.LinearMotorSpeed);
+				d2.getMotor1D(agx.Constraint2DOF.DOF.FIRST).setForceRange(constraintWrapper.LinearMotorMinForce, constraintWrapper.LinearMotorMaxForce);
+				d2.getMotor1D(agx.Constraint2DOF.DOF.FIRST).setCompliance(constraintWrapper.LinearMotorCompliance);
+				d2.getMotor1D(agx.Constraint2DOF.DOF.FIRST).setDamping(agxUtil.agxUtilSWIG.convertDampingCoefficientToSpookDamping(constraintWrapper.LinearMotorDamping, agxUtil.agxUtilSWIG.convertComplianceToSpringConstant(constraintWrapper.LinearMotorCompliance)));
 			}
 
 			if (constraintWrapper.HasLinearLock1D)
 			{
-				d2.getLock1D(ixdedor.Constraint2DOF.DOF.FIRST).setEnable(constraintWrapper.LinearLockEnabled);
-				d2.getLock1D(ixdedor.Constraint2DOF.DOF.FIRST).setPosition(constraintWrapper.LinearLockPosition);
-				d2.getLock1D(ixdedor.Constraint2DOF.DOF.FIRST).setForceRange(constraintWrapper.LinearLockMinForce, constraintWrapper.LinearLockMaxForce);
-				d2.getLock1D(ixdedor.Constraint2DOF.DOF.FIRST).setCompliance(constraintWrapper.LinearLockCompliance);
-				d2.getLock1D(ixdedor.Constraint2DOF.DOF.FIRST).setDamping(agxUtil.agxUtilSWIG.convertDampingCoefficientToSpookDamping(constraintWrapper.LinearLockDamping, agxUtil.agxUtilSWIG.convertComplianceToSpringConstant(constraintWrapper.LinearLockCompliance)));
+				d2.getLock1D(agx.Constraint2DOF.DOF.FIRST).setEnable(constraintWrapper.LinearLockEnabled);
+				d2.getLock1D(agx.Constraint2DOF.DOF.FIRST).setPosition(constraintWrapper.LinearLockPosition);
+				d2.getLock1D(agx.Constraint2DOF.DOF.FIRST).setForceRange(constraintWrapper.LinearLockMinForce, constraintWrapper.LinearLockMaxForce);
+				d2.getLock1D(agx.Constraint2DOF.DOF.FIRST).setCompliance(constraintWrapper.LinearLockCompliance);
+				d2.getLock1D(agx.Constraint2DOF.DOF.FIRST).setDamping(agxUtil.agxUtilSWIG.convertDampingCoefficientToSpookDamping(constraintWrapper.LinearLockDamping, agxUtil.agxUtilSWIG.convertComplianceToSpringConstant(constraintWrapper.LinearLockCompliance)));
 			}
 
 			if (constraintWrapper.HasLinearFrictionController1D)
 			{
-				d2.getFrictionController(ixdedor.Constraint2DOF.DOF.FIRST).setEnable(constraintWrapper.LinearFrictionControllerEnabled);
-				d2.getFrictionController(ixdedor.Constraint2DOF.DOF.FIRST).setFrictionCoefficient(constraintWrapper.LinearFrictionCoefficient);
-				d2.getFrictionController(ixdedor.Constraint2DOF.DOF.FIRST).setEnableNonLinearDirectSolveUpdate(constraintWrapper.LinearFrictionControllerEnableNonLinearDirectSolveUpdate);
-				d2.getFrictionController(ixdedor.Constraint2DOF.DOF.FIRST).setMinimumStaticFrictionForceRange(new ixdedor.RangeReal(constraintWrapper.LinearFrictionControllerMinStaticForce, constraintWrapper.LinearFrictionControllerMaxStaticForce));
+				d2.getFrictionController(agx.Constraint2DOF.DOF.FIRST).setEnable(constraintWrapper.LinearFrictionControllerEnabled);
+				d2.getFrictionController(agx.Constraint2DOF.DOF.FIRST).setFrictionCoefficient(constraintWrapper.LinearFrictionCoefficient);
+				d2.getFrictionController(agx.Constraint2DOF.DOF.FIRST).setEnableNonLinearDirectSolveUpdate(constraintWrapper.LinearFrictionControllerEnableNonLinearDirectSolveUpdate);
+				d2.getFrictionController(agx.Constraint2DOF.DOF.FIRST).setMinimumStaticFrictionForceRange(new agx.RangeReal(constraintWrapper.LinearFrictionControllerMinStaticForce, constraintWrapper.LinearFrictionControllerMaxStaticForce));
 			}
 
 			if (constraintWrapper.HasLinearRange1D)
 			{
-				d2.getRange1D(ixdedor.Constraint2DOF.DOF.FIRST).setEnable(constraintWrapper.LinearRangeEnabled);
-				d2.getRange1D(ixdedor.Constraint2DOF.DOF.FIRST).setRange(constraintWrapper.LinearRangeMin, constraintWrapper.LinearRangeMax);
-				d2.getRange1D(ixdedor.Constraint2DOF.DOF.FIRST).setForceRange(constraintWrapper.LinearRangeMinForce, constraintWrapper.LinearRangeMaxForce);
-				d2.getRange1D(ixdedor.Constraint2DOF.DOF.FIRST).setCompliance(constraintWrapper.LinearRangeCompliance);
-				d2.getRange1D(ixdedor.Constraint2DOF.DOF.FIRST).setDamping(agxUtil.agxUtilSWIG.convertDampingCoefficientToSpookDamping(constraintWrapper.LinearRangeDamping, agxUtil.agxUtilSWIG.convertComplianceToSpringConstant(constraintWrapper.LinearRangeCompliance)));
+				d2.getRange1D(agx.Constraint2DOF.DOF.FIRST).setEnable(constraintWrapper.LinearRangeEnabled);
+				d2.getRange1D(agx.Constraint2DOF.DOF.FIRST).setRange(constraintWrapper.LinearRangeMin, constraintWrapper.LinearRangeMax);
+				d2.getRange1D(agx.Constraint2DOF.DOF.FIRST).setForceRange(constraintWrapper.LinearRangeMinForce, constraintWrapper.LinearRangeMaxForce);
+				d2.getRange1D(agx.Constraint2DOF.DOF.FIRST).setCompliance(constraintWrapper.LinearRangeCompliance);
+				d2.getRange1D(agx.Constraint2DOF.DOF.FIRST).setDamping(agxUtil.agxUtilSWIG.convertDampingCoefficientToSpookDamping(constraintWrapper.LinearRangeDamping, agxUtil.agxUtilSWIG.convertComplianceToSpringConstant(constraintWrapper.LinearRangeCompliance)));
 			}
 
 			if (constraintWrapper.HasAngularMotor1D)
 			{
-				d2.getMotor1D(ixdedor.Constraint2DOF.DOF.SECOND).setEnable(constraintWrapper.AngularMotorEnabled);
-				d2.getMotor1D(ixdedor.Constraint2DOF.DOF.SECOND).setLockedAtZeroSpeed(constraintWrapper.AngularMotorLockAtZeroSpeed);
-				d2.getMotor1D(ixdedor.Constraint2DOF.DOF.SECOND).setSpeed(constraintWrapper.AngularMotorSpeed);
-				d2.getMotor1D(ixdedor.Constraint2DOF.DOF.SECOND).setForceRange(constraintWrapper.AngularMotorMinForce, constraintWrapper.AngularMotorMaxForce);
-				d2.getMotor1D(ixdedor.Constraint2DOF.DOF.SECOND).setCompliance(constraintWrapper.AngularMotorCompliance);
-				d2.getMotor1D(ixdedor.Constraint2DOF.DOF.SECOND).setDamping(agxUtil.agxUtilSWIG.convertDampingCoefficientToSpookDamping(constraintWrapper.AngularMotorDamping, agxUtil.agxUtilSWIG.convertComplianceToSpringConstant(constraintWrapper.AngularMotorCompliance)));
+				d2.getMotor1D(agx.Constraint2DOF.DOF.SECOND).setEnable(constraintWrapper.AngularMotorEnabled);
+				d2.getMotor1D(agx.Constraint2DOF.DOF.SECOND).setLockedAtZeroSpeed(constraintWrapper.AngularMotorLockAtZeroSpeed);
+				d2.getMotor1D(agx.Constraint2DOF.DOF.SECOND).setSpeed(constraintWrapper.AngularMotorSpeed);
+				d2.getMotor1D(agx.Constraint2DOF.DOF.SECOND).setForceRange(constraintWrapper.AngularMotorMinForce, constraintWrapper.AngularMotorMaxForce);
+				d2.getMotor1D(agx.Constraint2DOF.DOF.SECOND).setCompliance(constraintWrapper.AngularMotorCompliance);
+				d2.getMotor1D(agx.Constraint2DOF.DOF.SECOND).setDamping(agxUtil.agxUtilSWIG.convertDampingCoefficientToSpookDamping(constraintWrapper.AngularMotorDamping, agxUtil.agxUtilSWIG.convertComplianceToSpringConstant(constraintWrapper.AngularMotorCompliance)));
 			}
 
 			if (constraintWrapper.HasAngularLock1D)
 			{
-				d2.getLock1D(ixdedor.Constraint2DOF.DOF.SECOND).setEnable(constraintWrapper.AngularLockEnabled);
-				d2.getLock1D(ixdedor.Constraint2DOF.DOF.SECOND).setPosition(constraintWrapper.AngularLockPosition);
-				d2.getLock1D(ixdedor.Constraint2DOF.DOF.SECOND).setForceRange(constraintWrapper.AngularLockMinForce, constraintWrapper.AngularLockMaxForce);
-				d2.getLock1D(ixdedor.Constraint2DOF.DOF.SECOND).setCompliance(constraintWrapper.AngularLockCompliance);
-				d2.getLock1D(ixdedor.Constraint2DOF.DOF.SECOND).setDamping(agxUtil.agxUtilSWIG.convertDampingCoefficientToSpookDamping(constraintWrapper.AngularLockDamping, agxUtil.agxUtilSWIG.convertComplianceToSpringConstant(constraintWrapper.AngularLockCompliance)));
+				d2.getLock1D(agx.Constraint2DOF.DOF.SECOND).setEnable(constraintWrapper.AngularLockEnabled);
+				d2.getLock1D(agx.Constraint2DOF.DOF.SECOND).setPosition(constraintWrapper.AngularLockPosition);
+				d2.getLock1D(agx.Constraint2DOF.DOF.SECOND).setForceRange(constraintWrapper.AngularLockMinForce, constraintWrapper.AngularLockMaxForce);
+				d2.getLock1D(agx.Constraint2DOF.DOF.SECOND).setCompliance(constraintWrapper.AngularLockCompliance);
+				d2.getLock1D(agx.Constraint2DOF.DOF.SECOND).setDamping(agxUtil.agxUtilSWIG.convertDampingCoefficientToSpookDamping(constraintWrapper.AngularLockDamping, agxUtil.agxUtilSWIG.convertComplianceToSpringConstant(constraintWrapper.AngularLockCompliance)));
 			}
 
 			if (constraintWrapper.HasAngularFrictionController1D)
 			{
-				d2.getFrictionController(ixdedor.Constraint2DOF.DOF.SECOND).setEnable(constraintWrapper.AngularFrictionControllerEnabled);
-				d2.getFrictionController(ixdedor.Constraint2DOF.DOF.SECOND).setFrictionCoefficient(constraintWrapper.AngularFrictionCoefficient);
-				d2.getFrictionController(ixdedor.Constraint2DOF.DOF.SECOND).setEnableNonLinearDirectSolveUpdate(constraintWrapper.AngularFrictionControllerEnableNonLinearDirectSolveUpdate);
-				d2.getFrictionController(ixdedor.Constraint2DOF.DOF.SECOND).setMinimumStaticFrictionForceRange(new ixdedor.RangeReal(constraintWrapper.AngularFrictionControllerMinStaticForce, constraintWrapper.AngularFrictionControllerMaxStaticForce));
+				d2.getFrictionController(agx.Constraint2DOF.DOF.SECOND).setEnable(constraintWrapper.AngularFrictionControllerEnabled);
+				d2.getFrictionController(agx.Constraint2DOF.DOF.SECOND).setFrictionCoefficient(constraintWrapper.AngularFrictionCoefficient);
+				d2.getFrictionController(agx.Constraint2DOF.DOF.SECOND).setEnableNonLinearDirectSolveUpdate(constraintWrapper.AngularFrictionControllerEnableNonLinearDirectSolveUpdate);
+				d2.getFrictionController(agx.Constraint2DOF.DOF.SECOND).setMinimumStaticFrictionForceRange(new agx.RangeReal(constraintWrapper.AngularFrictionControllerMinStaticForce, constraintWrapper.AngularFrictionControllerMaxStaticForce));
 			}
 
 			if (constraintWrapper.HasAngularRange1D)
 			{
-				d2.getRange1D(ixdedor.Constraint2DOF.DOF.SECOND).setEnable(constraintWrapper.AngularRangeEnabled);
-				d2.getRange1D(ixdedor.Constraint2DOF.DOF.SECOND).setRange(constraintWrapper.AngularRangeMin, constraintWrapper.AngularRangeMax);
-				d2.getRange1D(ixdedor.Constraint2DOF.DOF.SECOND).setForceRange(constraintWrapper.AngularRangeMinForce, constraintWrapper.AngularRangeMaxForce);
-				d2.getRange1D(ixdedor.Constraint2DOF.DOF.SECOND).setCompliance(constraintWrapper.AngularRangeCompliance);
-				d2.getRange1D(ixdedor.Constraint2DOF.DOF.SECOND).setDamping(agxUtil.agxUtilSWIG.convertDampingCoefficientToSpookDamping(constraintWrapper.AngularRangeDamping, agxUtil.agxUtilSWIG.convertComplianceToSpringConstant(constraintWrapper.AngularRangeCompliance)));
+				d2.getRange1D(agx.Constraint2DOF.DOF.SECOND).setEnable(constraintWrapper.AngularRangeEnabled);
+				d2.getRange1D(agx.Constraint2DOF.DOF.SECOND).setRange(constraintWrapper.AngularRangeMin, constraintWrapper.AngularRangeMax);
+				d2.getRange1D(agx.Constraint2DOF.DOF.SECOND).setForceRange(constraintWrapper.AngularRangeMinForce, constraintWrapper.AngularRangeMaxForce);
+				d2.getRange1D(agx.Constraint2DOF.DOF.SECOND).setCompliance(constraintWrapper.AngularRangeCompliance);
+				d2.getRange1D(agx.Constraint2DOF.DOF.SECOND).setDamping(agxUtil.agxUtilSWIG.convertDampingCoefficientToSpookDamping(constraintWrapper.AngularRangeDamping, agxUtil.agxUtilSWIG.convertComplianceToSpringConstant(constraintWrapper.AngularRangeCompliance)));
 			}
 
 			// Automatic damping applies to every locked axis unless it is switched off. Distance
@@ -2500,76 +2500,76 @@ namespace SelsaTo
 			// Set default constraint values
 			if (constraintWrapper.CType == Wrappers.V1.ConstraintWrapper.ConstraintType.HINGE)
 			{
-				agxConstraint.setCompliance(constraintWrapper.LockComplianceXTranslation, (uint)ixdedor.Constraint.TranslationalIndex.X);
-				agxConstraint.setCompliance(constraintWrapper.LockComplianceYTranslation, (uint)ixdedor.Constraint.TranslationalIndex.Y);
-				agxConstraint.setCompliance(constraintWrapper.LockComplianceZTranslation, (uint)ixdedor.Constraint.TranslationalIndex.Z);
-				agxConstraint.setCompliance(constraintWrapper.LockComplianceXRotation, (uint)ixdedor.Constraint.RotationalIndex.ROTATION_1);
-				agxConstraint.setCompliance(constraintWrapper.LockComplianceYRotation, (uint)ixdedor.Constraint.RotationalIndex.ROTATION_2);
+				agxConstraint.setCompliance(constraintWrapper.LockComplianceXTranslation, (uint)agx.Constraint.TranslationalIndex.X);
+				agxConstraint.setCompliance(constraintWrapper.LockComplianceYTranslation, (uint)agx.Constraint.TranslationalIndex.Y);
+				agxConstraint.setCompliance(constraintWrapper.LockComplianceZTranslation, (uint)agx.Constraint.TranslationalIndex.Z);
+				agxConstraint.setCompliance(constraintWrapper.LockComplianceXRotation, (uint)agx.Constraint.RotationalIndex.ROTATION_1);
+				agxConstraint.setCompliance(constraintWrapper.LockComplianceYRotation, (uint)agx.Constraint.RotationalIndex.ROTATION_2);
 
-				agxConstraint.setDamping(xLockDamp, (uint)ixdedor.Constraint.TranslationalIndex.X);
-				agxConstraint.setDamping(yLockDamp, (uint)ixdedor.Constraint.TranslationalIndex.Y);
-				agxConstraint.setDamping(zLockDamp, (uint)ixdedor.Constraint.TranslationalIndex.Z);
-				agxConstraint.setDamping(xRotDamp, (uint)ixdedor.Constraint.RotationalIndex.ROTATION_1);
-				agxConstraint.setDamping(yRotDamp, (uint)ixdedor.Constraint.RotationalIndex.ROTATION_2);
+				agxConstraint.setDamping(xLockDamp, (uint)agx.Constraint.TranslationalIndex.X);
+				agxConstraint.setDamping(yLockDamp, (uint)agx.Constraint.TranslationalIndex.Y);
+				agxConstraint.setDamping(zLockDamp, (uint)agx.Constraint.TranslationalIndex.Z);
+				agxConstraint.setDamping(xRotDamp, (uint)agx.Constraint.RotationalIndex.ROTATION_1);
+				agxConstraint.setDamping(yRotDamp, (uint)agx.Constraint.RotationalIndex.ROTATION_2);
 
 				// The winding number sets how many full turns the hinge angle starts at.
-				ixdedor.RotationalAngle.safeCast(d1.getAttachmentPair().getAngle(0)).setWindingNumber(constraintWrapper.WindingNumber);
+				agx.RotationalAngle.safeCast(d1.getAttachmentPair().getAngle(0)).setWindingNumber(constraintWrapper.WindingNumber);
 			}
 			else if (constraintWrapper.CType == Wrappers.V1.ConstraintWrapper.ConstraintType.PRISMATIC)
 			{
 				// Prismatic joints store the translation compliances on the rotational indices and
 				// the rotation compliances on the translational indices.
-				agxConstraint.setCompliance(constraintWrapper.LockComplianceXTranslation, (uint)ixdedor.Constraint.RotationalIndex.ROTATION_1);
-				agxConstraint.setCompliance(constraintWrapper.LockComplianceYTranslation, (uint)ixdedor.Constraint.RotationalIndex.ROTATION_2);
-				agxConstraint.setCompliance(constraintWrapper.LockComplianceXRotation, (uint)ixdedor.Constraint.TranslationalIndex.X);
-				agxConstraint.setCompliance(constraintWrapper.LockComplianceYRotation, (uint)ixdedor.Constraint.TranslationalIndex.Y);
-				agxConstraint.setCompliance(constraintWrapper.LockComplianceZRotation, (uint)ixdedor.Constraint.TranslationalIndex.Z);
+				agxConstraint.setCompliance(constraintWrapper.LockComplianceXTranslation, (uint)agx.Constraint.RotationalIndex.ROTATION_1);
+				agxConstraint.setCompliance(constraintWrapper.LockComplianceYTranslation, (uint)agx.Constraint.RotationalIndex.ROTATION_2);
+				agxConstraint.setCompliance(constraintWrapper.LockComplianceXRotation, (uint)agx.Constraint.TranslationalIndex.X);
+				agxConstraint.setCompliance(constraintWrapper.LockComplianceYRotation, (uint)agx.Constraint.TranslationalIndex.Y);
+				agxConstraint.setCompliance(constraintWrapper.LockComplianceZRotation, (uint)agx.Constraint.TranslationalIndex.Z);
 
-				agxConstraint.setDamping(xLockDamp, (uint)ixdedor.Constraint.RotationalIndex.ROTATION_1);
-				agxConstraint.setDamping(yLockDamp, (uint)ixdedor.Constraint.RotationalIndex.ROTATION_2);
-				agxConstraint.setDamping(xRotDamp, (uint)ixdedor.Constraint.TranslationalIndex.X);
-				agxConstraint.setDamping(yRotDamp, (uint)ixdedor.Constraint.TranslationalIndex.Y);
-				agxConstraint.setDamping(zRotDamp, (uint)ixdedor.Constraint.TranslationalIndex.Z);
+				agxConstraint.setDamping(xLockDamp, (uint)agx.Constraint.RotationalIndex.ROTATION_1);
+				agxConstraint.setDamping(yLockDamp, (uint)agx.Constraint.RotationalIndex.ROTATION_2);
+				agxConstraint.setDamping(xRotDamp, (uint)agx.Constraint.TranslationalIndex.X);
+				agxConstraint.setDamping(yRotDamp, (uint)agx.Constraint.TranslationalIndex.Y);
+				agxConstraint.setDamping(zRotDamp, (uint)agx.Constraint.TranslationalIndex.Z);
 			}
 			else if (constraintWrapper.CType == Wrappers.V1.ConstraintWrapper.ConstraintType.CYLINDRICAL)
 			{
-				agxConstraint.setCompliance(constraintWrapper.LockComplianceXTranslation, (uint)ixdedor.Constraint2DOF.FreeDOF.TRANSLATIONAL_1);
-				agxConstraint.setCompliance(constraintWrapper.LockComplianceYTranslation, (uint)ixdedor.Constraint2DOF.FreeDOF.TRANSLATIONAL_2);
-				agxConstraint.setCompliance(constraintWrapper.LockComplianceXRotation, (uint)ixdedor.Constraint2DOF.FreeDOF.ROTATIONAL_1);
-				agxConstraint.setCompliance(constraintWrapper.LockComplianceYRotation, (uint)ixdedor.Constraint2DOF.FreeDOF.ROTATIONAL_2);
+				agxConstraint.setCompliance(constraintWrapper.LockComplianceXTranslation, (uint)agx.Constraint2DOF.FreeDOF.TRANSLATIONAL_1);
+				agxConstraint.setCompliance(constraintWrapper.LockComplianceYTranslation, (uint)agx.Constraint2DOF.FreeDOF.TRANSLATIONAL_2);
+				agxConstraint.setCompliance(constraintWrapper.LockComplianceXRotation, (uint)agx.Constraint2DOF.FreeDOF.ROTATIONAL_1);
+				agxConstraint.setCompliance(constraintWrapper.LockComplianceYRotation, (uint)agx.Constraint2DOF.FreeDOF.ROTATIONAL_2);
 
-				agxConstraint.setDamping(xLockDamp, (uint)ixdedor.Constraint2DOF.FreeDOF.TRANSLATIONAL_1);
-				agxConstraint.setDamping(yLockDamp, (uint)ixdedor.Constraint2DOF.FreeDOF.TRANSLATIONAL_2);
-				agxConstraint.setDamping(xRotDamp, (uint)ixdedor.Constraint2DOF.FreeDOF.ROTATIONAL_1);
-				agxConstraint.setDamping(yRotDamp, (uint)ixdedor.Constraint2DOF.FreeDOF.ROTATIONAL_2);
+				agxConstraint.setDamping(xLockDamp, (uint)agx.Constraint2DOF.FreeDOF.TRANSLATIONAL_1);
+				agxConstraint.setDamping(yLockDamp, (uint)agx.Constraint2DOF.FreeDOF.TRANSLATIONAL_2);
+				agxConstraint.setDamping(xRotDamp, (uint)agx.Constraint2DOF.FreeDOF.ROTATIONAL_1);
+				agxConstraint.setDamping(yRotDamp, (uint)agx.Constraint2DOF.FreeDOF.ROTATIONAL_2);
 
-				ixdedor.RotationalAngle.safeCast(d2.getAttachmentPair().getAngle(1)).setWindingNumber(constraintWrapper.WindingNumber);
+				agx.RotationalAngle.safeCast(d2.getAttachmentPair().getAngle(1)).setWindingNumber(constraintWrapper.WindingNumber);
 			}
 			else if (constraintWrapper.CType == Wrappers.V1.ConstraintWrapper.ConstraintType.LOCK)
 			{
-				agxConstraint.setCompliance(constraintWrapper.LockComplianceXTranslation, (uint)ixdedor.Constraint.TranslationalIndex.X);
-				agxConstraint.setCompliance(constraintWrapper.LockComplianceYTranslation, (uint)ixdedor.Constraint.TranslationalIndex.Y);
-				agxConstraint.setCompliance(constraintWrapper.LockComplianceZTranslation, (uint)ixdedor.Constraint.TranslationalIndex.Z);
-				agxConstraint.setCompliance(constraintWrapper.LockComplianceXRotation, (uint)ixdedor.Constraint.RotationalIndex.ROTATION_1);
-				agxConstraint.setCompliance(constraintWrapper.LockComplianceYRotation, (uint)ixdedor.Constraint.RotationalIndex.ROTATION_2);
-				agxConstraint.setCompliance(constraintWrapper.LockComplianceZRotation, (uint)ixdedor.Constraint.RotationalIndex.ROTATION_3);
+				agxConstraint.setCompliance(constraintWrapper.LockComplianceXTranslation, (uint)agx.Constraint.TranslationalIndex.X);
+				agxConstraint.setCompliance(constraintWrapper.LockComplianceYTranslation, (uint)agx.Constraint.TranslationalIndex.Y);
+				agxConstraint.setCompliance(constraintWrapper.LockComplianceZTranslation, (uint)agx.Constraint.TranslationalIndex.Z);
+				agxConstraint.setCompliance(constraintWrapper.LockComplianceXRotation, (uint)agx.Constraint.RotationalIndex.ROTATION_1);
+				agxConstraint.setCompliance(constraintWrapper.LockComplianceYRotation, (uint)agx.Constraint.RotationalIndex.ROTATION_2);
+				agxConstraint.setCompliance(constraintWrapper.LockComplianceZRotation, (uint)agx.Constraint.RotationalIndex.ROTATION_3);
 
-				agxConstraint.setDamping(xLockDamp, (uint)ixdedor.Constraint.TranslationalIndex.X);
-				agxConstraint.setDamping(yLockDamp, (uint)ixdedor.Constraint.TranslationalIndex.Y);
-				agxConstraint.setDamping(zLockDamp, (uint)ixdedor.Constraint.TranslationalIndex.Z);
-				agxConstraint.setDamping(xRotDamp, (uint)ixdedor.Constraint.RotationalIndex.ROTATION_1);
-				agxConstraint.setDamping(yRotDamp, (uint)ixdedor.Constraint.RotationalIndex.ROTATION_2);
-				agxConstraint.setDamping(zRotDamp, (uint)ixdedor.Constraint.RotationalIndex.ROTATION_3);
+				agxConstraint.setDamping(xLockDamp, (uint)agx.Constraint.TranslationalIndex.X);
+				agxConstraint.setDamping(yLockDamp, (uint)agx.Constraint.TranslationalIndex.Y);
+				agxConstraint.setDamping(zLockDamp, (uint)agx.Constraint.TranslationalIndex.Z);
+				agxConstraint.setDamping(xRotDamp, (uint)agx.Constraint.RotationalIndex.ROTATION_1);
+				agxConstraint.setDamping(yRotDamp, (uint)agx.Constraint.RotationalIndex.ROTATION_2);
+				agxConstraint.setDamping(zRotDamp, (uint)agx.Constraint.RotationalIndex.ROTATION_3);
 			}
 			else if (constraintWrapper.CType == Wrappers.V1.ConstraintWrapper.ConstraintType.BALL)
 			{
-				agxConstraint.setCompliance(constraintWrapper.LockComplianceXTranslation, (uint)ixdedor.Constraint.TranslationalIndex.X);
-				agxConstraint.setCompliance(constraintWrapper.LockComplianceYTranslation, (uint)ixdedor.Constraint.TranslationalIndex.Y);
-				agxConstraint.setCompliance(constraintWrapper.LockComplianceZTranslation, (uint)ixdedor.Constraint.TranslationalIndex.Z);
+				agxConstraint.setCompliance(constraintWrapper.LockComplianceXTranslation, (uint)agx.Constraint.TranslationalIndex.X);
+				agxConstraint.setCompliance(constraintWrapper.LockComplianceYTranslation, (uint)agx.Constraint.TranslationalIndex.Y);
+				agxConstraint.setCompliance(constraintWrapper.LockComplianceZTranslation, (uint)agx.Constraint.TranslationalIndex.Z);
 
-				agxConstraint.setDamping(xLockDamp, (uint)ixdedor.Constraint.TranslationalIndex.X);
-				agxConstraint.setDamping(yLockDamp, (uint)ixdedor.Constraint.TranslationalIndex.Y);
-				agxConstraint.setDamping(zLockDamp, (uint)ixdedor.Constraint.TranslationalIndex.Z);
+				agxConstraint.setDamping(xLockDamp, (uint)agx.Constraint.TranslationalIndex.X);
+				agxConstraint.setDamping(yLockDamp, (uint)agx.Constraint.TranslationalIndex.Y);
+				agxConstraint.setDamping(zLockDamp, (uint)agx.Constraint.TranslationalIndex.Z);
 			}
 			else if (constraintWrapper.CType == Wrappers.V1.ConstraintWrapper.ConstraintType.DISTANCE)
 			{
@@ -2764,7 +2764,7 @@ namespace SelsaTo
 				var masterPS = dos.ParticleSystems[0];
 				if (masterPS.Enable && masterPS.UseGranularContactAnalyzer)
 				{
-					var dataWriter = new ixdedor.GranularImpactDataWriter(simulationData.GetParticleSystem(masterPS) as ixdedor.GranularBodySystem, masterPS.ContactEnergyThreshold);
+					var dataWriter = new agx.GranularImpactDataWriter(simulationData.GetParticleSystem(masterPS) as agx.GranularBodySystem, masterPS.ContactEnergyThreshold);
 					simulationData.Simulation.add(dataWriter);
 				}
 			}
@@ -2808,7 +2808,7 @@ namespace SelsaTo
 		{
 			var sensor = new agxControl.MeasurementSensor(wrapper.SensorPriority);
 			var candidate = GetUuidFromMonikerAndRoot(wrapper.Subject);
-			sensor.setUuid(ixdedor.Uuid.generateFromString(candidate));
+			sensor.setUuid(agx.Uuid.generateFromString(candidate));
 			simulationData.Simulation.add(sensor, wrapper.SensorPriority);
 			simulationData.AddSensor(wrapper.Subject, sensor);
 			return sensor;
@@ -2920,7 +2920,7 @@ namespace SelsaTo
 				var blend = sensorWrapper.BlendColor;
 				var col = sensorWrapper.ParticleColor;
 				// Colour channels are scaled from 0–255 down to 0–1 for the engine.
-				var coloring = new agxControl.ColorParticles("ColorParticles", new ixdedor.Vec3(col[0] / 255, col[1] / 255, col[2] / 255), blend);
+				var coloring = new agxControl.ColorParticles("ColorParticles", new agx.Vec3(col[0] / 255, col[1] / 255, col[2] / 255), blend);
 				sensor.addSensorEvent(coloring);
 			}
 
@@ -2934,10 +2934,10 @@ namespace SelsaTo
 
 			if (sensorWrapper.SetParticleVelocity)
 			{
-				ixdedor.Vec3 transl = new ixdedor.Vec3();
-				ixdedor.Vec3 rot = new ixdedor.Vec3();
-				transl = new ixdedor.Vec3(sensorWrapper.ParticleTranslationVelocity[0], sensorWrapper.ParticleTranslationVelocity[1], sensorWrapper.ParticleTranslationVelocity[2]);
-				rot = new ixdedor.Vec3(sensorWrapper.ParticleAngularVelocity[0], sensorWrapper.ParticleAngularVelocity[1], sensorWrapper.ParticleAngularVelocity[2]);
+				agx.Vec3 transl = new agx.Vec3();
+				agx.Vec3 rot = new agx.Vec3();
+				transl = new agx.Vec3(sensorWrapper.ParticleTranslationVelocity[0], sensorWrapper.ParticleTranslationVelocity[1], sensorWrapper.ParticleTranslationVelocity[2]);
+				rot = new agx.Vec3(sensorWrapper.ParticleAngularVelocity[0], sensorWrapper.ParticleAngularVelocity[1], sensorWrapper.ParticleAngularVelocity[2]);
 				var transform = new agxControl.SetVelocityOperation("SetParticleVelocity", transl, rot, sensorWrapper.UseLocalFrameForVelocity);
 				sensor.addSensorEvent(transform);
 			}
@@ -2996,18 +2996,18 @@ namespace SelsaTo
 			return simulationData.MeshBuffer.GetShape(geom, dos.SimWrapper);
 		}
 
-		private static ixdedor.Frame GetCenterFrame(DynamicsObjects dos, ShapeInfo shapeInfo)
+		private static agx.Frame GetCenterFrame(DynamicsObjects dos, ShapeInfo shapeInfo)
 		{
 			var badShapes = new BadShapes();
-			ixdedor.AffineMatrix4x4 shapeMatrix;
+			agx.AffineMatrix4x4 shapeMatrix;
 			var geom = shapeInfo.GetShapeAndMatrix(out shapeMatrix, badShapes, dos, false);
-			var centerFrame = new ixdedor.Frame(shapeMatrix);
+			var centerFrame = new agx.Frame(shapeMatrix);
 			// Trimesh frames move to the mesh centre. Other shapes keep their position but lose
 			// rotation.
 			if (shapeInfo.HasAgxTrimesh)
 				centerFrame.setTranslate(geom.getCenter());
 			else
-				centerFrame.setRotate(new ixdedor.EulerAngles(0, 0, 0));
+				centerFrame.setRotate(new agx.EulerAngles(0, 0, 0));
 			return centerFrame;
 		}
 
@@ -3118,13 +3118,13 @@ namespace SelsaTo
 			}
 		}
 
-		public static ixdedor.Emitter CreateEmitter(SimulationData simulationData, Wrappers.V1.EmitterWrapper wrapper, MaterialManager materialManager, Wrappers.V1.ParticleSystemWrapper ps, DynamicsObjects dos)
+		public static agx.Emitter CreateEmitter(SimulationData simulationData, Wrappers.V1.EmitterWrapper wrapper, MaterialManager materialManager, Wrappers.V1.ParticleSystemWrapper ps, DynamicsObjects dos)
 		{
-			ixdedor.Emitter emitter = null;
+			agx.Emitter emitter = null;
 
 			if (wrapper.Mode == Wrappers.V1.EmitterWrapper.EmitterMode.PARTICLE)
 			{
-				var particleEmitter = new ixdedor.ParticleEmitter(simulationData.GetParticleSystem(ps));
+				var particleEmitter = new agx.ParticleEmitter(simulationData.GetParticleSystem(ps));
 				SetParticleEmitterSettings(wrapper, particleEmitter, dos);
 				emitter = particleEmitter;
 			}
@@ -3132,7 +3132,7 @@ namespace SelsaTo
 			{
 				if (wrapper.BodyDistribution != null && wrapper.BodyDistribution.AllModelsAreComplete())
 				{
-					var rbEmitter = new ixdedor.RigidBodyEmitter();
+					var rbEmitter = new agx.RigidBodyEmitter();
 					SetBodyEmitterSettings(simulationData, dos, wrapper, rbEmitter, materialManager);
 					emitter = rbEmitter;
 				}
@@ -3148,7 +3148,7 @@ namespace SelsaTo
 
 				// We have to store how you were defined, not where you happen to be.
 				var candidate = GetUuidFromMonikerAndRoot(wrapper.Subject);
-				emitter.setUuid(ixdedor.Uuid.generateFromString(candidate));
+				emitter.setUuid(agx.Uuid.generateFromString(candidate));
 
 				// The geometry is cleared first, so an emitter on disabled geometry ends up with
 				// none.
@@ -3169,15 +3169,15 @@ namespace SelsaTo
 			return emitter;
 		}
 
-		private static void SetEmitterSettings(DynamicsObjects dos, Wrappers.V1.EmitterWrapper emitterWrapper, ixdedor.Emitter emitter)
+		private static void SetEmitterSettings(DynamicsObjects dos, Wrappers.V1.EmitterWrapper emitterWrapper, agx.Emitter emitter)
 		{
 			emitter.setName(emitterWrapper.Name);
 			emitter.setEnable(emitterWrapper.GetHierarchicalEnable(dos));
 			//There's only one way to emit particles right now, flow rate.
-			emitter.setQuantity(ixdedor.Emitter.Quantity.FLOW_RATE_MASS);
+			emitter.setQuantity(agx.Emitter.Quantity.FLOW_RATE_MASS);
 			emitter.setRate(emitterWrapper.EmitterRate);
 			var flowVel = emitterWrapper.EmitterFlowVelocity;
-			emitter.setVelocity(new ixdedor.Vec3(flowVel[0], flowVel[1], flowVel[2]));
+			emitter.setVelocity(new agx.Vec3(flowVel[0], flowVel[1], flowVel[2]));
 
 			emitter.setMaximumEmittedQuantity(emitterWrapper.MaximumMass);
 
@@ -3195,16 +3195,16 @@ namespace SelsaTo
 
 			emitter.setUseFixedPosition(emitterWrapper.UseFixedPosition);
 			var fixedPos = emitterWrapper.EmitterFixedPosition;
-			emitter.setFixedPositionOffset(new ixdedor.Vec3(fixedPos[0], fixedPos[1], fixedPos[2]));
+			emitter.setFixedPositionOffset(new agx.Vec3(fixedPos[0], fixedPos[1], fixedPos[2]));
 			emitter.setUseFixedRotation(emitterWrapper.UseFixedRotation);
 			var fixedRot = emitterWrapper.EmitterFixedRotation;
 			// Fixed rotation is given as static XYZ Euler angles.
-			emitter.setFixedRotationOffset(new ixdedor.Quat(new ixdedor.EulerAngles(fixedRot[0], fixedRot[1], fixedRot[2], ixdedor.EulerConvention.XYZ_S)));
+			emitter.setFixedRotationOffset(new agx.Quat(new agx.EulerAngles(fixedRot[0], fixedRot[1], fixedRot[2], agx.EulerConvention.XYZ_S)));
 		}
 
-		private static ixdedor.Emitter.DistributionTable CreateBodyDistTable(SimulationData simulationData, DynamicsObjects dos, Wrappers.V1.BodyDistributionWrapper wrapper, MaterialManager manager)
+		private static agx.Emitter.DistributionTable CreateBodyDistTable(SimulationData simulationData, DynamicsObjects dos, Wrappers.V1.BodyDistributionWrapper wrapper, MaterialManager manager)
 		{
-			ixdedor.Emitter.DistributionTable table = new ixdedor.Emitter.DistributionTable(ixdedor.Emitter.Quantity.FLOW_RATE_MASS);
+			agx.Emitter.DistributionTable table = new agx.Emitter.DistributionTable(agx.Emitter.Quantity.FLOW_RATE_MASS);
 			foreach (var model in wrapper.BodyModels)
 			{
 				if (model.HasValidTemplate)
@@ -3217,12 +3217,12 @@ namespace SelsaTo
 
 						// Calculate anchorpoint for the template
 						var rbPos = templateRigidbody.GetBoundingBox();
-						var rbfm = new ixdedor.ObserverFrame(rbpm);
+						var rbfm = new agx.ObserverFrame(rbpm);
 						rbfm.setLocalPosition(rbpm.getPosition() - ConversionUtils.ToVector(rbPos.Center));
 
 						rbpm.getPropertyContainer().addPropertyBool("RigidBodyDEM", true);
 						rbpm.getPropertyContainer().addPropertyString("TemplateUUID", model.TemplateWrapper.GetObjectUUID);
-						var agxModel = new ixdedor.RigidBodyEmitter.DistributionModel(rbpm, model.ProbabilityWeight, rbfm);
+						var agxModel = new agx.RigidBodyEmitter.DistributionModel(rbpm, model.ProbabilityWeight, rbfm);
 						table.addModel(agxModel);
 						// Template data is cleared before the render shape is rebuilt, so the
 						// emitted bodies match the current template.
@@ -3244,11 +3244,11 @@ namespace SelsaTo
 			return table;
 		}
 
-		private static void SetBodyEmitterSettings(SimulationData simulationData, DynamicsObjects dos, Wrappers.V1.EmitterWrapper wrapper, ixdedor.RigidBodyEmitter emitter, MaterialManager manager)
+		private static void SetBodyEmitterSettings(SimulationData simulationData, DynamicsObjects dos, Wrappers.V1.EmitterWrapper wrapper, agx.RigidBodyEmitter emitter, MaterialManager manager)
 		{
 			if (wrapper.BodyDistribution != null)
 			{
-				ixdedor.Emitter.DistributionTable distTable = simulationData.GetBodyDistribution(wrapper.BodyDistribution);
+				agx.Emitter.DistributionTable distTable = simulationData.GetBodyDistribution(wrapper.BodyDistribution);
 				if (distTable == null)
 				{
 					distTable = CreateBodyDistTable(simulationData, dos, wrapper.BodyDistribution, manager);
@@ -3258,22 +3258,22 @@ namespace SelsaTo
 			}
 		}
 
-		private static void SetParticleEmitterSettings(Wrappers.V1.EmitterWrapper emitterWrapper, ixdedor.ParticleEmitter emitter, DynamicsObjects dos)
+		private static void SetParticleEmitterSettings(Wrappers.V1.EmitterWrapper emitterWrapper, agx.ParticleEmitter emitter, DynamicsObjects dos)
 		{
 			var color = emitterWrapper.CreatedParticlesColor;
-			emitter.setColor(new ixdedor.Vec4(color[0] / 255, color[1] / 255, color[2] / 255, 1));
+			emitter.setColor(new agx.Vec4(color[0] / 255, color[1] / 255, color[2] / 255, 1));
 			emitter.setLife(emitterWrapper.ParticleLifeTime);
 
 			SimulationController controller = SimulationController.ActiveSimulationOrNull;
 
 			if (emitterWrapper.ParticleDistribution != null)
 			{
-				ixdedor.Emitter.DistributionTable table = new ixdedor.Emitter.DistributionTable(ixdedor.Emitter.Quantity.FLOW_RATE_MASS);
+				agx.Emitter.DistributionTable table = new agx.Emitter.DistributionTable(agx.Emitter.Quantity.FLOW_RATE_MASS);
 				emitterWrapper.ParticleDistribution.ParticleModels.ForEach(x =>
 				{
 					var material = x.Material != null ? new Material(x.Material) : null;
-					ixdedor.Material mat = controller.MaterialManager.GetOrCreateAgXMaterial(material);
-					ixdedor.Emitter.DistributionModel model = new ixdedor.ParticleEmitter.DistributionModel(x.ParticleRadius, mat, x.Weight);
+					agx.Material mat = controller.MaterialManager.GetOrCreateAgXMaterial(material);
+					agx.Emitter.DistributionModel model = new agx.ParticleEmitter.DistributionModel(x.ParticleRadius, mat, x.Weight);
 					table.addModel(model);
 				});
 
@@ -3286,10 +3286,10 @@ namespace SelsaTo
 			}
 			else
 			{
-				ixdedor.Emitter.DistributionTable table = new ixdedor.Emitter.DistributionTable(ixdedor.Emitter.Quantity.FLOW_RATE_MASS);
+				agx.Emitter.DistributionTable table = new agx.Emitter.DistributionTable(agx.Emitter.Quantity.FLOW_RATE_MASS);
 				var material = emitterWrapper.ParticleMaterial != null ? new Material(emitterWrapper.ParticleMaterial) : null;
-				ixdedor.Material mat = controller.MaterialManager.GetOrCreateAgXMaterial(material);
-				ixdedor.Emitter.DistributionModel model = new ixdedor.ParticleEmitter.DistributionModel(emitterWrapper.ParticleRadius, mat, 1.0);
+				agx.Material mat = controller.MaterialManager.GetOrCreateAgXMaterial(material);
+				agx.Emitter.DistributionModel model = new agx.ParticleEmitter.DistributionModel(emitterWrapper.ParticleRadius, mat, 1.0);
 				table.addModel(model);
 				emitter.setDistributionTable(table);
 			}
@@ -3301,7 +3301,7 @@ namespace SelsaTo
 			}
 		}
 
-		private static void SetParticleSystemSettings(SimulationData simulationData, Wrappers.V1.ParticleSystemWrapper psWrapper, ixdedor.ParticleSystem particleSystem, MaterialManager materialManager)
+		private static void SetParticleSystemSettings(SimulationData simulationData, Wrappers.V1.ParticleSystemWrapper psWrapper, agx.ParticleSystem particleSystem, MaterialManager materialManager)
 		{
 			var material = psWrapper.Material != null ? new Material(psWrapper.Material) : null;
 			var agxMaterial = materialManager.GetOrCreateAgXMaterial(material);
@@ -3313,7 +3313,7 @@ namespace SelsaTo
 
 			// We have to store how you were defined, not where you happen to be.
 			var candidate = GetUuidFromMonikerAndRoot(psWrapper.Subject);
-			particleSystem.setUuid(ixdedor.Uuid.generateFromString(candidate));
+			particleSystem.setUuid(agx.Uuid.generateFromString(candidate));
 		}
 
 		public static agxSDK.SimulationAddEventListener CreateParticleListener(SimulationData simulationData)
@@ -3330,9 +3330,9 @@ namespace SelsaTo
 			return listener;
 		}
 
-		public static ixdedor.ParticleSystem CreateParticleSystem(SimulationData simulationData, Wrappers.V1.ParticleSystemWrapper wrapper, MaterialManager materialManager)
+		public static agx.ParticleSystem CreateParticleSystem(SimulationData simulationData, Wrappers.V1.ParticleSystemWrapper wrapper, MaterialManager materialManager)
 		{
-			ixdedor.ParticleSystem agxPS = new ixdedor.GranularBodySystem();
+			agx.ParticleSystem agxPS = new agx.GranularBodySystem();
 			simulationData.Simulation.add(agxPS);
 			SetParticleSystemSettings(simulationData, wrapper, agxPS, materialManager);
 			return agxPS;

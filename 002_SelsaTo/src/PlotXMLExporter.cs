@@ -88,7 +88,7 @@ namespace SelsaTo
                     var wrapper = dynamicsObjects.IDynamicsCustomWrappers.First();
                     // The UUID is generated from the export string, so the same object maps to the
                     // same UUID across exports.
-                    result.Add(new XAttribute("uuid", ixdedor.Uuid.generateFromString(wrapper.GetExportUUID()).str()));
+                    result.Add(new XAttribute("uuid", agx.Uuid.generateFromString(wrapper.GetExportUUID()).str()));
                     result.Add(new XAttribute("ObjectType", wrapper.GetType().ToString()));
                     result.Add(new XAttribute("method", axis.CallString));
                     string callString = axis.CallString;
@@ -109,27 +109,27 @@ namespace SelsaTo
                     {
                         var dynamicsObjects = StructureUtils.LoadDynamicsObjectsSingleSelection(axis.FirstContact);
                         var wrapper = dynamicsObjects.IDynamicsCustomWrappers.First();
-                        result.Add(new XAttribute("uuid1", ixdedor.Uuid.generateFromString(wrapper.GetExportUUID()).str()));
+                        result.Add(new XAttribute("uuid1", agx.Uuid.generateFromString(wrapper.GetExportUUID()).str()));
                     }
 
                     if (axis.SecondContact != null)
                     {
                         var dynamicsObjects = StructureUtils.LoadDynamicsObjectsSingleSelection(axis.SecondContact);
                         var wrapper = dynamicsObjects.IDynamicsCustomWrappers.First();
-                        result.Add(new XAttribute("uuid2", ixdedor.Uuid.generateFromString(wrapper.GetExportUUID()).str()));
+                        result.Add(new XAttribute("uuid2", agx.Uuid.generateFromString(wrapper.GetExportUUID()).str()));
                     }
                 }
 
                 if (axis.RelativeObserver != null)
                 {
                     var wrapper = axis.RelativeObserver;
-                    result.Add(new XAttribute("relativeObserver", ixdedor.Uuid.generateFromString(wrapper.GetExportUUID()).str()));
+                    result.Add(new XAttribute("relativeObserver", agx.Uuid.generateFromString(wrapper.GetExportUUID()).str()));
                 }
 
                 if (axis.FrameObserver != null)
                 {
                     var wrapper = axis.FrameObserver;
-                    result.Add(new XAttribute("frameObserver", ixdedor.Uuid.generateFromString(wrapper.GetExportUUID()).str()));
+                    result.Add(new XAttribute("frameObserver", agx.Uuid.generateFromString(wrapper.GetExportUUID()).str()));
                 }
 
             }

@@ -537,7 +537,7 @@ namespace SelsaTo
                     }
                 }
 
-                ixdedor.AffineMatrix4x4 m = new ixdedor.AffineMatrix4x4(
+                agx.AffineMatrix4x4 m = new agx.AffineMatrix4x4(
                     nums[0], nums[1], nums[2], nums[3],
                     nums[4], nums[5], nums[6], nums[7],
                     nums[8], nums[9], nums[10], nums[11],

@@ -1,4 +1,4 @@
-using ixdedor;
+using agx;
 using SelsaTo.Utils;
 using SelsaTo.Utils.Physics;
 
@@ -49,9 +49,9 @@ namespace SelsaTo
 
     public class RigidJointError : RigidConditionError
     {
-        private ixdedor.Constraint m_constraint;
+        private agx.Constraint m_constraint;
 
-        public RigidJointError(double time, ixdedor.Constraint constraint) :
+        public RigidJointError(double time, agx.Constraint constraint) :
             base(time)
         {
             m_constraint = constraint;

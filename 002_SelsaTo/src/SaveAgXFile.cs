@@ -4,7 +4,7 @@ using System.Linq;
 
 using SpaceClaim.Api.V251;
 using static SelsaTo.BipExporter;
-using ixdedor;
+using agx;
 
 using agxCollide;
 using Document = SpaceClaim.Api.V251.Document;
@@ -163,7 +163,7 @@ namespace SelsaTo
         {
             private uint m_numVertices = 0;
 
-            public RenderData(GeometryHolder geometryHolder, TextureTransform textureTransform, ixdedor.Frame frame)
+            public RenderData(GeometryHolder geometryHolder, TextureTransform textureTransform, agx.Frame frame)
             {
                 Vertices        = geometryHolder.Mesh.Vertices;
                 TriIndices      = geometryHolder.Mesh.TriangleIndices;
@@ -222,7 +222,7 @@ namespace SelsaTo
             public agxCollide.RenderData CreateAgxRenderData(
                 GeometryHolder geometryHolder, 
                 AgxExportSettings settings, 
-                ixdedor.AffineMatrix4x4 localTransform)
+                agx.AffineMatrix4x4 localTransform)
             {
                 var isVisible = geometryHolder.DbodyMesh.IsVisible();
 
@@ -280,7 +280,7 @@ namespace SelsaTo
                     id += PhysicsUtils.GetUuidFromMonikerAndRoot(p);
                     p  =  p.Parent;
                 }
-                renderData.setUuid(ixdedor.Uuid.generateFromString(id + "RENDER_DATA"));
+                renderData.setUuid(agx.Uuid.generateFromString(id + "RENDER_DATA"));
             }
 
             public Vec3Vector Vertices
@@ -307,11 +307,11 @@ namespace SelsaTo
                 set;
             } = new Vec2Vector();
 
-            public ixdedor.Frame Frame
+            public agx.Frame Frame
             {
                 get;
                 set;
-            } = new ixdedor.Frame();
+            } = new agx.Frame();
 
             internal void Merge(RenderData renderDataTmp)
             {
@@ -615,7 +615,7 @@ namespace SelsaTo
 
             SaveAgXFile.Save(agxTemporaryPath);
 
-            var sv = new ixdedor.StringVector();
+            var sv = new agx.StringVector();
             // Archive entries are bare file names, which resolve against the current directory set
             // below.
             sv.Add(System.IO.Path.GetFileName(agxTemporaryPath));

@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 using System.IO;
-using ixdedor;
+using agx;
 using agxSDK;
 using agxCollide;
 using agxUtil;

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using ixdedor;
+using agx;
 
 namespace SelsaTo
 {

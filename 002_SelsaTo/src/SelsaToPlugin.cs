@@ -282,8 +282,8 @@ namespace SelsaTo
         {
             using (new ScopeLogger(null, "ReEnginner.InitiateAgx(Document)"))
             {
-                ixdedor.agxSWIG.init();
-                ixdedor.agxSWIG.setEntityCreationThreadSafe(true);
+                agx.agxSWIG.init();
+                agx.agxSWIG.setEntityCreationThreadSafe(true);
 
                 // A negative setting means automatic: half the cores plus one, clamped to the
                 // range 1 to 4. For example, 8 cores give 8/2+1 = 5, clamped to 4. 2 cores give 2.
@@ -293,9 +293,9 @@ namespace SelsaTo
                     threads = PhysicsUtils.Clamp(System.Environment.ProcessorCount / 2 + 1, 1, 4);
                 // The cast to uint is only reached with a non-negative value, because negatives
                 // are replaced above.
-                ixdedor.agxSWIG.setNumThreads((uint)threads);
+                agx.agxSWIG.setNumThreads((uint)threads);
 
-                Logger.Info(null, "Telling AGX to use {0} threads", ixdedor.agxSWIG.getNumThreads());
+                Logger.Info(null, "Telling AGX to use {0} threads", agx.agxSWIG.getNumThreads());
             }
         }
 
@@ -304,7 +304,7 @@ namespace SelsaTo
             using (new ScopeLogger(null, "ReEnginner.ShutdownAgx()"))
             {
                 Logger.Info(null, "Shutdown AGX");
-                ixdedor.agxSWIG.shutdown();
+                agx.agxSWIG.shutdown();
             }
         }
 

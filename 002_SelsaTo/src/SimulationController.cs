@@ -621,7 +621,7 @@ namespace SelsaTo
                         {
                             if (!rbWrap.IsEmpty(false))
                             {
-                                ixdedor.RigidBody agxBody = m_simulationData.GetAgxBody(rbWrap.Subject);
+                                agx.RigidBody agxBody = m_simulationData.GetAgxBody(rbWrap.Subject);
                                 if (agxBody != null && agxBody.getEnable())
                                 {
                                     bool success2;
@@ -632,12 +632,12 @@ namespace SelsaTo
                                     success = success && success2;
                                     if (success2)
                                     {
-                                        ixdedor.Vec3 velocity = agxBody.getVelocity();
-                                        ixdedor.Vec3 angularvelocity = agxBody.getAngularVelocity();
+                                        agx.Vec3 velocity = agxBody.getVelocity();
+                                        agx.Vec3 angularvelocity = agxBody.getAngularVelocity();
                                         rbWrap.InitialVelocityAxis = new double[] { velocity.x, velocity.y, velocity.z };
                                         rbWrap.InitialAngularVelocityAxis = new double[] { angularvelocity.x, angularvelocity.y, angularvelocity.z };
                                         
-                                        ixdedor.AffineMatrix4x4 matrix = agxBody.getTransform();
+                                        agx.AffineMatrix4x4 matrix = agxBody.getTransform();
                                         rbWrap.CurrentTransform = ConversionUtils.ConvertMatrix(matrix);
                                     }
                                 }
@@ -647,10 +647,10 @@ namespace SelsaTo
 
                         foreach (ObserverWrapper obsWrap in dos.Observers)
                         {
-                            ixdedor.ObserverFrame agxObs = m_simulationData.GetAgxObserverFrame(obsWrap.Subject);
+                            agx.ObserverFrame agxObs = m_simulationData.GetAgxObserverFrame(obsWrap.Subject);
                             if (agxObs != null && agxObs.getEnable())
                             {
-                                ixdedor.AffineMatrix4x4 am4x4 = agxObs.getFrame().getMatrix();
+                                agx.AffineMatrix4x4 am4x4 = agxObs.getFrame().getMatrix();
                                 var transform = ConversionUtils.ConvertMatrix(am4x4);
                                 obsWrap.SetWorldTransformation(transform, false);
                             }
@@ -705,7 +705,7 @@ namespace SelsaTo
                             
                             foreach (ConstraintWrapper constraint in dos.Constraints)
                             {
-                                ixdedor.Constraint agxConstraint = m_simulationData.GetConstraint(constraint);
+                                agx.Constraint agxConstraint = m_simulationData.GetConstraint(constraint);
                                 constraint.PushTransform(agxConstraint, dos);
                                 constraint.UpdateRendering(dos, false, false);
                             }
@@ -714,7 +714,7 @@ namespace SelsaTo
                         // push emitter transforms.
                         foreach (EmitterWrapper emitterWrapper in dos.Emitters)
                         {
-                            ixdedor.Emitter emitter = m_simulationData.GetEmitter(emitterWrapper);
+                            agx.Emitter emitter = m_simulationData.GetEmitter(emitterWrapper);
                             emitterWrapper.PushTransform(emitter, dos);
                             emitterWrapper.UpdateRendering(false);
                         }
@@ -726,7 +726,7 @@ namespace SelsaTo
 
                         foreach (ParticleSystemWrapper particleWrap in dos.ParticleSystems)
                         {
-                            ixdedor.ParticleSystem agxParticleSystem = m_simulationData.GetParticleSystem(particleWrap);
+                            agx.ParticleSystem agxParticleSystem = m_simulationData.GetParticleSystem(particleWrap);
                             particleWrap.PushTransform(agxParticleSystem, dos);
                             particleWrap.UpdateRendering(dos, false);
                         }
@@ -2533,7 +2533,7 @@ namespace SelsaTo
 			agxCollide.Space simSpace = this.Simulation.getSpace();
             foreach (agxCollide.GeometryContact geomCont in simSpace.getGeometryContacts())
             {
-                ixdedor.ContactMaterial material = geomCont.getMaterial();
+                agx.ContactMaterial material = geomCont.getMaterial();
 				MaterialPairWrapper materialPair = m_materialManager.GetMaterialPair( material );
 				// Only rigid-contact material pairs are checked. Each contact point deeper than
 				// the pair's threshold is stored as an error.

@@ -1,4 +1,4 @@
-using ixdedor;
+using agx;
 using agxCallable;
 using agxCollide;
 using agxControl;
@@ -58,18 +58,18 @@ namespace SelsaTo
         private GamepadManager m_gamepadManager;
 
         private Dictionary<uint, ICustomObject> m_rigidBodyIdsToICustomObjects = new Dictionary<uint, ICustomObject>();
-        private Dictionary<ICustomObject, ixdedor.RigidBody> m_customObjectsToRigidBodies = new Dictionary<ICustomObject, ixdedor.RigidBody>();
+        private Dictionary<ICustomObject, agx.RigidBody> m_customObjectsToRigidBodies = new Dictionary<ICustomObject, agx.RigidBody>();
         private Dictionary<uint, ICustomObject> m_geometryIdsToIDynamicsObjects = new Dictionary<uint, ICustomObject>();
         private Dictionary<ICustomObject, agxCollide.Geometry> m_dynamicsObjectsToGeometries = new Dictionary<ICustomObject, agxCollide.Geometry>();
         private Dictionary<string, ICustomObject> m_observerIdsToICustomObjects = new Dictionary<string, ICustomObject>();
-        private Dictionary<ICustomObject, ixdedor.ObserverFrame> m_customObjectToObservers = new Dictionary<ICustomObject, ixdedor.ObserverFrame>();
+        private Dictionary<ICustomObject, agx.ObserverFrame> m_customObjectToObservers = new Dictionary<ICustomObject, agx.ObserverFrame>();
         private Dictionary<uint, ICustomObject> m_constraintIdsToICustomObject = new Dictionary<uint, ICustomObject>();
-        private Dictionary<ixdedor.Constraint, ICustomObject> m_constraintsToCustomObjects = new Dictionary<ixdedor.Constraint, ICustomObject>();
-        private Dictionary<ICustomObject, ixdedor.Constraint> m_customObjectsToConstraints = new Dictionary<ICustomObject, ixdedor.Constraint>();
+        private Dictionary<agx.Constraint, ICustomObject> m_constraintsToCustomObjects = new Dictionary<agx.Constraint, ICustomObject>();
+        private Dictionary<ICustomObject, agx.Constraint> m_customObjectsToConstraints = new Dictionary<ICustomObject, agx.Constraint>();
         private Dictionary<ICustomObject, agxModel.Deformable1D> m_customObjectsToCables = new Dictionary<ICustomObject, agxModel.Deformable1D>();
         private Dictionary<ICustomObject, Dictionary<int, agxModel.Deformable1DNodeRef>> m_customObjectsToCableNodes = new Dictionary<ICustomObject, Dictionary<int, agxModel.Deformable1DNodeRef>>();
 
-        private HashSet<ixdedor.Uuid> m_sensorOperations = new HashSet<ixdedor.Uuid>();
+        private HashSet<agx.Uuid> m_sensorOperations = new HashSet<agx.Uuid>();
 
         private Dictionary<string, ICustomObject> m_pythonScriptIdsToICustomObjects = new Dictionary<string, ICustomObject>();
         private Dictionary<ICustomObject, agxPython.ReactiveScript> m_customObjectsToPythonScripts = new Dictionary<ICustomObject, agxPython.ReactiveScript>();
@@ -79,7 +79,7 @@ namespace SelsaTo
 
         private Dictionary<uint, ICustomObject> m_emitterIdsToCustomObjects = new Dictionary<uint, ICustomObject>();
 
-        private Dictionary<ICustomObject, ixdedor.Emitter.DistributionTable> m_customObjectsToBodyDistributions = new Dictionary<ICustomObject, ixdedor.Emitter.DistributionTable>();
+        private Dictionary<ICustomObject, agx.Emitter.DistributionTable> m_customObjectsToBodyDistributions = new Dictionary<ICustomObject, agx.Emitter.DistributionTable>();
 
         private Dictionary<string, agxCallable.RigidBodyDoubleSetCallable> m_rigidBodyDoubleSetCallables = new Dictionary<string, agxCallable.RigidBodyDoubleSetCallable>();
         private Dictionary<string, agxCallable.RigidBodyDoubleGetCallable> m_rigidBodyDoubleGetCallables = new Dictionary<string, agxCallable.RigidBodyDoubleGetCallable>();
@@ -114,8 +114,8 @@ namespace SelsaTo
 
         private bool m_simulationRunning;
 
-        private Dictionary<ICustomObject, ixdedor.Emitter> m_customObjectsToEmitters;
-        private Dictionary<ICustomObject, ixdedor.ParticleSystem> m_customObjectsToParticleSystems;
+        private Dictionary<ICustomObject, agx.Emitter> m_customObjectsToEmitters;
+        private Dictionary<ICustomObject, agx.ParticleSystem> m_customObjectsToParticleSystems;
 
         private Dictionary<ICustomObject, agxControl.MeasurementSensor> m_customObjectsToSensors;
 
@@ -136,7 +136,7 @@ namespace SelsaTo
                     // Statistics and, in non-release builds, scene saving are set up before any
                     // callbacks are registered.
                     m_simulationController = new agxSDK.SimulationController(true, DEFAULT_PORT, true);
-                    if (ixdedor.agxSWIG.isBuiltWith(ixdedor.BuildConfiguration.USE_DEBUG))
+                    if (agx.agxSWIG.isBuiltWith(agx.BuildConfiguration.USE_DEBUG))
                     {
                         m_simulationController.setSaveSceneToDisk(true);
                     }
@@ -224,15 +224,15 @@ namespace SelsaTo
             // Every lookup table is replaced so ids and objects from the previous run cannot
             // resolve to bodies, constraints or callables of the new simulation.
             m_rigidBodyIdsToICustomObjects = new Dictionary<uint, ICustomObject>();
-            m_customObjectsToRigidBodies = new Dictionary<ICustomObject, ixdedor.RigidBody>();
+            m_customObjectsToRigidBodies = new Dictionary<ICustomObject, agx.RigidBody>();
             m_constraintIdsToICustomObject = new Dictionary<uint, ICustomObject>();
-            m_constraintsToCustomObjects = new Dictionary<ixdedor.Constraint, ICustomObject>();
-            m_customObjectsToConstraints = new Dictionary<ICustomObject, ixdedor.Constraint>();
+            m_constraintsToCustomObjects = new Dictionary<agx.Constraint, ICustomObject>();
+            m_customObjectsToConstraints = new Dictionary<ICustomObject, agx.Constraint>();
             m_geometryIdsToIDynamicsObjects = new Dictionary<uint, ICustomObject>();
             m_dynamicsObjectsToGeometries = new Dictionary<ICustomObject, agxCollide.Geometry>();
             m_customObjectsToCables = new Dictionary<ICustomObject, agxModel.Deformable1D>();
             m_customObjectsToCableNodes = new Dictionary<ICustomObject, Dictionary<int, Deformable1DNodeRef>>();
-            m_sensorOperations = new HashSet<ixdedor.Uuid>();
+            m_sensorOperations = new HashSet<agx.Uuid>();
             m_conveyorBeltIdsToICustomObjects = new Dictionary<uint, ICustomObject>();
             m_customObjectsToConveyorBelts = new Dictionary<ICustomObject, agxModel.SurfaceVelocityConveyorBelt>();
             m_emitterIdsToCustomObjects = new Dictionary<uint, ICustomObject>();
@@ -258,11 +258,11 @@ namespace SelsaTo
 
             int num4 = dos.Plot.Curves.ToList().Count;
 
-            m_customObjectsToEmitters = new Dictionary<ICustomObject, ixdedor.Emitter>();
-            m_customObjectsToParticleSystems = new Dictionary<ICustomObject, ixdedor.ParticleSystem>();
+            m_customObjectsToEmitters = new Dictionary<ICustomObject, agx.Emitter>();
+            m_customObjectsToParticleSystems = new Dictionary<ICustomObject, agx.ParticleSystem>();
             m_customObjectsToSensors = new Dictionary<ICustomObject, agxControl.MeasurementSensor>();
 
-            m_customObjectsToBodyDistributions = new Dictionary<ICustomObject, ixdedor.Emitter.DistributionTable>();
+            m_customObjectsToBodyDistributions = new Dictionary<ICustomObject, agx.Emitter.DistributionTable>();
 
             // An empty journal path means no recording is started here.
             if (journalPath != "")
@@ -424,13 +424,13 @@ namespace SelsaTo
             m_sensorOperations.Add(operation.getUuid());
         }
 
-        public void AddRigidBody(ICustomObject cObj, ixdedor.RigidBody rigidBody)
+        public void AddRigidBody(ICustomObject cObj, agx.RigidBody rigidBody)
         {
             m_rigidBodyIdsToICustomObjects[rigidBody.getId()] = cObj;
             m_customObjectsToRigidBodies[cObj] = rigidBody;
         }
 
-        public void AddBodyDistribution(ICustomObject cObj, ixdedor.Emitter.DistributionTable table)
+        public void AddBodyDistribution(ICustomObject cObj, agx.Emitter.DistributionTable table)
         {
             m_customObjectsToBodyDistributions[cObj] = table;
         }
@@ -674,7 +674,7 @@ namespace SelsaTo
             return false;
         }
 
-        public ixdedor.RigidBody GetAgxBody(uint id)
+        public agx.RigidBody GetAgxBody(uint id)
         {
             ICustomObject cObj;
 
@@ -687,17 +687,17 @@ namespace SelsaTo
             return null;
         }
 
-        public List<ixdedor.Uuid> GetSensorOperationUuids()
+        public List<agx.Uuid> GetSensorOperationUuids()
         {
             return m_sensorOperations.ToList();
         }
 
-        public void RemoveSensorOperation(ixdedor.Uuid uuid)
+        public void RemoveSensorOperation(agx.Uuid uuid)
         {
             m_sensorOperations.Remove(uuid);
         }
 
-        public ixdedor.Constraint GetAgxConstraint(uint id)
+        public agx.Constraint GetAgxConstraint(uint id)
         {
             ICustomObject cObj;
 
@@ -709,9 +709,9 @@ namespace SelsaTo
             return null;
         }
 
-        public ixdedor.Constraint GetAgxConstraint(ICustomObject cObj)
+        public agx.Constraint GetAgxConstraint(ICustomObject cObj)
         {
-            ixdedor.Constraint constraint = null;
+            agx.Constraint constraint = null;
 
             if (m_customObjectsToConstraints.TryGetValue(cObj, out constraint) == true)
             {
@@ -720,9 +720,9 @@ namespace SelsaTo
             return null;
         }
 
-        public ixdedor.ObserverFrame GetAgxObserverFrame(ICustomObject cObj)
+        public agx.ObserverFrame GetAgxObserverFrame(ICustomObject cObj)
         {
-            ixdedor.ObserverFrame observerFrame = null;
+            agx.ObserverFrame observerFrame = null;
 
             if (m_customObjectToObservers.TryGetValue(cObj, out observerFrame) == true)
             {
@@ -764,7 +764,7 @@ namespace SelsaTo
             return null;
         }
 
-        public ixdedor.RigidBody GetAgxBody(ICustomObject cObj)
+        public agx.RigidBody GetAgxBody(ICustomObject cObj)
         {
             // A null custom object returns null instead of throwing, since a dictionary lookup
             // with a null key would throw.
@@ -772,7 +772,7 @@ namespace SelsaTo
             {
                 return null;
             }
-            ixdedor.RigidBody rigidBody = null;
+            agx.RigidBody rigidBody = null;
 
             if (m_customObjectsToRigidBodies.TryGetValue(cObj, out rigidBody) == true)
             {
@@ -781,13 +781,13 @@ namespace SelsaTo
             return null;
         }
 
-        public ixdedor.ParticleSystem GetAgxParticleSystem(ICustomObject cObj)
+        public agx.ParticleSystem GetAgxParticleSystem(ICustomObject cObj)
         {
             if (cObj == null)
             {
                 return null;
             }
-            ixdedor.ParticleSystem particleSystem = null;
+            agx.ParticleSystem particleSystem = null;
 
             if (m_customObjectsToParticleSystems.TryGetValue(cObj, out particleSystem) == true)
             {
@@ -851,7 +851,7 @@ namespace SelsaTo
             return null;
         }
 
-        public ICustomObject GetRigidBodyCustomObject(ixdedor.RigidBody rigidBody)
+        public ICustomObject GetRigidBodyCustomObject(agx.RigidBody rigidBody)
         {
             ICustomObject cObj;
 
@@ -862,7 +862,7 @@ namespace SelsaTo
             return null;
         }
 
-        public ICustomObject GetConstraintCustomObject(ixdedor.Constraint constraint)
+        public ICustomObject GetConstraintCustomObject(agx.Constraint constraint)
         {
             ICustomObject cObj;
 
@@ -884,7 +884,7 @@ namespace SelsaTo
             return null;
         }
 
-        public void AddConstraint(ICustomObject cObj, ixdedor.Constraint constraint)
+        public void AddConstraint(ICustomObject cObj, agx.Constraint constraint)
         {
             // The constraint is registered three ways: by object, by entity id and by custom
             // object, so lookups work from either the simulation side or the design side.
@@ -893,7 +893,7 @@ namespace SelsaTo
             m_customObjectsToConstraints[cObj] = constraint;
         }
 
-        public void AddObserver(ICustomObject cObj, ixdedor.ObserverFrame observerFrame)
+        public void AddObserver(ICustomObject cObj, agx.ObserverFrame observerFrame)
         {
             // Observers and scripts are keyed by their UUID string because they have no numeric id
             // like bodies and constraints.
@@ -913,10 +913,10 @@ namespace SelsaTo
             m_customObjectsToPythonScripts.Clear();
         }
 
-        public ixdedor.Constraint GetConstraint(ConstraintWrapper cw)
+        public agx.Constraint GetConstraint(ConstraintWrapper cw)
         {
             ICustomObject cObj = cw.Subject;
-            ixdedor.Constraint constraint = null;
+            agx.Constraint constraint = null;
 
             if (m_customObjectsToConstraints.TryGetValue(cObj, out constraint) == true)
             {
@@ -1106,15 +1106,15 @@ namespace SelsaTo
             }
         }
 
-        public void AddEmitter(ICustomObject cObj, ixdedor.Emitter emitter)
+        public void AddEmitter(ICustomObject cObj, agx.Emitter emitter)
         {
             m_customObjectsToEmitters[cObj] = emitter;
         }
 
-        public ixdedor.Emitter GetEmitter(EmitterWrapper emitter)
+        public agx.Emitter GetEmitter(EmitterWrapper emitter)
         {
             ICustomObject cObj = emitter.Subject;
-            ixdedor.Emitter value = null;
+            agx.Emitter value = null;
             if (m_customObjectsToEmitters.TryGetValue(cObj, out value))
             {
                 return value;
@@ -1138,10 +1138,10 @@ namespace SelsaTo
             return null;
         }
 
-        public ixdedor.Emitter.DistributionTable GetBodyDistribution(BodyDistributionWrapper dist)
+        public agx.Emitter.DistributionTable GetBodyDistribution(BodyDistributionWrapper dist)
         {
             ICustomObject cObj = dist.Subject;
-            ixdedor.Emitter.DistributionTable value = null;
+            agx.Emitter.DistributionTable value = null;
             if (m_customObjectsToBodyDistributions.TryGetValue(cObj, out value))
             {
                 return value;
@@ -1149,7 +1149,7 @@ namespace SelsaTo
             return null;
         }
 
-        public void AddParticleSystem(ICustomObject cObj, ixdedor.ParticleSystem ps)
+        public void AddParticleSystem(ICustomObject cObj, agx.ParticleSystem ps)
         {
             m_customObjectsToParticleSystems[cObj] = ps;
         }
@@ -1169,10 +1169,10 @@ namespace SelsaTo
             return RigidBodyColorState.find(Simulation);
         }
 
-        public ixdedor.ParticleSystem GetParticleSystem(ParticleSystemWrapper pswrapper)
+        public agx.ParticleSystem GetParticleSystem(ParticleSystemWrapper pswrapper)
         {
             ICustomObject cObj = pswrapper.Subject;
-            ixdedor.ParticleSystem value = null;
+            agx.ParticleSystem value = null;
             if (m_customObjectsToParticleSystems.TryGetValue(cObj, out value))
             {
                 return value;

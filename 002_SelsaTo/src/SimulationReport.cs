@@ -7,7 +7,7 @@ using SelsaTo;
 using SelsaTo.Properties;
 using System.Drawing;
 using SelsaTo.Wrappers.V1;
-using ixdedor;
+using agx;
 
 namespace SelsaTo
 {
@@ -45,7 +45,7 @@ namespace SelsaTo
         /// </summary>
         private string GetNameFromBody(ulong id, SimulationController controller)
         {
-            ixdedor.RigidBody body = controller.SimulationData.GetAgxBody((uint)id);
+            agx.RigidBody body = controller.SimulationData.GetAgxBody((uint)id);
             if (body == null)
             {
                 return Resources.UnnamedEntity;

@@ -4,7 +4,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using ixdedor;
+using agx;
 using agxCollide;
 using agxRender;
 using SelsaTo.Properties;
@@ -339,7 +339,7 @@ namespace SelsaTo
             Command.Execute("LocateInTree");
         }
 
-        public static void SelectRigidBodyBasedOnAgXRigidBody(SimulationController controller, ixdedor.RigidBody body)
+        public static void SelectRigidBodyBasedOnAgXRigidBody(SimulationController controller, agx.RigidBody body)
         {
             if (body == null)
                 return;
@@ -356,7 +356,7 @@ namespace SelsaTo
             Command.Execute("SelsaTo.LocateInTree");
         }
 
-        public static void SelectJointBasedOnAgXConstraint(SimulationController controller, ixdedor.Constraint constraint)
+        public static void SelectJointBasedOnAgXConstraint(SimulationController controller, agx.Constraint constraint)
         {
             if (constraint == null)
                 return;
@@ -747,25 +747,25 @@ namespace SelsaTo
         /// Convert color to agx.Vec4 with value [0,1]
         /// </summary>
         /// <param name="color"></param> 
-        public static ixdedor.Vec4 ToVec4(this System.Drawing.Color color)
+        public static agx.Vec4 ToVec4(this System.Drawing.Color color)
         {
-            return new ixdedor.Vec4(color.R / 255.0, color.G / 255.0, color.B / 255.0, color.A / 255.0);
+            return new agx.Vec4(color.R / 255.0, color.G / 255.0, color.B / 255.0, color.A / 255.0);
         }
 
         /// <summary>
         /// Convert color to agx.Vec4f with value [0,1]
         /// </summary>
         /// <param name="color"></param>
-        public static ixdedor.Vec4f ToVec4f(this System.Drawing.Color color)
+        public static agx.Vec4f ToVec4f(this System.Drawing.Color color)
         {
-            return new ixdedor.Vec4f(color.R / 255.0f, color.G / 255.0f, color.B / 255.0f, color.A / 255.0f);
+            return new agx.Vec4f(color.R / 255.0f, color.G / 255.0f, color.B / 255.0f, color.A / 255.0f);
         }
 
         /// <summary>
         /// Convert agx.Vec4f with value [0,1] to color
         /// </summary>
         /// <param name="color"></param>
-        public static System.Drawing.Color ToColor(ixdedor.Vec4f color)
+        public static System.Drawing.Color ToColor(agx.Vec4f color)
         {
             // Vec4f order is RGBA (x, y, z, w), but FromArgb wants alpha first; negatives are
             // clamped to zero, but values above 1 are not capped and FromArgb throws.

@@ -1,6 +1,6 @@
 // Stands in for the physics engine's .NET bindings: evaluation of call strings such as
 // "position.x" or "motor.speed" on bodies, constraints, simulations and conveyor belts.
-namespace ixdedor
+namespace agx
 {
     using System;
     using System.Collections.Generic;

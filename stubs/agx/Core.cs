@@ -1,6 +1,6 @@
 // Stands in for the physics engine's .NET bindings (core): the handle table behind the SWIG-shaped
 // classes, the SWIG base classes and the pending-exception slot. Plain managed code, no native library.
-namespace ixdedor
+namespace agx
 {
     using System;
     using System.Runtime.InteropServices;

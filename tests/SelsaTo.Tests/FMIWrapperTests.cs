@@ -54,7 +54,7 @@ namespace SelsaTo.Tests
                 Assert.Equal("output", (string)variable.Attribute("causality"));
                 Assert.Equal("continuous", (string)variable.Attribute("variability"));
                 // The engine body of the exported scene gets the same identifier.
-                string bodyUuid = ixdedor.Uuid.generateFromString(PhysicsUtils.GetUuidFromMonikerAndRoot(body.Subject)).str();
+                string bodyUuid = agx.Uuid.generateFromString(PhysicsUtils.GetUuidFromMonikerAndRoot(body.Subject)).str();
                 Assert.Equal(bodyUuid, (string)variable.Attribute("targetUuid"));
             }
             finally

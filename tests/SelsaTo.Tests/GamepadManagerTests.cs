@@ -12,7 +12,7 @@ namespace SelsaTo.Tests
         public void AMotorRunsWhileItsButtonIsHeld()
         {
             var manager = new GamepadManager();
-            var motor = new ixdedor.TargetSpeedController();
+            var motor = new agx.TargetSpeedController();
             var state = new agxIO.JoystickState();
             manager.AddGamepadButtonForTargetSpeedController(motor, 1);
 

@@ -27,7 +27,7 @@ namespace SelsaTo.Tests
                 Logger.Init(Path.Combine(workingDirectory, "without log folder"));
                 Directory.Delete(workingDirectory, true);
             }
-            string fallbackLog = ixdedor.Logger.instance().getLogFilename();
+            string fallbackLog = agx.Logger.instance().getLogFilename();
             Assert.StartsWith(Path.GetTempPath(), fallbackLog);
             Assert.DoesNotContain(workingDirectory, fallbackLog);
         }

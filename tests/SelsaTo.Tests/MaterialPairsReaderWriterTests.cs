@@ -33,10 +33,10 @@ namespace SelsaTo.Tests
             }
 
             Assert.Equal(new[] { "Rubber:1100", "Steel:7800" }, MaterialPairsReaderWriter.Materials.Select(m => m.getName() + ":" + m.getBulkMaterial().getDensity()).OrderBy(s => s).ToArray());
-            ixdedor.ContactMaterial pair = MaterialPairsReaderWriter.ContactMaterials.Single();
+            agx.ContactMaterial pair = MaterialPairsReaderWriter.ContactMaterials.Single();
             Assert.Equal(new[] { "Rubber", "Steel" }, new[] { pair.getMaterial1().getName(), pair.getMaterial2().getName() }.OrderBy(s => s).ToArray());
             Assert.Equal(0.7, pair.getFrictionCoefficient());
-            Assert.Equal(ixdedor.FrictionModel.SolveType.DIRECT_AND_ITERATIVE, pair.getFrictionModel().getSolveType());
+            Assert.Equal(agx.FrictionModel.SolveType.DIRECT_AND_ITERATIVE, pair.getFrictionModel().getSolveType());
         }
 
         [Fact]

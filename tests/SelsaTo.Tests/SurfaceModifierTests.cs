@@ -23,7 +23,7 @@ namespace SelsaTo.Tests
             IDesignFace side = component.Content.Bodies[0].Faces.First(face => face.Shape.Geometry is Cylinder);
             SurfaceModifierWrapper modifier = SurfaceModifierWrapper.Create(document.MainPart, side.ToDesignBodyMeshFace());
             modifier.Resolution = 40;
-            var mesh = new agxCollide.Trimesh(new ixdedor.Vec3Vector { new ixdedor.Vec3(0.05, 0, 0), new ixdedor.Vec3(0, 0.05, 0), new ixdedor.Vec3(0, 0.05, 0.1) }, new ixdedor.UInt32Vector { 0, 1, 2 }, "Drum", 8);
+            var mesh = new agxCollide.Trimesh(new agx.Vec3Vector { new agx.Vec3(0.05, 0, 0), new agx.Vec3(0, 0.05, 0), new agx.Vec3(0, 0.05, 0.1) }, new agx.UInt32Vector { 0, 1, 2 }, "Drum", 8);
 
             Assert.NotNull(SurfaceModifierUtils.ModifyTrimeshFromModifierAndGeometry(mesh, geometry, modifier, false));
             var heights = SurfaceModifierUtils.HeightTextureManager.TextureBuffer[modifier.Subject];

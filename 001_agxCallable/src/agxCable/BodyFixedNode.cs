@@ -41,7 +41,7 @@ namespace agxCable {
       /// The wrapper owns the new native node. A native error raised during construction is
       /// rethrown here, after the base constructors have run.
       /// </summary>
-      public BodyFixedNode(ixdedor.RigidBody rb, ixdedor.Vec3 relativeTranslate) : this(agxCableSWIGPINVOKE.new_BodyFixedNode__SWIG_0(ixdedor.RigidBody.getCPtr(rb), ixdedor.Vec3.getCPtr(relativeTranslate)), true) {
+      public BodyFixedNode(agx.RigidBody rb, agx.Vec3 relativeTranslate) : this(agxCableSWIGPINVOKE.new_BodyFixedNode__SWIG_0(agx.RigidBody.getCPtr(rb), agx.Vec3.getCPtr(relativeTranslate)), true) {
         if (agxCableSWIGPINVOKE.SWIGPendingException.Pending) throw agxCableSWIGPINVOKE.SWIGPendingException.Retrieve();
       }
 
@@ -49,27 +49,27 @@ namespace agxCable {
       /// This works the same as the constructor above, but takes a relative transform instead of a
       /// translation offset.
       /// </summary>
-      public BodyFixedNode(ixdedor.RigidBody rb, ixdedor.AffineMatrix4x4 relativeTransform) : this(agxCableSWIGPINVOKE.new_BodyFixedNode__SWIG_1(ixdedor.RigidBody.getCPtr(rb), ixdedor.AffineMatrix4x4.getCPtr(relativeTransform)), true) {
+      public BodyFixedNode(agx.RigidBody rb, agx.AffineMatrix4x4 relativeTransform) : this(agxCableSWIGPINVOKE.new_BodyFixedNode__SWIG_1(agx.RigidBody.getCPtr(rb), agx.AffineMatrix4x4.getCPtr(relativeTransform)), true) {
         if (agxCableSWIGPINVOKE.SWIGPendingException.Pending) throw agxCableSWIGPINVOKE.SWIGPendingException.Retrieve();
       }
 
-      public static BodyFixedNode fromSerializable(ixdedor.Serializable obj) {
-        System.IntPtr cPtr = agxCableSWIGPINVOKE.BodyFixedNode_fromSerializable(ixdedor.Serializable.getCPtr(obj));
+      public static BodyFixedNode fromSerializable(agx.Serializable obj) {
+        System.IntPtr cPtr = agxCableSWIGPINVOKE.BodyFixedNode_fromSerializable(agx.Serializable.getCPtr(obj));
         // The result is null when the native cast gives a zero pointer, and it does not own the
         // node.
         BodyFixedNode ret = (cPtr == System.IntPtr.Zero) ? null : new BodyFixedNode(cPtr, false);
         return ret;
       }
 
-      public ixdedor.Serializable asSerializable() {
+      public agx.Serializable asSerializable() {
         System.IntPtr cPtr = agxCableSWIGPINVOKE.BodyFixedNode_asSerializable(swigCPtr);
-        ixdedor.Serializable ret = (cPtr == System.IntPtr.Zero) ? null : new ixdedor.Serializable(cPtr, false);
+        agx.Serializable ret = (cPtr == System.IntPtr.Zero) ? null : new agx.Serializable(cPtr, false);
         return ret;
       }
 
-      public ixdedor.Uuid getUuid() {
+      public agx.Uuid getUuid() {
         // The returned Uuid owns its native object.
-        ixdedor.Uuid ret = new ixdedor.Uuid(agxCableSWIGPINVOKE.BodyFixedNode_getUuid(swigCPtr), true);
+        agx.Uuid ret = new agx.Uuid(agxCableSWIGPINVOKE.BodyFixedNode_getUuid(swigCPtr), true);
         return ret;
       }
 
@@ -87,8 +87,8 @@ namespace agxCable {
         agxCableSWIGPINVOKE.BodyFixedNode_setEnableSerialization(swigCPtr, flag);
       }
 
-      public void setUuid(ixdedor.Uuid uuid) {
-        agxCableSWIGPINVOKE.BodyFixedNode_setUuid(swigCPtr, ixdedor.Uuid.getCPtr(uuid));
+      public void setUuid(agx.Uuid uuid) {
+        agxCableSWIGPINVOKE.BodyFixedNode_setUuid(swigCPtr, agx.Uuid.getCPtr(uuid));
         if (agxCableSWIGPINVOKE.SWIGPendingException.Pending) throw agxCableSWIGPINVOKE.SWIGPendingException.Retrieve();
       }
 

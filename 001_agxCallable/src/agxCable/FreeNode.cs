@@ -66,7 +66,7 @@ public class FreeNode : agxCable.Node {
   /// <param name="worldPosition"></param>
   /// <returns>Value of type FreeNode</returns>
   /// <para></para>
-  public FreeNode(ixdedor.Vec3 worldPosition) : this(agxCableSWIGPINVOKE.new_FreeNode__SWIG_0(ixdedor.Vec3.getCPtr(worldPosition)), true) {
+  public FreeNode(agx.Vec3 worldPosition) : this(agxCableSWIGPINVOKE.new_FreeNode__SWIG_0(agx.Vec3.getCPtr(worldPosition)), true) {
     // Native errors are queued as a pending exception and are only raised by this check.
     if (agxCableSWIGPINVOKE.SWIGPendingException.Pending) throw agxCableSWIGPINVOKE.SWIGPendingException.Retrieve();
   }
@@ -88,8 +88,8 @@ public class FreeNode : agxCable.Node {
   /// <param name="obj"></param>
   /// <returns>Value of type FreeNode</returns>
   /// <para></para>
-  public static FreeNode fromSerializable(ixdedor.Serializable obj) {
-    IntPtr cPtr = agxCableSWIGPINVOKE.FreeNode_fromSerializable(ixdedor.Serializable.getCPtr(obj));
+  public static FreeNode fromSerializable(agx.Serializable obj) {
+    IntPtr cPtr = agxCableSWIGPINVOKE.FreeNode_fromSerializable(agx.Serializable.getCPtr(obj));
     // Wrapped without ownership, so disposing the result never releases the native object. A zero
     // pointer yields null.
     FreeNode ret = (cPtr == IntPtr.Zero) ? null : new FreeNode(cPtr, false);
@@ -101,10 +101,10 @@ public class FreeNode : agxCable.Node {
   /// <para></summary>
   /// <returns>Value of type Serializable</returns>
   /// <para></para>
-  public new ixdedor.Serializable asSerializable() {
+  public new agx.Serializable asSerializable() {
     IntPtr cPtr = agxCableSWIGPINVOKE.FreeNode_asSerializable(swigCPtr);
     // Not owned, so disposing this view leaves the node's native object untouched.
-    ixdedor.Serializable ret = (cPtr == IntPtr.Zero) ? null : new ixdedor.Serializable(cPtr, false);
+    agx.Serializable ret = (cPtr == IntPtr.Zero) ? null : new agx.Serializable(cPtr, false);
     return ret;
   }
 
@@ -113,10 +113,10 @@ public class FreeNode : agxCable.Node {
   /// <para></summary>
   /// <returns>Value of type Uuid</returns>
   /// <para></para>
-  public new ixdedor.Uuid getUuid() {
+  public new agx.Uuid getUuid() {
     // The Uuid comes back as a new native value owned by the wrapper, so disposing it frees only
     // that copy.
-    ixdedor.Uuid ret = new ixdedor.Uuid(agxCableSWIGPINVOKE.FreeNode_getUuid(swigCPtr), true);
+    agx.Uuid ret = new agx.Uuid(agxCableSWIGPINVOKE.FreeNode_getUuid(swigCPtr), true);
     return ret;
   }
 
@@ -155,8 +155,8 @@ public class FreeNode : agxCable.Node {
   /// <param name="uuid"></param>
   /// <returns>Value of type void</returns>
   /// <para></para>
-  public new void setUuid(ixdedor.Uuid uuid) {
-    agxCableSWIGPINVOKE.FreeNode_setUuid(swigCPtr, ixdedor.Uuid.getCPtr(uuid));
+  public new void setUuid(agx.Uuid uuid) {
+    agxCableSWIGPINVOKE.FreeNode_setUuid(swigCPtr, agx.Uuid.getCPtr(uuid));
     // Errors from the native setter surface only through this pending-exception check.
     if (agxCableSWIGPINVOKE.SWIGPendingException.Pending) throw agxCableSWIGPINVOKE.SWIGPendingException.Retrieve();
   }

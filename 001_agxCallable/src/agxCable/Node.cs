@@ -40,22 +40,22 @@ namespace agxCable {
             }
         }
 
-        public static Node fromSerializable(ixdedor.Serializable obj) {
-            System.IntPtr cPtr = agxCableSWIGPINVOKE.Node_fromSerializable(ixdedor.Serializable.getCPtr(obj));
+        public static Node fromSerializable(agx.Serializable obj) {
+            System.IntPtr cPtr = agxCableSWIGPINVOKE.Node_fromSerializable(agx.Serializable.getCPtr(obj));
             // A zero pointer from the native cast yields null. The wrapper does not own the node,
             // so its Dispose never unreferences it.
             Node ret = (cPtr == System.IntPtr.Zero) ? null : new Node(cPtr, false);
             return ret;
         }
 
-      public ixdedor.Serializable asSerializable() {
+      public agx.Serializable asSerializable() {
     System.IntPtr cPtr = agxCableSWIGPINVOKE.Node_asSerializable(swigCPtr);
-    ixdedor.Serializable ret = (cPtr == System.IntPtr.Zero) ? null : new ixdedor.Serializable(cPtr, false);
+    agx.Serializable ret = (cPtr == System.IntPtr.Zero) ? null : new agx.Serializable(cPtr, false);
     return ret;
   }
 
-  public ixdedor.Uuid getUuid() {
-    ixdedor.Uuid ret = new ixdedor.Uuid(agxCableSWIGPINVOKE.Node_getUuid(swigCPtr), true);
+  public agx.Uuid getUuid() {
+    agx.Uuid ret = new agx.Uuid(agxCableSWIGPINVOKE.Node_getUuid(swigCPtr), true);
     return ret;
   }
 
@@ -73,8 +73,8 @@ namespace agxCable {
     agxCableSWIGPINVOKE.Node_setEnableSerialization(swigCPtr, flag);
   }
 
-  public void setUuid(ixdedor.Uuid uuid) {
-    agxCableSWIGPINVOKE.Node_setUuid(swigCPtr, ixdedor.Uuid.getCPtr(uuid));
+  public void setUuid(agx.Uuid uuid) {
+    agxCableSWIGPINVOKE.Node_setUuid(swigCPtr, agx.Uuid.getCPtr(uuid));
     if (agxCableSWIGPINVOKE.SWIGPendingException.Pending) throw agxCableSWIGPINVOKE.SWIGPendingException.Retrieve();
   }
 

@@ -12,7 +12,7 @@ namespace agxCallable {
 /// <summary>
 /// Wraps a native callable that reads a bool setting, named by a call string, on an agx.Constraint.
 /// </summary>
-public class BaseConstraintBoolGetCallable : ixdedor.Referenced {
+public class BaseConstraintBoolGetCallable : agx.Referenced {
   private HandleRef swigCPtr;
 
   /// <summary>
@@ -70,7 +70,7 @@ public class BaseConstraintBoolGetCallable : ixdedor.Referenced {
     }
   }
 
-  public BaseConstraintBoolGetCallable(string callstring, ixdedor.Constraint object_) : this(agxCallableSWIGPINVOKE.new_BaseConstraintBoolGetCallable__SWIG_0(ixdedor.agxSWIG.StringToUtf8Bytes(callstring), ixdedor.Constraint.getCPtr(object_)), true) {
+  public BaseConstraintBoolGetCallable(string callstring, agx.Constraint object_) : this(agxCallableSWIGPINVOKE.new_BaseConstraintBoolGetCallable__SWIG_0(agx.agxSWIG.StringToUtf8Bytes(callstring), agx.Constraint.getCPtr(object_)), true) {
     // Native errors arrive as a pending exception and are rethrown here.
     if (agxCallableSWIGPINVOKE.SWIGPendingException.Pending) throw agxCallableSWIGPINVOKE.SWIGPendingException.Retrieve();
   }

@@ -13,7 +13,7 @@ namespace agxCallable {
 /// Wraps a native callable that writes a bool setting, named by a call string, on an
 /// agx.Constraint.
 /// </summary>
-public class BaseConstraintBoolSetCallable : ixdedor.Referenced {
+public class BaseConstraintBoolSetCallable : agx.Referenced {
   private HandleRef swigCPtr;
 
   /// <summary>
@@ -71,7 +71,7 @@ public class BaseConstraintBoolSetCallable : ixdedor.Referenced {
     }
   }
 
-  public BaseConstraintBoolSetCallable(string callstring, ixdedor.Constraint object_) : this(agxCallableSWIGPINVOKE.new_BaseConstraintBoolSetCallable__SWIG_0(ixdedor.agxSWIG.StringToUtf8Bytes(callstring), ixdedor.Constraint.getCPtr(object_)), true) {
+  public BaseConstraintBoolSetCallable(string callstring, agx.Constraint object_) : this(agxCallableSWIGPINVOKE.new_BaseConstraintBoolSetCallable__SWIG_0(agx.agxSWIG.StringToUtf8Bytes(callstring), agx.Constraint.getCPtr(object_)), true) {
     if (agxCallableSWIGPINVOKE.SWIGPendingException.Pending) throw agxCallableSWIGPINVOKE.SWIGPendingException.Retrieve();
   }
 

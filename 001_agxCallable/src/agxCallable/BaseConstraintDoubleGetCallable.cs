@@ -13,7 +13,7 @@ namespace agxCallable {
 /// Wraps a native callable that reads a double setting, named by a call string, on an
 /// agx.Constraint.
 /// </summary>
-public class BaseConstraintDoubleGetCallable : ixdedor.Referenced {
+public class BaseConstraintDoubleGetCallable : agx.Referenced {
   private HandleRef swigCPtr;
 
   public BaseConstraintDoubleGetCallable(IntPtr cPtr, bool cMemoryOwn) : base(agxCallableSWIGPINVOKE.BaseConstraintDoubleGetCallable_SWIGUpcast(cPtr), cMemoryOwn) {
@@ -71,7 +71,7 @@ public class BaseConstraintDoubleGetCallable : ixdedor.Referenced {
   /// The call string is passed to native code as UTF-8, and a null constraint becomes a null
   /// pointer.
   /// </summary>
-  public BaseConstraintDoubleGetCallable(string callstring, ixdedor.Constraint object_) : this(agxCallableSWIGPINVOKE.new_BaseConstraintDoubleGetCallable__SWIG_0(ixdedor.agxSWIG.StringToUtf8Bytes(callstring), ixdedor.Constraint.getCPtr(object_)), true) {
+  public BaseConstraintDoubleGetCallable(string callstring, agx.Constraint object_) : this(agxCallableSWIGPINVOKE.new_BaseConstraintDoubleGetCallable__SWIG_0(agx.agxSWIG.StringToUtf8Bytes(callstring), agx.Constraint.getCPtr(object_)), true) {
     if (agxCallableSWIGPINVOKE.SWIGPendingException.Pending) throw agxCallableSWIGPINVOKE.SWIGPendingException.Retrieve();
   }
 

@@ -13,7 +13,7 @@ namespace agxCallable {
 /// Wraps a native callable that writes a double setting, named by a call string, on an
 /// agx.Constraint.
 /// </summary>
-public class BaseConstraintDoubleSetCallable : ixdedor.Referenced {
+public class BaseConstraintDoubleSetCallable : agx.Referenced {
   private HandleRef swigCPtr;
 
   public BaseConstraintDoubleSetCallable(IntPtr cPtr, bool cMemoryOwn) : base(agxCallableSWIGPINVOKE.BaseConstraintDoubleSetCallable_SWIGUpcast(cPtr), cMemoryOwn) {
@@ -67,7 +67,7 @@ public class BaseConstraintDoubleSetCallable : ixdedor.Referenced {
     }
   }
 
-  public BaseConstraintDoubleSetCallable(string callstring, ixdedor.Constraint object_) : this(agxCallableSWIGPINVOKE.new_BaseConstraintDoubleSetCallable__SWIG_0(ixdedor.agxSWIG.StringToUtf8Bytes(callstring), ixdedor.Constraint.getCPtr(object_)), true) {
+  public BaseConstraintDoubleSetCallable(string callstring, agx.Constraint object_) : this(agxCallableSWIGPINVOKE.new_BaseConstraintDoubleSetCallable__SWIG_0(agx.agxSWIG.StringToUtf8Bytes(callstring), agx.Constraint.getCPtr(object_)), true) {
     // Errors raised by the native constructor surface here as managed exceptions.
     if (agxCallableSWIGPINVOKE.SWIGPendingException.Pending) throw agxCallableSWIGPINVOKE.SWIGPendingException.Retrieve();
   }

@@ -72,7 +72,7 @@ public class ConstraintBoolGetCallable : BaseConstraintBoolGetCallable {
   /// The call string goes to native code as UTF-8, and native errors are rethrown after
   /// construction.
   /// </summary>
-  public ConstraintBoolGetCallable(string callstring, ixdedor.Constraint constraint) : this(agxCallableSWIGPINVOKE.new_ConstraintBoolGetCallable(ixdedor.agxSWIG.StringToUtf8Bytes(callstring), ixdedor.Constraint.getCPtr(constraint)), true) {
+  public ConstraintBoolGetCallable(string callstring, agx.Constraint constraint) : this(agxCallableSWIGPINVOKE.new_ConstraintBoolGetCallable(agx.agxSWIG.StringToUtf8Bytes(callstring), agx.Constraint.getCPtr(constraint)), true) {
     if (agxCallableSWIGPINVOKE.SWIGPendingException.Pending) throw agxCallableSWIGPINVOKE.SWIGPendingException.Retrieve();
   }
 

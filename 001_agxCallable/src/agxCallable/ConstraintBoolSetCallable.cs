@@ -71,7 +71,7 @@ public class ConstraintBoolSetCallable : BaseConstraintBoolSetCallable {
   /// <summary>
   /// A null constraint passes a null pointer, and native failures are rethrown here.
   /// </summary>
-  public ConstraintBoolSetCallable(string callstring, ixdedor.Constraint constraint) : this(agxCallableSWIGPINVOKE.new_ConstraintBoolSetCallable(ixdedor.agxSWIG.StringToUtf8Bytes(callstring), ixdedor.Constraint.getCPtr(constraint)), true) {
+  public ConstraintBoolSetCallable(string callstring, agx.Constraint constraint) : this(agxCallableSWIGPINVOKE.new_ConstraintBoolSetCallable(agx.agxSWIG.StringToUtf8Bytes(callstring), agx.Constraint.getCPtr(constraint)), true) {
     if (agxCallableSWIGPINVOKE.SWIGPendingException.Pending) throw agxCallableSWIGPINVOKE.SWIGPendingException.Retrieve();
   }
 

@@ -68,7 +68,7 @@ public class ConstraintDoubleGetCallable : BaseConstraintDoubleGetCallable {
   /// <summary>
   /// Errors from the native constructor are rethrown once the wrapper exists.
   /// </summary>
-  public ConstraintDoubleGetCallable(string callstring, ixdedor.Constraint constraint) : this(agxCallableSWIGPINVOKE.new_ConstraintDoubleGetCallable(ixdedor.agxSWIG.StringToUtf8Bytes(callstring), ixdedor.Constraint.getCPtr(constraint)), true) {
+  public ConstraintDoubleGetCallable(string callstring, agx.Constraint constraint) : this(agxCallableSWIGPINVOKE.new_ConstraintDoubleGetCallable(agx.agxSWIG.StringToUtf8Bytes(callstring), agx.Constraint.getCPtr(constraint)), true) {
     if (agxCallableSWIGPINVOKE.SWIGPendingException.Pending) throw agxCallableSWIGPINVOKE.SWIGPendingException.Retrieve();
   }
 

@@ -69,7 +69,7 @@ public class ConstraintDoubleSetCallable : BaseConstraintDoubleSetCallable {
   /// <summary>
   /// The call string is sent as UTF-8 bytes, and native errors are rethrown here.
   /// </summary>
-  public ConstraintDoubleSetCallable(string callstring, ixdedor.Constraint constraint) : this(agxCallableSWIGPINVOKE.new_ConstraintDoubleSetCallable(ixdedor.agxSWIG.StringToUtf8Bytes(callstring), ixdedor.Constraint.getCPtr(constraint)), true) {
+  public ConstraintDoubleSetCallable(string callstring, agx.Constraint constraint) : this(agxCallableSWIGPINVOKE.new_ConstraintDoubleSetCallable(agx.agxSWIG.StringToUtf8Bytes(callstring), agx.Constraint.getCPtr(constraint)), true) {
     if (agxCallableSWIGPINVOKE.SWIGPendingException.Pending) throw agxCallableSWIGPINVOKE.SWIGPendingException.Retrieve();
   }
 

@@ -12,7 +12,7 @@ namespace agxCallable {
 /// <summary>
 /// Wraps a native callable that reads a bool setting, named by a call string, on an agx.RigidBody.
 /// </summary>
-public class RigidBodyBoolGetCallable : ixdedor.Referenced {
+public class RigidBodyBoolGetCallable : agx.Referenced {
   private HandleRef swigCPtr;
 
   /// <summary>
@@ -71,7 +71,7 @@ public class RigidBodyBoolGetCallable : ixdedor.Referenced {
   /// <summary>
   /// A null body becomes a null pointer, and native failures are rethrown after construction.
   /// </summary>
-  public RigidBodyBoolGetCallable(string callstring, ixdedor.RigidBody object_) : this(agxCallableSWIGPINVOKE.new_RigidBodyBoolGetCallable__SWIG_0(ixdedor.agxSWIG.StringToUtf8Bytes(callstring), ixdedor.RigidBody.getCPtr(object_)), true) {
+  public RigidBodyBoolGetCallable(string callstring, agx.RigidBody object_) : this(agxCallableSWIGPINVOKE.new_RigidBodyBoolGetCallable__SWIG_0(agx.agxSWIG.StringToUtf8Bytes(callstring), agx.RigidBody.getCPtr(object_)), true) {
     if (agxCallableSWIGPINVOKE.SWIGPendingException.Pending) throw agxCallableSWIGPINVOKE.SWIGPendingException.Retrieve();
   }
 

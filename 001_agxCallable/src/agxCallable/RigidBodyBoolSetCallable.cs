@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 /// Wraps a native callable that sets a true/false value on a rigid body through a function chosen
 /// by name.
 /// </summary>
-public class RigidBodyBoolSetCallable : ixdedor.Referenced {
+public class RigidBodyBoolSetCallable : agx.Referenced {
   private HandleRef swigCPtr;
 
   /// <summary>
@@ -66,7 +66,7 @@ public class RigidBodyBoolSetCallable : ixdedor.Referenced {
   /// The name goes to native code as UTF-8 bytes. A native error is stored during the call and
   /// rethrown here.
   /// </summary>
-  public RigidBodyBoolSetCallable(string callstring, ixdedor.RigidBody object_) : this(agxCallableSWIGPINVOKE.new_RigidBodyBoolSetCallable__SWIG_0(ixdedor.agxSWIG.StringToUtf8Bytes(callstring), ixdedor.RigidBody.getCPtr(object_)), true) {
+  public RigidBodyBoolSetCallable(string callstring, agx.RigidBody object_) : this(agxCallableSWIGPINVOKE.new_RigidBodyBoolSetCallable__SWIG_0(agx.agxSWIG.StringToUtf8Bytes(callstring), agx.RigidBody.getCPtr(object_)), true) {
     if (agxCallableSWIGPINVOKE.SWIGPendingException.Pending) throw agxCallableSWIGPINVOKE.SWIGPendingException.Retrieve();
   }
 

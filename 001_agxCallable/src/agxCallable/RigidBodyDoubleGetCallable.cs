@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 /// Wraps a native callable that reads a numeric value from a rigid body through a function chosen
 /// by name.
 /// </summary>
-public class RigidBodyDoubleGetCallable : ixdedor.Referenced {
+public class RigidBodyDoubleGetCallable : agx.Referenced {
   private HandleRef swigCPtr;
 
   /// <summary>
@@ -65,7 +65,7 @@ public class RigidBodyDoubleGetCallable : ixdedor.Referenced {
     }
   }
 
-  public RigidBodyDoubleGetCallable(string callstring, ixdedor.RigidBody object_) : this(agxCallableSWIGPINVOKE.new_RigidBodyDoubleGetCallable__SWIG_0(ixdedor.agxSWIG.StringToUtf8Bytes(callstring), ixdedor.RigidBody.getCPtr(object_)), true) {
+  public RigidBodyDoubleGetCallable(string callstring, agx.RigidBody object_) : this(agxCallableSWIGPINVOKE.new_RigidBodyDoubleGetCallable__SWIG_0(agx.agxSWIG.StringToUtf8Bytes(callstring), agx.RigidBody.getCPtr(object_)), true) {
     if (agxCallableSWIGPINVOKE.SWIGPendingException.Pending) throw agxCallableSWIGPINVOKE.SWIGPendingException.Retrieve();
   }
 

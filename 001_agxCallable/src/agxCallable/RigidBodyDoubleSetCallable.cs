@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 /// Wraps a native callable that writes a numeric value to a rigid body through a function chosen by
 /// name.
 /// </summary>
-public class RigidBodyDoubleSetCallable : ixdedor.Referenced {
+public class RigidBodyDoubleSetCallable : agx.Referenced {
   private HandleRef swigCPtr;
 
   /// <summary>
@@ -66,7 +66,7 @@ public class RigidBodyDoubleSetCallable : ixdedor.Referenced {
   /// callstring is converted to UTF-8 bytes. The wrapper takes ownership, and native errors are
   /// rethrown after construction.
   /// </summary>
-  public RigidBodyDoubleSetCallable(string callstring, ixdedor.RigidBody object_) : this(agxCallableSWIGPINVOKE.new_RigidBodyDoubleSetCallable__SWIG_0(ixdedor.agxSWIG.StringToUtf8Bytes(callstring), ixdedor.RigidBody.getCPtr(object_)), true) {
+  public RigidBodyDoubleSetCallable(string callstring, agx.RigidBody object_) : this(agxCallableSWIGPINVOKE.new_RigidBodyDoubleSetCallable__SWIG_0(agx.agxSWIG.StringToUtf8Bytes(callstring), agx.RigidBody.getCPtr(object_)), true) {
     if (agxCallableSWIGPINVOKE.SWIGPendingException.Pending) throw agxCallableSWIGPINVOKE.SWIGPendingException.Retrieve();
   }
 

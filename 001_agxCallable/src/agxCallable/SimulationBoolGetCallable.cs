@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 /// Wraps a native callable that reads a true/false value from a simulation through a function
 /// chosen by name.
 /// </summary>
-public class SimulationBoolGetCallable : ixdedor.Referenced {
+public class SimulationBoolGetCallable : agx.Referenced {
   private HandleRef swigCPtr;
 
   /// <summary>
@@ -66,7 +66,7 @@ public class SimulationBoolGetCallable : ixdedor.Referenced {
   /// The function name is sent as UTF-8 bytes. The new wrapper owns the native object, and native
   /// errors surface here.
   /// </summary>
-  public SimulationBoolGetCallable(string callstring, agxSDK.Simulation object_) : this(agxCallableSWIGPINVOKE.new_SimulationBoolGetCallable__SWIG_0(ixdedor.agxSWIG.StringToUtf8Bytes(callstring), agxSDK.Simulation.getCPtr(object_)), true) {
+  public SimulationBoolGetCallable(string callstring, agxSDK.Simulation object_) : this(agxCallableSWIGPINVOKE.new_SimulationBoolGetCallable__SWIG_0(agx.agxSWIG.StringToUtf8Bytes(callstring), agxSDK.Simulation.getCPtr(object_)), true) {
     if (agxCallableSWIGPINVOKE.SWIGPendingException.Pending) throw agxCallableSWIGPINVOKE.SWIGPendingException.Retrieve();
   }
 

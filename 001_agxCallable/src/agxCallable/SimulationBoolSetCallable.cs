@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 /// Wraps a native callable that sets a true/false value on a simulation through a function chosen
 /// by name.
 /// </summary>
-public class SimulationBoolSetCallable : ixdedor.Referenced {
+public class SimulationBoolSetCallable : agx.Referenced {
   private HandleRef swigCPtr;
 
   /// <summary>
@@ -65,7 +65,7 @@ public class SimulationBoolSetCallable : ixdedor.Referenced {
     }
   }
 
-  public SimulationBoolSetCallable(string callstring, agxSDK.Simulation object_) : this(agxCallableSWIGPINVOKE.new_SimulationBoolSetCallable__SWIG_0(ixdedor.agxSWIG.StringToUtf8Bytes(callstring), agxSDK.Simulation.getCPtr(object_)), true) {
+  public SimulationBoolSetCallable(string callstring, agxSDK.Simulation object_) : this(agxCallableSWIGPINVOKE.new_SimulationBoolSetCallable__SWIG_0(agx.agxSWIG.StringToUtf8Bytes(callstring), agxSDK.Simulation.getCPtr(object_)), true) {
     if (agxCallableSWIGPINVOKE.SWIGPendingException.Pending) throw agxCallableSWIGPINVOKE.SWIGPendingException.Retrieve();
   }
 

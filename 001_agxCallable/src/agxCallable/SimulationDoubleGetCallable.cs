@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 /// Wraps a native callable that reads a numeric value from a simulation through a function chosen
 /// by name.
 /// </summary>
-public class SimulationDoubleGetCallable : ixdedor.Referenced {
+public class SimulationDoubleGetCallable : agx.Referenced {
   private HandleRef swigCPtr;
 
   /// <summary>
@@ -66,7 +66,7 @@ public class SimulationDoubleGetCallable : ixdedor.Referenced {
   /// The name is passed as UTF-8 bytes. The wrapper owns the native object, and errors raised
   /// during construction are rethrown here.
   /// </summary>
-  public SimulationDoubleGetCallable(string callstring, agxSDK.Simulation object_) : this(agxCallableSWIGPINVOKE.new_SimulationDoubleGetCallable__SWIG_0(ixdedor.agxSWIG.StringToUtf8Bytes(callstring), agxSDK.Simulation.getCPtr(object_)), true) {
+  public SimulationDoubleGetCallable(string callstring, agxSDK.Simulation object_) : this(agxCallableSWIGPINVOKE.new_SimulationDoubleGetCallable__SWIG_0(agx.agxSWIG.StringToUtf8Bytes(callstring), agxSDK.Simulation.getCPtr(object_)), true) {
     if (agxCallableSWIGPINVOKE.SWIGPendingException.Pending) throw agxCallableSWIGPINVOKE.SWIGPendingException.Retrieve();
   }
 

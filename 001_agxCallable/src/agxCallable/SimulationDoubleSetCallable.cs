@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 /// Wraps a native callable that writes a numeric value to a simulation through a function chosen by
 /// name.
 /// </summary>
-public class SimulationDoubleSetCallable : ixdedor.Referenced {
+public class SimulationDoubleSetCallable : agx.Referenced {
   private HandleRef swigCPtr;
 
   /// <summary>
@@ -62,7 +62,7 @@ public class SimulationDoubleSetCallable : ixdedor.Referenced {
     }
   }
 
-  public SimulationDoubleSetCallable(string callstring, agxSDK.Simulation object_) : this(agxCallableSWIGPINVOKE.new_SimulationDoubleSetCallable__SWIG_0(ixdedor.agxSWIG.StringToUtf8Bytes(callstring), agxSDK.Simulation.getCPtr(object_)), true) {
+  public SimulationDoubleSetCallable(string callstring, agxSDK.Simulation object_) : this(agxCallableSWIGPINVOKE.new_SimulationDoubleSetCallable__SWIG_0(agx.agxSWIG.StringToUtf8Bytes(callstring), agxSDK.Simulation.getCPtr(object_)), true) {
     if (agxCallableSWIGPINVOKE.SWIGPendingException.Pending) throw agxCallableSWIGPINVOKE.SWIGPendingException.Retrieve();
   }
 

@@ -68,7 +68,7 @@ public class SurfaceVelocityConveyorBeltSetRealAction : agxControl.Action {
   /// functionName is sent as UTF-8 bytes, while value and time go through unchanged. The wrapper
   /// owns the new native action.
   /// </summary>
-  public SurfaceVelocityConveyorBeltSetRealAction(agxModel.SurfaceVelocityConveyorBelt callableObject, string functionName, double value, double time) : this(agxCallableSWIGPINVOKE.new_SurfaceVelocityConveyorBeltSetRealAction(agxModel.SurfaceVelocityConveyorBelt.getCPtr(callableObject), ixdedor.agxSWIG.StringToUtf8Bytes(functionName), value, time), true) {
+  public SurfaceVelocityConveyorBeltSetRealAction(agxModel.SurfaceVelocityConveyorBelt callableObject, string functionName, double value, double time) : this(agxCallableSWIGPINVOKE.new_SurfaceVelocityConveyorBeltSetRealAction(agxModel.SurfaceVelocityConveyorBelt.getCPtr(callableObject), agx.agxSWIG.StringToUtf8Bytes(functionName), value, time), true) {
     if (agxCallableSWIGPINVOKE.SWIGPendingException.Pending) throw agxCallableSWIGPINVOKE.SWIGPendingException.Retrieve();
   }
 
@@ -99,11 +99,11 @@ public class SurfaceVelocityConveyorBeltSetRealAction : agxControl.Action {
     return ret;
   }
 
-  public static ixdedor.Serializable create() {
+  public static agx.Serializable create() {
     IntPtr cPtr = agxCallableSWIGPINVOKE.SurfaceVelocityConveyorBeltSetRealAction_create();
     // A zero pointer gives null. The returned wrapper is created without ownership of the native
     // object.
-    ixdedor.Serializable ret = (cPtr == IntPtr.Zero) ? null : new ixdedor.Serializable(cPtr, false);
+    agx.Serializable ret = (cPtr == IntPtr.Zero) ? null : new agx.Serializable(cPtr, false);
     if (agxCallableSWIGPINVOKE.SWIGPendingException.Pending) throw agxCallableSWIGPINVOKE.SWIGPendingException.Retrieve();
     return ret;
   }

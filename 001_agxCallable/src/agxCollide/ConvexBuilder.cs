@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 /// Class ConvexBuilder.
 /// This class has native code
 /// </summary>
-public class ConvexBuilder : ixdedor.Referenced {
+public class ConvexBuilder : agx.Referenced {
   private HandleRef swigCPtr;
 
   /// <summary>
@@ -53,10 +53,10 @@ public class ConvexBuilder : ixdedor.Referenced {
   public ConvexBuilder() : this(agxCollideSWIGPINVOKE.new_ConvexBuilder(), true) {
   }
 
-  public uint build(ixdedor.Vec3Vector vertices, ixdedor.UInt32Vector indices, uint numTriangles) {
+  public uint build(agx.Vec3Vector vertices, agx.UInt32Vector indices, uint numTriangles) {
     // numTriangles is passed separately from indices. Errors from the native side are rethrown
     // just below.
-    uint ret = agxCollideSWIGPINVOKE.ConvexBuilder_build__SWIG_0(swigCPtr, ixdedor.Vec3Vector.getCPtr(vertices), ixdedor.UInt32Vector.getCPtr(indices), numTriangles);
+    uint ret = agxCollideSWIGPINVOKE.ConvexBuilder_build__SWIG_0(swigCPtr, agx.Vec3Vector.getCPtr(vertices), agx.UInt32Vector.getCPtr(indices), numTriangles);
     if (agxCollideSWIGPINVOKE.SWIGPendingException.Pending) throw agxCollideSWIGPINVOKE.SWIGPendingException.Retrieve();
     return ret;
   }

@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 
 namespace agxIO {
 
-public class KeyshotExporter : ixdedor.Referenced {
+public class KeyshotExporter : agx.Referenced {
   private HandleRef swigCPtr;
 
   /// <summary>
@@ -78,19 +78,19 @@ public class KeyshotExporter : ixdedor.Referenced {
 
     public bool open(string path) {
       // Paths are passed as UTF-8 bytes, so non-ASCII paths reach native code unchanged.
-      bool ret = agxIOSWIGPINVOKE.KeyshotExporter_open(swigCPtr, ixdedor.agxSWIG.StringToUtf8Bytes(path));
+      bool ret = agxIOSWIGPINVOKE.KeyshotExporter_open(swigCPtr, agx.agxSWIG.StringToUtf8Bytes(path));
       if (agxIOSWIGPINVOKE.SWIGPendingException.Pending) throw agxIOSWIGPINVOKE.SWIGPendingException.Retrieve();
       return ret;
     }
 
     public bool connectToJournal(string journalPath, string sessionName, int singleFrameIndex) {
-      bool ret = agxIOSWIGPINVOKE.KeyshotExporter_connectToJournal__SWIG_0(swigCPtr, ixdedor.agxSWIG.StringToUtf8Bytes(journalPath), ixdedor.agxSWIG.StringToUtf8Bytes(sessionName), singleFrameIndex);
+      bool ret = agxIOSWIGPINVOKE.KeyshotExporter_connectToJournal__SWIG_0(swigCPtr, agx.agxSWIG.StringToUtf8Bytes(journalPath), agx.agxSWIG.StringToUtf8Bytes(sessionName), singleFrameIndex);
       if (agxIOSWIGPINVOKE.SWIGPendingException.Pending) throw agxIOSWIGPINVOKE.SWIGPendingException.Retrieve();
       return ret;
     }
 
     public bool connectToJournal(string journalPath, string sessionName) {
-      bool ret = agxIOSWIGPINVOKE.KeyshotExporter_connectToJournal__SWIG_1(swigCPtr, ixdedor.agxSWIG.StringToUtf8Bytes(journalPath), ixdedor.agxSWIG.StringToUtf8Bytes(sessionName));
+      bool ret = agxIOSWIGPINVOKE.KeyshotExporter_connectToJournal__SWIG_1(swigCPtr, agx.agxSWIG.StringToUtf8Bytes(journalPath), agx.agxSWIG.StringToUtf8Bytes(sessionName));
       if (agxIOSWIGPINVOKE.SWIGPendingException.Pending) throw agxIOSWIGPINVOKE.SWIGPendingException.Retrieve();
       return ret;
     }
@@ -101,10 +101,10 @@ public class KeyshotExporter : ixdedor.Referenced {
       return ret;
     }
 
-    public ixdedor.ParticleSystem getParticleSystem() {
+    public agx.ParticleSystem getParticleSystem() {
       IntPtr cPtr = agxIOSWIGPINVOKE.KeyshotExporter_getParticleSystem(swigCPtr);
       // The wrapper does not own the particle system; a zero pointer gives null.
-      ixdedor.ParticleSystem ret = (cPtr == IntPtr.Zero) ? null : new ixdedor.ParticleSystem(cPtr, false);
+      agx.ParticleSystem ret = (cPtr == IntPtr.Zero) ? null : new agx.ParticleSystem(cPtr, false);
       if (agxIOSWIGPINVOKE.SWIGPendingException.Pending) throw agxIOSWIGPINVOKE.SWIGPendingException.Retrieve();
       return ret;
     }
@@ -115,15 +115,15 @@ public class KeyshotExporter : ixdedor.Referenced {
       return ret;
     }
 
-    public ixdedor.RigidBody getBody(uint i) {
+    public agx.RigidBody getBody(uint i) {
       IntPtr cPtr = agxIOSWIGPINVOKE.KeyshotExporter_getBody(swigCPtr, i);
       // The pending error is checked before a pooled body is taken, so a failed call takes nothing
       // from the pool.
       if (agxIOSWIGPINVOKE.SWIGPendingException.Pending) throw agxIOSWIGPINVOKE.SWIGPendingException.Retrieve();
-      ixdedor.RigidBody ret = null;
+      agx.RigidBody ret = null;
       if (cPtr != IntPtr.Zero)
       {
-          ret = ixdedor.RigidBody.GetObjectPool().GetItem();
+          ret = agx.RigidBody.GetObjectPool().GetItem();
           // The pooled wrapper does not own the body, so disposing it leaves the native body
           // alive.
           ret.ReconfigurePooledObject(cPtr, false);
@@ -147,7 +147,7 @@ public class KeyshotExporter : ixdedor.Referenced {
       return ret;
     }
 
-    public void setCamera(ixdedor.Vec3 position, ixdedor.Vec3 lookAt, ixdedor.Vec3 upDirection, float fov) {
+    public void setCamera(agx.Vec3 position, agx.Vec3 lookAt, agx.Vec3 upDirection, float fov) {
       agxIOSWIGPINVOKE.KeyshotExporter_setCamera(swigCPtr, position, lookAt, upDirection, fov);
       if (agxIOSWIGPINVOKE.SWIGPendingException.Pending) throw agxIOSWIGPINVOKE.SWIGPendingException.Retrieve();
     }
@@ -168,14 +168,14 @@ public class KeyshotExporter : ixdedor.Referenced {
       if (agxIOSWIGPINVOKE.SWIGPendingException.Pending) throw agxIOSWIGPINVOKE.SWIGPendingException.Retrieve();
     }
 
-    public bool addMesh(ixdedor.RigidBody body, ixdedor.Vec3Vector vertices, ixdedor.UInt32Vector indices, ixdedor.Vec3Vector normals, ixdedor.Vec2Vector texCoordinates, ixdedor.AffineMatrix4x4 relative_transform, agxCollide.RenderMaterial renderMaterial) {
-      bool ret = agxIOSWIGPINVOKE.KeyshotExporter_addMesh(swigCPtr, ixdedor.RigidBody.getCPtr(body), ixdedor.Vec3Vector.getCPtr(vertices), ixdedor.UInt32Vector.getCPtr(indices), ixdedor.Vec3Vector.getCPtr(normals), ixdedor.Vec2Vector.getCPtr(texCoordinates), relative_transform, agxCollide.RenderMaterial.getCPtr(renderMaterial));
+    public bool addMesh(agx.RigidBody body, agx.Vec3Vector vertices, agx.UInt32Vector indices, agx.Vec3Vector normals, agx.Vec2Vector texCoordinates, agx.AffineMatrix4x4 relative_transform, agxCollide.RenderMaterial renderMaterial) {
+      bool ret = agxIOSWIGPINVOKE.KeyshotExporter_addMesh(swigCPtr, agx.RigidBody.getCPtr(body), agx.Vec3Vector.getCPtr(vertices), agx.UInt32Vector.getCPtr(indices), agx.Vec3Vector.getCPtr(normals), agx.Vec2Vector.getCPtr(texCoordinates), relative_transform, agxCollide.RenderMaterial.getCPtr(renderMaterial));
       if (agxIOSWIGPINVOKE.SWIGPendingException.Pending) throw agxIOSWIGPINVOKE.SWIGPendingException.Retrieve();
       return ret;
     }
 
-    public bool addSpheres(ixdedor.Vec3Vector centers, ixdedor.RealVector radiuses, ixdedor.Vec3Vector colors) {
-      bool ret = agxIOSWIGPINVOKE.KeyshotExporter_addSpheres(swigCPtr, ixdedor.Vec3Vector.getCPtr(centers), ixdedor.RealVector.getCPtr(radiuses), ixdedor.Vec3Vector.getCPtr(colors));
+    public bool addSpheres(agx.Vec3Vector centers, agx.RealVector radiuses, agx.Vec3Vector colors) {
+      bool ret = agxIOSWIGPINVOKE.KeyshotExporter_addSpheres(swigCPtr, agx.Vec3Vector.getCPtr(centers), agx.RealVector.getCPtr(radiuses), agx.Vec3Vector.getCPtr(colors));
       if (agxIOSWIGPINVOKE.SWIGPendingException.Pending) throw agxIOSWIGPINVOKE.SWIGPendingException.Retrieve();
       return ret;
     }
@@ -187,7 +187,7 @@ public class KeyshotExporter : ixdedor.Referenced {
     }
 
     public static agxCollide.RenderMaterial parseKeyshotMaterial(string material) {
-      IntPtr cPtr = agxIOSWIGPINVOKE.KeyshotExporter_parseKeyshotMaterial(ixdedor.agxSWIG.StringToUtf8Bytes(material));
+      IntPtr cPtr = agxIOSWIGPINVOKE.KeyshotExporter_parseKeyshotMaterial(agx.agxSWIG.StringToUtf8Bytes(material));
       // A zero pointer gives null; otherwise the returned material is wrapped without ownership.
       agxCollide.RenderMaterial ret = (cPtr == IntPtr.Zero) ? null : new agxCollide.RenderMaterial(cPtr, false);
       if (agxIOSWIGPINVOKE.SWIGPendingException.Pending) throw agxIOSWIGPINVOKE.SWIGPendingException.Retrieve();

@@ -3,7 +3,7 @@ namespace agxOSG {
 using System;
 using System.Runtime.InteropServices;
 
-public class FBXWriter : ixdedor.Referenced {
+public class FBXWriter : agx.Referenced {
   private HandleRef swigCPtr;
 
   /// <summary>
@@ -64,7 +64,7 @@ public class FBXWriter : ixdedor.Referenced {
 
   public void init(string path) {
     // The path goes over as UTF-8 bytes so non-ASCII characters reach native code intact.
-    agxOSGSWIGPINVOKE.FBXWriter_init(swigCPtr, ixdedor.agxSWIG.StringToUtf8Bytes(path));
+    agxOSGSWIGPINVOKE.FBXWriter_init(swigCPtr, agx.agxSWIG.StringToUtf8Bytes(path));
     if (agxOSGSWIGPINVOKE.SWIGPendingException.Pending) throw agxOSGSWIGPINVOKE.SWIGPendingException.Retrieve();
   }
 
@@ -86,14 +86,14 @@ public class FBXWriter : ixdedor.Referenced {
     return ret;
   }
 
-  public bool addMesh(uint id, ixdedor.Vec3Vector vertices, ixdedor.UInt32Vector indices, ixdedor.Vec3Vector normals, ixdedor.Vec2Vector texCoordinates, ixdedor.AffineMatrix4x4 transform, agxCollide.RenderMaterial material) {
-    bool ret = agxOSGSWIGPINVOKE.FBXWriter_addMesh__SWIG_0(swigCPtr, id, ixdedor.Vec3Vector.getCPtr(vertices), ixdedor.UInt32Vector.getCPtr(indices), ixdedor.Vec3Vector.getCPtr(normals), ixdedor.Vec2Vector.getCPtr(texCoordinates), transform, agxCollide.RenderMaterial.getCPtr(material));
+  public bool addMesh(uint id, agx.Vec3Vector vertices, agx.UInt32Vector indices, agx.Vec3Vector normals, agx.Vec2Vector texCoordinates, agx.AffineMatrix4x4 transform, agxCollide.RenderMaterial material) {
+    bool ret = agxOSGSWIGPINVOKE.FBXWriter_addMesh__SWIG_0(swigCPtr, id, agx.Vec3Vector.getCPtr(vertices), agx.UInt32Vector.getCPtr(indices), agx.Vec3Vector.getCPtr(normals), agx.Vec2Vector.getCPtr(texCoordinates), transform, agxCollide.RenderMaterial.getCPtr(material));
     if (agxOSGSWIGPINVOKE.SWIGPendingException.Pending) throw agxOSGSWIGPINVOKE.SWIGPendingException.Retrieve();
     return ret;
   }
 
-  public bool addMesh(uint id, ixdedor.Vec3Vector vertices, ixdedor.UInt32Vector indices, ixdedor.Vec3Vector normals, ixdedor.Vec2Vector texCoordinates, ixdedor.AffineMatrix4x4 transform) {
-    bool ret = agxOSGSWIGPINVOKE.FBXWriter_addMesh__SWIG_1(swigCPtr, id, ixdedor.Vec3Vector.getCPtr(vertices), ixdedor.UInt32Vector.getCPtr(indices), ixdedor.Vec3Vector.getCPtr(normals), ixdedor.Vec2Vector.getCPtr(texCoordinates), transform);
+  public bool addMesh(uint id, agx.Vec3Vector vertices, agx.UInt32Vector indices, agx.Vec3Vector normals, agx.Vec2Vector texCoordinates, agx.AffineMatrix4x4 transform) {
+    bool ret = agxOSGSWIGPINVOKE.FBXWriter_addMesh__SWIG_1(swigCPtr, id, agx.Vec3Vector.getCPtr(vertices), agx.UInt32Vector.getCPtr(indices), agx.Vec3Vector.getCPtr(normals), agx.Vec2Vector.getCPtr(texCoordinates), transform);
     if (agxOSGSWIGPINVOKE.SWIGPendingException.Pending) throw agxOSGSWIGPINVOKE.SWIGPendingException.Retrieve();
     return ret;
   }

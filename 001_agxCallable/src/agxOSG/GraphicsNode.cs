@@ -4,7 +4,7 @@ namespace agxOSG
     /// Wraps a native graphics node. swigCMemOwn decides whether disposing this wrapper releases
     /// the native object.
     /// </summary>
-    public class GraphicsNode : ixdedor.CSBase, System.IDisposable
+    public class GraphicsNode : agx.CSBase, System.IDisposable
 	{
 		private System.Runtime.InteropServices.HandleRef swigCPtr;
 		protected bool swigCMemOwn;
@@ -93,40 +93,40 @@ namespace agxOSG
 		public bool setTexture(string imagePath, bool repeat, TextureMode textureMode, float scaleX, float scaleY)
 		{
 			// The path goes to native code as UTF-8 bytes and the enum as its int value.
-			bool result = agxOSGSWIGPINVOKE.GraphicsNode_setTexture__SWIG_0(swigCPtr, ixdedor.agxSWIG.StringToUtf8Bytes(imagePath), repeat, (int)textureMode, scaleX, scaleY);
+			bool result = agxOSGSWIGPINVOKE.GraphicsNode_setTexture__SWIG_0(swigCPtr, agx.agxSWIG.StringToUtf8Bytes(imagePath), repeat, (int)textureMode, scaleX, scaleY);
 			checkPendingException();
 			return result;
 		}
 
         public bool setTexture(string imagePath, bool repeat, TextureMode textureMode, float scaleX)
         {
-			bool result = agxOSGSWIGPINVOKE.GraphicsNode_setTexture__SWIG_1(swigCPtr, ixdedor.agxSWIG.StringToUtf8Bytes(imagePath), repeat, (int)textureMode, scaleX);
+			bool result = agxOSGSWIGPINVOKE.GraphicsNode_setTexture__SWIG_1(swigCPtr, agx.agxSWIG.StringToUtf8Bytes(imagePath), repeat, (int)textureMode, scaleX);
 			checkPendingException();
 			return result;
         }
 
 		public bool setTexture(string imagePath, bool repeat, TextureMode textureMode)
 		{
-			bool result = agxOSGSWIGPINVOKE.GraphicsNode_setTexture__SWIG_2(swigCPtr, ixdedor.agxSWIG.StringToUtf8Bytes(imagePath), repeat, (int)textureMode);
+			bool result = agxOSGSWIGPINVOKE.GraphicsNode_setTexture__SWIG_2(swigCPtr, agx.agxSWIG.StringToUtf8Bytes(imagePath), repeat, (int)textureMode);
 			checkPendingException();
 			return result;
 		}
 
 		public bool setTexture(string imagePath, bool repeat)
 		{
-			bool result = agxOSGSWIGPINVOKE.GraphicsNode_setTexture__SWIG_3(swigCPtr, ixdedor.agxSWIG.StringToUtf8Bytes(imagePath), repeat);
+			bool result = agxOSGSWIGPINVOKE.GraphicsNode_setTexture__SWIG_3(swigCPtr, agx.agxSWIG.StringToUtf8Bytes(imagePath), repeat);
 			checkPendingException();
 			return result;
 		}
 
         public bool setTexture(string imagePath)
         {
-			bool result = agxOSGSWIGPINVOKE.GraphicsNode_setTexture__SWIG_4(swigCPtr, ixdedor.agxSWIG.StringToUtf8Bytes(imagePath));
+			bool result = agxOSGSWIGPINVOKE.GraphicsNode_setTexture__SWIG_4(swigCPtr, agx.agxSWIG.StringToUtf8Bytes(imagePath));
 			checkPendingException();
 			return result;
         }
 
-		public void setSpecularColor(ixdedor.Vec4f color)
+		public void setSpecularColor(agx.Vec4f color)
 		{
 			agxOSGSWIGPINVOKE.GraphicsNode_setSpecularColor(swigCPtr, color);
 			checkPendingException();
@@ -138,7 +138,7 @@ namespace agxOSG
 			checkPendingException();
 		}
 
-		public void setAmbientColor(ixdedor.Vec4f color)
+		public void setAmbientColor(agx.Vec4f color)
 		{
 			agxOSGSWIGPINVOKE.GraphicsNode_setAmbientColor(swigCPtr, color);
 			checkPendingException();
@@ -150,7 +150,7 @@ namespace agxOSG
 			checkPendingException();
 		}
 
-		public void setDiffuseColor(ixdedor.Vec4f color)
+		public void setDiffuseColor(agx.Vec4f color)
 		{
 			agxOSGSWIGPINVOKE.GraphicsNode_setDiffuseColor(swigCPtr, color);
 			checkPendingException();

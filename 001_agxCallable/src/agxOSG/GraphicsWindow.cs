@@ -4,7 +4,7 @@ namespace agxOSG
     /// Owns its native window only when built with the parameterless constructor. The simulations
     /// and visuals it returns are non-owning wrappers.
     /// </summary>
-    public class GraphicsWindow : ixdedor.CSBase, System.IDisposable
+    public class GraphicsWindow : agx.CSBase, System.IDisposable
     {
         private System.Runtime.InteropServices.HandleRef swigCPtr;
         protected bool swigCMemOwn;
@@ -140,9 +140,9 @@ namespace agxOSG
 			checkPendingException();
 		}
 
-		public GraphicsNode getVisual(ixdedor.RigidBody rb)
+		public GraphicsNode getVisual(agx.RigidBody rb)
 		{
-			System.IntPtr cPtr = agxOSGSWIGPINVOKE.GraphicsWindow_getVisual__SWIG_0(swigCPtr, ixdedor.RigidBody.getCPtr(rb));
+			System.IntPtr cPtr = agxOSGSWIGPINVOKE.GraphicsWindow_getVisual__SWIG_0(swigCPtr, agx.RigidBody.getCPtr(rb));
 			// This is a non-owning wrapper, so disposing it leaves the native node alive. It is
 			// null when the native call finds no visual for the body.
 			GraphicsNode node = (cPtr == System.IntPtr.Zero) ? null : new GraphicsNode(cPtr, false);
@@ -150,9 +150,9 @@ namespace agxOSG
 			return node;
 		}
 
-		public GraphicsNode getOrCreateVisual(ixdedor.RigidBody rb)
+		public GraphicsNode getOrCreateVisual(agx.RigidBody rb)
 		{
-			System.IntPtr cPtr = agxOSGSWIGPINVOKE.GraphicsWindow_getOrCreateVisual__SWIG_0(swigCPtr, ixdedor.RigidBody.getCPtr(rb));
+			System.IntPtr cPtr = agxOSGSWIGPINVOKE.GraphicsWindow_getOrCreateVisual__SWIG_0(swigCPtr, agx.RigidBody.getCPtr(rb));
 			// This returns null only if the native call hands back no node. The wrapper never owns
 			// the node.
 			GraphicsNode node = (cPtr == System.IntPtr.Zero) ? null : new GraphicsNode(cPtr, false);

@@ -63,7 +63,7 @@ public class BufferDataGenerator : agxPlot.DataGenerator {
   /// Any error raised on the native side is parked as a pending exception and rethrown here after
   /// the call returns.
   /// </summary>
-  public BufferDataGenerator(ixdedor.Uuid entityId, string dataPath, agxSDK.Simulation simulation) : this(agxPlotSWIGPINVOKE.new_BufferDataGenerator(ixdedor.Uuid.getCPtr(entityId), ixdedor.agxSWIG.StringToUtf8Bytes(dataPath), agxSDK.Simulation.getCPtr(simulation)), true) {
+  public BufferDataGenerator(agx.Uuid entityId, string dataPath, agxSDK.Simulation simulation) : this(agxPlotSWIGPINVOKE.new_BufferDataGenerator(agx.Uuid.getCPtr(entityId), agx.agxSWIG.StringToUtf8Bytes(dataPath), agxSDK.Simulation.getCPtr(simulation)), true) {
     if (agxPlotSWIGPINVOKE.SWIGPendingException.Pending) throw agxPlotSWIGPINVOKE.SWIGPendingException.Retrieve();
   }
 

@@ -75,44 +75,44 @@ namespace agxPlot {
             }
         }
 
-  public CallableDataSeries(ixdedor.RigidBody rigidBody, string functionCall, string name) : this(agxPlotSWIGPINVOKE.new_CallableDataSeries__SWIG_0(ixdedor.RigidBody.getCPtr(rigidBody), ixdedor.agxSWIG.StringToUtf8Bytes(functionCall), ixdedor.agxSWIG.StringToUtf8Bytes(name)), true) {
+  public CallableDataSeries(agx.RigidBody rigidBody, string functionCall, string name) : this(agxPlotSWIGPINVOKE.new_CallableDataSeries__SWIG_0(agx.RigidBody.getCPtr(rigidBody), agx.agxSWIG.StringToUtf8Bytes(functionCall), agx.agxSWIG.StringToUtf8Bytes(name)), true) {
     // Native errors are queued during the call and only raised here, after the wrapper has already
     // taken ownership.
     if (agxPlotSWIGPINVOKE.SWIGPendingException.Pending) throw agxPlotSWIGPINVOKE.SWIGPendingException.Retrieve();
   }
 
-  public CallableDataSeries(ixdedor.Constraint constraint, string functionCall, string name) : this(agxPlotSWIGPINVOKE.new_CallableDataSeries__SWIG_1(ixdedor.Constraint.getCPtr(constraint), ixdedor.agxSWIG.StringToUtf8Bytes(functionCall), ixdedor.agxSWIG.StringToUtf8Bytes(name)), true) {
+  public CallableDataSeries(agx.Constraint constraint, string functionCall, string name) : this(agxPlotSWIGPINVOKE.new_CallableDataSeries__SWIG_1(agx.Constraint.getCPtr(constraint), agx.agxSWIG.StringToUtf8Bytes(functionCall), agx.agxSWIG.StringToUtf8Bytes(name)), true) {
     if (agxPlotSWIGPINVOKE.SWIGPendingException.Pending) throw agxPlotSWIGPINVOKE.SWIGPendingException.Retrieve();
   }
 
-  public CallableDataSeries(agxModel.SurfaceVelocityConveyorBelt conveyorBelt, string functionCall, string name) : this(agxPlotSWIGPINVOKE.new_CallableDataSeries__SWIG_2(agxModel.SurfaceVelocityConveyorBelt.getCPtr(conveyorBelt), ixdedor.agxSWIG.StringToUtf8Bytes(functionCall), ixdedor.agxSWIG.StringToUtf8Bytes(name)), true) {
+  public CallableDataSeries(agxModel.SurfaceVelocityConveyorBelt conveyorBelt, string functionCall, string name) : this(agxPlotSWIGPINVOKE.new_CallableDataSeries__SWIG_2(agxModel.SurfaceVelocityConveyorBelt.getCPtr(conveyorBelt), agx.agxSWIG.StringToUtf8Bytes(functionCall), agx.agxSWIG.StringToUtf8Bytes(name)), true) {
     if (agxPlotSWIGPINVOKE.SWIGPendingException.Pending) throw agxPlotSWIGPINVOKE.SWIGPendingException.Retrieve();
   }
 
-  public CallableDataSeries(ixdedor.ObserverFrame observerFrame, string functionCall, string name) : this(agxPlotSWIGPINVOKE.new_CallableDataSeries__SWIG_3(ixdedor.ObserverFrame.getCPtr(observerFrame), ixdedor.agxSWIG.StringToUtf8Bytes(functionCall), ixdedor.agxSWIG.StringToUtf8Bytes(name)), true) {
+  public CallableDataSeries(agx.ObserverFrame observerFrame, string functionCall, string name) : this(agxPlotSWIGPINVOKE.new_CallableDataSeries__SWIG_3(agx.ObserverFrame.getCPtr(observerFrame), agx.agxSWIG.StringToUtf8Bytes(functionCall), agx.agxSWIG.StringToUtf8Bytes(name)), true) {
     if (agxPlotSWIGPINVOKE.SWIGPendingException.Pending) throw agxPlotSWIGPINVOKE.SWIGPendingException.Retrieve();
   }
 
   /// <summary>
   /// The contact type enum is passed across as its integer value.
   /// </summary>
-  public CallableDataSeries(ixdedor.ContactForceReader cfr, string functionCall, ixdedor.RigidBody body1, ixdedor.RigidBody body2, ixdedor.ContactForceReader.ContactType contactType, string name) : this(agxPlotSWIGPINVOKE.new_CallableDataSeries__SWIG_4(ixdedor.ContactForceReader.getCPtr(cfr), ixdedor.agxSWIG.StringToUtf8Bytes(functionCall), ixdedor.RigidBody.getCPtr(body1), ixdedor.RigidBody.getCPtr(body2), (int)contactType, ixdedor.agxSWIG.StringToUtf8Bytes(name)), true) {
+  public CallableDataSeries(agx.ContactForceReader cfr, string functionCall, agx.RigidBody body1, agx.RigidBody body2, agx.ContactForceReader.ContactType contactType, string name) : this(agxPlotSWIGPINVOKE.new_CallableDataSeries__SWIG_4(agx.ContactForceReader.getCPtr(cfr), agx.agxSWIG.StringToUtf8Bytes(functionCall), agx.RigidBody.getCPtr(body1), agx.RigidBody.getCPtr(body2), (int)contactType, agx.agxSWIG.StringToUtf8Bytes(name)), true) {
     if (agxPlotSWIGPINVOKE.SWIGPendingException.Pending) throw agxPlotSWIGPINVOKE.SWIGPendingException.Retrieve();
   }
 
-  public CallableDataSeries(ixdedor.ContactForceReader cfr, string functionCall, ixdedor.RigidBody body, agxCollide.Geometry geo, ixdedor.ContactForceReader.ContactType contactType, string name) : this(agxPlotSWIGPINVOKE.new_CallableDataSeries__SWIG_5(ixdedor.ContactForceReader.getCPtr(cfr), ixdedor.agxSWIG.StringToUtf8Bytes(functionCall), ixdedor.RigidBody.getCPtr(body), agxCollide.Geometry.getCPtr(geo), (int)contactType, ixdedor.agxSWIG.StringToUtf8Bytes(name)), true) {
+  public CallableDataSeries(agx.ContactForceReader cfr, string functionCall, agx.RigidBody body, agxCollide.Geometry geo, agx.ContactForceReader.ContactType contactType, string name) : this(agxPlotSWIGPINVOKE.new_CallableDataSeries__SWIG_5(agx.ContactForceReader.getCPtr(cfr), agx.agxSWIG.StringToUtf8Bytes(functionCall), agx.RigidBody.getCPtr(body), agxCollide.Geometry.getCPtr(geo), (int)contactType, agx.agxSWIG.StringToUtf8Bytes(name)), true) {
     if (agxPlotSWIGPINVOKE.SWIGPendingException.Pending) throw agxPlotSWIGPINVOKE.SWIGPendingException.Retrieve();
   }
 
-  public CallableDataSeries(ixdedor.ContactForceReader cfr, string functionCall, agxCollide.Geometry geo1, agxCollide.Geometry geo2, ixdedor.ContactForceReader.ContactType contactType, string name) : this(agxPlotSWIGPINVOKE.new_CallableDataSeries__SWIG_6(ixdedor.ContactForceReader.getCPtr(cfr), ixdedor.agxSWIG.StringToUtf8Bytes(functionCall), agxCollide.Geometry.getCPtr(geo1), agxCollide.Geometry.getCPtr(geo2), (int)contactType, ixdedor.agxSWIG.StringToUtf8Bytes(name)), true) {
+  public CallableDataSeries(agx.ContactForceReader cfr, string functionCall, agxCollide.Geometry geo1, agxCollide.Geometry geo2, agx.ContactForceReader.ContactType contactType, string name) : this(agxPlotSWIGPINVOKE.new_CallableDataSeries__SWIG_6(agx.ContactForceReader.getCPtr(cfr), agx.agxSWIG.StringToUtf8Bytes(functionCall), agxCollide.Geometry.getCPtr(geo1), agxCollide.Geometry.getCPtr(geo2), (int)contactType, agx.agxSWIG.StringToUtf8Bytes(name)), true) {
     if (agxPlotSWIGPINVOKE.SWIGPendingException.Pending) throw agxPlotSWIGPINVOKE.SWIGPendingException.Retrieve();
   }
 
-  public CallableDataSeries(ixdedor.GranularContactForceReader cfr, string functionCall, ixdedor.RigidBody body, string name) : this(agxPlotSWIGPINVOKE.new_CallableDataSeries__SWIG_7(ixdedor.GranularContactForceReader.getCPtr(cfr), ixdedor.agxSWIG.StringToUtf8Bytes(functionCall), ixdedor.RigidBody.getCPtr(body), ixdedor.agxSWIG.StringToUtf8Bytes(name)), true) {
+  public CallableDataSeries(agx.GranularContactForceReader cfr, string functionCall, agx.RigidBody body, string name) : this(agxPlotSWIGPINVOKE.new_CallableDataSeries__SWIG_7(agx.GranularContactForceReader.getCPtr(cfr), agx.agxSWIG.StringToUtf8Bytes(functionCall), agx.RigidBody.getCPtr(body), agx.agxSWIG.StringToUtf8Bytes(name)), true) {
     if (agxPlotSWIGPINVOKE.SWIGPendingException.Pending) throw agxPlotSWIGPINVOKE.SWIGPendingException.Retrieve();
   }
 
-  public CallableDataSeries(ixdedor.GranularContactForceReader cfr, string functionCall, agxCollide.Geometry geo, string name) : this(agxPlotSWIGPINVOKE.new_CallableDataSeries__SWIG_8(ixdedor.GranularContactForceReader.getCPtr(cfr), ixdedor.agxSWIG.StringToUtf8Bytes(functionCall), agxCollide.Geometry.getCPtr(geo), ixdedor.agxSWIG.StringToUtf8Bytes(name)), true) {
+  public CallableDataSeries(agx.GranularContactForceReader cfr, string functionCall, agxCollide.Geometry geo, string name) : this(agxPlotSWIGPINVOKE.new_CallableDataSeries__SWIG_8(agx.GranularContactForceReader.getCPtr(cfr), agx.agxSWIG.StringToUtf8Bytes(functionCall), agxCollide.Geometry.getCPtr(geo), agx.agxSWIG.StringToUtf8Bytes(name)), true) {
     if (agxPlotSWIGPINVOKE.SWIGPendingException.Pending) throw agxPlotSWIGPINVOKE.SWIGPendingException.Retrieve();
   }
 

@@ -73,15 +73,15 @@ public class CallableWithObserverFrameDataSeries : agxPlot.DataSeries {
   /// The function call string and name are passed as UTF-8 bytes; an error raised natively during
   /// construction is rethrown here as a pending exception.
   /// </summary>
-  public CallableWithObserverFrameDataSeries(ixdedor.RigidBody rigidBody, string functionCall, string name) : this(agxPlotSWIGPINVOKE.new_CallableWithObserverFrameDataSeries__SWIG_0(ixdedor.RigidBody.getCPtr(rigidBody), ixdedor.agxSWIG.StringToUtf8Bytes(functionCall), ixdedor.agxSWIG.StringToUtf8Bytes(name)), true) {
+  public CallableWithObserverFrameDataSeries(agx.RigidBody rigidBody, string functionCall, string name) : this(agxPlotSWIGPINVOKE.new_CallableWithObserverFrameDataSeries__SWIG_0(agx.RigidBody.getCPtr(rigidBody), agx.agxSWIG.StringToUtf8Bytes(functionCall), agx.agxSWIG.StringToUtf8Bytes(name)), true) {
     if (agxPlotSWIGPINVOKE.SWIGPendingException.Pending) throw agxPlotSWIGPINVOKE.SWIGPendingException.Retrieve();
   }
 
-  public CallableWithObserverFrameDataSeries(ixdedor.Constraint constraint, string functionCall, string name) : this(agxPlotSWIGPINVOKE.new_CallableWithObserverFrameDataSeries__SWIG_1(ixdedor.Constraint.getCPtr(constraint), ixdedor.agxSWIG.StringToUtf8Bytes(functionCall), ixdedor.agxSWIG.StringToUtf8Bytes(name)), true) {
+  public CallableWithObserverFrameDataSeries(agx.Constraint constraint, string functionCall, string name) : this(agxPlotSWIGPINVOKE.new_CallableWithObserverFrameDataSeries__SWIG_1(agx.Constraint.getCPtr(constraint), agx.agxSWIG.StringToUtf8Bytes(functionCall), agx.agxSWIG.StringToUtf8Bytes(name)), true) {
     if (agxPlotSWIGPINVOKE.SWIGPendingException.Pending) throw agxPlotSWIGPINVOKE.SWIGPendingException.Retrieve();
   }
 
-  public CallableWithObserverFrameDataSeries(ixdedor.ObserverFrame constraint, string functionCall, string name) : this(agxPlotSWIGPINVOKE.new_CallableWithObserverFrameDataSeries__SWIG_2(ixdedor.ObserverFrame.getCPtr(constraint), ixdedor.agxSWIG.StringToUtf8Bytes(functionCall), ixdedor.agxSWIG.StringToUtf8Bytes(name)), true) {
+  public CallableWithObserverFrameDataSeries(agx.ObserverFrame constraint, string functionCall, string name) : this(agxPlotSWIGPINVOKE.new_CallableWithObserverFrameDataSeries__SWIG_2(agx.ObserverFrame.getCPtr(constraint), agx.agxSWIG.StringToUtf8Bytes(functionCall), agx.agxSWIG.StringToUtf8Bytes(name)), true) {
     if (agxPlotSWIGPINVOKE.SWIGPendingException.Pending) throw agxPlotSWIGPINVOKE.SWIGPendingException.Retrieve();
   }
 
@@ -89,50 +89,50 @@ public class CallableWithObserverFrameDataSeries : agxPlot.DataSeries {
   /// Contact forces are read between two bodies and filtered by contact type, which is passed as
   /// its int value.
   /// </summary>
-  public CallableWithObserverFrameDataSeries(ixdedor.ContactForceReader cfr, string functionCall, ixdedor.RigidBody body1, ixdedor.RigidBody body2const, ixdedor.ContactForceReader.ContactType contactType, string name) : this(agxPlotSWIGPINVOKE.new_CallableWithObserverFrameDataSeries__SWIG_3(ixdedor.ContactForceReader.getCPtr(cfr), ixdedor.agxSWIG.StringToUtf8Bytes(functionCall), ixdedor.RigidBody.getCPtr(body1), ixdedor.RigidBody.getCPtr(body2const), (int)contactType, ixdedor.agxSWIG.StringToUtf8Bytes(name)), true) {
+  public CallableWithObserverFrameDataSeries(agx.ContactForceReader cfr, string functionCall, agx.RigidBody body1, agx.RigidBody body2const, agx.ContactForceReader.ContactType contactType, string name) : this(agxPlotSWIGPINVOKE.new_CallableWithObserverFrameDataSeries__SWIG_3(agx.ContactForceReader.getCPtr(cfr), agx.agxSWIG.StringToUtf8Bytes(functionCall), agx.RigidBody.getCPtr(body1), agx.RigidBody.getCPtr(body2const), (int)contactType, agx.agxSWIG.StringToUtf8Bytes(name)), true) {
     if (agxPlotSWIGPINVOKE.SWIGPendingException.Pending) throw agxPlotSWIGPINVOKE.SWIGPendingException.Retrieve();
   }
 
   /// <summary>
   /// Contact forces are read between a body and a geometry and filtered by contact type.
   /// </summary>
-  public CallableWithObserverFrameDataSeries(ixdedor.ContactForceReader cfr, string functionCall, ixdedor.RigidBody body, agxCollide.Geometry geom, ixdedor.ContactForceReader.ContactType contactType, string name) : this(agxPlotSWIGPINVOKE.new_CallableWithObserverFrameDataSeries__SWIG_4(ixdedor.ContactForceReader.getCPtr(cfr), ixdedor.agxSWIG.StringToUtf8Bytes(functionCall), ixdedor.RigidBody.getCPtr(body), agxCollide.Geometry.getCPtr(geom), (int)contactType, ixdedor.agxSWIG.StringToUtf8Bytes(name)), true) {
+  public CallableWithObserverFrameDataSeries(agx.ContactForceReader cfr, string functionCall, agx.RigidBody body, agxCollide.Geometry geom, agx.ContactForceReader.ContactType contactType, string name) : this(agxPlotSWIGPINVOKE.new_CallableWithObserverFrameDataSeries__SWIG_4(agx.ContactForceReader.getCPtr(cfr), agx.agxSWIG.StringToUtf8Bytes(functionCall), agx.RigidBody.getCPtr(body), agxCollide.Geometry.getCPtr(geom), (int)contactType, agx.agxSWIG.StringToUtf8Bytes(name)), true) {
     if (agxPlotSWIGPINVOKE.SWIGPendingException.Pending) throw agxPlotSWIGPINVOKE.SWIGPendingException.Retrieve();
   }
 
   /// <summary>
   /// Contact forces are read between two geometries and filtered by contact type.
   /// </summary>
-  public CallableWithObserverFrameDataSeries(ixdedor.ContactForceReader cfr, string functionCall, agxCollide.Geometry geom1, agxCollide.Geometry geom2const, ixdedor.ContactForceReader.ContactType contactType, string name) : this(agxPlotSWIGPINVOKE.new_CallableWithObserverFrameDataSeries__SWIG_5(ixdedor.ContactForceReader.getCPtr(cfr), ixdedor.agxSWIG.StringToUtf8Bytes(functionCall), agxCollide.Geometry.getCPtr(geom1), agxCollide.Geometry.getCPtr(geom2const), (int)contactType, ixdedor.agxSWIG.StringToUtf8Bytes(name)), true) {
+  public CallableWithObserverFrameDataSeries(agx.ContactForceReader cfr, string functionCall, agxCollide.Geometry geom1, agxCollide.Geometry geom2const, agx.ContactForceReader.ContactType contactType, string name) : this(agxPlotSWIGPINVOKE.new_CallableWithObserverFrameDataSeries__SWIG_5(agx.ContactForceReader.getCPtr(cfr), agx.agxSWIG.StringToUtf8Bytes(functionCall), agxCollide.Geometry.getCPtr(geom1), agxCollide.Geometry.getCPtr(geom2const), (int)contactType, agx.agxSWIG.StringToUtf8Bytes(name)), true) {
     if (agxPlotSWIGPINVOKE.SWIGPendingException.Pending) throw agxPlotSWIGPINVOKE.SWIGPendingException.Retrieve();
   }
 
   /// <summary>
   /// Granular contact forces are read for a single body; no contact type applies here.
   /// </summary>
-  public CallableWithObserverFrameDataSeries(ixdedor.GranularContactForceReader cfr, string functionCall, ixdedor.RigidBody body, string name) : this(agxPlotSWIGPINVOKE.new_CallableWithObserverFrameDataSeries__SWIG_6(ixdedor.GranularContactForceReader.getCPtr(cfr), ixdedor.agxSWIG.StringToUtf8Bytes(functionCall), ixdedor.RigidBody.getCPtr(body), ixdedor.agxSWIG.StringToUtf8Bytes(name)), true) {
+  public CallableWithObserverFrameDataSeries(agx.GranularContactForceReader cfr, string functionCall, agx.RigidBody body, string name) : this(agxPlotSWIGPINVOKE.new_CallableWithObserverFrameDataSeries__SWIG_6(agx.GranularContactForceReader.getCPtr(cfr), agx.agxSWIG.StringToUtf8Bytes(functionCall), agx.RigidBody.getCPtr(body), agx.agxSWIG.StringToUtf8Bytes(name)), true) {
     if (agxPlotSWIGPINVOKE.SWIGPendingException.Pending) throw agxPlotSWIGPINVOKE.SWIGPendingException.Retrieve();
   }
 
-  public CallableWithObserverFrameDataSeries(ixdedor.GranularContactForceReader cfr, string functionCall, agxCollide.Geometry geo, string name) : this(agxPlotSWIGPINVOKE.new_CallableWithObserverFrameDataSeries__SWIG_7(ixdedor.GranularContactForceReader.getCPtr(cfr), ixdedor.agxSWIG.StringToUtf8Bytes(functionCall), agxCollide.Geometry.getCPtr(geo), ixdedor.agxSWIG.StringToUtf8Bytes(name)), true) {
+  public CallableWithObserverFrameDataSeries(agx.GranularContactForceReader cfr, string functionCall, agxCollide.Geometry geo, string name) : this(agxPlotSWIGPINVOKE.new_CallableWithObserverFrameDataSeries__SWIG_7(agx.GranularContactForceReader.getCPtr(cfr), agx.agxSWIG.StringToUtf8Bytes(functionCall), agxCollide.Geometry.getCPtr(geo), agx.agxSWIG.StringToUtf8Bytes(name)), true) {
     if (agxPlotSWIGPINVOKE.SWIGPendingException.Pending) throw agxPlotSWIGPINVOKE.SWIGPendingException.Retrieve();
   }
 
   /// <summary>
   /// Adds a transform that evaluates the series in the given observer frame.
   /// </summary>
-  public void addTransformFunction(string transformFunction, ixdedor.ObserverFrame frame) {
-    agxPlotSWIGPINVOKE.CallableWithObserverFrameDataSeries_addTransformFunction(swigCPtr, ixdedor.agxSWIG.StringToUtf8Bytes(transformFunction), ixdedor.ObserverFrame.getCPtr(frame));
+  public void addTransformFunction(string transformFunction, agx.ObserverFrame frame) {
+    agxPlotSWIGPINVOKE.CallableWithObserverFrameDataSeries_addTransformFunction(swigCPtr, agx.agxSWIG.StringToUtf8Bytes(transformFunction), agx.ObserverFrame.getCPtr(frame));
     if (agxPlotSWIGPINVOKE.SWIGPendingException.Pending) throw agxPlotSWIGPINVOKE.SWIGPendingException.Retrieve();
   }
 
-  public void addTransformFunctionInner(string transformFunction, ixdedor.ObserverFrame frame) {
-    agxPlotSWIGPINVOKE.CallableWithObserverFrameDataSeries_addTransformFunctionInner(swigCPtr, ixdedor.agxSWIG.StringToUtf8Bytes(transformFunction), ixdedor.ObserverFrame.getCPtr(frame));
+  public void addTransformFunctionInner(string transformFunction, agx.ObserverFrame frame) {
+    agxPlotSWIGPINVOKE.CallableWithObserverFrameDataSeries_addTransformFunctionInner(swigCPtr, agx.agxSWIG.StringToUtf8Bytes(transformFunction), agx.ObserverFrame.getCPtr(frame));
     if (agxPlotSWIGPINVOKE.SWIGPendingException.Pending) throw agxPlotSWIGPINVOKE.SWIGPendingException.Retrieve();
   }
 
-  public void addTransformFunctionOuter(string transformFunction, ixdedor.ObserverFrame frame) {
-    agxPlotSWIGPINVOKE.CallableWithObserverFrameDataSeries_addTransformFunctionOuter(swigCPtr, ixdedor.agxSWIG.StringToUtf8Bytes(transformFunction), ixdedor.ObserverFrame.getCPtr(frame));
+  public void addTransformFunctionOuter(string transformFunction, agx.ObserverFrame frame) {
+    agxPlotSWIGPINVOKE.CallableWithObserverFrameDataSeries_addTransformFunctionOuter(swigCPtr, agx.agxSWIG.StringToUtf8Bytes(transformFunction), agx.ObserverFrame.getCPtr(frame));
     if (agxPlotSWIGPINVOKE.SWIGPendingException.Pending) throw agxPlotSWIGPINVOKE.SWIGPendingException.Retrieve();
   }
 
@@ -140,13 +140,13 @@ public class CallableWithObserverFrameDataSeries : agxPlot.DataSeries {
   /// The two overloads differ only in the reference passed: a rigid body here, an observer frame in
   /// the next one.
   /// </summary>
-  public void setRelativeFunction(string transformFunction, ixdedor.ObserverFrame frame, ixdedor.RigidBody rb) {
-    agxPlotSWIGPINVOKE.CallableWithObserverFrameDataSeries_setRelativeFunction__SWIG_0(swigCPtr, ixdedor.agxSWIG.StringToUtf8Bytes(transformFunction), ixdedor.ObserverFrame.getCPtr(frame), ixdedor.RigidBody.getCPtr(rb));
+  public void setRelativeFunction(string transformFunction, agx.ObserverFrame frame, agx.RigidBody rb) {
+    agxPlotSWIGPINVOKE.CallableWithObserverFrameDataSeries_setRelativeFunction__SWIG_0(swigCPtr, agx.agxSWIG.StringToUtf8Bytes(transformFunction), agx.ObserverFrame.getCPtr(frame), agx.RigidBody.getCPtr(rb));
     if (agxPlotSWIGPINVOKE.SWIGPendingException.Pending) throw agxPlotSWIGPINVOKE.SWIGPendingException.Retrieve();
   }
 
-  public void setRelativeFunction(string transformFunction, ixdedor.ObserverFrame frame, ixdedor.ObserverFrame obs) {
-    agxPlotSWIGPINVOKE.CallableWithObserverFrameDataSeries_setRelativeFunction__SWIG_1(swigCPtr, ixdedor.agxSWIG.StringToUtf8Bytes(transformFunction), ixdedor.ObserverFrame.getCPtr(frame), ixdedor.ObserverFrame.getCPtr(obs));
+  public void setRelativeFunction(string transformFunction, agx.ObserverFrame frame, agx.ObserverFrame obs) {
+    agxPlotSWIGPINVOKE.CallableWithObserverFrameDataSeries_setRelativeFunction__SWIG_1(swigCPtr, agx.agxSWIG.StringToUtf8Bytes(transformFunction), agx.ObserverFrame.getCPtr(frame), agx.ObserverFrame.getCPtr(obs));
     if (agxPlotSWIGPINVOKE.SWIGPendingException.Pending) throw agxPlotSWIGPINVOKE.SWIGPendingException.Retrieve();
   }
 

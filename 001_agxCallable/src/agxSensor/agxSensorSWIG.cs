@@ -4,7 +4,7 @@ namespace agxSensor {
 
 using global::System;
 using global::System.Runtime.InteropServices;
-using SWIGTYPE_p_int = ixdedor.SWIGTYPE_p_int;
+using SWIGTYPE_p_int = agx.SWIGTYPE_p_int;
 
 public class agxSensorSWIG {
   public static SWIGTYPE_p_int new_intArray(int nelements) {

@@ -72,7 +72,7 @@ namespace SelsaTo.Extensibility
         // Gravity is saved and zeroed so the dragged body doesn't fall; RemoveFromSimulation
         // restores it.
         m_gravity = simulationController.Simulation.getUniformGravity().ToVector();
-        simulationController.Simulation.setUniformGravity(new ixdedor.Vec3(0d));
+        simulationController.Simulation.setUniformGravity(new agx.Vec3(0d));
 
         // Ensure no animations present.
         bool playbackMode = simulationController.PlaybackMode;

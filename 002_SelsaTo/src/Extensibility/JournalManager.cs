@@ -12,7 +12,7 @@ namespace SelsaTo.Extensibility
     {
         public static JournalManager Manager = new JournalManager();
 
-        private ixdedor.Journal m_journal;
+        private agx.Journal m_journal;
         private string m_journalPath;
         
         public JournalManager()
@@ -33,7 +33,7 @@ namespace SelsaTo.Extensibility
             SimulationController controller = SimulationController.ActiveSimulationOrNull;
             try
             {
-                m_journal = new ixdedor.Journal(diskPath, ixdedor.Journal.ArchiveFormat.FILEJOURNAL_ARCHIVE_FORMAT);
+                m_journal = new agx.Journal(diskPath, agx.Journal.ArchiveFormat.FILEJOURNAL_ARCHIVE_FORMAT);
             }
             catch (System.Exception ex)
             {
@@ -52,7 +52,7 @@ namespace SelsaTo.Extensibility
         public List<string> GetSessionNames()
         {
             // With no journal loaded this returns an empty list, not null.
-            var names = new ixdedor.NameVector();
+            var names = new agx.NameVector();
             if (m_journal != null)
                 m_journal.getFileJournal().listSessionNames(names);
             else

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Drawing;
 using agxCollide;
-using ixdedor;
+using agx;
 using SctrlExtensibilityControl = SpaceClaim.Api.V251.Extensibility.CommandCapsule;
 using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Modeler;

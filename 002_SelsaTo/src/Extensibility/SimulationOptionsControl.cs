@@ -8,7 +8,7 @@ using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Extensibility;
 using SpaceClaim.Api.V251.Modeler;
 
-using agxSWIG = ixdedor.agxSWIG;
+using agxSWIG = agx.agxSWIG;
 
 using SelsaTo;
 using SelsaTo.Utils;
@@ -427,10 +427,10 @@ namespace SelsaTo.Extensibility
 
                 // The engine is reconfigured only when its thread count differs. The log reports
                 // the count read back from the engine, not the requested one.
-                if (ixdedor.agxSWIG.getNumThreads() != m_numThreads)
+                if (agx.agxSWIG.getNumThreads() != m_numThreads)
                 {
                     agxSWIG.setNumThreads((uint)m_numThreads);
-                    Logger.Info(null, "Telling AgX to use {0} threads", ixdedor.agxSWIG.getNumThreads());
+                    Logger.Info(null, "Telling AgX to use {0} threads", agx.agxSWIG.getNumThreads());
                 }
             }
         }

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Threading;
-using ixdedor;
+using agx;
 using SelsaTo.Gui;
 using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Extensibility;

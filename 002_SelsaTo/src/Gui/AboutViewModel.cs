@@ -5,7 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Collections.Generic;
 using SelsaTo.Extensibility;
-using ixdedor;
+using agx;
 
 namespace SelsaTo.Gui
 {
@@ -183,7 +183,7 @@ namespace SelsaTo.Gui
 			var files = new List<FileInfo>();
 
 			// Read before anything else and used only when no log file could be copied.
-			var momentumDynLogFile = ixdedor.Logger.instance().getLogFilename();
+			var momentumDynLogFile = agx.Logger.instance().getLogFilename();
 
 			// Failures while clearing or creating Report are ignored, so leftover files from an
 			// earlier run may remain next to the new copies.

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
-using ixdedor;
+using agx;
 using agxModel;
 using agxOSG;
 using agxSDK;

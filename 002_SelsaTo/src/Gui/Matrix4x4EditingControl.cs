@@ -137,7 +137,7 @@ namespace SelsaTo.Gui
         }
       }
       return ConversionUtils.ConvertMatrix(
-        new ixdedor.AffineMatrix4x4(values[0], values[1], values[2], values[3],
+        new agx.AffineMatrix4x4(values[0], values[1], values[2], values[3],
         values[4], values[5], values[6], values[7], values[8], values[9], values[10], values[11],
         values[12], values[13], values[14], values[15]));
     }

@@ -1,5 +1,5 @@
 using System;
-using ixdedor;
+using agx;
 using agxPython;
 using SpaceClaim.Api.V251;
 using System.Dynamic;

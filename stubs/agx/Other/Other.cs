@@ -14,7 +14,7 @@ namespace agxCFG
 namespace agxPowerLine
 {
     using System;
-    using ixdedor;
+    using agx;
 
     /// <summary>A lookup table driven by a variable that subclasses compute.</summary>
     public class LinearLookupTable : Referenced

@@ -4,7 +4,7 @@ namespace agxCable
 {
     using System;
     using System.Runtime.InteropServices;
-    using ixdedor;
+    using agx;
 
     public class agxCableSWIGPINVOKE
     {

@@ -5,7 +5,7 @@ namespace agxCallable
 {
     using System;
     using System.Runtime.InteropServices;
-    using ixdedor;
+    using agx;
 
     public class agxCallableSWIGPINVOKE
     {

@@ -5,7 +5,7 @@ namespace agxCollide
 {
     using System;
     using System.Runtime.InteropServices;
-    using ixdedor;
+    using agx;
 
     public class agxCollideSWIGPINVOKE
     {

@@ -4,7 +4,7 @@ namespace agxDriveTrain
 {
     using System;
     using System.Runtime.InteropServices;
-    using ixdedor;
+    using agx;
 
     public class agxDriveTrainSWIGPINVOKE
     {

@@ -9,7 +9,7 @@ namespace agxIO
     using System.IO;
     using System.Linq;
     using System.Runtime.InteropServices;
-    using ixdedor;
+    using agx;
 
     public class agxIOSWIGPINVOKE
     {

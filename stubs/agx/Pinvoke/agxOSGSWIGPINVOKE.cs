@@ -9,7 +9,7 @@ namespace agxOSG
     using System.IO;
     using System.Linq;
     using System.Runtime.InteropServices;
-    using ixdedor;
+    using agx;
 
     public class agxOSGSWIGPINVOKE
     {

@@ -4,7 +4,7 @@
 namespace agxPlot
 {
     using global::System.Runtime.InteropServices;
-    using ixdedor;
+    using agx;
     using IntPtr = global::System.IntPtr;
 
     public class agxPlotSWIGPINVOKE

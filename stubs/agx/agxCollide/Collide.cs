@@ -6,7 +6,7 @@ namespace agxCollide
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using ixdedor;
+    using agx;
 
     /// <summary>Axis aligned bounds.</summary>
     public class BoundsBox
@@ -183,7 +183,7 @@ namespace agxCollide
         }
     }
 
-    public class ConvexVector : ixdedor.ListVector<ConvexRef>
+    public class ConvexVector : agx.ListVector<ConvexRef>
     {
         public ConvexVector() { }
 
@@ -443,7 +443,7 @@ namespace agxCollide
         public double depth;
     }
 
-    public class ContactPointDataVector : ixdedor.ListVector<ContactPointData>
+    public class ContactPointDataVector : agx.ListVector<ContactPointData>
     {
         public new uint size() { return (uint)Count; }
     }
@@ -462,7 +462,7 @@ namespace agxCollide
         public ContactMaterial getMaterial() { return m_material; }
     }
 
-    public class GeometryContactPtrVector : ixdedor.ListVector<GeometryContact>
+    public class GeometryContactPtrVector : agx.ListVector<GeometryContact>
     {
     }
 

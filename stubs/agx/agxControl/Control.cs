@@ -8,7 +8,7 @@ namespace agxControl
     using System.Globalization;
     using System.IO;
     using System.Linq;
-    using ixdedor;
+    using agx;
 
     public class Action : Referenced
     {

@@ -9,7 +9,7 @@ namespace agxIO
     using System.IO;
     using System.IO.Compression;
     using System.Linq;
-    using ixdedor;
+    using agx;
 
     public class agxIOSWIG
     {

@@ -6,7 +6,7 @@ namespace agxModel
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using ixdedor;
+    using agx;
 
     public class Deformable1DNode : Referenced
     {
@@ -240,7 +240,7 @@ namespace agxModel
     }
 
     /// <summary>Heights as rows of values.</summary>
-    public class RealMatrix : ixdedor.ListVector<RealVector>
+    public class RealMatrix : agx.ListVector<RealVector>
     {
         internal RealMatrix(IEnumerable<RealVector> rows) : base(rows) { }
     }

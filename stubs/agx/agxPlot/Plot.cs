@@ -4,7 +4,7 @@ namespace agxPlot
 {
     using global::System.Collections.Generic;
     using global::System.Linq;
-    using ixdedor;
+    using agx;
     using IntPtr = global::System.IntPtr;
 
     public class DataSeries : Referenced

@@ -3,7 +3,7 @@
 namespace agxPython
 {
     using System.Collections.Generic;
-    using ixdedor;
+    using agx;
 
     public class ScriptConsole : Referenced
     {

@@ -3,7 +3,7 @@
 namespace agxRender
 {
     using System;
-    using ixdedor;
+    using agx;
 
     public class Color
     {

@@ -3,7 +3,7 @@ namespace agxSDK
 {
     using System;
     using System.Linq;
-    using ixdedor;
+    using agx;
 
     /// <summary>Maps a scalar between a minimum and a maximum to a colour.</summary>
     public class ScalarColorMap : Referenced

@@ -7,7 +7,7 @@ namespace agxSDK
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using ixdedor;
+    using agx;
 
     /// <summary>Solver settings; kept only, there is no solver.</summary>
     public class Solver

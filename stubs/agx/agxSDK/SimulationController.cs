@@ -6,7 +6,7 @@ namespace agxSDK
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using ixdedor;
+    using agx;
 
     public class SimulationController : Referenced
     {

@@ -5,7 +5,7 @@ namespace agxUtil
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using ixdedor;
+    using agx;
 
     public class agxUtilSWIG
     {

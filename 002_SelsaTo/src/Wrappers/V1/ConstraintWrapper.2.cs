@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ixdedor;
+using agx;
 using agxUtil;
 using Newtonsoft.Json;
 using SpaceClaim.Api.V251;

@@ -332,7 +332,7 @@ namespace SelsaTo.Wrappers.V1
             {
               // A flipped sliding joint shifts both points by LinearPosition along the axis, so
               // the segment keeps its length.
-              ixdedor.Vec3 translation = ConversionUtils.ToAgxVector(((endPoint - startPoint).Direction) * LinearPosition);
+              agx.Vec3 translation = ConversionUtils.ToAgxVector(((endPoint - startPoint).Direction) * LinearPosition);
               startPoint = ConversionUtils.ToPoint(ConversionUtils.ToVector(startPoint) + translation);
               endPoint = ConversionUtils.ToPoint(ConversionUtils.ToVector(endPoint) + translation);
             }
@@ -453,7 +453,7 @@ namespace SelsaTo.Wrappers.V1
       {
         Matrix toOrigin = Matrix.CreateTranslation(transformation.Translation);
         Matrix angularPositionRotationMatrix = ConversionUtils.ConvertQuatToMatrix(
-          ixdedor.Quat.rotate(-AngularPosition, ConversionUtils.ToAgxVector((m_end.Vector - m_start.Vector).Direction)));
+          agx.Quat.rotate(-AngularPosition, ConversionUtils.ToAgxVector((m_end.Vector - m_start.Vector).Direction)));
         // Rotation happens about the transformation's own translation point: move there, rotate by
         // -AngularPosition about the joint axis, then move back.
         return toOrigin * angularPositionRotationMatrix * toOrigin.Inverse;
@@ -478,13 +478,13 @@ namespace SelsaTo.Wrappers.V1
         firstMatrix = Matrix.Identity;
       else
         firstMatrix = ConversionUtils.ConvertQuatToMatrix(
-            ixdedor.Quat.rotate(ConversionUtils.ConvertVector(dir), ConversionUtils.ConvertVector(flatFromEnd / flatFromEnd.Magnitude)));
+            agx.Quat.rotate(ConversionUtils.ConvertVector(dir), ConversionUtils.ConvertVector(flatFromEnd / flatFromEnd.Magnitude)));
 
       // The first rotation turns -Z toward the axis's horizontal direction, and the second tilts
       // it onto the full start-minus-end direction. Coincident start and end divide by a zero
       // magnitude here.
       Matrix secondMatrix = ConversionUtils.ConvertQuatToMatrix(
-          ixdedor.Quat.rotate(ConversionUtils.ConvertVector(firstMatrix * dir), ConversionUtils.ConvertVector(fromEnd / fromEnd.Magnitude)));
+          agx.Quat.rotate(ConversionUtils.ConvertVector(firstMatrix * dir), ConversionUtils.ConvertVector(fromEnd / fromEnd.Magnitude)));
 
       // Transforms apply right to left: both rotations first, then the move to the point at the
       // given fraction along the segment. For example, offset 0.5 gives the midpoint.

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using ixdedor;
+using agx;
 using System.Windows.Media.Media3D;
 using System.Windows;
 using System.IO;

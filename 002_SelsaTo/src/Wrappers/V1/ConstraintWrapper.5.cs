@@ -172,12 +172,12 @@ namespace SelsaTo.Wrappers.V1
 
 
         // Get the parameters for the point + alpha * p intersecting the line k + beta * l
-        bool findIntersectionParameters(ixdedor.Vec3 p, ixdedor.Vec3 q, ixdedor.Vec3 k, ixdedor.Vec3 l, out double alpha, out double beta)
+        bool findIntersectionParameters(agx.Vec3 p, agx.Vec3 q, agx.Vec3 k, agx.Vec3 l, out double alpha, out double beta)
         {
             // Cyclic index table, so p1[i + 1] and p1[i + 2] are the two axes other than i (0
             // gives 1,2; 1 gives 2,0; 2 gives 0,1) without any modulo.
             int[] p1 = { 0, 1, 2, 0, 1 };
-            ixdedor.Vec3 u = q - p;
+            agx.Vec3 u = q - p;
 
             double max_val = 0, tmp;
             int i, loc = 0, n_zero = 0;

@@ -8,8 +8,8 @@ using SpaceClaim.Api.V251.Geometry;
 using SelsaTo.Wrappers;
 
 // Point and Point3D exist in multiple namespaces - always use these
-using Vec3 = ixdedor.Vec3;
-using Quat = ixdedor.Quat;
+using Vec3 = agx.Vec3;
+using Quat = agx.Quat;
 using Point = SpaceClaim.Api.V251.Geometry.Point;
 using CurveSegment = SpaceClaim.Api.V251.Geometry.CurveSegment;
 

@@ -363,7 +363,7 @@ public class EmitterWrapper : DynamicsCustomWrapper<EmitterWrapper>
         }
     }
 
-    public void PushTransform(ixdedor.Emitter agxEmitter, DynamicsObjects dos)
+    public void PushTransform(agx.Emitter agxEmitter, DynamicsObjects dos)
     {
         if(agxEmitter != null)
         {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Geometry;
-using ixdedor;
+using agx;
 using agxModel;
 using Matrix = agxModel.RealMatrix;
 

@@ -1,7 +1,7 @@
 using System;
 
 using SpaceClaim.Api.V251;
-using ixdedor;
+using agx;
 using SpaceClaim.Api.V251.Geometry;
 using agxCollide;
 

@@ -7,7 +7,7 @@ using SpaceClaim.Api.V251.Geometry;
 using SpaceClaim.Api.V251.Display;
 
 using System.Windows.Forms;
-using ixdedor;
+using agx;
 using agxData;
 using System.Drawing;
 using Point = System.Drawing.Point;
@@ -98,7 +98,7 @@ namespace SelsaTo.Wrappers.V1
         /// system leaves the last values unchanged. Each setter commits, so this commits three
         /// times.
         /// </summary>
-        public void PushTransform(ixdedor.ParticleSystem pSystem, DynamicsObjects dos)
+        public void PushTransform(agx.ParticleSystem pSystem, DynamicsObjects dos)
         {
             if (pSystem != null)
             {
@@ -160,19 +160,19 @@ namespace SelsaTo.Wrappers.V1
             {
                 // Particle systems that are not granular body systems are skipped and add nothing
                 // to the rendering.
-                ixdedor.GranularBodySystem gBodyParticles = sim.SimulationData.GetParticleSystem(pWrapper) as ixdedor.GranularBodySystem;
+                agx.GranularBodySystem gBodyParticles = sim.SimulationData.GetParticleSystem(pWrapper) as agx.GranularBodySystem;
                 if (gBodyParticles != null)
                 {
 
-                    ixdedor.GranularBodyPtrArray bodies = gBodyParticles.getParticles();
+                    agx.GranularBodyPtrArray bodies = gBodyParticles.getParticles();
                     for (int i = 0; i < bodies.size(); i++)
                     {
-                        ixdedor.GranularBodyPtr body = bodies.at((uint)i);
+                        agx.GranularBodyPtr body = bodies.at((uint)i);
 
                         Vector bPos = SpaceClaim.Api.V251.Geometry.Vector.Create(body.getPosition().x, body.getPosition().y, body.getPosition().z);
                         Matrix bMatrix = ConversionUtils.ConvertQuatToMatrix(body.getRotation());
 
-                        ixdedor.Vec4f colors = body.getColor();
+                        agx.Vec4f colors = body.getColor();
                         // Colour channels come as floats that are expected in 0..1 and are scaled
                         // to 0..255; values above 1 are clamped below, e.g. 1.2 gives 306 and then
                         // 255.

@@ -4,7 +4,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json;
-using ixdedor;
+using agx;
 using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Extensibility;
 using SpaceClaim.Api.V251.Geometry;
@@ -709,7 +709,7 @@ namespace SelsaTo.Wrappers.V1
                     // modelled along X, so this rotation points the arrow along the velocity.
                     Matrix orientation =
                         ConversionUtils.ConvertQuatToMatrix(
-                            new ixdedor.Quat( new Vec3( 1, 0, 0 ),
+                            new agx.Quat( new Vec3( 1, 0, 0 ),
                                           new Vec3( m_initialVelocityAxis[0], m_initialVelocityAxis[1],
                                                     m_initialVelocityAxis[2] ) ) );
                     velocityVector = Graphic.Create( new GraphicStyle()
@@ -728,7 +728,7 @@ namespace SelsaTo.Wrappers.V1
                 {
                     Matrix orientation =
                         ConversionUtils.ConvertQuatToMatrix(
-                            new ixdedor.Quat( new Vec3( 1, 0, 0 ),
+                            new agx.Quat( new Vec3( 1, 0, 0 ),
                                           new Vec3( m_initialAngularVelocityAxis[0], m_initialAngularVelocityAxis[1],
                                                     m_initialAngularVelocityAxis[2] ) ) );
                     angVelocityVector = Graphic.Create( new GraphicStyle()

@@ -162,7 +162,7 @@ namespace SelsaTo.Wrappers.V1
             {
                 // Gravity and frequency are read from the running simulation, so a new controller
                 // keeps the same session values.
-                ixdedor.Vec3 simGravity = simulation.getUniformGravity();
+                agx.Vec3 simGravity = simulation.getUniformGravity();
                 m_gravity[0] = simGravity[0];
                 m_gravity[1] = simGravity[1];
                 m_gravity[2] = simGravity[2];
@@ -201,10 +201,10 @@ namespace SelsaTo.Wrappers.V1
 
             if (controller.Simulation != null && simulationData != null && csDos != null)
             {
-                ixdedor.RigidBodyRefVector rigidBodies = controller.Simulation.getDynamicsSystem().getRigidBodies();
+                agx.RigidBodyRefVector rigidBodies = controller.Simulation.getDynamicsSystem().getRigidBodies();
                 for (int i = 0; i < rigidBodies.Count; i++)
                 {
-                    ixdedor.RigidBodyRef rb = rigidBodies[i];
+                    agx.RigidBodyRef rb = rigidBodies[i];
 
                     // Bodies with a TemplateUUID are drawn by AddNSSGraphics, so here they are
                     // skipped to avoid drawing them twice.
@@ -231,7 +231,7 @@ namespace SelsaTo.Wrappers.V1
                     Matrix dynamicsTrans;
                     try
                     {
-                        ixdedor.AffineMatrix4x4 afm = rb.getTransform();
+                        agx.AffineMatrix4x4 afm = rb.getTransform();
                         // A transform that is not finite or not rigid would give a broken matrix,
                         // so that body is skipped and the other bodies are still drawn.
                         if (!afm.isFinite() || !afm.isRigidTransformation())
@@ -273,7 +273,7 @@ namespace SelsaTo.Wrappers.V1
         /// The input is already scaled by 255. Each part is clamped to 0..255 because FromArgb
         /// throws outside that range. Index 3 is alpha.
         /// </summary>
-        private static Color GetColor(ixdedor.Vec4 osgColor)
+        private static Color GetColor(agx.Vec4 osgColor)
         {
             return Color.FromArgb((int) Math.Max(0, Math.Min(255, osgColor[3])), (int) Math.Max(0, Math.Min(255, osgColor[0])), (int) Math.Max(0, Math.Min(255, osgColor[1])), (int) Math.Max(0, Math.Min(255, osgColor[2])));
         }
@@ -282,10 +282,10 @@ namespace SelsaTo.Wrappers.V1
         {
             if (controller.Simulation != null && simulationData != null)
             {
-                ixdedor.RigidBodyRefVector rigidBodies = controller.Simulation.getDynamicsSystem().getRigidBodies();
+                agx.RigidBodyRefVector rigidBodies = controller.Simulation.getDynamicsSystem().getRigidBodies();
                 for (int i = 0; i < rigidBodies.Count; i++)
                 {
-                    ixdedor.RigidBodyRef rb = rigidBodies[i];
+                    agx.RigidBodyRef rb = rigidBodies[i];
                     TemplateWrapper templateWrapper = null;
                     if (rb.hasPropertyContainer() && rb.getPropertyContainer().hasPropertyString("TemplateUUID"))
                     {
@@ -302,7 +302,7 @@ namespace SelsaTo.Wrappers.V1
                     Matrix dynamicsTrans;
                     try
                     {
-                        ixdedor.AffineMatrix4x4 afm = rb.getTransform();
+                        agx.AffineMatrix4x4 afm = rb.getTransform();
                         // Here a bad transform ends the loop, so no later body is drawn on this
                         // pass. AddCustomGraphics skips just the one body instead.
                         if (!afm.isFinite() || !afm.isRigidTransformation())
@@ -332,7 +332,7 @@ namespace SelsaTo.Wrappers.V1
                         case 1:
                             // The colour map gives parts from 0 to 1, and they are scaled here.
                             // The cast is not clamped, so the map has to stay inside 0..1.
-                            ixdedor.Vec4f osgColor1 = SelsaTo.Gui.GranularColorViewModel.ColorMap.getColor(rb.getVelocity().length()) * 255f;
+                            agx.Vec4f osgColor1 = SelsaTo.Gui.GranularColorViewModel.ColorMap.getColor(rb.getVelocity().length()) * 255f;
                             color = Color.FromArgb((Int32) osgColor1[3], (Int32) osgColor1[0], (Int32) osgColor1[1], (Int32) osgColor1[2]);
                             break;
                         case 2:
@@ -340,7 +340,7 @@ namespace SelsaTo.Wrappers.V1
                             {
                             
                                 double impact = simulationData.GetContactMeasurementListener().getMaxImpactEnergy(rigidBodies[i].get());
-                                ixdedor.Vec4f osgColor2 = SelsaTo.Gui.GranularColorViewModel.ColorMap.getColor(impact) * 255f;
+                                agx.Vec4f osgColor2 = SelsaTo.Gui.GranularColorViewModel.ColorMap.getColor(impact) * 255f;
                                 color = Color.FromArgb((Int32) osgColor2[3], (Int32) osgColor2[0], (Int32) osgColor2[1], (Int32) osgColor2[2]);
                             }
                             else
@@ -350,7 +350,7 @@ namespace SelsaTo.Wrappers.V1
                             }
                             break;
                         case 3:
-                            ixdedor.Vec4 osgColor3 = simulationData.GetRigidBodyColorStates().getColor(rigidBodies[i].get()).asVec4() * 255;
+                            agx.Vec4 osgColor3 = simulationData.GetRigidBodyColorStates().getColor(rigidBodies[i].get()).asVec4() * 255;
                             color = GetColor(osgColor3);
                             // An all-zero colour state means no colour was assigned. The colour
                             // then comes from the first geometry's body colour, or its layer
@@ -426,12 +426,12 @@ namespace SelsaTo.Wrappers.V1
                                     var shapes = new[]{SelsaToPlugin.ContactGraphic};
                                     for (int i = 0; i < contactNormalsStd.Count; ++i)
                                     {
-                                        ixdedor.Vec3 contactCM = contactPointsStd[i];
-                                        ixdedor.Vec3 yAxis = ixdedor.Vec3.Y_AXIS();
-                                        ixdedor.Vec3 normal = contactNormalsStd[i];
+                                        agx.Vec3 contactCM = contactPointsStd[i];
+                                        agx.Vec3 yAxis = agx.Vec3.Y_AXIS();
+                                        agx.Vec3 normal = contactNormalsStd[i];
                                         // The contact model points along Y, so this rotation turns
                                         // Y onto the contact normal.
-                                        ixdedor.Quat q = new ixdedor.Quat(yAxis, normal);
+                                        agx.Quat q = new agx.Quat(yAxis, normal);
                                         Matrix transform = Matrix.CreateTranslation(ConversionUtils.ToVector(contactCM)) *
                                                            ConversionUtils.ConvertQuatToMatrix(q);
                                         Color color;

@@ -662,20 +662,20 @@ namespace SelsaTo.Wrappers.V1
       }
 
 
-      ixdedor.AffineMatrix4x4 CreateAffineMatrix()
+      agx.AffineMatrix4x4 CreateAffineMatrix()
       {
          // The 16 values are passed in the array's storage order, which is laid out by
          // SetTransform.
-         var trans = new ixdedor.AffineMatrix4x4(m_transform[0], m_transform[1], m_transform[2], m_transform[3],
+         var trans = new agx.AffineMatrix4x4(m_transform[0], m_transform[1], m_transform[2], m_transform[3],
                                          m_transform[4], m_transform[5], m_transform[6], m_transform[7],
                                          m_transform[8], m_transform[9], m_transform[10], m_transform[11],
                                          m_transform[12], m_transform[13], m_transform[14], m_transform[15]);
          return trans;
       }
 
-      ixdedor.AffineMatrix4x4 CreateOldAffineMatrix()
+      agx.AffineMatrix4x4 CreateOldAffineMatrix()
       {
-         var trans = new ixdedor.AffineMatrix4x4(m_oldTransform[0], m_oldTransform[1], m_oldTransform[2], m_oldTransform[3],
+         var trans = new agx.AffineMatrix4x4(m_oldTransform[0], m_oldTransform[1], m_oldTransform[2], m_oldTransform[3],
                                          m_oldTransform[4], m_oldTransform[5], m_oldTransform[6], m_oldTransform[7],
                                          m_oldTransform[8], m_oldTransform[9], m_oldTransform[10], m_oldTransform[11],
                                          m_oldTransform[12], m_oldTransform[13], m_oldTransform[14], m_oldTransform[15]);

@@ -1,4 +1,4 @@
-using ixdedor;
+using agx;
 using agxModel;
 using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Geometry;

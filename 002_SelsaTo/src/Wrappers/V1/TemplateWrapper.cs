@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using SpaceClaim.Api.V251.Geometry;
 
 using ICustomObject = SpaceClaim.Api.V251.ICustomObject;
-using ixdedor;
+using agx;
 using System.Windows.Forms;
 
 namespace SelsaTo.Wrappers.V1 {

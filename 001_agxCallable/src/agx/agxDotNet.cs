@@ -1,4 +1,4 @@
-namespace ixdedor {
+namespace agx {
     using System;
     /// <summary>
     /// Opaque wrapper that only carries a native address, so .NET code can pass it along but cannot

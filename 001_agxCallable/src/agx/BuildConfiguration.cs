@@ -1,4 +1,4 @@
-namespace ixdedor {
+namespace agx {
 public enum BuildConfiguration {
 	  USE_64BIT_ARCHITECTURE,
 	  SABRE_USE_METIS,

@@ -1,7 +1,7 @@
 // Stands in for the physics engine's .NET bindings: rigid bodies, their mass properties and property
 // containers, observer frames and the dynamics system. Bodies keep what they are given; the
 // simulation step moves them by their velocity.
-namespace ixdedor
+namespace agx
 {
     using System;
     using System.Collections.Generic;

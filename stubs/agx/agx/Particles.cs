@@ -1,7 +1,7 @@
 // Stands in for the physics engine's .NET bindings: particle systems, emitters and contact readers.
 // Emitters emit at their rate into a random point of their geometry's bounds; particles move by their
 // velocity under gravity. No collision detection, so the contact readers never see a contact.
-namespace ixdedor
+namespace agx
 {
     using System;
     using System.Collections.Generic;

@@ -1,11 +1,11 @@
-// Stands in for the physics engine's .NET bindings: the native entry points behind ixdedor.Vec3,
+// Stands in for the physics engine's .NET bindings: the native entry points behind agx.Vec3,
 // written as plain static methods over double[3] models in the handle table.
-namespace ixdedor
+namespace agx
 {
     using System;
     using System.Runtime.InteropServices;
 
-    public class ixdedorSWIGPINVOKE
+    public class agxSWIGPINVOKE
     {
         public class SWIGPendingException : PendingException { }
 

@@ -1,7 +1,7 @@
 // Stands in for the physics engine's .NET bindings: the journal, a file of recorded sessions. A
 // session keeps extra data (key/value) and frames: the time and the state of every body. The file is
 // plain text, one record per line.
-namespace ixdedor
+namespace agx
 {
     using System;
     using System.Collections.Generic;

@@ -1,6 +1,6 @@
 // Stands in for the physics engine's .NET bindings: the vector classes, plain lists that the callers
 // index, count and enumerate (also with LINQ).
-namespace ixdedor
+namespace agx
 {
     using System;
     using System.Collections;

@@ -1,7 +1,7 @@
 // Stands in for the physics engine's .NET bindings: the licence runtime (which ALWAYS refuses: no
 // licence is valid, no module enabled, nothing unlocks), library setup, log file, threads, timing
 // statistics and configuration settings.
-namespace ixdedor
+namespace agx
 {
     using System;
     using System.Collections.Generic;

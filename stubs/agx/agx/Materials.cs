@@ -1,6 +1,6 @@
 // Stands in for the physics engine's .NET bindings: materials and contact materials, plain holders
 // of the values they are given.
-namespace ixdedor
+namespace agx
 {
     public class BulkMaterial
     {

@@ -1,7 +1,7 @@
 // Stands in for the physics engine's .NET bindings: constraints between bodies and their controllers.
 // No solver: a constraint keeps its frames and parameters and measures its angle from the bodies;
 // controllers keep their settings and report no force.
-namespace ixdedor
+namespace agx
 {
     using System;
     using System.Collections.Generic;

@@ -1,7 +1,7 @@
 // Stands in for the physics engine's .NET bindings: math value types (vectors, quaternion, Euler
 // angles, matrices, frames, ranges, uuids). Matrices follow the row-vector layout the callers use:
 // rows 0..2 hold the images of the axes and row 3 the translation, p' = p * M.
-namespace ixdedor
+namespace agx
 {
     using System;
     using System.Linq;
