@@ -1,6 +1,0 @@
-namespace SelsaTo
-{
-    public partial class ExcelApplication
-    {
-    }
-}
