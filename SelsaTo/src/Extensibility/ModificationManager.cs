@@ -4,7 +4,7 @@ using System.Threading;
 using System.Drawing;
 using agxCollide;
 using agx;
-using SctrlExtensibilityControl = SpaceClaim.Api.V251.Extensibility.CommandCapsule;
+using CommandCapsule = SpaceClaim.Api.V251.Extensibility.CommandCapsule;
 using SpaceClaim.Api.V251;
 using SpaceClaim.Api.V251.Modeler;
 using SelsaTo.Wrappers.V1;
@@ -29,22 +29,22 @@ namespace SelsaTo.Extensibility
     /// </summary>
     internal class ModificationManager
     {
-        private static SctrlExtensibilityControl m_simulationStructureViewCapsule;
-        private static SctrlExtensibilityControl m_playbackControllerViewCapsule;
-        private static SctrlExtensibilityControl m_detectConstraintsPanelCapsule;
+        private static CommandCapsule m_simulationStructureViewCapsule;
+        private static CommandCapsule m_playbackControllerViewCapsule;
+        private static CommandCapsule m_detectConstraintsPanelCapsule;
         private static ColorByTypePanelCapsule m_colorByTypePanelCapsule;
-        private static SctrlExtensibilityControl m_ribbonTab;
+        private static CommandCapsule m_ribbonTab;
         private static PlayStopCapsule m_playStopCapsule;
         private static SimulationViewCapsule m_simulationViewCapsule;
         private static SimulationViewWindowTabHandler m_simulationViewWindowTabHandler;
-        private static SctrlExtensibilityControl m_simulationGroupCapsule;
-        private static SctrlExtensibilityControl m_infoGroupCapsule;
-        private static SctrlExtensibilityControl m_collisionGroupsHelpCapsule;
-        private static SctrlExtensibilityControl m_updateDetectConstraintsButton;
-        private static SctrlExtensibilityControl m_resetDetectConstraintsButton;
+        private static CommandCapsule m_simulationGroupCapsule;
+        private static CommandCapsule m_infoGroupCapsule;
+        private static CommandCapsule m_collisionGroupsHelpCapsule;
+        private static CommandCapsule m_updateDetectConstraintsButton;
+        private static CommandCapsule m_resetDetectConstraintsButton;
         private static ConstraintTypeComboBoxCapsule m_constraintTypeComboBoxCapsule;
         private static ConstraintSolverTypeComboBoxCapsule m_constraintSolverTypeComboBoxCapsule;
-        private static SctrlExtensibilityControl m_constraintToolLockGroup;
+        private static CommandCapsule m_constraintToolLockGroup;
         
         private static MergeCapsule m_mergeCapsule;
         private static SplitCapsule m_splitCapsule;
@@ -56,7 +56,7 @@ namespace SelsaTo.Extensibility
         private static MakeKinematicsCapsule m_makeKinematicsCapsule;
         private static MakeDynamicsCapsule m_makeDynamicsCapsule;
         private static UseInSequenceEditorSelectedCapsule m_useControlsSelectedCapsule;
-        private static SctrlExtensibilityControl m_simulationOptionsPageCapsule;
+        private static CommandCapsule m_simulationOptionsPageCapsule;
         private static CreateHingeFromSelectionCapsule m_createHingeFromSelectionCapsule;
         private static CreatePrismaticFromSelectionCapsule m_createPrismaticFromSelectionCapsule;
         private static CreateCylindricalFromSelectionCapsule m_createCylindricalFromSelectionCapsule;
@@ -113,7 +113,7 @@ namespace SelsaTo.Extensibility
         private static List<AddToFigureItemCapsule> m_addToFigureItemCapsules = new List<AddToFigureItemCapsule>();
         private static List<AddToDistributionItemCapsule> m_addToDistItemCapsules = new List<AddToDistributionItemCapsule>();
 
-        private static SctrlExtensibilityControl[] capsules;
+        private static CommandCapsule[] capsules;
 
         /// <summary>
         /// Fixed handlers shared by every FileSaveHandlers read; license-dependent ones are added
@@ -445,7 +445,7 @@ namespace SelsaTo.Extensibility
             }
 
             // Create SpaceClaimCommandCapsules
-            capsules = new SctrlExtensibilityControl[]
+            capsules = new CommandCapsule[]
             {
                 // Windows
                 m_simulationStructureViewCapsule,
@@ -1331,15 +1331,15 @@ namespace SelsaTo.Extensibility
             }
         }
 
-        public static SctrlExtensibilityControl SimulationStructureViewCapsule
+        public static CommandCapsule SimulationStructureViewCapsule
         {
             get { return m_simulationStructureViewCapsule; }
         }
-        public static SctrlExtensibilityControl PlaybackControllerViewCapsule
+        public static CommandCapsule PlaybackControllerViewCapsule
         {
             get { return m_playbackControllerViewCapsule;  }
         }
-        public static SctrlExtensibilityControl DetectConstraintsPanelCapsule
+        public static CommandCapsule DetectConstraintsPanelCapsule
         {
             get { return m_detectConstraintsPanelCapsule; }
         }
@@ -1348,7 +1348,7 @@ namespace SelsaTo.Extensibility
             get { return m_colorByTypePanelCapsule; }
         }
 
-        public static SctrlExtensibilityControl RibbonTab
+        public static CommandCapsule RibbonTab
         {
             get { return m_ribbonTab; }
         }
@@ -1378,16 +1378,16 @@ namespace SelsaTo.Extensibility
             get { return m_simulationViewWindowTabHandler.Command; }
         }
 
-        public static SctrlExtensibilityControl SimulationGroupCapsule { get { return m_simulationGroupCapsule; } }
+        public static CommandCapsule SimulationGroupCapsule { get { return m_simulationGroupCapsule; } }
 
-        public static SctrlExtensibilityControl InfoGroupCapsule { get { return m_infoGroupCapsule; } }
+        public static CommandCapsule InfoGroupCapsule { get { return m_infoGroupCapsule; } }
 
-        public static SctrlExtensibilityControl UpdateDetectConstraintsButton
+        public static CommandCapsule UpdateDetectConstraintsButton
         {
             get { return m_updateDetectConstraintsButton; }
         }
 
-        public static SctrlExtensibilityControl ResetDetectConstraintsButton
+        public static CommandCapsule ResetDetectConstraintsButton
         {
             get { return m_resetDetectConstraintsButton; }
         }
@@ -1402,7 +1402,7 @@ namespace SelsaTo.Extensibility
             get { return m_constraintSolverTypeComboBoxCapsule; }
         }
 
-        public static SctrlExtensibilityControl ConstraintToolLockGroup { get { return m_constraintToolLockGroup; } }
+        public static CommandCapsule ConstraintToolLockGroup { get { return m_constraintToolLockGroup; } }
         public static MergeCapsule MergeCapsule { get { return m_mergeCapsule; } }
         public static SplitCapsule SplitCapsule { get { return m_splitCapsule; } }
         public static MaterialPairsCapsule MaterialPairsCapsule { get { return m_materialPairsCapsule; } } 
@@ -1414,7 +1414,7 @@ namespace SelsaTo.Extensibility
         public static SortingRigidBodyCapsule SortingRigidBodyCapsule { get { return m_sortingRigidBodyCapsule; } }
         public static SortingConstraintCapsule SortingConstraintCapsule { get { return m_sortingConstraintCapsule; } }
 
-        public static SctrlExtensibilityControl SimulationOptionsPageCapsule { get { return m_simulationOptionsPageCapsule; } }
+        public static CommandCapsule SimulationOptionsPageCapsule { get { return m_simulationOptionsPageCapsule; } }
         public static CreateHingeFromSelectionCapsule CreateHingeFromSelectionCapsule { get { return m_createHingeFromSelectionCapsule; } }
         public static CreatePrismaticFromSelectionCapsule CreatePrismaticFromSelectionCapsule { get { return m_createPrismaticFromSelectionCapsule; } }
         public static CreateCylindricalFromSelectionCapsule CreateCylindricalFromSelectionCapsule { get { return m_createCylindricalFromSelectionCapsule; } }
@@ -1474,7 +1474,7 @@ namespace SelsaTo.Extensibility
             };
         }
 
-        public static SctrlExtensibilityControl[] CommandCapsules
+        public static CommandCapsule[] CommandCapsules
         {
             get {
                 // Appends the info capsule to the registered set. Each read builds a new array, so
@@ -1547,7 +1547,7 @@ namespace SelsaTo.Extensibility
 
         // Legacy
 
-        public static SctrlExtensibilityControl CollisionGroupsCapsule { get { return m_collisionGroupsHelpCapsule; } }
+        public static CommandCapsule CollisionGroupsCapsule { get { return m_collisionGroupsHelpCapsule; } }
 
         /// <summary>
         /// Builds the commands from the capsules that fit the current selection, in the order the
