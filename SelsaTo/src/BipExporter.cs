@@ -301,7 +301,7 @@ namespace SelsaTo {
                                 // Meshes whose placement chain is not valid are reported and
                                 // skipped instead of added.
                                 var matrix = ConversionUtils.ConvertMatrix(subRigidBodyWrapper.PlacementChain, out bool isValid);
-                                if (isValid) // Mirrored geometry shall be ignored since their normals are not match topology... [AGX-13149]
+                                if (isValid) // Mirrored geometry shall be ignored since their normals are not match topology...
                                 {
                                     exporter.addMesh(body, verticesCache, indicesCache, normalsCache, texturesCache, matrix, shaderMaterial);
                                     exported = true;

@@ -306,8 +306,8 @@ namespace SelsaTo
 
 		static public void ShowErrorPopup(Document document, string msg, string caption)
 		{
-			// [AGXUNITY-1208] or [AGXUNITY-1209]. Can't use SimulationController.ActiveSimulationOrNull here since an error may come before
-			//                                    setting up m_activeSimulationController.
+			// Can't use SimulationController.ActiveSimulationOrNull here since an error may come before
+			// setting up m_activeSimulationController.
 			Error(document, msg);
 			if (!SelsaToPlugin.NoPopups)
 				MessageBox.Show(msg, caption, MessageBoxButtons.OK);

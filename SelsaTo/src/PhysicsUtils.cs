@@ -1351,7 +1351,7 @@ namespace SelsaTo
 			if (prefixPosition == -1)
 			{
 				Logger.Warning((SpaceClaim.Api.V251.Document)null, "Unable to locate string 'refID=' in moniker string: {0}", monikerString);
-				return monikerString; // Probably a drawing view or something equally weird (bug 3066).
+				return monikerString; // Probably a drawing view or something equally weird.
 			}
 			// Skips seven characters past the last "refId=" and stops two characters before the
 			// last "/>". For refId="abc" /> the start lands on 'a' at index 7, "/>" sits at 12,
