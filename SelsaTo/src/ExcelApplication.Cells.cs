@@ -42,8 +42,7 @@ namespace SelsaTo
                 ExecuteExcelCommand(() => range.Value2 = new object[,] { { value } }, 10);
                 if (shortCutName is not null)
                 {
-                    var strippedName = shortCutName;
-                    ExecuteExcelCommand(() => range.Name = strippedName, 10);
+                    ExecuteExcelCommand(() => range.Name = shortCutName, 10);
                 }
             }
             else
