@@ -43,7 +43,7 @@ namespace SelsaTo
 			string unit = s.Substring(integerLength, s.Length - integerLength);
 			double resultM = 0;
 
-			double crudeHour = 3600;
+			double secondsPerHour = 3600;
 			double kilo = 1000;
 
 			unit = unit.Trim();
@@ -64,15 +64,15 @@ namespace SelsaTo
 				}
 				else if (unit.ToLower() == "g/h")
 				{
-					resultM = (integerValue / kilo) / crudeHour;
+					resultM = (integerValue / kilo) / secondsPerHour;
 				}
 				else if (unit.ToLower() == "kg/h")
 				{
-					resultM = integerValue / crudeHour;
+					resultM = integerValue / secondsPerHour;
 				}
 				else if (unit.ToLower() == "ton/h")
 				{
-					resultM = (integerValue * kilo) / crudeHour;
+					resultM = (integerValue * kilo) / secondsPerHour;
 				}
 				else
 				{

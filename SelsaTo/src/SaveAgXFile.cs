@@ -368,7 +368,7 @@ namespace SelsaTo
                     agxCollide.RenderData agxRenderData = null;
                     // The first non-null material in the group is used for the hidden placeholder
                     // render data of the other shapes.
-                    var wizMat = entry.Value
+                    var firstRenderMaterial = entry.Value
                                  .Where(geometryHolder => geometryHolder.RenderMaterial != null)
                                  .Select(geometryHolder => geometryHolder.RenderMaterial)
                                  .FirstOrDefault();
@@ -389,9 +389,9 @@ namespace SelsaTo
                         else
                         {
                             var tmpRenderData = new agxCollide.RenderData();
-                            if (wizMat != null)
+                            if (firstRenderMaterial != null)
                             {
-                                tmpRenderData.setRenderMaterial(wizMat);
+                                tmpRenderData.setRenderMaterial(firstRenderMaterial);
                             }
                             else
                             {
@@ -449,12 +449,12 @@ namespace SelsaTo
             DynamicsObjects dos,
             AgxExportSettings agxExportSettings)
         {
-            var wizToAgxMat = new Dictionary<uint, RenderMaterial>();
+            var renderMaterialTable = new Dictionary<uint, RenderMaterial>();
 
             var geometryDictionary = new Dictionary<GeometryHolder, List<GeometryHolder>>();
             foreach (var customObjAgxGeometryPair in geometries)
             {
-                var geometryHolder = GeometryHolder.Create(customObjAgxGeometryPair, dos, wizToAgxMat, agxExportSettings);
+                var geometryHolder = GeometryHolder.Create(customObjAgxGeometryPair, dos, renderMaterialTable, agxExportSettings);
                 if (geometryHolder == null)
                 {
                     continue;

@@ -2745,30 +2745,30 @@ namespace SelsaTo
 			m_ignoreCommands.Add("Update simulation scope");
 			m_ignoreCommands.Add("Update simulation bodies");
 
-			ResourceManager rmcs = LoadResourceManager("Commands", "SpaceClaim.Commands.Properties.Resources");
-			if (rmcs != null)
+			ResourceManager commandResources = LoadResourceManager("Commands", "SpaceClaim.Commands.Properties.Resources");
+			if (commandResources != null)
 			{
-				m_ignoreCommands.Add(rmcs.GetString("SetNewSketch"));
-				m_ignoreCommands.Add(rmcs.GetString("CreateLineCommandName"));
-				m_ignoreCommands.Add(rmcs.GetString("CreateLinesCommandName"));
-				m_ignoreCommands.Add(rmcs.GetString("CreateEllipseCommandName"));
-				m_ignoreCommands.Add(rmcs.GetString("CreatePolygonCommandName"));
-				m_ignoreCommands.Add(rmcs.GetString("CreateSweepArcCommandName"));
+				m_ignoreCommands.Add(commandResources.GetString("SetNewSketch"));
+				m_ignoreCommands.Add(commandResources.GetString("CreateLineCommandName"));
+				m_ignoreCommands.Add(commandResources.GetString("CreateLinesCommandName"));
+				m_ignoreCommands.Add(commandResources.GetString("CreateEllipseCommandName"));
+				m_ignoreCommands.Add(commandResources.GetString("CreatePolygonCommandName"));
+				m_ignoreCommands.Add(commandResources.GetString("CreateSweepArcCommandName"));
 			}
 
             m_structuralChangeCommands = new HashSet<String>();
-            if (rmcs != null)
+            if (commandResources != null)
             {
                 // Resource values whose keys start with Extrude or Transform become
                 // structural-change names. Their "{0}" placeholders are removed, to match the
                 // digit-stripped session names.
-                foreach (DictionaryEntry res in rmcs.GetResourceSet(CultureInfo.CurrentCulture, true, true))
+                foreach (DictionaryEntry res in commandResources.GetResourceSet(CultureInfo.CurrentCulture, true, true))
                 {
                     // Only Extrude keys check that the value is a string; Transform keys are taken
                     // on their key alone.
                     if ( (res.Value as string != null && (res.Key as string).StartsWith( "Extrude" )) || (res.Key as string).StartsWith( "Transform" ))
                     {
-                        String enus = rmcs.GetString(res.Key as String);
+                        String enus = commandResources.GetString(res.Key as String);
                         enus = enus.Replace("{0}", "");
                         m_structuralChangeCommands.Add(enus);
                     }

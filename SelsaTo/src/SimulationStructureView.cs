@@ -627,13 +627,13 @@ namespace SelsaTo
             // Shrinks the highlight for longer labels: floor(max((length - 8) / 2, 0)). Example: a
             // 20-character label gives 6, so the fill is 6 + 2*6 = 18 px narrower than the node
             // bounds. Labels of 8 characters or fewer get 0.
-            int economy = (int)Math.Floor(Math.Max(((double)e.Node.Text.Length - 8.0) / 2.0, 0.0));
+            int highlightInset = (int)Math.Floor(Math.Max(((double)e.Node.Text.Length - 8.0) / 2.0, 0.0));
 
             // Hack!! Super narrow nodes wouldn't show the section's icon inside the proper color, this gives it more room.
             if (IsRootNode(e.Node)) {
-                // A negative economy widens root rows instead. With -4 the fill becomes 2 px wider
+                // A negative highlightInset widens root rows instead. With -4 the fill becomes 2 px wider
                 // than the bounds.
-                economy = -4;
+                highlightInset = -4;
             }
 
             // All text has the same bounds
@@ -644,7 +644,7 @@ namespace SelsaTo
             Font font = e.Node.NodeFont;
             {
                 Rectangle bounds = textBounds;
-                bounds.Width -= (6 + 2 * economy);
+                bounds.Width -= (6 + 2 * highlightInset);
 
                 // Priority of the highlight: selected and hovered, then selected, then hovered,
                 // then an ancestor of a hovered or selected object.
@@ -660,7 +660,7 @@ namespace SelsaTo
                 else if (m_structureTreeView.PreSelected2Nodes.Contains(e.Node)) {
                     e.Graphics.FillRectangle(new SolidBrush(m_structureTreeView.PreSelection2BackColor), bounds);
                 }
-                textBounds.X -= (2 + economy);
+                textBounds.X -= (2 + highlightInset);
                 Color textColor = e.Node.ForeColor;
                 System.Windows.Forms.TextRenderer.DrawText(e.Graphics, e.Node.Text, font, textBounds, textColor);
             }

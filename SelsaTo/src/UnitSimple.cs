@@ -556,7 +556,7 @@ namespace SelsaTo
             String unit = s.Substring(index, s.Length - index);
 
             double factor = 0.0;
-			var gramm = 1000.0;
+			var gramsPerKilogram = 1000.0;
 			var ton = 1000.0;
 			unit = unit.Trim();
             if (unit.Length > 0)
@@ -573,7 +573,7 @@ namespace SelsaTo
                 }
                 else if (lowerUnit == "g")
                 {
-                    factor = value / gramm;
+                    factor = value / gramsPerKilogram;
                 }
                 else
                 {
@@ -641,7 +641,7 @@ namespace SelsaTo
 
             double factor = 0.0;
 			var hour = 3600.0;
-			var gramm = 1000.0;
+			var gramsPerKilogram = 1000.0;
 			var ton = 1000.0;
 			unit = unit.Trim();
             if (unit.Length > 0)
@@ -651,7 +651,7 @@ namespace SelsaTo
                 // Only these six exact spellings are accepted, with no spaces around the slash.
                 if (lowerUnit == "g/s")
                 {
-                    factor = value / gramm;
+                    factor = value / gramsPerKilogram;
                 }
                 else if (lowerUnit == "kg/s")
                 {
@@ -663,7 +663,7 @@ namespace SelsaTo
                 }
                 else if (lowerUnit == "g/h")
                 {
-                    factor = value / gramm / hour;
+                    factor = value / gramsPerKilogram / hour;
                 }
                 else if (lowerUnit == "kg/h")
                 {

@@ -93,19 +93,19 @@ namespace SelsaTo.Gui
             }
 
             m_rows = new Dictionary<int, AxisInformation>();
-            foreach (AxisInformation afr in possibleConstraints)
+            foreach (AxisInformation axisInfo in possibleConstraints)
             {
                 // Uses the first face on each side, so SolidA and SolidB must each hold at least
                 // one face.
-                SubRigidBodyWrapper srbA = dos.GetSubRigidBodyFromComponent(afr.SolidA[0].GetAncestor<IComponent>());
-                SubRigidBodyWrapper srbB = dos.GetSubRigidBodyFromComponent(afr.SolidB[0].GetAncestor<IComponent>());
+                SubRigidBodyWrapper srbA = dos.GetSubRigidBodyFromComponent(axisInfo.SolidA[0].GetAncestor<IComponent>());
+                SubRigidBodyWrapper srbB = dos.GetSubRigidBodyFromComponent(axisInfo.SolidB[0].GetAncestor<IComponent>());
 
                 Image img;
                 // The icon shows the type of the joint already made. Without a valid constraint, a
                 // blank image keeps the image cell filled.
-                if (SpaceClaimUtils.IsValid(afr.Constraint))
+                if (SpaceClaimUtils.IsValid(axisInfo.Constraint))
                 {
-                    ConstraintWrapper ident = CustomWrapper<ConstraintWrapper>.GetWrapper( afr.Constraint.Master);
+                    ConstraintWrapper ident = CustomWrapper<ConstraintWrapper>.GetWrapper( axisInfo.Constraint.Master);
                     img = ConstraintWrapper.ImageList[ident.CType];
                 }
                 else
@@ -114,7 +114,7 @@ namespace SelsaTo.Gui
                 }
                 FaceGrid.Rows.Add(img, srbA.Name, srbB.Name);
                 // The key is the index of the row just added.
-                m_rows.Add(FaceGrid.Rows.Count - 1, afr);
+                m_rows.Add(FaceGrid.Rows.Count - 1, axisInfo);
             }
             FaceGrid.AllowUserToResizeColumns = false;
 
@@ -312,9 +312,9 @@ namespace SelsaTo.Gui
         {
             List<IDocObject> list = new List<IDocObject>();
 
-            foreach (AxisInformation afr in CurrentSelection)
+            foreach (AxisInformation axisInfo in CurrentSelection)
             {
-                foreach (IDesignFace face in afr.SolidA)
+                foreach (IDesignFace face in axisInfo.SolidA)
                 {
                     // Deleted faces are left out, so only live objects go into the active
                     // selection.
@@ -324,7 +324,7 @@ namespace SelsaTo.Gui
                     }
                 }
 
-                foreach (IDesignFace face in afr.SolidB)
+                foreach (IDesignFace face in axisInfo.SolidB)
                 {
                     if (face.IsDeleted == false)
                     {
@@ -334,22 +334,22 @@ namespace SelsaTo.Gui
 
                 // Adds the owning component of each side, but only if the first face is valid and
                 // its third ancestor is not deleted.
-                if (SpaceClaimUtils.IsValid(afr.SolidA[0]) && !afr.SolidA[0].Parent.Parent.Parent.IsDeleted)
-                    list.Add(afr.SolidA[0].GetAncestor<IComponent>());
-                if (SpaceClaimUtils.IsValid(afr.SolidB[0]) && !afr.SolidB[0].Parent.Parent.Parent.IsDeleted)
-                    list.Add(afr.SolidB[0].GetAncestor<IComponent>());
+                if (SpaceClaimUtils.IsValid(axisInfo.SolidA[0]) && !axisInfo.SolidA[0].Parent.Parent.Parent.IsDeleted)
+                    list.Add(axisInfo.SolidA[0].GetAncestor<IComponent>());
+                if (SpaceClaimUtils.IsValid(axisInfo.SolidB[0]) && !axisInfo.SolidB[0].Parent.Parent.Parent.IsDeleted)
+                    list.Add(axisInfo.SolidB[0].GetAncestor<IComponent>());
 
                 // A deleted constraint is cleared on the candidate itself. The next UpdateRows
                 // then shows the blank icon for it.
-                if (afr.Constraint != null)
+                if (axisInfo.Constraint != null)
                 {
-                    if (afr.Constraint.IsDeleted)
+                    if (axisInfo.Constraint.IsDeleted)
                     {
-                        afr.Constraint = null;
+                        axisInfo.Constraint = null;
                     }
                     else
                     {
-                        list.Add(afr.Constraint);
+                        list.Add(axisInfo.Constraint);
                     }
                 }
 

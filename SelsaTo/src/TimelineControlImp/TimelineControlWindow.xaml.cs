@@ -217,7 +217,7 @@ namespace SelsaTo.TimelineControlImp
                                 var constraint = ConstraintWrapper.GetWrapper(ct.Master);
                                 var cb = ConveyorBeltWrapper.GetWrapper(ct.Master);
                                 var emitter = EmitterWrapper.TryGetWrapper(ct.Master);
-                                var satz = SensorWrapper.TryGetWrapper(ct.Master);
+                                var sensor = SensorWrapper.TryGetWrapper(ct.Master);
                                 if (constraint != null)
                                 {
                                     constraint.RemoveOperation(dos, op.Index);
@@ -230,9 +230,9 @@ namespace SelsaTo.TimelineControlImp
                                 {
                                     emitter.RemoveOperation(dos, op.Index);
                                 }
-                                else if (satz != null)
+                                else if (sensor != null)
                                 {
-                                    satz.RemoveOperation(dos, op.Index);
+                                    sensor.RemoveOperation(dos, op.Index);
                                 }
                             }
                         }
@@ -244,7 +244,7 @@ namespace SelsaTo.TimelineControlImp
                                 var constraint = ConstraintWrapper.GetWrapper(ct.Master);
                                 var emitter = EmitterWrapper.TryGetWrapper(ct.Master);
                                 var cb = ConveyorBeltWrapper.GetWrapper(ct.Master);
-                                var satz = SensorWrapper.TryGetWrapper(ct.Master);
+                                var sensor = SensorWrapper.TryGetWrapper(ct.Master);
                                 // Deleting a field removes every operation under all of its
                                 // attributes in one RemoveOperations call.
                                 List<int> indices = new List<int>();
@@ -267,9 +267,9 @@ namespace SelsaTo.TimelineControlImp
                                 {
                                     emitter.RemoveOperations(dos, indices);
                                 }
-                                else if (satz != null)
+                                else if (sensor != null)
                                 {
-                                    satz.RemoveOperations(dos, indices);
+                                    sensor.RemoveOperations(dos, indices);
                                 }
                             }
                         }
@@ -282,7 +282,7 @@ namespace SelsaTo.TimelineControlImp
                                 var constraint = ConstraintWrapper.GetWrapper(ct.Master);
                                 var emitter = EmitterWrapper.TryGetWrapper(ct.Master);
                                 var cb = ConveyorBeltWrapper.GetWrapper(ct.Master);
-                                var satz = SensorWrapper.TryGetWrapper(ct.Master);
+                                var sensor = SensorWrapper.TryGetWrapper(ct.Master);
                                 if (constraint != null)
                                 {
                                     constraint.ClearOperations(dos);
@@ -295,9 +295,9 @@ namespace SelsaTo.TimelineControlImp
                                 {
                                     emitter.ClearOperations();
                                 }
-                                else if (satz != null)
+                                else if (sensor != null)
                                 {
-                                    satz.ClearOperations();
+                                    sensor.ClearOperations();
                                 }
                             }
                         }
@@ -948,7 +948,7 @@ namespace SelsaTo.TimelineControlImp
                     var constraint = ConstraintWrapper.GetWrapper(ct.Master);
                     var cb = ConveyorBeltWrapper.GetWrapper(ct.Master);
                     var emitter = EmitterWrapper.TryGetWrapper(ct.Master);
-                    var satz = SensorWrapper.TryGetWrapper(ct.Master);
+                    var sensor = SensorWrapper.TryGetWrapper(ct.Master);
                     if (constraint != null)
                     {
                         // The time is taken from the click's X position plus the horizontal scroll
@@ -971,10 +971,10 @@ namespace SelsaTo.TimelineControlImp
                         var edit = OperationEdit.Create(emitter.Subject, idx);
                         ModificationManager.EditCurrentOperationCapsule.UpdateCurrentForm(edit);
                     }
-                    else if (satz != null)
+                    else if (sensor != null)
                     {
-                        var idx = satz.AddOperation(dos, relevantAttribute.AttributeID, (Timeline.OffsetToDate(wpfPoint.X + TheGantt.ScrollViewer.HorizontalOffset, TheGantt) - FixedTime).TotalSeconds);
-                        var edit = OperationEdit.Create(satz.Subject, idx);
+                        var idx = sensor.AddOperation(dos, relevantAttribute.AttributeID, (Timeline.OffsetToDate(wpfPoint.X + TheGantt.ScrollViewer.HorizontalOffset, TheGantt) - FixedTime).TotalSeconds);
+                        var edit = OperationEdit.Create(sensor.Subject, idx);
                         ModificationManager.EditCurrentOperationCapsule.UpdateCurrentForm(edit);
                     }
                     SequenceEditor.GetSequenceEditor().SetFromData(SimulationController.ActiveSimulationOrNull, dos);

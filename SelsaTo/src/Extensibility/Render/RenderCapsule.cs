@@ -73,10 +73,10 @@ namespace SelsaTo.Extensibility.Render
             BipExporter bipExporter = new BipExporter();
 
             // Use the bip exporter to save the file
-            DynamicsObjects daddy = StructureUtils.LoadDynamicsObjects(Window.ActiveWindow.Document);
+            DynamicsObjects dos = StructureUtils.LoadDynamicsObjects(Window.ActiveWindow.Document);
             // KeyShot is started only when the export reports success, so a failed save never
             // opens a missing or partial file.
-            bool success = bipExporter.SaveFile(path, daddy);
+            bool success = bipExporter.SaveFile(path, dos);
 
             if (success)
             {

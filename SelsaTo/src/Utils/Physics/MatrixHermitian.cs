@@ -439,8 +439,8 @@ namespace SelsaTo.Utils.Physics
         public double[] Eigenvalues()
         {
             // The evd below assumes a symmetric matrix and may read only one triangle.
-            Matrix<double> povm = Matrix<double>.Build.DenseOfArray(data);
-            var eigenValues = povm.Evd(MathNet.Numerics.LinearAlgebra.Symmetricity.Hermitian).EigenValues
+            Matrix<double> matrix = Matrix<double>.Build.DenseOfArray(data);
+            var eigenValues = matrix.Evd(MathNet.Numerics.LinearAlgebra.Symmetricity.Hermitian).EigenValues
                 .Select(value => value.Real).Select(value => value).OrderByDescending(value => value).ToArray();
             return eigenValues;
         }

@@ -86,9 +86,9 @@ namespace SelsaTo.Wrappers.V1
       List< RigidBodyWrapper> rbs = new List<RigidBodyWrapper>();
       foreach (var cobj in m_members)
       {
-        RigidBodyWrapper rbsseed = DynamicsCustomWrapper<RigidBodyWrapper>.TryGetWrapper(cobj, false);
-        if (rbsseed != null)
-          rbs.Add(rbsseed);
+        RigidBodyWrapper rigidBody = DynamicsCustomWrapper<RigidBodyWrapper>.TryGetWrapper(cobj, false);
+        if (rigidBody != null)
+          rbs.Add(rigidBody);
       }
 
       return rbs;
@@ -99,9 +99,9 @@ namespace SelsaTo.Wrappers.V1
       List<BodyGroupWrapper> bgs = new List<BodyGroupWrapper>();
       foreach (var cobj in m_members)
       {
-        BodyGroupWrapper bgsseed = DynamicsCustomWrapper<BodyGroupWrapper>.TryGetWrapper(cobj, false);
-        if (bgsseed != null)
-          bgs.Add(bgsseed);
+        BodyGroupWrapper bodyGroup = DynamicsCustomWrapper<BodyGroupWrapper>.TryGetWrapper(cobj, false);
+        if (bodyGroup != null)
+          bgs.Add(bodyGroup);
       }
 
       return bgs;
@@ -109,15 +109,15 @@ namespace SelsaTo.Wrappers.V1
 
     public List<PythonScriptWrapper> GetPythonScripts()
     {
-      List<PythonScriptWrapper> bgs = new List<PythonScriptWrapper>();
+      List<PythonScriptWrapper> scripts = new List<PythonScriptWrapper>();
       foreach (var cobj in m_members)
       {
-        PythonScriptWrapper bgsseed = DynamicsCustomWrapper<PythonScriptWrapper>.TryGetWrapper(cobj, false);
-        if (bgsseed != null)
-          bgs.Add(bgsseed);
+        PythonScriptWrapper script = DynamicsCustomWrapper<PythonScriptWrapper>.TryGetWrapper(cobj, false);
+        if (script != null)
+          scripts.Add(script);
       }
 
-      return bgs;
+      return scripts;
     }
 
     /// <summary>

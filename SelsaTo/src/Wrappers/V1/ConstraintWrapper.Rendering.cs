@@ -215,7 +215,7 @@ namespace SelsaTo.Wrappers.V1
 
             // Symbols are sized in pixel space with transparent lines. Their colour comes from the
             // enclosing state styles, which set FillColor.
-            GraphicStyle gfFake = new GraphicStyle { IsPixelSpace = true, EnableCulling = true, LineColor = Color.Transparent };
+            GraphicStyle symbolStyle = new GraphicStyle { IsPixelSpace = true, EnableCulling = true, LineColor = Color.Transparent };
 
             if(m_type != ConstraintType.LOCK && m_type != ConstraintType.DISTANCE && m_type != ConstraintType.BALL)
             {
@@ -223,15 +223,15 @@ namespace SelsaTo.Wrappers.V1
             // free type shows both.
             if (m_type != ConstraintType.PRISMATIC)
             {
-                var auxLock = Graphic.Create(gfFake, null, new Graphic[] { SelsaToPlugin.RotateGraphic }, middle, MeshEdgeDisplay.None);
-                graphics.Add(auxLock);
+                var symbolGraphic = Graphic.Create(symbolStyle, null, new Graphic[] { SelsaToPlugin.RotateGraphic }, middle, MeshEdgeDisplay.None);
+                graphics.Add(symbolGraphic);
 
             }
 
             if (m_type != ConstraintType.HINGE)
             {
-                var auxLock = Graphic.Create(gfFake, null, new Graphic[] { SelsaToPlugin.ArrowGraphic }, middle, MeshEdgeDisplay.None);
-                graphics.Add(auxLock);
+                var symbolGraphic = Graphic.Create(symbolStyle, null, new Graphic[] { SelsaToPlugin.ArrowGraphic }, middle, MeshEdgeDisplay.None);
+                graphics.Add(symbolGraphic);
             }
             }
             else if(m_type == ConstraintType.LOCK)
@@ -244,16 +244,16 @@ namespace SelsaTo.Wrappers.V1
                 var xLine = Graphic.Create(new GraphicStyle { FillColor = m_xAxisColor }, null, new Graphic[] { SelsaToPlugin.YGraphic }, Matrix.Identity, MeshEdgeDisplay.None);
                 var yLine = Graphic.Create(new GraphicStyle { FillColor = m_yAxisColor }, null, new Graphic[] { SelsaToPlugin.ZGraphic }, Matrix.Identity, MeshEdgeDisplay.None);
 
-                var auxLock = Graphic.Create(gfFake, null, new Graphic[] { LockImage }, middle, MeshEdgeDisplay.None);
-                graphics.Add(auxLock);
+                var symbolGraphic = Graphic.Create(symbolStyle, null, new Graphic[] { LockImage }, middle, MeshEdgeDisplay.None);
+                graphics.Add(symbolGraphic);
 
-                auxLock = Graphic.Create(gfFake, null, new Graphic[] { zLine, xLine, yLine }, middle, MeshEdgeDisplay.None);
-                graphics.Add(auxLock);
+                symbolGraphic = Graphic.Create(symbolStyle, null, new Graphic[] { zLine, xLine, yLine }, middle, MeshEdgeDisplay.None);
+                graphics.Add(symbolGraphic);
             }
             else if(m_type == ConstraintType.BALL)
             {
-                var auxLock = Graphic.Create(gfFake, null, new Graphic[] { SelsaToPlugin.BallJointGraphic }, middle, MeshEdgeDisplay.None);
-                graphics.Add(auxLock);
+                var symbolGraphic = Graphic.Create(symbolStyle, null, new Graphic[] { SelsaToPlugin.BallJointGraphic }, middle, MeshEdgeDisplay.None);
+                graphics.Add(symbolGraphic);
             }
             else if (m_type == ConstraintType.DISTANCE)
             {
@@ -272,7 +272,7 @@ namespace SelsaTo.Wrappers.V1
 
                     // The spring's transform is built from the two hook locations with a factor of
                     // 0.5.
-                    var spring = Graphic.Create(gfFake, null, new Graphic[] { SelsaToPlugin.SpringGraphic }, GetTransformationFromPointsWithoutBody(hook.Location, hook2.Location, 0.5), MeshEdgeDisplay.None);
+                    var spring = Graphic.Create(symbolStyle, null, new Graphic[] { SelsaToPlugin.SpringGraphic }, GetTransformationFromPointsWithoutBody(hook.Location, hook2.Location, 0.5), MeshEdgeDisplay.None);
                     motorGraphics.Add(spring);
                 }
             }
@@ -362,14 +362,14 @@ namespace SelsaTo.Wrappers.V1
             if (CType == (int)ConstraintType.DISTANCE)
             {
                 var arr = new Graphic[] { centerOfMassZ, centerOfMassY, centerOfMassX, centerOfMassOrigo, gs, gs1, gs2 };
-                var auxLock2 = Graphic.Create(new GraphicStyle() { ShowWhen = ShowWhen.WhenActive, IsPixelSpace = true }, null,
+                var triad = Graphic.Create(new GraphicStyle() { ShowWhen = ShowWhen.WhenActive, IsPixelSpace = true }, null,
                     arr, Matrix.CreateTranslation(hook.Location.Vector));
-                graphics.Add(auxLock2);
+                graphics.Add(triad);
 
                 var arr2 = new Graphic[] { centerOfMassZ, centerOfMassY, centerOfMassX, centerOfMassOrigo, gs, gs1, gs2 };
-                var auxLock2b = Graphic.Create(new GraphicStyle() { ShowWhen = ShowWhen.WhenInactive, IsPixelSpace = true }, null,
+                var triadInactive = Graphic.Create(new GraphicStyle() { ShowWhen = ShowWhen.WhenInactive, IsPixelSpace = true }, null,
                     arr2, Matrix.CreateTranslation(hook.Location.Vector));
-                graphics.Add(auxLock2b);
+                graphics.Add(triadInactive);
 
                 // A second triad is drawn only when an attachment exists; without one the hook
                 // joint is tied to the world.
@@ -377,28 +377,28 @@ namespace SelsaTo.Wrappers.V1
                 {
                     var hook2 = CustomWrapper<HookWrapper>.GetWrapper(GetAttachHook(true).Master);
                     var arr3 = new Graphic[] { centerOfMassZ, centerOfMassY, centerOfMassX, centerOfMassOrigo, gs, gs1, gs2 };
-                    var auxLock3 = Graphic.Create(new GraphicStyle() { ShowWhen = ShowWhen.WhenActive, IsPixelSpace = true }, null,
+                    var attachTriad = Graphic.Create(new GraphicStyle() { ShowWhen = ShowWhen.WhenActive, IsPixelSpace = true }, null,
                         arr3, Matrix.CreateTranslation(hook2.Location.Vector));
-                    graphics.Add(auxLock3);
+                    graphics.Add(attachTriad);
 
                     var arr4 = new Graphic[] { centerOfMassZ, centerOfMassY, centerOfMassX, centerOfMassOrigo, gs, gs1, gs2 };
-                    var auxLock3b = Graphic.Create(new GraphicStyle() { ShowWhen = ShowWhen.WhenActive, IsPixelSpace = true }, null,
+                    var attachTriad2 = Graphic.Create(new GraphicStyle() { ShowWhen = ShowWhen.WhenActive, IsPixelSpace = true }, null,
                         arr4, Matrix.CreateTranslation(hook2.Location.Vector));
-                    graphics.Add(auxLock3b);
+                    graphics.Add(attachTriad2);
                 }
                 
             }
             else
             {
                 var arr = new Graphic[] { centerOfMassZ, centerOfMassY, centerOfMassX, centerOfMassOrigo, gs, gs1, gs2 };
-                var auxLock2 = Graphic.Create(new GraphicStyle() { ShowWhen = ShowWhen.WhenActive, IsPixelSpace = true }, null,
+                var triad = Graphic.Create(new GraphicStyle() { ShowWhen = ShowWhen.WhenActive, IsPixelSpace = true }, null,
                     arr, pos);
-                graphics.Add(auxLock2);
+                graphics.Add(triad);
 
                 var arr2 = new Graphic[] { centerOfMassZ, centerOfMassY, centerOfMassX, centerOfMassOrigo, gs, gs1, gs2 };
-                var auxLock2b = Graphic.Create(new GraphicStyle() { ShowWhen = ShowWhen.WhenInactive, IsPixelSpace = true }, null,
+                var triadInactive = Graphic.Create(new GraphicStyle() { ShowWhen = ShowWhen.WhenInactive, IsPixelSpace = true }, null,
                     arr2, pos);
-                graphics.Add(auxLock2b);
+                graphics.Add(triadInactive);
             }
 
             // gfe2 is built from the list before motorGraphics is appended. Moving line 365 above

@@ -673,10 +673,10 @@ namespace SelsaTo.Wrappers.V1
             {
                // With two bodies each is measured about its own hook, and the weaker side sets the
                // limit so the motor can always lift the lighter one.
-               var maxTorqueraise = baseBody.GetMassIgnoreWarnings() * (BaseHookPoint - baseBody.GetWorldCenterOfMass(dos)).Vector.Magnitude;
-               var maxMotraise = attachmentBody.GetMassIgnoreWarnings() * (AttachHookPoint - attachmentBody.GetWorldCenterOfMass(dos)).Vector.Magnitude;
+               var baseTorque = baseBody.GetMassIgnoreWarnings() * (BaseHookPoint - baseBody.GetWorldCenterOfMass(dos)).Vector.Magnitude;
+               var attachmentTorque = attachmentBody.GetMassIgnoreWarnings() * (AttachHookPoint - attachmentBody.GetWorldCenterOfMass(dos)).Vector.Magnitude;
 
-               torque = Math.Min(maxTorqueraise, maxMotraise);
+               torque = Math.Min(baseTorque, attachmentTorque);
                mass = Math.Min(baseBody.GetMassIgnoreWarnings(),attachmentBody.GetMassIgnoreWarnings());
             }
 
