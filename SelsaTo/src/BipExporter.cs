@@ -187,7 +187,7 @@ namespace SelsaTo {
         /// returns false.
         /// </summary>
         public bool SaveFile(string path, DynamicsObjects dos) {
-            Logger.Info((Document)null, "Exporting to BIP: {0}", path);
+            Logger.Info(null, "Exporting to BIP: {0}", path);
             bool exported = false;
             SimulationController simulationController = SimulationController.ActiveSimulationOrNull;
             if (simulationController == null)

@@ -339,7 +339,7 @@ namespace SelsaTo
                     UpdaterUtils.ButtonType buttonType;
                     if ( !Enum.TryParse( FirstCharToUpper( button.buttonName ), out buttonType ) )
                     {
-                        Logger.Warning( (SpaceClaim.Api.V251.Document)null, "Cant convert " + button.buttonName + " to enum ButtonType. Bad button information" );
+                        Logger.Warning( null, "Cant convert " + button.buttonName + " to enum ButtonType. Bad button information" );
                         continue;
                     }
 

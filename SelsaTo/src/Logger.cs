@@ -105,8 +105,8 @@ namespace SelsaTo
 #else
                 header += " (RELEASE)";
 #endif
-				Info((Document)null, header);
-				BigBreak((Document)null, "");
+				Info(null, header);
+				BigBreak(null, "");
 			}
 		}
 		static public void BigBreak(Document document, string format, params object[] args)

@@ -123,7 +123,7 @@ namespace SelsaTo
 
         public SimulationData(CallbackWrapper_Real preStepCallback, CallbackWrapper_Real postStepCallback, CallbackWrapper_String errorCallback, bool preloadPythonJedi = true)
         {
-            using (new ScopeLogger((Document)null, "SimulationData.SimulationData", Array.Empty<object>()))
+            using (new ScopeLogger(null, "SimulationData.SimulationData", Array.Empty<object>()))
             {
                 m_oldUpdateStates = new Dictionary<SpaceClaim.Api.V251.CustomObject, SpaceClaim.Api.V251.UpdateState>();
                 m_oldGroupUpdateStates = new Dictionary<SpaceClaim.Api.V251.CustomObject, SpaceClaim.Api.V251.UpdateState>();
@@ -131,7 +131,7 @@ namespace SelsaTo
                 m_oldSolidsInComponents = new Dictionary<SpaceClaim.Api.V251.Component, ICollection<DesignBodyMesh>>();
                 m_oldDensities = new Dictionary<string, double>();
                 m_simulationRunning = false;
-                using (new TimedLog((Document)null, "agxSDK.SimulationController ctor", Array.Empty<object>()))
+                using (new TimedLog(null, "agxSDK.SimulationController ctor", Array.Empty<object>()))
                 {
                     // Statistics and, in non-release builds, scene saving are set up before any
                     // callbacks are registered.

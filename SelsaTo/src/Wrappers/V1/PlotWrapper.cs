@@ -681,7 +681,7 @@ namespace SelsaTo.Wrappers.V1
 		{
 			if ( list.Count < count ) {
 				if ( doWarn )
-					Logger.Warning( (Document)null, "Incorrect count of list in one of axis properties. List is expanded with default values." );
+					Logger.Warning( null, "Incorrect count of list in one of axis properties. List is expanded with default values." );
 				// Example: a list of 2 with count 5 gets 3 more copies of construct().
 				list.AddRange( Enumerable.Repeat( construct(), count - list.Count ) );
 			}
