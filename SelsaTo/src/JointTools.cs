@@ -325,7 +325,7 @@ namespace SelsaTo
                 command.DisabledHint = Properties.Resources.LockedDocumentDisabledHint;
             }
 
-            command.IsChecked = (activeWindow != null && ConstraintTool.GetDefaultConstraintType() == (int)ConstraintWrapper.ConstraintType.BALL && activeWindow.ActiveTool is ConstraintTool);
+            command.IsChecked = (activeWindow != null && ConstraintTool.GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.BALL && activeWindow.ActiveTool is ConstraintTool);
         }
 
         /// <summary>
@@ -337,7 +337,7 @@ namespace SelsaTo
         protected override void OnExecute(Command command, ExecutionContext context, Rectangle buttonRect)
         {
             // The default type must be set first so the constraint tool reads it on creation.
-            ConstraintTool.SetDefaultConstraintType((int)ConstraintWrapper.ConstraintType.BALL);
+            ConstraintTool.SetDefaultConstraintType(ConstraintWrapper.ConstraintType.BALL);
             SpaceClaimUtils.SetDynamicsTool(Window.ActiveWindow, new ConstraintTool(), command.Text);
         }
     }

@@ -24,7 +24,7 @@ namespace SelsaTo.Extensibility
     /// construction.
     /// </summary>
     public ConstraintLock1DTorqueProperty(Func<string> type, bool min)
-      : base((Func<string>) (() => type() + Resources.ConstraintLockOptions), min)
+      : base(() => type() + Resources.ConstraintLockOptions, min)
     {
     }
 
@@ -82,7 +82,7 @@ namespace SelsaTo.Extensibility
   internal abstract class ConstraintLock1DAngularTorqueProperty : ConstraintLock1DTorqueProperty
   {
     public ConstraintLock1DAngularTorqueProperty(bool min)
-      : base((Func<string>) (() => Resources.AngularPropertyText + " "), min)
+      : base(() => Resources.AngularPropertyText + " ", min)
     {
     }
 
@@ -149,7 +149,7 @@ namespace SelsaTo.Extensibility
     /// elasticity text.
     /// </summary>
     public ConstraintLock1DElasticityProperty(Func<string> type)
-      : base((Func<string>) (() => type() + Resources.ConstraintLockOptions), (Func<string>) (() => Resources.ElasticityPropertyText))
+      : base(() => type() + Resources.ConstraintLockOptions, () => Resources.ElasticityPropertyText)
     {
     }
 
@@ -171,9 +171,9 @@ namespace SelsaTo.Extensibility
       switch (wrapper.CType)
       {
         case 0:
-          return (INumericPresentation) new AngularElasticityMeasurementUnit(units);
+          return new AngularElasticityMeasurementUnit(units);
         case 1:
-          return (INumericPresentation) new LinearElasticityMeasurementUnit(units);
+          return new LinearElasticityMeasurementUnit(units);
         default:
           return base.GetDoubleUnit(wrapper, units);
       }
@@ -198,7 +198,7 @@ namespace SelsaTo.Extensibility
   internal class ConstraintLock1DLinearElasticityProperty : ConstraintLock1DElasticityProperty
   {
     public ConstraintLock1DLinearElasticityProperty()
-      : base((Func<string>) (() => Resources.LinearPropertyText + " "))
+      : base(() => Resources.LinearPropertyText + " ")
     {
     }
 
@@ -213,7 +213,7 @@ namespace SelsaTo.Extensibility
       ConstraintWrapper wrapper,
       Units units)
     {
-      return (INumericPresentation) new LinearElasticityMeasurementUnit(units);
+      return new LinearElasticityMeasurementUnit(units);
     }
 
     protected override double GetDoubleValue(ConstraintWrapper wrapper)
@@ -234,7 +234,7 @@ namespace SelsaTo.Extensibility
   internal class ConstraintLock1DAngularElasticityProperty : ConstraintLock1DElasticityProperty
   {
     public ConstraintLock1DAngularElasticityProperty()
-      : base((Func<string>) (() => Resources.AngularPropertyText + " "))
+      : base(() => Resources.AngularPropertyText + " ")
     {
     }
 
@@ -249,7 +249,7 @@ namespace SelsaTo.Extensibility
       ConstraintWrapper wrapper,
       Units units)
     {
-      return (INumericPresentation) new AngularElasticityMeasurementUnit(units);
+      return new AngularElasticityMeasurementUnit(units);
     }
 
     protected override double GetDoubleValue(ConstraintWrapper wrapper)
@@ -284,7 +284,7 @@ namespace SelsaTo.Extensibility
     /// damping text.
     /// </summary>
     public ConstraintLock1DDampingProperty(Func<string> type)
-      : base((Func<string>) (() => type() + Resources.ConstraintLockOptions), (Func<string>) (() => Resources.DampingPropertyText))
+      : base(() => type() + Resources.ConstraintLockOptions, () => Resources.DampingPropertyText)
     {
     }
 
@@ -306,9 +306,9 @@ namespace SelsaTo.Extensibility
       switch (wrapper.CType)
       {
         case 0:
-          return (INumericPresentation) new AngularDampingMeasurementUnit(units);
+          return new AngularDampingMeasurementUnit(units);
         case 1:
-          return (INumericPresentation) new LinearDampingMeasurementUnit(units);
+          return new LinearDampingMeasurementUnit(units);
         default:
           return base.GetDoubleUnit(wrapper, units);
       }
@@ -329,7 +329,7 @@ namespace SelsaTo.Extensibility
   internal class ConstraintLock1DLinearDampingProperty : ConstraintLock1DDampingProperty
   {
     public ConstraintLock1DLinearDampingProperty()
-      : base((Func<string>) (() => Resources.LinearPropertyText + " "))
+      : base(() => Resources.LinearPropertyText + " ")
     {
     }
 
@@ -344,7 +344,7 @@ namespace SelsaTo.Extensibility
       ConstraintWrapper wrapper,
       Units units)
     {
-      return (INumericPresentation) new LinearDampingMeasurementUnit(units);
+      return new LinearDampingMeasurementUnit(units);
     }
 
     protected override double GetDoubleValue(ConstraintWrapper wrapper)
@@ -362,7 +362,7 @@ namespace SelsaTo.Extensibility
   internal class ConstraintLock1DAngularDampingProperty : ConstraintLock1DDampingProperty
   {
     public ConstraintLock1DAngularDampingProperty()
-      : base((Func<string>) (() => Resources.AngularPropertyText + " "))
+      : base(() => Resources.AngularPropertyText + " ")
     {
     }
 
@@ -377,7 +377,7 @@ namespace SelsaTo.Extensibility
       ConstraintWrapper wrapper,
       Units units)
     {
-      return (INumericPresentation) new AngularDampingMeasurementUnit(units);
+      return new AngularDampingMeasurementUnit(units);
     }
 
     protected override double GetDoubleValue(ConstraintWrapper wrapper)
@@ -406,7 +406,7 @@ namespace SelsaTo.Extensibility
     }
 
     public ConstraintLock1DCurrentForceProperty(Func<string> type)
-      : base((Func<string>) (() => type() + Resources.ConstraintLockOptions), (Func<string>) (() => Resources.CurrentConstraintForceText + " "))
+      : base(() => type() + Resources.ConstraintLockOptions, () => Resources.CurrentConstraintForceText + " ")
     {
       // A non-empty label prefix marks the per-axis variant. The parameterless constructor passes
       // PropertyUtils.EmptyString(), so that variant reads the single generic lock instead. The
@@ -426,7 +426,7 @@ namespace SelsaTo.Extensibility
       ConstraintWrapper wrapper,
       Units units)
     {
-      return (INumericPresentation) new ForceMeasurementUnit(units);
+      return new ForceMeasurementUnit(units);
     }
 
     protected override double GetDoubleValue(ConstraintWrapper wrapper)
@@ -446,7 +446,7 @@ namespace SelsaTo.Extensibility
     }
 
     public ConstraintLock1DCurrentTorqueProperty(Func<string> type)
-      : base((Func<string>) (() => type() + Resources.ConstraintLockOptions), (Func<string>) (() => Resources.CurrentConstraintTorqueText + " "))
+      : base(() => type() + Resources.ConstraintLockOptions, () => Resources.CurrentConstraintTorqueText + " ")
     {
       // Same rule as the force property: a non-empty prefix selects the angular per-axis lock,
       // evaluated once at construction.
@@ -464,7 +464,7 @@ namespace SelsaTo.Extensibility
       ConstraintWrapper wrapper,
       Units units)
     {
-      return (INumericPresentation) new TorqueMeasurementUnit(units);
+      return new TorqueMeasurementUnit(units);
     }
 
     protected override double GetDoubleValue(ConstraintWrapper wrapper)
@@ -476,7 +476,7 @@ namespace SelsaTo.Extensibility
   internal class ConstraintLock1DLinearCurrentForceProperty : ConstraintLock1DCurrentForceProperty
   {
     public ConstraintLock1DLinearCurrentForceProperty()
-      : base((Func<string>) (() => Resources.LinearPropertyText + " "))
+      : base(() => Resources.LinearPropertyText + " ")
     {
     }
   }
@@ -485,7 +485,7 @@ namespace SelsaTo.Extensibility
     ConstraintLock1DCurrentTorqueProperty
   {
     public ConstraintLock1DAngularCurrentTorqueProperty()
-      : base((Func<string>) (() => Resources.AngularPropertyText + " "))
+      : base(() => Resources.AngularPropertyText + " ")
     {
     }
   }
@@ -503,7 +503,7 @@ namespace SelsaTo.Extensibility
     }
 
     public ConstraintFrictionController1DEnableProperty(Func<string> type)
-      : base((Func<string>) (() => type() + Resources.ConstraintFrictionControllerOptions))
+      : base(() => type() + Resources.ConstraintFrictionControllerOptions)
     {
     }
 
@@ -530,7 +530,7 @@ namespace SelsaTo.Extensibility
     ConstraintFrictionController1DEnableProperty
   {
     public ConstraintFrictionController1DLinearEnableProperty()
-      : base((Func<string>) (() => Resources.LinearPropertyText + " "))
+      : base(() => Resources.LinearPropertyText + " ")
     {
     }
 
@@ -557,7 +557,7 @@ namespace SelsaTo.Extensibility
     ConstraintFrictionController1DEnableProperty
   {
     public ConstraintFrictionController1DAngularEnableProperty()
-      : base((Func<string>) (() => Resources.AngularPropertyText + " "))
+      : base(() => Resources.AngularPropertyText + " ")
     {
     }
 
@@ -593,7 +593,7 @@ namespace SelsaTo.Extensibility
     }
 
     public ConstraintFrictionController1DNonLinearEnableProperty(Func<string> type)
-      : base((Func<string>) (() => Resources.ConstraintFrictionControllerOptions), (Func<string>) (() => Resources.ConstraintFrictionControllerNonLinear))
+      : base(() => Resources.ConstraintFrictionControllerOptions, () => Resources.ConstraintFrictionControllerNonLinear)
     {
     }
 
@@ -621,7 +621,7 @@ namespace SelsaTo.Extensibility
     PropertyUtils.BooleanSimpleProperty<ConstraintWrapper>
   {
     public ConstraintFrictionController1DLinearNonLinearEnableProperty()
-      : base((Func<string>) (() => Resources.LinearPropertyText + " " + Resources.ConstraintFrictionControllerOptions), (Func<string>) (() => Resources.ConstraintFrictionControllerNonLinear))
+      : base(() => Resources.LinearPropertyText + " " + Resources.ConstraintFrictionControllerOptions, () => Resources.ConstraintFrictionControllerNonLinear)
     {
     }
 
@@ -649,7 +649,7 @@ namespace SelsaTo.Extensibility
     PropertyUtils.BooleanSimpleProperty<ConstraintWrapper>
   {
     public ConstraintFrictionController1DAngularNonLinearEnableProperty()
-      : base((Func<string>) (() => Resources.AngularPropertyText + " " + Resources.ConstraintFrictionControllerOptions), (Func<string>) (() => Resources.ConstraintFrictionControllerNonLinear))
+      : base(() => Resources.AngularPropertyText + " " + Resources.ConstraintFrictionControllerOptions, () => Resources.ConstraintFrictionControllerNonLinear)
     {
     }
 
@@ -690,7 +690,7 @@ namespace SelsaTo.Extensibility
     public ConstraintFrictionController1DStaticFrictionForceRangeProperty(
       Func<string> type,
       bool min)
-      : base((Func<string>) (() => type() + Resources.ConstraintFrictionControllerOptions), (Func<string>) (() => Resources.FrictionControllerMinimumStaticFrictionForceRange + (min ? " " + Resources.FrictionControllerForwardDirection : " " + Resources.FrictionControllerReverseDirection)))
+      : base(() => type() + Resources.ConstraintFrictionControllerOptions, () => Resources.FrictionControllerMinimumStaticFrictionForceRange + (min ? " " + Resources.FrictionControllerForwardDirection : " " + Resources.FrictionControllerReverseDirection))
     {
       this.isMin = min;
     }
@@ -713,9 +713,9 @@ namespace SelsaTo.Extensibility
       switch (wrapper.CType)
       {
         case 0:
-          return (INumericPresentation) new TorqueMeasurementUnit(units);
+          return new TorqueMeasurementUnit(units);
         case 1:
-          return (INumericPresentation) new ForceMeasurementUnit(units);
+          return new ForceMeasurementUnit(units);
         default:
           return base.GetDoubleUnit(wrapper, units);
       }
@@ -825,7 +825,7 @@ namespace SelsaTo.Extensibility
     /// </summary>
     public ConstraintFrictionController1DLinearMinStaticFrictionForceRangeProperty(
       bool min = true)
-      : base((Func<string>) (() => Resources.LinearPropertyText + " "), min)
+      : base(() => Resources.LinearPropertyText + " ", min)
     {
     }
 
@@ -833,7 +833,7 @@ namespace SelsaTo.Extensibility
       ConstraintWrapper wrapper,
       Units units)
     {
-      return (INumericPresentation) new ForceMeasurementUnit(units);
+      return new ForceMeasurementUnit(units);
     }
 
     protected override bool GetDoubleConditionValue(
@@ -889,7 +889,7 @@ namespace SelsaTo.Extensibility
     /// </summary>
     public ConstraintFrictionController1DAngularMinStaticFrictionForceRangeProperty(
       bool min = true)
-      : base((Func<string>) (() => Resources.AngularPropertyText + " "), min)
+      : base(() => Resources.AngularPropertyText + " ", min)
     {
     }
 
@@ -897,7 +897,7 @@ namespace SelsaTo.Extensibility
       ConstraintWrapper wrapper,
       Units units)
     {
-      return (INumericPresentation) new TorqueMeasurementUnit(units);
+      return new TorqueMeasurementUnit(units);
     }
 
     protected override bool GetDoubleConditionValue(

@@ -394,7 +394,7 @@ namespace SelsaTo.Extensibility {
     {
       get
       {
-        return (int)RigidBodyWrapper.MOTIONCONTROL_STATIC;
+        return RigidBodyWrapper.MOTIONCONTROL_STATIC;
       }
     }
   }
@@ -414,7 +414,7 @@ namespace SelsaTo.Extensibility {
     {
       get
       {
-        return (int)RigidBodyWrapper.MOTIONCONTROL_KINEMATICS;
+        return RigidBodyWrapper.MOTIONCONTROL_KINEMATICS;
       }
     }
   }
@@ -434,7 +434,7 @@ namespace SelsaTo.Extensibility {
     {
       get
       {
-        return (int)RigidBodyWrapper.MOTIONCONTROL_DYNAMICS;
+        return RigidBodyWrapper.MOTIONCONTROL_DYNAMICS;
       }
     }
   }

@@ -390,7 +390,7 @@ namespace SelsaTo.Extensibility
         public const string CommandName = "SelsaTo.Gravity.Strength";
 
         public GravityStrengthCapsule()
-            : base(CommandName, (Func<string>)null, () => SelsaTo.Properties.Resources.GravityStrengthHint, "Ribbon Simulation", "Settings")
+            : base(CommandName, null, () => SelsaTo.Properties.Resources.GravityStrengthHint, "Ribbon Simulation", "Settings")
         { }
 
         protected override void OnInitialize(SpaceClaim.Api.V251.Command command)
@@ -464,7 +464,7 @@ namespace SelsaTo.Extensibility
 
         public ClearSimulationDataCapsule()
             : base(CommandName, () => SelsaTo.Properties.Resources.ClearSimulationDataText,
-            (System.Drawing.Image)(Resources.Body16x16Image), () => SelsaTo.Properties.Resources.ClearSimulationDataHint,
+            Resources.Body16x16Image, () => SelsaTo.Properties.Resources.ClearSimulationDataHint,
             "Ribbon Simulation", "simulation-settings")
         { }
 

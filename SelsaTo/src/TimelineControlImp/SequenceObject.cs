@@ -226,23 +226,23 @@ namespace SelsaTo.TimelineControlImp {
                     // type. A constraint type not listed here keeps the earlier URI, or the empty
                     // string if nothing else matched.
                     if (wrapper != null) {
-                        if (wrapper.CType== (int)ConstraintWrapper.ConstraintType.HINGE) {
+                        if (wrapper.CType== ConstraintWrapper.ConstraintType.HINGE) {
                             var image = SelsaTo.Properties.Resources.Hinge16x16Image;
                             uri = "pack://application:,,,/" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ";component/" + "Resources/images/common/Hinge16x16.png";
                         }
-                        else if (wrapper.CType == (int)ConstraintWrapper.ConstraintType.PRISMATIC) {
+                        else if (wrapper.CType == ConstraintWrapper.ConstraintType.PRISMATIC) {
                             var image = SelsaTo.Properties.Resources.Prismatic16x16Image;
                             uri = "pack://application:,,,/" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ";component/" + "Resources/images/common/Prismatic16x16.png";
                         }
-                        else if (wrapper.CType == (int)ConstraintWrapper.ConstraintType.LOCK) {
+                        else if (wrapper.CType == ConstraintWrapper.ConstraintType.LOCK) {
                             var image = SelsaTo.Properties.Resources.Lock16x16Image;
                             uri = "pack://application:,,,/" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ";component/" + "Resources/images/common/Lock16x16.png";
                         }
-                        else if (wrapper.CType == (int)ConstraintWrapper.ConstraintType.CYLINDRICAL) {
+                        else if (wrapper.CType == ConstraintWrapper.ConstraintType.CYLINDRICAL) {
                             var image = SelsaTo.Properties.Resources.Cylindrical16x16Image;
                             uri = "pack://application:,,,/" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ";component/" + "Resources/images/common/Cylindrical16x16.png";
                         }
-                        else if (wrapper.CType == (int)ConstraintWrapper.ConstraintType.BALL) {
+                        else if (wrapper.CType == ConstraintWrapper.ConstraintType.BALL) {
                             var image = SelsaTo.Properties.Resources.Ball16x16Image;
                             uri = "pack://application:,,,/" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ";component/" + "Resources/images/common/Ball16x16.png";
                         }

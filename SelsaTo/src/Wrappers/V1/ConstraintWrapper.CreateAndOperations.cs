@@ -128,7 +128,7 @@ namespace SelsaTo.Wrappers.V1
         public string StringFromValue(double val, int attribute, bool useState)
         {
             Units units = Subject.Document.Units;
-            return StringFromValue(val, attribute, useState, units, (int)CType);
+            return StringFromValue(val, attribute, useState, units, CType);
         }
 
         public static string StringFromValue(double val, int attribute, bool useState, Units units, int ctype)

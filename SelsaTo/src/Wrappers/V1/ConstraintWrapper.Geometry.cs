@@ -328,7 +328,7 @@ namespace SelsaTo.Wrappers.V1
         {
           if (Flipped)
           {
-            if (m_type == (int)ConstraintType.CYLINDRICAL || m_type == (int)ConstraintType.PRISMATIC)
+            if (m_type == ConstraintType.CYLINDRICAL || m_type == ConstraintType.PRISMATIC)
             {
               // A flipped sliding joint shifts both points by LinearPosition along the axis, so
               // the segment keeps its length.

@@ -907,10 +907,10 @@ namespace SelsaTo.Wrappers.V1
             // or the index runs past the nine images.
             if ((m_type == ConstraintType.HINGE || m_type == ConstraintType.PRISMATIC) && MotorEnabled ||
                 (m_type == ConstraintType.CYLINDRICAL && (LinearMotorEnabled || AngularMotorEnabled)))
-                DisplayImage = new DisplayImage((int)m_type + 6, (int)m_type + 6);
+                DisplayImage = new DisplayImage(m_type + 6, m_type + 6);
 
             else
-                DisplayImage = new DisplayImage((int)m_type, (int)m_type);
+                DisplayImage = new DisplayImage(m_type, m_type);
 
             // The default commits. Pass false when the caller commits itself afterwards, to avoid
             // a second commit.

@@ -336,11 +336,11 @@ namespace SelsaTo.Wrappers.V1
             {
                 if (m_type == 1)
                 {
-                    return EnableWithAttribute(LinearRangeEnabled, (int)SequenceAttributes.RANGE_ENABLED);
+                    return EnableWithAttribute(LinearRangeEnabled, SequenceAttributes.RANGE_ENABLED);
                 }
                 else if (m_type == 0)
                 {
-                    return EnableWithAttribute(AngularRangeEnabled, (int)SequenceAttributes.RANGE_ENABLED);
+                    return EnableWithAttribute(AngularRangeEnabled, SequenceAttributes.RANGE_ENABLED);
                 }
                 return false;
             }
@@ -497,7 +497,7 @@ namespace SelsaTo.Wrappers.V1
         /// Passes the shared range index together with both the linear and the angular compliance
         /// indices. The other *AtTime methods pass a single index.
         /// </summary>
-        public double GetRangeElasticityAtTime(double time) => GetValueAtTime(time, RangeElasticity, (int)SequenceAttributes.RANGE_ELASTICITY, (int)SequenceAttributes.RANGE_ELASTICITY_LINEAR, (int)SequenceAttributes.RANGE_ELASTICITY_ANGULAR);
+        public double GetRangeElasticityAtTime(double time) => GetValueAtTime(time, RangeElasticity, SequenceAttributes.RANGE_ELASTICITY, SequenceAttributes.RANGE_ELASTICITY_LINEAR, SequenceAttributes.RANGE_ELASTICITY_ANGULAR);
 
         /// <summary>
         /// Raw compliance for the current axis, with no conversion. It is read-only; change it
@@ -568,7 +568,7 @@ namespace SelsaTo.Wrappers.V1
         {
             // Reads as true only for CType 2 or 1, even when the flag and the sequence attribute
             // are set.
-            get => EnableWithAttribute(m_lineMotorEnabled, (int)SequenceAttributes.MOTOR_ENABLED_LINEAR) && (CType == 2 || CType == 1);
+            get => EnableWithAttribute(m_lineMotorEnabled, SequenceAttributes.MOTOR_ENABLED_LINEAR) && (CType == 2 || CType == 1);
         }
 
         public bool LinearMotorLockAtZeroSpeed
@@ -626,7 +626,7 @@ namespace SelsaTo.Wrappers.V1
         /// Evaluates the elasticity at the given time, using the current elasticity and the linear
         /// motor compliance sequence index.
         /// </summary>
-        public double GetLinearMotorElasticityAtTime(double time) => GetValueAtTime(time, LinearMotorElasticity, (int)SequenceAttributes.MOTOR_ELASTICITY_LINEAR);
+        public double GetLinearMotorElasticityAtTime(double time) => GetValueAtTime(time, LinearMotorElasticity, SequenceAttributes.MOTOR_ELASTICITY_LINEAR);
 
         public double LinearMotorCompliance => m_lineMotorCompliance;
 
@@ -681,7 +681,7 @@ namespace SelsaTo.Wrappers.V1
         /// </summary>
         public bool LinearLockEnabledWithAttribute
         {
-            get => EnableWithAttribute(m_lineLockEnabled, (int)SequenceAttributes.LOCK_ENABLED_LINEAR);
+            get => EnableWithAttribute(m_lineLockEnabled, SequenceAttributes.LOCK_ENABLED_LINEAR);
         }
 
         public double LinearLockPosition
@@ -725,7 +725,7 @@ namespace SelsaTo.Wrappers.V1
             }
         }
 
-        public double GetLinearLockElasticityAtTime(double time) => GetValueAtTime(time, LinearLockElasticity, (int)SequenceAttributes.LOCK_ELASTICITY_LINEAR);
+        public double GetLinearLockElasticityAtTime(double time) => GetValueAtTime(time, LinearLockElasticity, SequenceAttributes.LOCK_ELASTICITY_LINEAR);
 
         public double LinearLockCompliance => m_lineLockCompliance;
 
@@ -816,7 +816,7 @@ namespace SelsaTo.Wrappers.V1
         /// </summary>
         public bool LinearRangeEnabledWithAttribute
         {
-            get => EnableWithAttribute(m_lineRangeEnabled, (int)SequenceAttributes.RANGE_ENABLED_LINEAR);
+            get => EnableWithAttribute(m_lineRangeEnabled, SequenceAttributes.RANGE_ENABLED_LINEAR);
         }
 
         /// <summary>
@@ -875,7 +875,7 @@ namespace SelsaTo.Wrappers.V1
             }
         }
 
-        public double GetLinearRangeElasticityAtTime(double time) => GetValueAtTime(time, LinearRangeElasticity, (int)SequenceAttributes.RANGE_ELASTICITY_LINEAR);
+        public double GetLinearRangeElasticityAtTime(double time) => GetValueAtTime(time, LinearRangeElasticity, SequenceAttributes.RANGE_ELASTICITY_LINEAR);
 
         public double LinearRangeCompliance => m_lineRangeCompliance;
 
@@ -908,7 +908,7 @@ namespace SelsaTo.Wrappers.V1
         {
             // Reads as true only for CType 2 or 0, even when the flag and the sequence attribute
             // are set.
-            get => EnableWithAttribute(m_angularMotorEnabled, (int)SequenceAttributes.MOTOR_ENABLED_ANGULAR) && (CType == 2 || CType == 0);
+            get => EnableWithAttribute(m_angularMotorEnabled, SequenceAttributes.MOTOR_ENABLED_ANGULAR) && (CType == 2 || CType == 0);
         }
 
         public bool AngularMotorLockAtZeroSpeed
@@ -963,7 +963,7 @@ namespace SelsaTo.Wrappers.V1
             }
         }
 
-        public double GetAngularMotorElasticityAtTime(double time) => GetValueAtTime(time, AngularMotorElasticity, (int)SequenceAttributes.MOTOR_ELASTICITY_ANGULAR);
+        public double GetAngularMotorElasticityAtTime(double time) => GetValueAtTime(time, AngularMotorElasticity, SequenceAttributes.MOTOR_ELASTICITY_ANGULAR);
 
         public double AngularMotorCompliance => m_angularMotorCompliance;
 
@@ -1013,7 +1013,7 @@ namespace SelsaTo.Wrappers.V1
 
         public bool AngularLockEnabledWithAttribute
         {
-            get => EnableWithAttribute(m_angularLockEnabled, (int)SequenceAttributes.LOCK_ENABLED_ANGULAR);
+            get => EnableWithAttribute(m_angularLockEnabled, SequenceAttributes.LOCK_ENABLED_ANGULAR);
         }
 
         public double AngularLockPosition
@@ -1057,7 +1057,7 @@ namespace SelsaTo.Wrappers.V1
             }
         }
 
-        public double GetAngularLockElasticityAtTime(double time) => GetValueAtTime(time, AngularLockElasticity, (int)SequenceAttributes.LOCK_ELASTICITY_ANGULAR);
+        public double GetAngularLockElasticityAtTime(double time) => GetValueAtTime(time, AngularLockElasticity, SequenceAttributes.LOCK_ELASTICITY_ANGULAR);
 
         public double AngularLockCompliance => m_angularLockCompliance;
 
@@ -1148,7 +1148,7 @@ namespace SelsaTo.Wrappers.V1
         /// </summary>
         public bool AngularRangeEnabledWithAttribute
         {
-            get => EnableWithAttribute(m_angularRangeEnabled, (int)SequenceAttributes.RANGE_ENABLED_ANGULAR);
+            get => EnableWithAttribute(m_angularRangeEnabled, SequenceAttributes.RANGE_ENABLED_ANGULAR);
         }
 
         /// <summary>
@@ -1337,7 +1337,7 @@ namespace SelsaTo.Wrappers.V1
             }
         }
 
-        public double GetAngularRangeElasticityAtTime(double time) => GetValueAtTime(time, AngularRangeElasticity, (int)SequenceAttributes.RANGE_ELASTICITY_ANGULAR);
+        public double GetAngularRangeElasticityAtTime(double time) => GetValueAtTime(time, AngularRangeElasticity, SequenceAttributes.RANGE_ELASTICITY_ANGULAR);
 
         public double AngularRangeCompliance => m_angularRangeCompliance;
 

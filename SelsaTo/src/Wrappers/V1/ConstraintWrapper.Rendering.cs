@@ -141,7 +141,7 @@ namespace SelsaTo.Wrappers.V1
 
             // A distance joint draws its hooks in the joint's colours, so hover and selection look
             // the same on hooks and joint. Other types void the hooks.
-            if (CType == (int)ConstraintType.DISTANCE)
+            if (CType == ConstraintType.DISTANCE)
             {
                 if (GetBaseHook(true) != null )
                     CustomWrapper<HookWrapper>.GetWrapper(GetBaseHook(true).Master).UpdateRendering(preColor, selColor, unColor, preHaloColor, selHaloColor);
@@ -359,7 +359,7 @@ namespace SelsaTo.Wrappers.V1
 
             // A distance joint puts its triad at each hook location. Other types use the joint
             // frame pos. The triad is added once for active and once for inactive.
-            if (CType == (int)ConstraintType.DISTANCE)
+            if (CType == ConstraintType.DISTANCE)
             {
                 var arr = new Graphic[] { centerOfMassZ, centerOfMassY, centerOfMassX, centerOfMassOrigo, gs, gs1, gs2 };
                 var triad = Graphic.Create(new GraphicStyle() { ShowWhen = ShowWhen.WhenActive, IsPixelSpace = true }, null,

@@ -243,7 +243,7 @@ namespace SelsaTo.Wrappers.V1
             /// </summary>
             private void UpdateValues(Operation operation, Pair<double, double> range, out double newTime, out int newIndex)
             {
-                m_wrapper.SetOperationValue((DynamicsObjects)null, operation.Index, range.First, range.Second, true);
+                m_wrapper.SetOperationValue(null, operation.Index, range.First, range.Second, true);
                 newTime = operation.Time;
                 newIndex = operation.Index;
             }

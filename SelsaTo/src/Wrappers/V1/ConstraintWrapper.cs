@@ -740,7 +740,7 @@ namespace SelsaTo.Wrappers.V1
       {
          // An axis is replaced by its parent, so a constraint on the axis and one on its owning
          // object count as the same.
-         var attachment = (IDesignAxis)(originalAttachment as IDesignAxis);
+         var attachment = originalAttachment as IDesignAxis;
 
          if (attachment != null)
          {
