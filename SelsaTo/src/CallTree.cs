@@ -787,7 +787,7 @@ namespace SelsaTo
             }
 
             string name = objectXmlNode.Attributes["name"].Value;
-            m_objectNodes[name] = (CallTreeNode)objectNode;
+            m_objectNodes[name] = objectNode;
 
             objectNode.Name = name;
             objectNode.XmlNode = objectXmlNode;

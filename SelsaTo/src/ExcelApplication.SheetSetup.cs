@@ -48,15 +48,15 @@ namespace SelsaTo
 
                 ExecuteExcelCommand(() =>
                 {
-                    var rows = ((dynamic)m_workSheet).Rows[1];
+                    var rows = m_workSheet.Rows[1];
                     return rows;
                 });
 
                 var workBookNames = ExecuteExcelCommand(() =>
                     {
-                        return ((dynamic)m_workBook).Names;
+                        return m_workBook.Names;
                     });
-                int count = ExecuteExcelCommand(() => ((dynamic)workBookNames).Count);
+                int count = ExecuteExcelCommand(() => workBookNames.Count);
 
                 List<string> names = new List<string>();
                 // Every existing workbook name is collected first. Whatever is still in this list
@@ -121,10 +121,10 @@ namespace SelsaTo
                 {
                     // Each stale name's cell is blanked while the name still resolves, so this
                     // loop must run before the deletion loop below.
-                    var toRange = ((dynamic)m_workSheet).Range[n];
+                    var toRange = m_workSheet.Range[n];
                     object[,] asRange = new object[1,1]{{null}};
 
-                    ExecuteExcelCommand(() => ((dynamic)toRange).Value2 = asRange, 10);
+                    ExecuteExcelCommand(() => toRange.Value2 = asRange, 10);
                 }
                 // Names are deleted only after their cells are cleared, since a deleted name can
                 // no longer be used to locate its cell.

@@ -1051,7 +1051,7 @@ namespace SelsaTo
                 if (var != null && var.Object != null)
                 {
                    
-                    foreach (ComponentElement ce in ObjectSearchBox.Items as System.Collections.IEnumerable)
+                    foreach (ComponentElement ce in ObjectSearchBox.Items)
                     {
                         if (ce.CustomObject == var.Object)
                         {
@@ -1164,7 +1164,7 @@ namespace SelsaTo
 
             if (comp != null)
             {
-                ICustomObject CO = comp.CustomObject as ICustomObject;
+                ICustomObject CO = comp.CustomObject;
                 
                 SetActiveBindingListFromSelectedComponent(CO);
 

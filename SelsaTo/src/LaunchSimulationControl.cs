@@ -445,7 +445,7 @@ namespace SelsaTo
             // JournalLabel
             // 
             this.JournalLabel.AutoSize = true;
-            this.JournalLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.JournalLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, 0);
             this.JournalLabel.Location = new System.Drawing.Point(32, 74);
             this.JournalLabel.Margin = new System.Windows.Forms.Padding(4, 0, 4, 0);
             this.JournalLabel.Name = "JournalLabel";

@@ -787,7 +787,7 @@ namespace SelsaTo
             // 
             // ButtonEditModel
             // 
-            this.ButtonEditModel.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
+            this.ButtonEditModel.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left);
             this.ButtonEditModel.Location = new System.Drawing.Point(486, 291);
             this.ButtonEditModel.Name = "ButtonEditModel";
             this.ButtonEditModel.Size = new System.Drawing.Size(75, 23);
@@ -798,7 +798,7 @@ namespace SelsaTo
             // 
             // ButtonRemoveModel
             // 
-            this.ButtonRemoveModel.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
+            this.ButtonRemoveModel.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left);
             this.ButtonRemoveModel.Location = new System.Drawing.Point(389, 291);
             this.ButtonRemoveModel.Name = "ButtonRemoveModel";
             this.ButtonRemoveModel.Size = new System.Drawing.Size(91, 23);
@@ -809,7 +809,7 @@ namespace SelsaTo
             // 
             // ButtonAddModel
             // 
-            this.ButtonAddModel.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
+            this.ButtonAddModel.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left);
             this.ButtonAddModel.Location = new System.Drawing.Point(294, 291);
             this.ButtonAddModel.Name = "ButtonAddModel";
             this.ButtonAddModel.Size = new System.Drawing.Size(89, 23);
@@ -820,7 +820,7 @@ namespace SelsaTo
             // 
             // ButtonRenameDistribution
             // 
-            this.ButtonRenameDistribution.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
+            this.ButtonRenameDistribution.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left);
             this.ButtonRenameDistribution.Location = new System.Drawing.Point(180, 291);
             this.ButtonRenameDistribution.Name = "ButtonRenameDistribution";
             this.ButtonRenameDistribution.Size = new System.Drawing.Size(75, 23);
@@ -831,7 +831,7 @@ namespace SelsaTo
             // 
             // ButtonRemoveDistribution
             // 
-            this.ButtonRemoveDistribution.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
+            this.ButtonRemoveDistribution.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left);
             this.ButtonRemoveDistribution.Location = new System.Drawing.Point(99, 291);
             this.ButtonRemoveDistribution.Name = "ButtonRemoveDistribution";
             this.ButtonRemoveDistribution.Size = new System.Drawing.Size(75, 23);
@@ -842,7 +842,7 @@ namespace SelsaTo
             // 
             // ButtonAddDistributionModel
             // 
-            this.ButtonAddDistributionModel.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
+            this.ButtonAddDistributionModel.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left);
             this.ButtonAddDistributionModel.Location = new System.Drawing.Point(18, 291);
             this.ButtonAddDistributionModel.Name = "ButtonAddDistributionModel";
             this.ButtonAddDistributionModel.Size = new System.Drawing.Size(75, 23);
@@ -853,9 +853,9 @@ namespace SelsaTo
             // 
             // ModelOverviewBox
             // 
-            this.ModelOverviewBox.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
+            this.ModelOverviewBox.Anchor = (((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
             | System.Windows.Forms.AnchorStyles.Left) 
-            | System.Windows.Forms.AnchorStyles.Right)));
+            | System.Windows.Forms.AnchorStyles.Right);
             this.ModelOverviewBox.Controls.Add(this.DistributionModelsListView);
             this.ModelOverviewBox.Location = new System.Drawing.Point(287, 12);
             this.ModelOverviewBox.Name = "ModelOverviewBox";
@@ -866,9 +866,9 @@ namespace SelsaTo
             // 
             // DistributionModelsListView
             // 
-            this.DistributionModelsListView.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
+            this.DistributionModelsListView.Anchor = (((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
             | System.Windows.Forms.AnchorStyles.Left) 
-            | System.Windows.Forms.AnchorStyles.Right)));
+            | System.Windows.Forms.AnchorStyles.Right);
             this.DistributionModelsListView.Columns.AddRange(new System.Windows.Forms.ColumnHeader[] {
             this.columnHeaderModelName,
             this.columnHeaderDiameter,
@@ -924,8 +924,8 @@ namespace SelsaTo
             // 
             // DistributionBox
             // 
-            this.DistributionBox.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
-            | System.Windows.Forms.AnchorStyles.Left)));
+            this.DistributionBox.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
+            | System.Windows.Forms.AnchorStyles.Left);
             this.DistributionBox.Controls.Add(this.DistributionListView);
             this.DistributionBox.Location = new System.Drawing.Point(12, 12);
             this.DistributionBox.Name = "DistributionBox";
@@ -936,9 +936,9 @@ namespace SelsaTo
             // 
             // DistributionListView
             // 
-            this.DistributionListView.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
+            this.DistributionListView.Anchor = (((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
             | System.Windows.Forms.AnchorStyles.Left) 
-            | System.Windows.Forms.AnchorStyles.Right)));
+            | System.Windows.Forms.AnchorStyles.Right);
             this.DistributionListView.Location = new System.Drawing.Point(6, 19);
             this.DistributionListView.Name = "DistributionListView";
             this.DistributionListView.Size = new System.Drawing.Size(231, 245);

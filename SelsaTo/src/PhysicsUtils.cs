@@ -771,8 +771,8 @@ namespace SelsaTo
 		{
 			var libPath = GetLibPaths();
 			var pythonHome = GetPythonHome();
-			Logger.Info((SpaceClaim.Api.V251.Document)null, "Python paths: " + libPath);
-			Logger.Info((SpaceClaim.Api.V251.Document)null, "Python home:  " + pythonHome);
+			Logger.Info(null, "Python paths: " + libPath);
+			Logger.Info(null, "Python home:  " + pythonHome);
 
 			// The script manager is a shared instance, so every caller receives the same manager
 			// configured with these paths.
@@ -1350,7 +1350,7 @@ namespace SelsaTo
 			// callers still get a stable, if longer, identifier.
 			if (prefixPosition == -1)
 			{
-				Logger.Warning((SpaceClaim.Api.V251.Document)null, "Unable to locate string 'refID=' in moniker string: {0}", monikerString);
+				Logger.Warning(null, "Unable to locate string 'refID=' in moniker string: {0}", monikerString);
 				return monikerString; // Probably a drawing view or something equally weird.
 			}
 			// Skips seven characters past the last "refId=" and stops two characters before the
@@ -1365,7 +1365,7 @@ namespace SelsaTo
 			// Substring.
 			if (sufixPosition < 0)
 			{
-				Logger.Warning((SpaceClaim.Api.V251.Document)null, "Unable to locate string '/>' in moniker string: {0}", monikerString);
+				Logger.Warning(null, "Unable to locate string '/>' in moniker string: {0}", monikerString);
 				return monikerString;
 			}
 
@@ -3233,12 +3233,12 @@ namespace SelsaTo
 					}
 					else
 					{
-						Logger.WarnUser((SpaceClaim.Api.V251.Document)null, "Tried to add disabled RigidBody {0} to model {1}, skipping", templateRigidbody.Name, model.Name);
+						Logger.WarnUser(null, "Tried to add disabled RigidBody {0} to model {1}, skipping", templateRigidbody.Name, model.Name);
 					}
 				}
 				else
 				{
-					Logger.WarnUser((SpaceClaim.Api.V251.Document)null, "Modelwrapper {0} did not have a valid Template {1}, skipping.", model.Name, model.TemplateWrapper?.Name);
+					Logger.WarnUser(null, "Modelwrapper {0} did not have a valid Template {1}, skipping.", model.Name, model.TemplateWrapper?.Name);
 				}
 			}
 			return table;
@@ -3422,7 +3422,7 @@ namespace SelsaTo
 					return Math.Sqrt(axis[0] * axis[0] + axis[1] * axis[1] + axis[2] * axis[2]);
 
 			}
-			return (object)0;
+			return 0;
 		}
 
 		private static object GetDefaultValueFromRigidBody(Wrappers.V1.RigidBodyWrapper rbWrap, DynamicsObjects dos, string callstring)
@@ -3440,7 +3440,7 @@ namespace SelsaTo
 				case var s when callstring.StartsWith("torque"):
 					return GetDefaultValueFromVector(rbWrap.InitialVelocityAxis, callstring.Substring("torque.".Length));
 			}
-			return (object)0;
+			return 0;
 		}
 
 		private static object GetDefaultElasticity(Wrappers.V1.ConstraintWrapper constraint, string callstring)
@@ -3460,7 +3460,7 @@ namespace SelsaTo
 				case "rotation.z":
 					return constraint.LockElasticityZRotation;
 			}
-			return (object)0;
+			return 0;
 		}
 
 		private static bool GetDefaultValueFromJoint(Wrappers.V1.ConstraintWrapper constraint, string callstring, out object value)
@@ -3734,7 +3734,7 @@ namespace SelsaTo
 			{
 				return constraint.LinearMotorSpeed;
 			}
-			return (object)0;
+			return 0;
 		}
 		private static object GetDefaultValueFromLinearRange(Wrappers.V1.ConstraintWrapper constraint, string callstring)
 		{
@@ -3750,7 +3750,7 @@ namespace SelsaTo
 			{
 				return constraint.LinearRangeMax;
 			}
-			return (object)0;
+			return 0;
 		}
 		private static object GetDefaultValueFromLinearSpring(Wrappers.V1.ConstraintWrapper constraint, string callstring)
 		{
@@ -3762,7 +3762,7 @@ namespace SelsaTo
 			{
 				return constraint.LinearLockPosition;
 			}
-			return (object)0;
+			return 0;
 		}
 
 		private static object GetDefaultValueFromAngularMotor(Wrappers.V1.ConstraintWrapper constraint, string callstring)
@@ -3775,7 +3775,7 @@ namespace SelsaTo
 			{
 				return constraint.AngularMotorSpeed;
 			}
-			return (object)0;
+			return 0;
 		}
 
 		private static object GetDefaultValueFromAngularRange(Wrappers.V1.ConstraintWrapper constraint, string callstring)
@@ -3792,7 +3792,7 @@ namespace SelsaTo
 			{
 				return constraint.AngularRangeMax;
 			}
-			return (object)0;
+			return 0;
 		}
 
 		private static object GetDefaultValueFromAngularSpring(Wrappers.V1.ConstraintWrapper constraint, string callstring)
@@ -3805,7 +3805,7 @@ namespace SelsaTo
 			{
 				return constraint.AngularLockPosition;
 			}
-			return (object)0;
+			return 0;
 		}
 
 		private static object GetDefaultValueFromHinge(Wrappers.V1.ConstraintWrapper constraint, string callstring)
@@ -3826,7 +3826,7 @@ namespace SelsaTo
 			{
 				return GetDefaultValueFromAngularSpring(constraint, callstring.Substring("spring.".Length));
 			}
-			return (object)0;
+			return 0;
 		}
 		private static object GetDefaultValueFromPrismatic(Wrappers.V1.ConstraintWrapper constraint, string callstring)
 		{
@@ -3846,7 +3846,7 @@ namespace SelsaTo
 			{
 				return GetDefaultValueFromLinearSpring(constraint, callstring.Substring("spring.".Length));
 			}
-			return (object)0;
+			return 0;
 		}
 		private static object GetDefaultValueFromCylindrical(Wrappers.V1.ConstraintWrapper constraint, string callstring)
 		{
@@ -3878,7 +3878,7 @@ namespace SelsaTo
 			{
 				return GetDefaultValueFromAngularSpring(constraint, callstring.Substring("springAngular.".Length));
 			}
-			return (object)0;
+			return 0;
 		}
 
 		private static object GetDefaultValueFromBall(Wrappers.V1.ConstraintWrapper constraint, string callstring)
@@ -3887,7 +3887,7 @@ namespace SelsaTo
 			{
 				return value;
 			}
-			return (object)0;
+			return 0;
 		}
 
 		private static object GetDefaultValueFromLock(Wrappers.V1.ConstraintWrapper constraint, string callstring)
@@ -3896,7 +3896,7 @@ namespace SelsaTo
 			{
 				return value;
 			}
-			return (object)0;
+			return 0;
 		}
 
 		private static object GetDefaultValueFromDistance(Wrappers.V1.ConstraintWrapper constraint, string callstring)
@@ -3919,7 +3919,7 @@ namespace SelsaTo
 				// Angular and translational damping should be the same. We use the ztranslation here.
 				return constraint.LockDampingZTranslation;
 			}
-			return (object)0;
+			return 0;
 		}
 
 		private static object GetDefaultValueFromConstraint(Wrappers.V1.ConstraintWrapper constraint, string callstring)
@@ -3951,7 +3951,7 @@ namespace SelsaTo
 					return GetDefaultValueFromDistance(constraint, callstring);
 				}
 			}
-			return (object)0;
+			return 0;
 		}
 		private static object GetDefaultValueFromSimulation(Wrappers.V1.SimulationWrapper sim, string callstring)
 		{
@@ -3967,7 +3967,7 @@ namespace SelsaTo
 				case var s when callstring.StartsWith("gravity"):
 					return GetDefaultValueFromVector(sim.Gravity, callstring.Substring("gravity.".Length));
 			}
-			return (object)0;
+			return 0;
 		}
 		public static object GetDefaultValue(SpaceClaim.Api.V251.ICustomObject obj, string callstring)
 		{
@@ -3985,7 +3985,7 @@ namespace SelsaTo
 				return GetDefaultValueFromSimulation(Wrappers.V1.DynamicsCustomWrapper<Wrappers.V1.SimulationWrapper>.TryGetWrapper(obj, false), callstring);
 			}
 			// Unknown object types and call strings give a boxed integer 0, not a double.
-			return (object)0;
+			return 0;
 		}
 
 		public static object GetDefaultValue(Wrappers.V1.IExcelVariable var)

@@ -54,7 +54,7 @@ namespace SelsaTo
 		{
 			get
 			{
-				object o = (object)base.GetValue(RadioButtonWithCallstring.VectorPartProperty);
+				object o = base.GetValue(RadioButtonWithCallstring.VectorPartProperty);
 				if (o.GetType() == typeof(bool))
 				{
 					return (bool)o;

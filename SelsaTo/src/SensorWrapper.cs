@@ -21,19 +21,19 @@ namespace SelsaTo
     public class SensorWrapper : DynamicsCustomWrapper<SensorWrapper>
     {
         [NonSerialized]
-        private static Color m_unSelectedColorEnabled = Color.FromArgb((byte)10, (byte)155, (byte)250);
+        private static Color m_unSelectedColorEnabled = Color.FromArgb(10, 155, 250);
 
         [NonSerialized]
-        private static Color m_preSelectedColorEnabled = Color.FromArgb((byte)123, (byte)211, (byte)249);
+        private static Color m_preSelectedColorEnabled = Color.FromArgb(123, 211, 249);
 
         [NonSerialized]
-        private static Color m_preSelectedHaloColorEnabled = Color.FromArgb((byte)105, (byte)70, (byte)139);
+        private static Color m_preSelectedHaloColorEnabled = Color.FromArgb(105, 70, 139);
 
         [NonSerialized]
-        private static Color m_selectedColorEnabled = Color.FromArgb((byte)6, (byte)96, (byte)134);
+        private static Color m_selectedColorEnabled = Color.FromArgb(6, 96, 134);
 
         [NonSerialized]
-        private static Color m_selectedHaloColorEnabled = Color.FromArgb((byte)158, (byte)117, (byte)224);
+        private static Color m_selectedHaloColorEnabled = Color.FromArgb(158, 117, 224);
 
         [NonSerialized]
         private static Color m_unSelectedColorDisabled = Color.LightGray;
@@ -42,10 +42,10 @@ namespace SelsaTo
         private static Color m_preSelectedColorDisabled = Color.LightGray;
 
         [NonSerialized]
-        private static Color m_preSelectedHaloColorDisabled = Color.FromArgb((byte)102, (byte)102, (byte)102);
+        private static Color m_preSelectedHaloColorDisabled = Color.FromArgb(102, 102, 102);
 
         [NonSerialized]
-        private static Color m_selectedColorDisabled = Color.FromArgb((byte)102, (byte)102, (byte)102);
+        private static Color m_selectedColorDisabled = Color.FromArgb(102, 102, 102);
 
         [NonSerialized]
         private static Color m_selectedHaloColorDisabled = Color.LightGray;

@@ -548,8 +548,8 @@ namespace SelsaTo
                 // time.
                 m_usedFrameLength = Math.Max(TARGET_FRAME_LENGTH, lastFrameLength.TotalSeconds);
 				// arbitrary increase in frame count if total stride or frequency results in a large number of frames for user to wait.
-				double ratio = (double)CurrentFrame / (double)endFrame;
-				int jump = (int)Math.Ceiling((double)frame / ratio);
+				double ratio = CurrentFrame / (double)endFrame;
+				int jump = (int)Math.Ceiling(frame / ratio);
 				if (jump > frame && ratio != 0)
 				{
 					return jump;
@@ -2784,7 +2784,7 @@ namespace SelsaTo
 					 x => x.GetName().Name == assemlbyName);
 			System.Resources.ResourceManager resources = null;
 			if ( assembly == null){
-				Logger.Warning((Document) null, "Can't load the assembly " + assemlbyName);
+				Logger.Warning(null, "Can't load the assembly " + assemlbyName);
 			} else {
 				resources = new System.Resources.ResourceManager(nameSpace, assembly);
 			}
@@ -3342,7 +3342,7 @@ namespace SelsaTo
 
 		public static SimulationController ActivatePlugin(Document document = null, bool reactivation = false, bool isRedoStep = false)
 		{
-		   using (new ScopeLogger((Document)null, "SimulationController.ActivatePlugin"))
+		   using (new ScopeLogger(null, "SimulationController.ActivatePlugin"))
 		   {
 			   Window window = Window.ActiveWindow;
 			   if (window == null || window.Document == null)

@@ -324,13 +324,13 @@ namespace SelsaTo
             if (!shouldShowRigidBodyStats && stats.getNumRigidBodies() <= 0)
             {
                 string noSuggestionsMessage = string.Format(Resources.SimulationReportNotEnoughInformationToEstimateText + "\n");
-                System.Drawing.Font suggestionFont = new System.Drawing.Font("Consolas", 9.25f, System.Drawing.FontStyle.Italic, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+                System.Drawing.Font suggestionFont = new System.Drawing.Font("Consolas", 9.25f, System.Drawing.FontStyle.Italic, System.Drawing.GraphicsUnit.Point, 0);
                 RichTextBoxExtensions.AppendText(richTextBox, noSuggestionsMessage, suggestionFont, System.Drawing.Color.Black);
             }
             else
             {
                 string suggestionMessage = string.Format(Resources.SimulationReportEnoughInformationToEstimateText + "\n\n");
-                System.Drawing.Font suggestionFont = new System.Drawing.Font("Consolas", 9.25f, System.Drawing.FontStyle.Italic, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+                System.Drawing.Font suggestionFont = new System.Drawing.Font("Consolas", 9.25f, System.Drawing.FontStyle.Italic, System.Drawing.GraphicsUnit.Point, 0);
                 RichTextBoxExtensions.AppendText(richTextBox, suggestionMessage, suggestionFont, System.Drawing.Color.Black);
             }
 
@@ -643,7 +643,7 @@ namespace SelsaTo
             // richTextBox
             // 
             this.richTextBox.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.richTextBox.Font = new System.Drawing.Font("Consolas", 10F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.richTextBox.Font = new System.Drawing.Font("Consolas", 10F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
             this.richTextBox.Location = new System.Drawing.Point(3, 37);
             this.richTextBox.Name = "richTextBox";
             this.richTextBox.ReadOnly = true;

@@ -627,7 +627,7 @@ namespace SelsaTo
             // Shrinks the highlight for longer labels: floor(max((length - 8) / 2, 0)). Example: a
             // 20-character label gives 6, so the fill is 6 + 2*6 = 18 px narrower than the node
             // bounds. Labels of 8 characters or fewer get 0.
-            int highlightInset = (int)Math.Floor(Math.Max(((double)e.Node.Text.Length - 8.0) / 2.0, 0.0));
+            int highlightInset = (int)Math.Floor(Math.Max((e.Node.Text.Length - 8.0) / 2.0, 0.0));
 
             // Hack!! Super narrow nodes wouldn't show the section's icon inside the proper color, this gives it more room.
             if (IsRootNode(e.Node)) {

@@ -784,7 +784,7 @@ namespace SelsaTo {
                 if (dialogResult == DialogResult.Cancel) {
                     return Result.Abort;
                 } else if (dialogResult == DialogResult.OK) {
-                    using (new ScopeLogger(doc, "Making {0} components independent", (object)selectionN.Count))
+                    using (new ScopeLogger(doc, "Making {0} components independent", selectionN.Count))
                     {
                       ICollection<IDocObject> previousSelection = Window.ActiveWindow.ActiveContext.Selection;
                         // MakeIndependent acts on the current selection, so the dependent

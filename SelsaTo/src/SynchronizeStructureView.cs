@@ -52,9 +52,9 @@ namespace SelsaTo
 
 		public static void CreateLargeButtonProperties(Button button, Bitmap image, string name, string text)
 		{
-			button.Anchor = ((AnchorStyles)((((AnchorStyles.Top | AnchorStyles.Bottom)
+			button.Anchor = (((AnchorStyles.Top | AnchorStyles.Bottom)
 						| AnchorStyles.Left)
-						| AnchorStyles.Right)));
+						| AnchorStyles.Right);
 			button.BackColor = Color.FromKnownColor(KnownColor.Control);
 			button.FlatAppearance.BorderSize = 0;
 			button.FlatStyle = FlatStyle.Flat;

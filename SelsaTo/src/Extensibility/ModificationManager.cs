@@ -441,7 +441,7 @@ namespace SelsaTo.Extensibility
             }
             catch (Exception)
             {
-                Logger.Warning((Document)null, "Caught exception when loading function tree.");
+                Logger.Warning(null, "Caught exception when loading function tree.");
             }
 
             // Create SpaceClaimCommandCapsules
@@ -862,7 +862,7 @@ namespace SelsaTo.Extensibility
                 Text = command.Text,
                 Enabled = command.IsEnabled,
                 ToolTipText = command.Hint,
-                Tag = (object)command
+                Tag = command
             };
             // The click handler executes the command stored in Tag, so Tag must always hold the
             // Command.

@@ -73,7 +73,7 @@ namespace SelsaTo.Gui
 			{
 				// Passing null keeps the current selection and drops tabs whose document is no
 				// longer valid.
-				UpdateDisplayedScripts((TabPage)null);
+				UpdateDisplayedScripts(null);
 				ScriptNameChanged();
 			};
 			Document.DocumentSaved += delegate

@@ -19,7 +19,7 @@ namespace SelsaTo.Gui.Tools
     public object Convert(object value, Type targetType,
         object parameter, System.Globalization.CultureInfo culture)
     {
-      FlowDocument flowDocument = (FlowDocument)new FlowDocument();
+      FlowDocument flowDocument = new FlowDocument();
 
       // the value at this point is the string returned
       // from the Value attribute.
@@ -60,7 +60,7 @@ namespace SelsaTo.Gui.Tools
 
       #endregion
 
-      return (object)XamlWriter.Save(fd);
+      return XamlWriter.Save(fd);
     }
   }
 }

@@ -763,7 +763,7 @@ namespace SelsaTo.Wrappers.V1
 
                 // Half of UInt32.MaxValue is the largest step count allowed here. For example, at
                 // 100000 Hz the duration is cut to about 21475 s, which is about 6 h.
-                double maxCount = (double)(UInt32.MaxValue/2);
+                double maxCount = UInt32.MaxValue/2;
 
                 // Duration is read in seconds, so Duration * value is the step count the new
                 // frequency would need.
