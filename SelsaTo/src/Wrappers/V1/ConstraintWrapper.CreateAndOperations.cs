@@ -137,115 +137,115 @@ namespace SelsaTo.Wrappers.V1
             // (0 rotation uses angular units, 1 translation uses linear units), and linear- and
             // angular-only variants with a fixed unit. Any other ctype for a shared code, or any
             // unlisted code, throws.
-            if (attribute == 10 || attribute == 5 || attribute == 16)
+            if (attribute == SequenceAttributes.LOCK_ELASTICITY || attribute == SequenceAttributes.MOTOR_ELASTICITY || attribute == SequenceAttributes.RANGE_ELASTICITY)
             {
                 switch (ctype)
                 {
-                    case 0: return new AngularElasticityMeasurementUnit(units).Format(val);
-                    case 1: return new LinearElasticityMeasurementUnit(units).Format(val);
+                    case ConstraintType.HINGE: return new AngularElasticityMeasurementUnit(units).Format(val);
+                    case ConstraintType.PRISMATIC: return new LinearElasticityMeasurementUnit(units).Format(val);
                     default: throw new Exception("Unknown textbox type");
                 }
             }
 
-            if (attribute == 54 || attribute == 51 || attribute == 57)
+            if (attribute == SequenceAttributes.LOCK_DAMPING || attribute == SequenceAttributes.MOTOR_DAMPING || attribute == SequenceAttributes.RANGE_DAMPING)
             {
                 switch (ctype)
                 {
-                    case 0: return new AngularDampingMeasurementUnit(units).Format(val);
-                    case 1: return new LinearDampingMeasurementUnit(units).Format(val);
+                    case ConstraintType.HINGE: return new AngularDampingMeasurementUnit(units).Format(val);
+                    case ConstraintType.PRISMATIC: return new LinearDampingMeasurementUnit(units).Format(val);
                     default: throw new Exception("Unknown textbox type");
                 }
             }
 
             // These codes are on/off flags stored as doubles, shown as a boolean.
-            if (attribute == 17 || attribute == 6 || attribute == 1 || attribute == 11 ||
-                attribute == 29 || attribute == 30 || attribute == 19 || attribute == 20 ||
-                attribute == 39 || attribute == 40)
+            if (attribute == SequenceAttributes.GENERAL_ENABLED || attribute == SequenceAttributes.LOCK_ENABLED || attribute == SequenceAttributes.MOTOR_ENABLED || attribute == SequenceAttributes.RANGE_ENABLED ||
+                attribute == SequenceAttributes.LOCK_ENABLED_LINEAR || attribute == SequenceAttributes.LOCK_ENABLED_ANGULAR || attribute == SequenceAttributes.MOTOR_ENABLED_LINEAR || attribute == SequenceAttributes.MOTOR_ENABLED_ANGULAR ||
+                attribute == SequenceAttributes.RANGE_ENABLED_LINEAR || attribute == SequenceAttributes.RANGE_ENABLED_ANGULAR)
             {
                 return BoolAttribute.Convert(val).ToString();
             }
 
-            if (attribute == 8 || attribute == 3 || attribute == 14)
+            if (attribute == SequenceAttributes.LOCK_FORCE || attribute == SequenceAttributes.MOTOR_FORCE || attribute == SequenceAttributes.RANGE_FORCE)
             {
                 switch (ctype)
                 {
-                    case 0: return new TorqueMeasurementUnit(units).Format(val);
-                    case 1: return new ForceMeasurementUnit(units).Format(val);
+                    case ConstraintType.HINGE: return new TorqueMeasurementUnit(units).Format(val);
+                    case ConstraintType.PRISMATIC: return new ForceMeasurementUnit(units).Format(val);
                     default: throw new Exception("Unknown textbox type");
                 }
             }
 
-            if (attribute == 12)
+            if (attribute == SequenceAttributes.RANGE_RANGE)
             {
                 switch (ctype)
                 {
-                    case 0: return new AngleMeasurementUnit(units).Format(val);
-                    case 1: return new DistanceMeasurementUnit(units).Format(val);
+                    case ConstraintType.HINGE: return new AngleMeasurementUnit(units).Format(val);
+                    case ConstraintType.PRISMATIC: return new DistanceMeasurementUnit(units).Format(val);
                     default: throw new Exception("Unknown textbox type");
                 }
             }
 
-            if (attribute == 2)
+            if (attribute == SequenceAttributes.MOTOR_VELOCITY)
             {
                 switch (ctype)
                 {
-                    case 0: return new AngularSpeedMeasurementUnit(units).Format(val);
-                    case 1: return new LinearSpeedMeasurementUnit(units).Format(val);
+                    case ConstraintType.HINGE: return new AngularSpeedMeasurementUnit(units).Format(val);
+                    case ConstraintType.PRISMATIC: return new LinearSpeedMeasurementUnit(units).Format(val);
                     default: throw new Exception("Unknown textbox type");
                 }
             }
 
-            if (attribute == 37 || attribute == 27 || attribute == 49)
+            if (attribute == SequenceAttributes.LOCK_ELASTICITY_LINEAR || attribute == SequenceAttributes.MOTOR_ELASTICITY_LINEAR || attribute == SequenceAttributes.RANGE_ELASTICITY_LINEAR)
             {
                 return new LinearElasticityMeasurementUnit(units).Format(val);
             }
 
-            if (attribute == 55 || attribute == 52 || attribute == 58)
+            if (attribute == SequenceAttributes.LOCK_DAMPING_LINEAR || attribute == SequenceAttributes.MOTOR_DAMPING_LINEAR || attribute == SequenceAttributes.RANGE_DAMPING_LINEAR)
             {
                 return new LinearDampingMeasurementUnit(units).Format(val);
             }
 
-            if (attribute == 38 || attribute == 28 || attribute == 50)
+            if (attribute == SequenceAttributes.LOCK_ELASTICITY_ANGULAR || attribute == SequenceAttributes.MOTOR_ELASTICITY_ANGULAR || attribute == SequenceAttributes.RANGE_ELASTICITY_ANGULAR)
             {
                 return new AngularElasticityMeasurementUnit(units).Format(val);
             }
 
-            if (attribute == 56 || attribute == 53 || attribute == 59)
+            if (attribute == SequenceAttributes.LOCK_DAMPING_ANGULAR || attribute == SequenceAttributes.MOTOR_DAMPING_ANGULAR || attribute == SequenceAttributes.RANGE_DAMPING_ANGULAR)
             {
                 return new AngularDampingMeasurementUnit(units).Format(val);
             }
 
-            if (attribute == 33 || attribute == 23 || attribute == 45)
+            if (attribute == SequenceAttributes.LOCK_FORCE_LINEAR || attribute == SequenceAttributes.MOTOR_FORCE_LINEAR || attribute == SequenceAttributes.RANGE_FORCE_LINEAR)
             {
                 return new ForceMeasurementUnit(units).Format(val);
             }
 
-            if (attribute == 34 || attribute == 24 || attribute == 46)
+            if (attribute == SequenceAttributes.LOCK_FORCE_ANGULAR || attribute == SequenceAttributes.MOTOR_FORCE_ANGULAR || attribute == SequenceAttributes.RANGE_FORCE_ANGULAR)
             {
                 return new TorqueMeasurementUnit(units).Format(val);
             }
 
-            if (attribute == 41)
+            if (attribute == SequenceAttributes.RANGE_RANGE_LINEAR)
             {
                 return new DistanceMeasurementUnit(units).Format(val);
             }
 
-            if (attribute == 42)
+            if (attribute == SequenceAttributes.RANGE_RANGE_ANGULAR)
             {
                 return new AngleMeasurementUnit(units).Format(val);
             }
 
-            if (attribute == 21)
+            if (attribute == SequenceAttributes.MOTOR_VELOCITY_LINEAR)
             {
                 return new LinearSpeedMeasurementUnit(units).Format(val);
             }
 
-            if (attribute == 22)
+            if (attribute == SequenceAttributes.MOTOR_VELOCITY_ANGULAR)
             {
                 return new AngularSpeedMeasurementUnit(units).Format(val);
             }
 
-            if (attribute == 7)
+            if (attribute == SequenceAttributes.LOCK_POSITION)
             {
                 // When the operation uses the current state, its stored number is not shown; the
                 // position is taken from the simulation when the step runs.
@@ -255,13 +255,13 @@ namespace SelsaTo.Wrappers.V1
                 }
                 switch (ctype)
                 {
-                    case 0: return new AngleMeasurementUnit(units).Format(val);
-                    case 1: return new DistanceMeasurementUnit(units).Format(val);
+                    case ConstraintType.HINGE: return new AngleMeasurementUnit(units).Format(val);
+                    case ConstraintType.PRISMATIC: return new DistanceMeasurementUnit(units).Format(val);
                     default: throw new Exception("Unknown textbox type");
                 }
             }
 
-            if (attribute == 31)
+            if (attribute == SequenceAttributes.LOCK_POSITION_LINEAR)
             {
                 if (useState)
                 {
@@ -270,7 +270,7 @@ namespace SelsaTo.Wrappers.V1
                 return new DistanceMeasurementUnit(units).Format(val);
             }
 
-            if (attribute == 32)
+            if (attribute == SequenceAttributes.LOCK_POSITION_ANGULAR)
             {
                 if (useState)
                 {
@@ -500,97 +500,97 @@ namespace SelsaTo.Wrappers.V1
         {
             switch (attribute)
             {
-                case 1:
+                case SequenceAttributes.MOTOR_ENABLED:
                     return BoolAttribute.Convert(MotorEnabled);
-                case 19:
+                case SequenceAttributes.MOTOR_ENABLED_LINEAR:
                     return BoolAttribute.Convert(LinearMotorEnabled);
-                case 20:
+                case SequenceAttributes.MOTOR_ENABLED_ANGULAR:
                     return BoolAttribute.Convert(AngularMotorEnabled);
-                case 2:
+                case SequenceAttributes.MOTOR_VELOCITY:
                     return MotorSpeed;
-                case 21:
+                case SequenceAttributes.MOTOR_VELOCITY_LINEAR:
                     return LinearMotorSpeed;
-                case 22:
+                case SequenceAttributes.MOTOR_VELOCITY_ANGULAR:
                     return AngularMotorSpeed;
-                case 3:
+                case SequenceAttributes.MOTOR_FORCE:
                     return MotorMinForce;
-                case 23:
+                case SequenceAttributes.MOTOR_FORCE_LINEAR:
                     return LinearMotorMinForce;
-                case 24:
+                case SequenceAttributes.MOTOR_FORCE_ANGULAR:
                     return AngularMotorMinForce;
-                case 5:
+                case SequenceAttributes.MOTOR_ELASTICITY:
                     return MotorElasticity;
-                case 27:
+                case SequenceAttributes.MOTOR_ELASTICITY_LINEAR:
                     return LinearMotorElasticity;
-                case 28:
+                case SequenceAttributes.MOTOR_ELASTICITY_ANGULAR:
                     return AngularMotorElasticity;
-                case 51:
+                case SequenceAttributes.MOTOR_DAMPING:
                     return MotorDamping;
-                case 52:
+                case SequenceAttributes.MOTOR_DAMPING_LINEAR:
                     return LinearMotorDamping;
-                case 53:
+                case SequenceAttributes.MOTOR_DAMPING_ANGULAR:
                     return AngularMotorDamping;
-                case 6:
+                case SequenceAttributes.LOCK_ENABLED:
                     return BoolAttribute.Convert(LockEnabled);
-                case 29:
+                case SequenceAttributes.LOCK_ENABLED_LINEAR:
                     return BoolAttribute.Convert(LinearLockEnabled);
-                case 30:
+                case SequenceAttributes.LOCK_ENABLED_ANGULAR:
                     return BoolAttribute.Convert(AngularLockEnabled);
-                case 7:
+                case SequenceAttributes.LOCK_POSITION:
                     return LockPosition;
-                case 31:
+                case SequenceAttributes.LOCK_POSITION_LINEAR:
                     return LinearLockPosition;
-                case 32:
+                case SequenceAttributes.LOCK_POSITION_ANGULAR:
                     return AngularLockPosition;
-                case 8:
+                case SequenceAttributes.LOCK_FORCE:
                     return LockMinForce;
-                case 33:
+                case SequenceAttributes.LOCK_FORCE_LINEAR:
                     return LinearLockMinForce;
-                case 34:
+                case SequenceAttributes.LOCK_FORCE_ANGULAR:
                     return AngularLockMinForce;
-                case 10:
+                case SequenceAttributes.LOCK_ELASTICITY:
                     return LockElasticity;
-                case 37:
+                case SequenceAttributes.LOCK_ELASTICITY_LINEAR:
                     return LinearLockElasticity;
-                case 38:
+                case SequenceAttributes.LOCK_ELASTICITY_ANGULAR:
                     return AngularLockElasticity;
-                case 54:
+                case SequenceAttributes.LOCK_DAMPING:
                     return LockDamping;
-                case 55:
+                case SequenceAttributes.LOCK_DAMPING_LINEAR:
                     return LinearLockDamping;
-                case 56:
+                case SequenceAttributes.LOCK_DAMPING_ANGULAR:
                     return AngularLockDamping;
-                case 11:
+                case SequenceAttributes.RANGE_ENABLED:
                     return BoolAttribute.Convert(RangeEnabled);
-                case 39:
+                case SequenceAttributes.RANGE_ENABLED_LINEAR:
                     return BoolAttribute.Convert(LinearRangeEnabled);
-                case 40:
+                case SequenceAttributes.RANGE_ENABLED_ANGULAR:
                     return BoolAttribute.Convert(AngularRangeEnabled);
-                case 12:
+                case SequenceAttributes.RANGE_RANGE:
                     return RangeMin;
-                case 41:
+                case SequenceAttributes.RANGE_RANGE_LINEAR:
                     return LinearRangeMin;
-                case 42:
+                case SequenceAttributes.RANGE_RANGE_ANGULAR:
                     return AngularRangeMin;
-                case 14:
+                case SequenceAttributes.RANGE_FORCE:
                     return RangeMinForce;
-                case 45:
+                case SequenceAttributes.RANGE_FORCE_LINEAR:
                     return LinearRangeMinForce;
-                case 46:
+                case SequenceAttributes.RANGE_FORCE_ANGULAR:
                     return AngularRangeMinForce;
-                case 16:
+                case SequenceAttributes.RANGE_ELASTICITY:
                     return RangeElasticity;
-                case 49:
+                case SequenceAttributes.RANGE_ELASTICITY_LINEAR:
                     return LinearRangeElasticity;
-                case 50:
+                case SequenceAttributes.RANGE_ELASTICITY_ANGULAR:
                     return AngularRangeElasticity;
-                case 57:
+                case SequenceAttributes.RANGE_DAMPING:
                     return RangeDamping;
-                case 58:
+                case SequenceAttributes.RANGE_DAMPING_LINEAR:
                     return LinearRangeDamping;
-                case 59:
+                case SequenceAttributes.RANGE_DAMPING_ANGULAR:
                     return AngularRangeDamping;
-                case 17:
+                case SequenceAttributes.GENERAL_ENABLED:
                     return BoolAttribute.Convert(m_isEnabled);
             }
 
@@ -601,29 +601,29 @@ namespace SelsaTo.Wrappers.V1
         {
             switch (attribute)
             {
-                case 3:
+                case SequenceAttributes.MOTOR_FORCE:
                     return MotorMaxForce;
-                case 23:
+                case SequenceAttributes.MOTOR_FORCE_LINEAR:
                     return LinearMotorMaxForce;
-                case 24:
+                case SequenceAttributes.MOTOR_FORCE_ANGULAR:
                     return AngularMotorMaxForce;
-                case 8:
+                case SequenceAttributes.LOCK_FORCE:
                     return LockMaxForce;
-                case 33:
+                case SequenceAttributes.LOCK_FORCE_LINEAR:
                     return LinearLockMaxForce;
-                case 34:
+                case SequenceAttributes.LOCK_FORCE_ANGULAR:
                     return AngularLockMaxForce;
-                case 12:
+                case SequenceAttributes.RANGE_RANGE:
                     return RangeMax;
-                case 41:
+                case SequenceAttributes.RANGE_RANGE_LINEAR:
                     return LinearRangeMax;
-                case 42:
+                case SequenceAttributes.RANGE_RANGE_ANGULAR:
                     return AngularRangeMax;
-                case 14:
+                case SequenceAttributes.RANGE_FORCE:
                     return RangeMaxForce;
-                case 45:
+                case SequenceAttributes.RANGE_FORCE_LINEAR:
                     return LinearRangeMaxForce;
-                case 46:
+                case SequenceAttributes.RANGE_FORCE_ANGULAR:
                     return AngularRangeMaxForce;
             }
 
@@ -634,7 +634,7 @@ namespace SelsaTo.Wrappers.V1
         {
             if (constraint is Constraint1DOF c1)
             {
-                if (CType == 0) //Rotation
+                if (CType == ConstraintType.HINGE) //Rotation
                 {
                     AngularPosition = c1.getAngle();
                     // The winding number keeps whole turns that the single angle wraps away, so
@@ -648,7 +648,7 @@ namespace SelsaTo.Wrappers.V1
                     CurrentLockTorque = bool2Double(c1.getLock1D().getEnable()) * c1.getLock1D().getCurrentForce();
                     CurrentRangeTorque = bool2Double(c1.getRange1D().getEnable()) * c1.getRange1D().getCurrentForce();
                 }
-                else if (CType == 1) //Translation
+                else if (CType == ConstraintType.PRISMATIC) //Translation
                 {
                     // For a translational 1-DOF joint, getAngle returns the linear displacement.
                     LinearPosition = c1.getAngle();
@@ -656,7 +656,7 @@ namespace SelsaTo.Wrappers.V1
                     CurrentLockForce = bool2Double(c1.getLock1D().getEnable()) * c1.getLock1D().getCurrentForce();
                     CurrentRangeForce = bool2Double(c1.getRange1D().getEnable()) * c1.getRange1D().getCurrentForce();
                 }
-                else if (CType == 5) //Spring
+                else if (CType == ConstraintType.DISTANCE) //Spring
                 {
                     Vec3 force;
                     Vec3 torque;
@@ -673,7 +673,7 @@ namespace SelsaTo.Wrappers.V1
             }
             else if (constraint is Constraint2DOF c2)
             {
-                if (CType == 2) //Cylindrical
+                if (CType == ConstraintType.CYLINDRICAL) //Cylindrical
                 {
                     // For the cylindrical joint, the FIRST degree of freedom is the slide and the
                     // SECOND is the rotation; the winding below reads angle 1 for that reason.
@@ -820,7 +820,7 @@ namespace SelsaTo.Wrappers.V1
             frame = f.Value;
             // Type 5 (spring) may only be translated by the handle; other types allow every
             // parent-relative transformation.
-            if (CType != 5)
+            if (CType != ConstraintType.DISTANCE)
                 transformations = Transformations.AllParentRelative;
             else
                 transformations = Transformations.Translation;

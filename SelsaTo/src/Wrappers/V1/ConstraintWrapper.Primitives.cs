@@ -837,7 +837,7 @@ namespace SelsaTo.Wrappers.V1
             get
             {
                 // 17 is the attribute id used for the sequenced enable of the whole joint.
-                return EnableWithAttribute(m_isEnabled, 17);
+                return EnableWithAttribute(m_isEnabled, SequenceAttributes.GENERAL_ENABLED);
             }
         }
 
@@ -1106,9 +1106,9 @@ namespace SelsaTo.Wrappers.V1
             get
             {
                 if (m_type == ConstraintType.PRISMATIC)
-                    return EnableWithAttribute(LinearMotorEnabled, 1);
+                    return EnableWithAttribute(LinearMotorEnabled, SequenceAttributes.MOTOR_ENABLED);
                 else if (m_type == ConstraintType.HINGE)
-                    return EnableWithAttribute(AngularMotorEnabled, 1);
+                    return EnableWithAttribute(AngularMotorEnabled, SequenceAttributes.MOTOR_ENABLED);
                 return false;
             }
         }
@@ -1215,7 +1215,7 @@ namespace SelsaTo.Wrappers.V1
         {
             // 5 is the shared id, with 27 used when Prismatic and 28 otherwise. The fallback is
             // the current static elasticity, not the stored compliance.
-            return GetValueAtTime(time, MotorElasticity, 5, 27, 28);
+            return GetValueAtTime(time, MotorElasticity, SequenceAttributes.MOTOR_ELASTICITY, SequenceAttributes.MOTOR_ELASTICITY_LINEAR, SequenceAttributes.MOTOR_ELASTICITY_ANGULAR);
         }
         public double MotorCompliance
         {
@@ -1314,9 +1314,9 @@ namespace SelsaTo.Wrappers.V1
             get
             {
                 if (m_type == ConstraintType.PRISMATIC)
-                    return EnableWithAttribute(LinearLockEnabled, 6);
+                    return EnableWithAttribute(LinearLockEnabled, SequenceAttributes.LOCK_ENABLED);
                 else if (m_type == ConstraintType.HINGE)
-                    return EnableWithAttribute(AngularLockEnabled, 6);
+                    return EnableWithAttribute(AngularLockEnabled, SequenceAttributes.LOCK_ENABLED);
                 return false;
             }
         }
@@ -1399,7 +1399,7 @@ namespace SelsaTo.Wrappers.V1
         public double GetLockElasticityAtTime(double time)
         {
             // 10 is the shared lock-elasticity id, with 37 used when Prismatic and 38 otherwise.
-            return GetValueAtTime(time, LockElasticity, 10, 37, 38);
+            return GetValueAtTime(time, LockElasticity, SequenceAttributes.LOCK_ELASTICITY, SequenceAttributes.LOCK_ELASTICITY_LINEAR, SequenceAttributes.LOCK_ELASTICITY_ANGULAR);
         }
         public double LockCompliance
         {

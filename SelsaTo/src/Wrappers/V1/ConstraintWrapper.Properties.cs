@@ -153,11 +153,11 @@ namespace SelsaTo.Wrappers.V1
                 // m_type selects the axis: 1 routes to the linear fields and 0 routes to the
                 // angular fields. Any other value makes every getter in these shared sections
                 // return its fallback.
-                if (m_type == 1)
+                if (m_type == ConstraintType.PRISMATIC)
                 {
                     return LinearFrictionControllerEnabled;
                 }
-                else if (m_type == 0)
+                else if (m_type == ConstraintType.HINGE)
                 {
                     return AngularFrictionControllerEnabled;
                 }
@@ -168,11 +168,11 @@ namespace SelsaTo.Wrappers.V1
             {
                 // If m_type is neither 0 nor 1, no field is written, but Commit still runs. The
                 // same holds for every shared setter below.
-                if (m_type == 1)
+                if (m_type == ConstraintType.PRISMATIC)
                 {
                     m_linerFrictionControllerEnabled = value;
                 }
-                else if (m_type == 0)
+                else if (m_type == ConstraintType.HINGE)
                 {
                     m_angularFrictionControllerEnabled = value;
                 }
@@ -184,11 +184,11 @@ namespace SelsaTo.Wrappers.V1
         {
             get
             {
-                if (m_type == 1)
+                if (m_type == ConstraintType.PRISMATIC)
                 {
                     return LinearFrictionControllerEnableNonLinearDirectSolveUpdate;
                 }
-                else if (m_type == 0)
+                else if (m_type == ConstraintType.HINGE)
                 {
                     return AngularFrictionControllerEnableNonLinearDirectSolveUpdate;
                 }
@@ -196,11 +196,11 @@ namespace SelsaTo.Wrappers.V1
             }
             set
             {
-                if (m_type == 1)
+                if (m_type == ConstraintType.PRISMATIC)
                 {
                     m_linearEnableNonLinearDirectSolveUpdate = value;
                 }
-                else if (m_type == 0)
+                else if (m_type == ConstraintType.HINGE)
                 {
                     m_angularEnableNonLinearDirectSolveUpdate = value;
                 }
@@ -212,11 +212,11 @@ namespace SelsaTo.Wrappers.V1
         {
             get
             {
-                if (m_type == 1)
+                if (m_type == ConstraintType.PRISMATIC)
                 {
                     return LinearFrictionCoefficient;
                 }
-                else if (m_type == 0)
+                else if (m_type == ConstraintType.HINGE)
                 {
                     return AngularFrictionCoefficient;
                 }
@@ -226,11 +226,11 @@ namespace SelsaTo.Wrappers.V1
             }
             set
             {
-                if (m_type == 1)
+                if (m_type == ConstraintType.PRISMATIC)
                 {
                     m_linearFrictionCoefficient = value;
                 }
-                else if (m_type == 0)
+                else if (m_type == ConstraintType.HINGE)
                 {
                     m_angularFrictionCoefficient = value;
                 }
@@ -243,11 +243,11 @@ namespace SelsaTo.Wrappers.V1
         {
             get
             {
-                if (m_type == 1)
+                if (m_type == ConstraintType.PRISMATIC)
                 {
                     return m_linearFrictionControllerMinStaticForce;
                 }
-                else if (m_type == 0)
+                else if (m_type == ConstraintType.HINGE)
                 {
                     return m_angularFrictionControllerMinStaticForce;
                 }
@@ -255,11 +255,11 @@ namespace SelsaTo.Wrappers.V1
             }
             set
             {
-                if (m_type == 1)
+                if (m_type == ConstraintType.PRISMATIC)
                 {
                     m_linearFrictionControllerMinStaticForce = value;
                 }
-                else if (m_type == 0)
+                else if (m_type == ConstraintType.HINGE)
                 {
                     m_angularFrictionControllerMinStaticForce = value;
                 }
@@ -272,11 +272,11 @@ namespace SelsaTo.Wrappers.V1
         {
             get
             {
-                if (m_type == 1)
+                if (m_type == ConstraintType.PRISMATIC)
                 {
                     return m_linearFrictionControllerMaxStaticForce;
                 }
-                else if (m_type == 0)
+                else if (m_type == ConstraintType.HINGE)
                 {
                     return m_angularFrictionControllerMaxStaticForce;
                 }
@@ -284,11 +284,11 @@ namespace SelsaTo.Wrappers.V1
             }
             set
             {
-                if (m_type == 1)
+                if (m_type == ConstraintType.PRISMATIC)
                 {
                     m_linearFrictionControllerMaxStaticForce = value;
                 }
-                else if (m_type == 0)
+                else if (m_type == ConstraintType.HINGE)
                 {
                     m_angularFrictionControllerMaxStaticForce = value;
                 }
@@ -303,11 +303,11 @@ namespace SelsaTo.Wrappers.V1
         {
             get
             {
-                if (m_type == 1)
+                if (m_type == ConstraintType.PRISMATIC)
                 {
                     return LinearRangeEnabled;
                 }
-                else if (m_type == 0)
+                else if (m_type == ConstraintType.HINGE)
                 {
                     return AngularRangeEnabled;
                 }
@@ -315,11 +315,11 @@ namespace SelsaTo.Wrappers.V1
             }
             set
             {
-                if (m_type == 1)
+                if (m_type == ConstraintType.PRISMATIC)
                 {
                     m_lineRangeEnabled = value;
                 }
-                else if (m_type == 0)
+                else if (m_type == ConstraintType.HINGE)
                 {
                     m_angularRangeEnabled = value;
                 }
@@ -334,11 +334,11 @@ namespace SelsaTo.Wrappers.V1
         {
             get
             {
-                if (m_type == 1)
+                if (m_type == ConstraintType.PRISMATIC)
                 {
                     return EnableWithAttribute(LinearRangeEnabled, SequenceAttributes.RANGE_ENABLED);
                 }
-                else if (m_type == 0)
+                else if (m_type == ConstraintType.HINGE)
                 {
                     return EnableWithAttribute(AngularRangeEnabled, SequenceAttributes.RANGE_ENABLED);
                 }
@@ -350,11 +350,11 @@ namespace SelsaTo.Wrappers.V1
         {
             get
             {
-                if (m_type == 1)
+                if (m_type == ConstraintType.PRISMATIC)
                 {
                     return m_lineRangeMin;
                 }
-                else if (m_type == 0)
+                else if (m_type == ConstraintType.HINGE)
                 {
                     return m_angularRangeMin;
                 }
@@ -362,11 +362,11 @@ namespace SelsaTo.Wrappers.V1
             }
             set
             {
-                if (m_type == 1)
+                if (m_type == ConstraintType.PRISMATIC)
                 {
                     m_lineRangeMin = value;
                 }
-                else if (m_type == 0)
+                else if (m_type == ConstraintType.HINGE)
                 {
                     m_angularRangeMin = value;
                 }
@@ -378,11 +378,11 @@ namespace SelsaTo.Wrappers.V1
         {
             get
             {
-                if (m_type == 1)
+                if (m_type == ConstraintType.PRISMATIC)
                 {
                     return m_lineRangeMax;
                 }
-                else if (m_type == 0)
+                else if (m_type == ConstraintType.HINGE)
                 {
                     return m_angularRangeMax;
                 }
@@ -390,11 +390,11 @@ namespace SelsaTo.Wrappers.V1
             }
             set
             {
-                if (m_type == 1)
+                if (m_type == ConstraintType.PRISMATIC)
                 {
                     m_lineRangeMax = value;
                 }
-                else if (m_type == 0)
+                else if (m_type == ConstraintType.HINGE)
                 {
                     m_angularRangeMax = value;
                 }
@@ -407,11 +407,11 @@ namespace SelsaTo.Wrappers.V1
         {
             get
             {
-                if (m_type == 1)
+                if (m_type == ConstraintType.PRISMATIC)
                 {
                     return m_lineRangeMinForce;
                 }
-                else if (m_type == 0)
+                else if (m_type == ConstraintType.HINGE)
                 {
                     return m_angularRangeMinForce;
                 }
@@ -419,11 +419,11 @@ namespace SelsaTo.Wrappers.V1
             }
             set
             {
-                if (m_type == 1)
+                if (m_type == ConstraintType.PRISMATIC)
                 {
                     m_lineRangeMinForce = value;
                 }
-                else if (m_type == 0)
+                else if (m_type == ConstraintType.HINGE)
                 {
                     m_angularRangeMinForce = value;
                 }
@@ -436,11 +436,11 @@ namespace SelsaTo.Wrappers.V1
         {
             get
             {
-                if (m_type == 1)
+                if (m_type == ConstraintType.PRISMATIC)
                 {
                     return m_lineRangeMaxForce;
                 }
-                else if (m_type == 0)
+                else if (m_type == ConstraintType.HINGE)
                 {
                     return m_angularRangeMaxForce;
                 }
@@ -448,11 +448,11 @@ namespace SelsaTo.Wrappers.V1
             }
             set
             {
-                if (m_type == 1)
+                if (m_type == ConstraintType.PRISMATIC)
                 {
                     m_lineRangeMaxForce = value;
                 }
-                else if (m_type == 0)
+                else if (m_type == ConstraintType.HINGE)
                 {
                     m_angularRangeMaxForce = value;
                 }
@@ -469,11 +469,11 @@ namespace SelsaTo.Wrappers.V1
         {
             get
             {
-                if (m_type == 1)
+                if (m_type == ConstraintType.PRISMATIC)
                 {
                     return ComplianceToElasticity(m_lineRangeCompliance);
                 }
-                else if (m_type == 0)
+                else if (m_type == ConstraintType.HINGE)
                 {
                     return ComplianceToElasticity(m_angularRangeCompliance);
                 }
@@ -481,11 +481,11 @@ namespace SelsaTo.Wrappers.V1
             }
             set
             {
-                if (m_type == 1)
+                if (m_type == ConstraintType.PRISMATIC)
                 {
                     m_lineRangeCompliance = ElasticityToCompliance(value);
                 }
-                else if (m_type == 0)
+                else if (m_type == ConstraintType.HINGE)
                 {
                     m_angularRangeCompliance = ElasticityToCompliance(value);
                 }
@@ -507,11 +507,11 @@ namespace SelsaTo.Wrappers.V1
         {
             get
             {
-                if (m_type == 1)
+                if (m_type == ConstraintType.PRISMATIC)
                 {
                     return m_lineRangeCompliance;
                 }
-                else if (m_type == 0)
+                else if (m_type == ConstraintType.HINGE)
                 {
                     return m_angularRangeCompliance;
                 }
@@ -524,11 +524,11 @@ namespace SelsaTo.Wrappers.V1
         {
             get
             {
-                if (m_type == 1)
+                if (m_type == ConstraintType.PRISMATIC)
                 {
                     return m_lineRangeDamping;
                 }
-                else if (m_type == 0)
+                else if (m_type == ConstraintType.HINGE)
                 {
                     return m_angularRangeDamping;
                 }
@@ -536,11 +536,11 @@ namespace SelsaTo.Wrappers.V1
             }
             set
             {
-                if (m_type == 1)
+                if (m_type == ConstraintType.PRISMATIC)
                 {
                     m_lineRangeDamping = value;
                 }
-                else if (m_type == 0)
+                else if (m_type == ConstraintType.HINGE)
                 {
                     m_angularRangeDamping = value;
                 }
@@ -568,7 +568,7 @@ namespace SelsaTo.Wrappers.V1
         {
             // Reads as true only for CType 2 or 1, even when the flag and the sequence attribute
             // are set.
-            get => EnableWithAttribute(m_lineMotorEnabled, SequenceAttributes.MOTOR_ENABLED_LINEAR) && (CType == 2 || CType == 1);
+            get => EnableWithAttribute(m_lineMotorEnabled, SequenceAttributes.MOTOR_ENABLED_LINEAR) && (CType == ConstraintType.CYLINDRICAL || CType == ConstraintType.PRISMATIC);
         }
 
         public bool LinearMotorLockAtZeroSpeed
@@ -908,7 +908,7 @@ namespace SelsaTo.Wrappers.V1
         {
             // Reads as true only for CType 2 or 0, even when the flag and the sequence attribute
             // are set.
-            get => EnableWithAttribute(m_angularMotorEnabled, SequenceAttributes.MOTOR_ENABLED_ANGULAR) && (CType == 2 || CType == 0);
+            get => EnableWithAttribute(m_angularMotorEnabled, SequenceAttributes.MOTOR_ENABLED_ANGULAR) && (CType == ConstraintType.CYLINDRICAL || CType == ConstraintType.HINGE);
         }
 
         public bool AngularMotorLockAtZeroSpeed
@@ -1687,7 +1687,7 @@ namespace SelsaTo.Wrappers.V1
         {
             // Reads as false for CType 3 or 4 whatever m_usingControls holds. The setter still
             // stores the flag, so it comes back if CType changes.
-            get => (m_usingControls && CType != 3 && CType != 4);
+            get => (m_usingControls && CType != ConstraintType.LOCK && CType != ConstraintType.BALL);
             set
             {
                 // Committed through CommitWithoutDestroyingUpdateState, like the expander flags,
