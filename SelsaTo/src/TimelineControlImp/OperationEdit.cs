@@ -35,28 +35,28 @@ namespace SelsaTo.TimelineControlImp
 				ConstraintWrapper.Operation operation = constraintWrapper.GetOperation(at);
 				// This test runs before the value-type test, so attributes 7, 32 and 31 always get
 				// the current-or-custom editor.
-				if (operation.Attribute == 7 ||
-				operation.Attribute == 32 ||
-				operation.Attribute == 31)
+				if (operation.Attribute == ConstraintWrapper.SequenceAttributes.LOCK_POSITION ||
+				operation.Attribute == ConstraintWrapper.SequenceAttributes.LOCK_POSITION_ANGULAR ||
+				operation.Attribute == ConstraintWrapper.SequenceAttributes.LOCK_POSITION_LINEAR)
 				{
 					return new OperationEditUsingCheckBox(constraint, at);
 				}
-				else if (ConstraintWrapper.SequenceAttributes.ValueType(operation.Attribute) == 2)
+				else if (ConstraintWrapper.SequenceAttributes.ValueType(operation.Attribute) == ConstraintWrapper.SequenceAttributes.ValueTypes.BOOL)
 				{
 					return new OperationEditBool(constraint, at);
 				}
-				else if (operation.Attribute == 8 ||
-					operation.Attribute == 34 ||
-					operation.Attribute == 33 ||
-					operation.Attribute == 3 ||
-					operation.Attribute == 24 ||
-					operation.Attribute == 23 ||
-					operation.Attribute == 14 ||
-					operation.Attribute == 46 ||
-					operation.Attribute == 45 ||
-					operation.Attribute == 12 ||
-					operation.Attribute == 42 ||
-					operation.Attribute == 41
+				else if (operation.Attribute == ConstraintWrapper.SequenceAttributes.LOCK_FORCE ||
+					operation.Attribute == ConstraintWrapper.SequenceAttributes.LOCK_FORCE_ANGULAR ||
+					operation.Attribute == ConstraintWrapper.SequenceAttributes.LOCK_FORCE_LINEAR ||
+					operation.Attribute == ConstraintWrapper.SequenceAttributes.MOTOR_FORCE ||
+					operation.Attribute == ConstraintWrapper.SequenceAttributes.MOTOR_FORCE_ANGULAR ||
+					operation.Attribute == ConstraintWrapper.SequenceAttributes.MOTOR_FORCE_LINEAR ||
+					operation.Attribute == ConstraintWrapper.SequenceAttributes.RANGE_FORCE ||
+					operation.Attribute == ConstraintWrapper.SequenceAttributes.RANGE_FORCE_ANGULAR ||
+					operation.Attribute == ConstraintWrapper.SequenceAttributes.RANGE_FORCE_LINEAR ||
+					operation.Attribute == ConstraintWrapper.SequenceAttributes.RANGE_RANGE ||
+					operation.Attribute == ConstraintWrapper.SequenceAttributes.RANGE_RANGE_ANGULAR ||
+					operation.Attribute == ConstraintWrapper.SequenceAttributes.RANGE_RANGE_LINEAR
 					)
 				{
 					return new OperationEditRange(constraint, at);
@@ -83,11 +83,11 @@ namespace SelsaTo.TimelineControlImp
 				ConstraintWrapper.Operation operation = sensorWrapper.GetOperation(at);
 				// Every sensor attribute other than 1 gets the check-box editor, so only attribute
 				// 1 reaches the tests below.
-				if (operation.Attribute != 1)
+				if (operation.Attribute != SensorWrapper.SequenceAttributes.GENERAL_ENABLED)
 				{
 					return new OperationEditUsingCheckBox(constraint, at);
 				}
-				else if (ConstraintWrapper.SequenceAttributes.ValueType(operation.Attribute) == 2)
+				else if (ConstraintWrapper.SequenceAttributes.ValueType(operation.Attribute) == ConstraintWrapper.SequenceAttributes.ValueTypes.BOOL)
 				{
 					return new OperationEditBool(constraint, at);
 				}
@@ -99,7 +99,7 @@ namespace SelsaTo.TimelineControlImp
 			else if (conveyorBeltWrapper != null)
 			{
 				// Conveyor attribute 1 is matched directly rather than by value type.
-				if (conveyorBeltWrapper.GetOperation(at).Attribute == 1)
+				if (conveyorBeltWrapper.GetOperation(at).Attribute == ConveyorBeltWrapper.SequenceAttributes.GENERAL_ENABLED)
 				{
 					return new OperationEditBool(constraint, at);
 				}
@@ -141,9 +141,9 @@ namespace SelsaTo.TimelineControlImp
 					ConstraintWrapper.Operation operation = constraintWrapper.GetOperation(OperationIndex);
 					// The unit follows CType. If CType is neither Angular nor Linear, isOK stays
 					// false and nothing is written.
-					if (operation.Attribute == 10 ||
-						operation.Attribute == 5 ||
-						operation.Attribute == 16)
+					if (operation.Attribute == ConstraintWrapper.SequenceAttributes.LOCK_ELASTICITY ||
+						operation.Attribute == ConstraintWrapper.SequenceAttributes.MOTOR_ELASTICITY ||
+						operation.Attribute == ConstraintWrapper.SequenceAttributes.RANGE_ELASTICITY)
 					{
 						if (constraintWrapper.CType == ConstraintWrapper.ConstraintType.HINGE)
 						{
@@ -154,9 +154,9 @@ namespace SelsaTo.TimelineControlImp
 							isOK = UnitHelper.TryParse(ValueTextBox.Text, new LinearElasticityMeasurementUnit(constraintWrapper.Subject.Document.Units), out result, Physics.Interval.ElasticityInterval);
 						}
 					}
-					else if (operation.Attribute == 54 ||
-						operation.Attribute == 51 ||
-						operation.Attribute == 57)
+					else if (operation.Attribute == ConstraintWrapper.SequenceAttributes.LOCK_DAMPING ||
+						operation.Attribute == ConstraintWrapper.SequenceAttributes.MOTOR_DAMPING ||
+						operation.Attribute == ConstraintWrapper.SequenceAttributes.RANGE_DAMPING)
 					{
 						if (constraintWrapper.CType == ConstraintWrapper.ConstraintType.HINGE)
 						{
@@ -167,16 +167,16 @@ namespace SelsaTo.TimelineControlImp
 							isOK = UnitHelper.TryParse(ValueTextBox.Text, new LinearDampingMeasurementUnit(constraintWrapper.Subject.Document.Units), out result, Physics.Interval.DampingInterval);
 						}
 					}
-					else if (operation.Attribute == 17 ||
-						operation.Attribute == 6 ||
-						operation.Attribute == 1 ||
-						operation.Attribute == 11 ||
-						operation.Attribute == 19 ||
-						operation.Attribute == 20 ||
-						operation.Attribute == 29 ||
-						operation.Attribute == 30 ||
-						operation.Attribute == 39 ||
-						operation.Attribute == 40
+					else if (operation.Attribute == ConstraintWrapper.SequenceAttributes.GENERAL_ENABLED ||
+						operation.Attribute == ConstraintWrapper.SequenceAttributes.LOCK_ENABLED ||
+						operation.Attribute == ConstraintWrapper.SequenceAttributes.MOTOR_ENABLED ||
+						operation.Attribute == ConstraintWrapper.SequenceAttributes.RANGE_ENABLED ||
+						operation.Attribute == ConstraintWrapper.SequenceAttributes.MOTOR_ENABLED_LINEAR ||
+						operation.Attribute == ConstraintWrapper.SequenceAttributes.MOTOR_ENABLED_ANGULAR ||
+						operation.Attribute == ConstraintWrapper.SequenceAttributes.LOCK_ENABLED_LINEAR ||
+						operation.Attribute == ConstraintWrapper.SequenceAttributes.LOCK_ENABLED_ANGULAR ||
+						operation.Attribute == ConstraintWrapper.SequenceAttributes.RANGE_ENABLED_LINEAR ||
+						operation.Attribute == ConstraintWrapper.SequenceAttributes.RANGE_ENABLED_ANGULAR
 						)
 					{
 						// bool.TryParse accepts only "true" or "false", ignoring case and
@@ -189,7 +189,7 @@ namespace SelsaTo.TimelineControlImp
 							result = ConstraintWrapper.BoolAttribute.Convert(b);
 						}
 					}
-					else if (operation.Attribute == 2)
+					else if (operation.Attribute == ConstraintWrapper.SequenceAttributes.MOTOR_VELOCITY)
 					{
 						if (constraintWrapper.CType == ConstraintWrapper.ConstraintType.HINGE)
 						{
@@ -200,37 +200,37 @@ namespace SelsaTo.TimelineControlImp
 							isOK = UnitHelper.TryParse(ValueTextBox.Text, new LinearSpeedMeasurementUnit(constraintWrapper.Subject.Document.Units), out result, Physics.Interval.VelocityInterval);
 						}
 					}
-					else if (operation.Attribute == 37 ||
-					operation.Attribute == 27 ||
-					operation.Attribute == 49)
+					else if (operation.Attribute == ConstraintWrapper.SequenceAttributes.LOCK_ELASTICITY_LINEAR ||
+					operation.Attribute == ConstraintWrapper.SequenceAttributes.MOTOR_ELASTICITY_LINEAR ||
+					operation.Attribute == ConstraintWrapper.SequenceAttributes.RANGE_ELASTICITY_LINEAR)
 					{
 						// These attributes always use the linear unit, whatever CType is. The next
 						// three groups likewise have a fixed linear or angular unit.
 						isOK = UnitHelper.TryParse(ValueTextBox.Text, new LinearElasticityMeasurementUnit(constraintWrapper.Subject.Document.Units), out result, Physics.Interval.ElasticityInterval);
 					}
-					else if (operation.Attribute == 38 ||
-					operation.Attribute == 28 ||
-					operation.Attribute == 50)
+					else if (operation.Attribute == ConstraintWrapper.SequenceAttributes.LOCK_ELASTICITY_ANGULAR ||
+					operation.Attribute == ConstraintWrapper.SequenceAttributes.MOTOR_ELASTICITY_ANGULAR ||
+					operation.Attribute == ConstraintWrapper.SequenceAttributes.RANGE_ELASTICITY_ANGULAR)
 					{
 						isOK = UnitHelper.TryParse(ValueTextBox.Text, new AngularElasticityMeasurementUnit(constraintWrapper.Subject.Document.Units), out result, Physics.Interval.ElasticityInterval);
 					}
-					else if (operation.Attribute == 55 ||
-					operation.Attribute == 52 ||
-					operation.Attribute == 58)
+					else if (operation.Attribute == ConstraintWrapper.SequenceAttributes.LOCK_DAMPING_LINEAR ||
+					operation.Attribute == ConstraintWrapper.SequenceAttributes.MOTOR_DAMPING_LINEAR ||
+					operation.Attribute == ConstraintWrapper.SequenceAttributes.RANGE_DAMPING_LINEAR)
 					{
 						isOK = UnitHelper.TryParse(ValueTextBox.Text, new LinearDampingMeasurementUnit(constraintWrapper.Subject.Document.Units), out result, Physics.Interval.DampingInterval);
 					}
-					else if (operation.Attribute == 56 ||
-					operation.Attribute == 53 ||
-					operation.Attribute == 59)
+					else if (operation.Attribute == ConstraintWrapper.SequenceAttributes.LOCK_DAMPING_ANGULAR ||
+					operation.Attribute == ConstraintWrapper.SequenceAttributes.MOTOR_DAMPING_ANGULAR ||
+					operation.Attribute == ConstraintWrapper.SequenceAttributes.RANGE_DAMPING_ANGULAR)
 					{
 						isOK = UnitHelper.TryParse(ValueTextBox.Text, new AngularDampingMeasurementUnit(constraintWrapper.Subject.Document.Units), out result, Physics.Interval.DampingInterval);
 					}
-					else if (operation.Attribute == 21)
+					else if (operation.Attribute == ConstraintWrapper.SequenceAttributes.MOTOR_VELOCITY_LINEAR)
 					{
 						isOK = UnitHelper.TryParse(ValueTextBox.Text, new LinearSpeedMeasurementUnit(constraintWrapper.Subject.Document.Units), out result, Physics.Interval.VelocityInterval);
 					}
-					else if (operation.Attribute == 22)
+					else if (operation.Attribute == ConstraintWrapper.SequenceAttributes.MOTOR_VELOCITY_ANGULAR)
 					{
 						isOK = UnitHelper.TryParse(ValueTextBox.Text, new AngularSpeedMeasurementUnit(constraintWrapper.Subject.Document.Units), out result, Physics.Interval.VelocityInterval);
 					}
@@ -259,7 +259,7 @@ namespace SelsaTo.TimelineControlImp
 					bool isOK = false;
 					// Only attribute 2 is parsed. Other conveyor attributes leave isOK false and
 					// write nothing, without throwing.
-					if (conveyorBeltWrapper.GetOperation(OperationIndex).Attribute == 2)
+					if (conveyorBeltWrapper.GetOperation(OperationIndex).Attribute == ConveyorBeltWrapper.SequenceAttributes.GENERAL_SPEED)
 					{
 						isOK = UnitHelper.TryParse(ValueTextBox.Text, new LinearSpeedMeasurementUnit(conveyorBeltWrapper.Subject.Document.Units), out result, Physics.Interval.ConveyorBeltVelocityInterval);
 					}
@@ -280,7 +280,7 @@ namespace SelsaTo.TimelineControlImp
 				if (emitterWrapper != null)
 				{
 					bool isOK = false;
-					if (emitterWrapper.GetOperation(OperationIndex).Attribute == 2)
+					if (emitterWrapper.GetOperation(OperationIndex).Attribute == EmitterWrapper.SequenceAttributes.RATE_MASSFLOW)
 					{
 						// MassFlowTonHourMeasurementUnit takes no document units, so emitter rates
 						// do not follow the document's unit settings.

@@ -69,7 +69,7 @@ namespace SelsaTo.TimelineControlImp
 				ConstraintWrapper.Operation operation = constraintWrapper.GetOperation(this.OperationIndex);
 				// Attribute 7 picks the Angle or Length unit by CType. Attribute 31 always uses
 				// Length and 32 always uses Angle, all with PositionInterval.
-				if (operation.Attribute == 7)
+				if (operation.Attribute == ConstraintWrapper.SequenceAttributes.LOCK_POSITION)
 				{
 					if (constraintWrapper.CType == ConstraintWrapper.ConstraintType.HINGE)
 					{
@@ -80,11 +80,11 @@ namespace SelsaTo.TimelineControlImp
 						isOK = UnitHelper.TryParse(ValueTextBox.Text, constraintWrapper.Subject.Document.Units.Length, out result, Physics.Interval.PositionInterval);
 					}
 				}
-				else if (operation.Attribute == 31)
+				else if (operation.Attribute == ConstraintWrapper.SequenceAttributes.LOCK_POSITION_LINEAR)
 				{
 					isOK = UnitHelper.TryParse(ValueTextBox.Text, constraintWrapper.Subject.Document.Units.Length, out result, Physics.Interval.PositionInterval);
 				}
-				else if (operation.Attribute == 32)
+				else if (operation.Attribute == ConstraintWrapper.SequenceAttributes.LOCK_POSITION_ANGULAR)
 				{
 					isOK = UnitHelper.TryParse(ValueTextBox.Text, constraintWrapper.Subject.Document.Units.Angle, out result, Physics.Interval.PositionInterval);
 				}

@@ -317,8 +317,8 @@ namespace SelsaTo.TimelineControlImp
                 var constraintWrapper = CustomWrapper<ConstraintWrapper>.GetWrapper(this.parent.CustomObject.Master);
                 if (constraintWrapper != null)
                 {
-                    angular = constraintWrapper.CType == 0;
-                    linear = constraintWrapper.CType == 1;
+                    angular = constraintWrapper.CType == ConstraintWrapper.ConstraintType.HINGE;
+                    linear = constraintWrapper.CType == ConstraintWrapper.ConstraintType.PRISMATIC;
                 }
 
                 string imageUri = "";

@@ -610,128 +610,128 @@ namespace SelsaTo.TimelineControlImp
             ++order;
             seqObj.PropertyChanged += PropertyChanged;
 
-            var enableField = new Field(seqObj, TheGantt, m_parent, 4) { Name = Properties.Resources.GeneralText, DisplayOrder = order };
+            var enableField = new Field(seqObj, TheGantt, m_parent, Field.FieldType.GENERAL) { Name = Properties.Resources.GeneralText, DisplayOrder = order };
             seqObj.Fields.Add(enableField);
             fields.Add(order, enableField);
             ++order;
             enableField.PropertyChanged += PropertyChanged;
-            order = AddAttribute(constraint, enableField, Properties.Resources.EnablePropertyText, 17, order);
+            order = AddAttribute(constraint, enableField, Properties.Resources.EnablePropertyText, ConstraintWrapper.SequenceAttributes.GENERAL_ENABLED, order);
 
             //strings for torque and force limits depending on constraint type
-            String torqueForceLimitText = ((constraint.CType == 0) ? Properties.Resources.TorqueLimitPropertyText : Properties.Resources.ForceLimitPropertyText);
+            String torqueForceLimitText = ((constraint.CType == ConstraintWrapper.ConstraintType.HINGE) ? Properties.Resources.TorqueLimitPropertyText : Properties.Resources.ForceLimitPropertyText);
 
-            if (constraint.CType == 0 || 
-                constraint.CType == 1)
+            if (constraint.CType == ConstraintWrapper.ConstraintType.HINGE || 
+                constraint.CType == ConstraintWrapper.ConstraintType.PRISMATIC)
             {
-                var motorField = new Field(seqObj, TheGantt, m_parent, 1) { Name = Properties.Resources.MotorText, DisplayOrder = order };
+                var motorField = new Field(seqObj, TheGantt, m_parent, Field.FieldType.MOTOR) { Name = Properties.Resources.MotorText, DisplayOrder = order };
                 motorField.PropertyChanged += PropertyChanged;
                 seqObj.Fields.Add(motorField);
                 fields.Add(order, motorField);
                 ++order;
-                order = AddAttribute(constraint, motorField, Properties.Resources.EnablePropertyText, 1, order);
-                order = AddAttribute(constraint, motorField, Properties.Resources.SimulationSpeedPropertyText, 2, order);
-                order = AddAttribute(constraint, motorField, torqueForceLimitText, 3, order);
+                order = AddAttribute(constraint, motorField, Properties.Resources.EnablePropertyText, ConstraintWrapper.SequenceAttributes.MOTOR_ENABLED, order);
+                order = AddAttribute(constraint, motorField, Properties.Resources.SimulationSpeedPropertyText, ConstraintWrapper.SequenceAttributes.MOTOR_VELOCITY, order);
+                order = AddAttribute(constraint, motorField, torqueForceLimitText, ConstraintWrapper.SequenceAttributes.MOTOR_FORCE, order);
 
-                order = AddAttribute(constraint, motorField, Properties.Resources.ElasticityPropertyText, 5, order);
-                order = AddAttribute(constraint, motorField, Properties.Resources.DampingPropertyText, 51, order);
+                order = AddAttribute(constraint, motorField, Properties.Resources.ElasticityPropertyText, ConstraintWrapper.SequenceAttributes.MOTOR_ELASTICITY, order);
+                order = AddAttribute(constraint, motorField, Properties.Resources.DampingPropertyText, ConstraintWrapper.SequenceAttributes.MOTOR_DAMPING, order);
 
-                var lockField = new Field(seqObj, TheGantt, m_parent, 2) { Name = Properties.Resources.ConstraintLockOptions, DisplayOrder = order };
+                var lockField = new Field(seqObj, TheGantt, m_parent, Field.FieldType.LOCK) { Name = Properties.Resources.ConstraintLockOptions, DisplayOrder = order };
                 lockField.PropertyChanged += PropertyChanged;
                 seqObj.Fields.Add(lockField);
                 fields.Add(order, lockField);
                 ++order;
-                order = AddAttribute(constraint, lockField, Properties.Resources.EnablePropertyText, 6, order);
-                order = AddAttribute(constraint, lockField, Properties.Resources.PositionPropertyText, 7, order);
-                order = AddAttribute(constraint, lockField, torqueForceLimitText, 8, order);
+                order = AddAttribute(constraint, lockField, Properties.Resources.EnablePropertyText, ConstraintWrapper.SequenceAttributes.LOCK_ENABLED, order);
+                order = AddAttribute(constraint, lockField, Properties.Resources.PositionPropertyText, ConstraintWrapper.SequenceAttributes.LOCK_POSITION, order);
+                order = AddAttribute(constraint, lockField, torqueForceLimitText, ConstraintWrapper.SequenceAttributes.LOCK_FORCE, order);
 
-                order = AddAttribute(constraint, lockField, Properties.Resources.ElasticityPropertyText, 10, order);
-                order = AddAttribute(constraint, lockField, Properties.Resources.DampingPropertyText, 54, order);
+                order = AddAttribute(constraint, lockField, Properties.Resources.ElasticityPropertyText, ConstraintWrapper.SequenceAttributes.LOCK_ELASTICITY, order);
+                order = AddAttribute(constraint, lockField, Properties.Resources.DampingPropertyText, ConstraintWrapper.SequenceAttributes.LOCK_DAMPING, order);
 
-                var limitField = new Field(seqObj, TheGantt, m_parent, 3) { Name = Properties.Resources.RangeText, DisplayOrder = order };
+                var limitField = new Field(seqObj, TheGantt, m_parent, Field.FieldType.RANGE) { Name = Properties.Resources.RangeText, DisplayOrder = order };
                 limitField.PropertyChanged += PropertyChanged;
                 seqObj.Fields.Add(limitField);
                 fields.Add(order, limitField);
                 ++order;
-                order = AddAttribute(constraint, limitField, Properties.Resources.EnablePropertyText, 11, order);
-                order = AddAttribute(constraint, limitField, Properties.Resources.RangePropertyText, 12, order);
-                order = AddAttribute(constraint, limitField, torqueForceLimitText, 14, order);
+                order = AddAttribute(constraint, limitField, Properties.Resources.EnablePropertyText, ConstraintWrapper.SequenceAttributes.RANGE_ENABLED, order);
+                order = AddAttribute(constraint, limitField, Properties.Resources.RangePropertyText, ConstraintWrapper.SequenceAttributes.RANGE_RANGE, order);
+                order = AddAttribute(constraint, limitField, torqueForceLimitText, ConstraintWrapper.SequenceAttributes.RANGE_FORCE, order);
 
-                order = AddAttribute(constraint, limitField, Properties.Resources.ElasticityPropertyText, 16, order);
-                order = AddAttribute(constraint, limitField, Properties.Resources.DampingPropertyText, 57, order);
+                order = AddAttribute(constraint, limitField, Properties.Resources.ElasticityPropertyText, ConstraintWrapper.SequenceAttributes.RANGE_ELASTICITY, order);
+                order = AddAttribute(constraint, limitField, Properties.Resources.DampingPropertyText, ConstraintWrapper.SequenceAttributes.RANGE_DAMPING, order);
             }
-            else  if (constraint.CType == 2) //does only work with universal constraints!
+            else  if (constraint.CType == ConstraintWrapper.ConstraintType.CYLINDRICAL) //does only work with universal constraints!
             {
-                var motorField1 = new Field(seqObj, TheGantt, m_parent, 5) { Name = Properties.Resources.LinearPropertyText + " " + Properties.Resources.MotorText, DisplayOrder = order };
+                var motorField1 = new Field(seqObj, TheGantt, m_parent, Field.FieldType.MOTOR_LINEAR) { Name = Properties.Resources.LinearPropertyText + " " + Properties.Resources.MotorText, DisplayOrder = order };
                 motorField1.PropertyChanged += PropertyChanged;
                 seqObj.Fields.Add(motorField1);
                 fields.Add(order, motorField1);
                 ++order;
-                order = AddAttribute(constraint, motorField1, Properties.Resources.EnablePropertyText, 19, order);
-                order = AddAttribute(constraint, motorField1, Properties.Resources.SimulationSpeedPropertyText, 21, order);
-                order = AddAttribute(constraint, motorField1, Properties.Resources.ForceLimitPropertyText, 23, order);
+                order = AddAttribute(constraint, motorField1, Properties.Resources.EnablePropertyText, ConstraintWrapper.SequenceAttributes.MOTOR_ENABLED_LINEAR, order);
+                order = AddAttribute(constraint, motorField1, Properties.Resources.SimulationSpeedPropertyText, ConstraintWrapper.SequenceAttributes.MOTOR_VELOCITY_LINEAR, order);
+                order = AddAttribute(constraint, motorField1, Properties.Resources.ForceLimitPropertyText, ConstraintWrapper.SequenceAttributes.MOTOR_FORCE_LINEAR, order);
 
-                order = AddAttribute(constraint, motorField1, Properties.Resources.ElasticityPropertyText, 27, order);
-                order = AddAttribute(constraint, motorField1, Properties.Resources.DampingPropertyText, 52, order);
+                order = AddAttribute(constraint, motorField1, Properties.Resources.ElasticityPropertyText, ConstraintWrapper.SequenceAttributes.MOTOR_ELASTICITY_LINEAR, order);
+                order = AddAttribute(constraint, motorField1, Properties.Resources.DampingPropertyText, ConstraintWrapper.SequenceAttributes.MOTOR_DAMPING_LINEAR, order);
 
-                var motorField2 = new Field(seqObj, TheGantt, m_parent, 6) { Name = Properties.Resources.AngularPropertyText + " " + Properties.Resources.MotorText, DisplayOrder = order };
+                var motorField2 = new Field(seqObj, TheGantt, m_parent, Field.FieldType.MOTOR_ANGULAR) { Name = Properties.Resources.AngularPropertyText + " " + Properties.Resources.MotorText, DisplayOrder = order };
                 motorField2.PropertyChanged += PropertyChanged;
                 seqObj.Fields.Add(motorField2);
                 fields.Add(order, motorField2);
                 ++order;
-                order = AddAttribute(constraint, motorField2, Properties.Resources.EnablePropertyText, 20, order);
-                order = AddAttribute(constraint, motorField2, Properties.Resources.SimulationSpeedPropertyText, 22, order);
-                order = AddAttribute(constraint, motorField2, Properties.Resources.TorqueLimitPropertyText, 24, order);
+                order = AddAttribute(constraint, motorField2, Properties.Resources.EnablePropertyText, ConstraintWrapper.SequenceAttributes.MOTOR_ENABLED_ANGULAR, order);
+                order = AddAttribute(constraint, motorField2, Properties.Resources.SimulationSpeedPropertyText, ConstraintWrapper.SequenceAttributes.MOTOR_VELOCITY_ANGULAR, order);
+                order = AddAttribute(constraint, motorField2, Properties.Resources.TorqueLimitPropertyText, ConstraintWrapper.SequenceAttributes.MOTOR_FORCE_ANGULAR, order);
 
-                order = AddAttribute(constraint, motorField2, Properties.Resources.ElasticityPropertyText, 28, order);
-                order = AddAttribute(constraint, motorField2, Properties.Resources.DampingPropertyText, 53, order);
+                order = AddAttribute(constraint, motorField2, Properties.Resources.ElasticityPropertyText, ConstraintWrapper.SequenceAttributes.MOTOR_ELASTICITY_ANGULAR, order);
+                order = AddAttribute(constraint, motorField2, Properties.Resources.DampingPropertyText, ConstraintWrapper.SequenceAttributes.MOTOR_DAMPING_ANGULAR, order);
 
-                var lockField1 = new Field(seqObj, TheGantt, m_parent, 7) { Name = Properties.Resources.LinearPropertyText + " " + Properties.Resources.SpringText, DisplayOrder = order };
+                var lockField1 = new Field(seqObj, TheGantt, m_parent, Field.FieldType.LOCK_LINEAR) { Name = Properties.Resources.LinearPropertyText + " " + Properties.Resources.SpringText, DisplayOrder = order };
                 lockField1.PropertyChanged += PropertyChanged;
                 seqObj.Fields.Add(lockField1);
                 fields.Add(order, lockField1);
                 ++order;
-                order = AddAttribute(constraint, lockField1, Properties.Resources.EnablePropertyText, 29, order);
-                order = AddAttribute(constraint, lockField1, Properties.Resources.PositionPropertyText, 31, order);
-                order = AddAttribute(constraint, lockField1, Properties.Resources.ForceLimitPropertyText, 33, order);
+                order = AddAttribute(constraint, lockField1, Properties.Resources.EnablePropertyText, ConstraintWrapper.SequenceAttributes.LOCK_ENABLED_LINEAR, order);
+                order = AddAttribute(constraint, lockField1, Properties.Resources.PositionPropertyText, ConstraintWrapper.SequenceAttributes.LOCK_POSITION_LINEAR, order);
+                order = AddAttribute(constraint, lockField1, Properties.Resources.ForceLimitPropertyText, ConstraintWrapper.SequenceAttributes.LOCK_FORCE_LINEAR, order);
 
-                order = AddAttribute(constraint, lockField1, Properties.Resources.ElasticityPropertyText, 37, order);
-                order = AddAttribute(constraint, lockField1, Properties.Resources.DampingPropertyText, 55, order);
+                order = AddAttribute(constraint, lockField1, Properties.Resources.ElasticityPropertyText, ConstraintWrapper.SequenceAttributes.LOCK_ELASTICITY_LINEAR, order);
+                order = AddAttribute(constraint, lockField1, Properties.Resources.DampingPropertyText, ConstraintWrapper.SequenceAttributes.LOCK_DAMPING_LINEAR, order);
 
-                var lockField2 = new Field(seqObj, TheGantt, m_parent, 8) { Name = Properties.Resources.AngularPropertyText + " " + Properties.Resources.SpringText, DisplayOrder = order };
+                var lockField2 = new Field(seqObj, TheGantt, m_parent, Field.FieldType.LOCK_ANGULAR) { Name = Properties.Resources.AngularPropertyText + " " + Properties.Resources.SpringText, DisplayOrder = order };
                 lockField2.PropertyChanged += PropertyChanged;
                 seqObj.Fields.Add(lockField2);
                 fields.Add(order, lockField2);
                 ++order;
-                order = AddAttribute(constraint, lockField2, Properties.Resources.EnablePropertyText, 30, order);
-                order = AddAttribute(constraint, lockField2, Properties.Resources.PositionPropertyText, 32, order);
-                order = AddAttribute(constraint, lockField2, Properties.Resources.TorqueLimitPropertyText, 34, order);
+                order = AddAttribute(constraint, lockField2, Properties.Resources.EnablePropertyText, ConstraintWrapper.SequenceAttributes.LOCK_ENABLED_ANGULAR, order);
+                order = AddAttribute(constraint, lockField2, Properties.Resources.PositionPropertyText, ConstraintWrapper.SequenceAttributes.LOCK_POSITION_ANGULAR, order);
+                order = AddAttribute(constraint, lockField2, Properties.Resources.TorqueLimitPropertyText, ConstraintWrapper.SequenceAttributes.LOCK_FORCE_ANGULAR, order);
 
-                order = AddAttribute(constraint, lockField2, Properties.Resources.ElasticityPropertyText, 38, order);
-                order = AddAttribute(constraint, lockField2, Properties.Resources.DampingPropertyText, 56, order);
+                order = AddAttribute(constraint, lockField2, Properties.Resources.ElasticityPropertyText, ConstraintWrapper.SequenceAttributes.LOCK_ELASTICITY_ANGULAR, order);
+                order = AddAttribute(constraint, lockField2, Properties.Resources.DampingPropertyText, ConstraintWrapper.SequenceAttributes.LOCK_DAMPING_ANGULAR, order);
 
-                var limitField1 = new Field(seqObj, TheGantt, m_parent, 9) { Name = Properties.Resources.LinearPropertyText + " " + Properties.Resources.RangeText, DisplayOrder = order };
+                var limitField1 = new Field(seqObj, TheGantt, m_parent, Field.FieldType.RANGE_LINEAR) { Name = Properties.Resources.LinearPropertyText + " " + Properties.Resources.RangeText, DisplayOrder = order };
                 limitField1.PropertyChanged += PropertyChanged;
                 seqObj.Fields.Add(limitField1);
                 fields.Add(order, limitField1);
                 ++order;
-                order = AddAttribute(constraint, limitField1, Properties.Resources.EnablePropertyText, 39, order);
-                order = AddAttribute(constraint, limitField1, Properties.Resources.RangePropertyText, 41, order);
-                order = AddAttribute(constraint, limitField1, Properties.Resources.ForceLimitPropertyText, 45, order);
+                order = AddAttribute(constraint, limitField1, Properties.Resources.EnablePropertyText, ConstraintWrapper.SequenceAttributes.RANGE_ENABLED_LINEAR, order);
+                order = AddAttribute(constraint, limitField1, Properties.Resources.RangePropertyText, ConstraintWrapper.SequenceAttributes.RANGE_RANGE_LINEAR, order);
+                order = AddAttribute(constraint, limitField1, Properties.Resources.ForceLimitPropertyText, ConstraintWrapper.SequenceAttributes.RANGE_FORCE_LINEAR, order);
 
-                order = AddAttribute(constraint, limitField1, Properties.Resources.ElasticityPropertyText, 49, order);
-                order = AddAttribute(constraint, limitField1, Properties.Resources.DampingPropertyText, 58, order);
+                order = AddAttribute(constraint, limitField1, Properties.Resources.ElasticityPropertyText, ConstraintWrapper.SequenceAttributes.RANGE_ELASTICITY_LINEAR, order);
+                order = AddAttribute(constraint, limitField1, Properties.Resources.DampingPropertyText, ConstraintWrapper.SequenceAttributes.RANGE_DAMPING_LINEAR, order);
 
-                var limitField2 = new Field(seqObj, TheGantt, m_parent, 10) { Name = Properties.Resources.AngularPropertyText + " " + Properties.Resources.RangeText, DisplayOrder = order };
+                var limitField2 = new Field(seqObj, TheGantt, m_parent, Field.FieldType.RANGE_ANGULAR) { Name = Properties.Resources.AngularPropertyText + " " + Properties.Resources.RangeText, DisplayOrder = order };
                 limitField2.PropertyChanged += PropertyChanged;
                 seqObj.Fields.Add(limitField2);
                 fields.Add(order, limitField2);
                 ++order;
-                order = AddAttribute(constraint, limitField2, Properties.Resources.EnablePropertyText, 40, order);
-                order = AddAttribute(constraint, limitField2, Properties.Resources.RangePropertyText, 42, order);
-                order = AddAttribute(constraint, limitField2, Properties.Resources.TorqueLimitPropertyText, 46, order);
+                order = AddAttribute(constraint, limitField2, Properties.Resources.EnablePropertyText, ConstraintWrapper.SequenceAttributes.RANGE_ENABLED_ANGULAR, order);
+                order = AddAttribute(constraint, limitField2, Properties.Resources.RangePropertyText, ConstraintWrapper.SequenceAttributes.RANGE_RANGE_ANGULAR, order);
+                order = AddAttribute(constraint, limitField2, Properties.Resources.TorqueLimitPropertyText, ConstraintWrapper.SequenceAttributes.RANGE_FORCE_ANGULAR, order);
 
-                order = AddAttribute(constraint, limitField2, Properties.Resources.ElasticityPropertyText, 50, order);
-                order = AddAttribute(constraint, limitField2, Properties.Resources.DampingPropertyText, 59, order);
+                order = AddAttribute(constraint, limitField2, Properties.Resources.ElasticityPropertyText, ConstraintWrapper.SequenceAttributes.RANGE_ELASTICITY_ANGULAR, order);
+                order = AddAttribute(constraint, limitField2, Properties.Resources.DampingPropertyText, ConstraintWrapper.SequenceAttributes.RANGE_DAMPING_ANGULAR, order);
             }
             return order;
         }
@@ -748,12 +748,12 @@ namespace SelsaTo.TimelineControlImp
             ++order;
             seqObj.PropertyChanged += PropertyChanged;
 
-            var settingsField = new Field(seqObj, TheGantt, m_parent, 4) { Name = Properties.Resources.GeneralText, DisplayOrder = order };
+            var settingsField = new Field(seqObj, TheGantt, m_parent, Field.FieldType.GENERAL) { Name = Properties.Resources.GeneralText, DisplayOrder = order };
             seqObj.Fields.Add(settingsField);
             fields.Add(order, settingsField);
             ++order;
             settingsField.PropertyChanged += PropertyChanged;
-            order = AddAttribute(conveyorBelt, settingsField, Properties.Resources.SpeedText, 2, order);
+            order = AddAttribute(conveyorBelt, settingsField, Properties.Resources.SpeedText, ConveyorBeltWrapper.SequenceAttributes.GENERAL_SPEED, order);
             return order;
         }
 
@@ -766,19 +766,19 @@ namespace SelsaTo.TimelineControlImp
             ++order;
             seqObj.PropertyChanged += PropertyChanged;
 
-            var enableField = new Field(seqObj, TheGantt, m_parent, 4) { Name = Properties.Resources.GeneralText, DisplayOrder = order };
+            var enableField = new Field(seqObj, TheGantt, m_parent, Field.FieldType.GENERAL) { Name = Properties.Resources.GeneralText, DisplayOrder = order };
             seqObj.Fields.Add(enableField);
             fields.Add(order, enableField);
             ++order;
             enableField.PropertyChanged += PropertyChanged;
-            order = AddAttribute(emitter, enableField, Properties.Resources.EnablePropertyText, 1, order);
+            order = AddAttribute(emitter, enableField, Properties.Resources.EnablePropertyText, EmitterWrapper.SequenceAttributes.GENERAL_ENABLED, order);
 
-            var massFlowField = new Field(seqObj, TheGantt, m_parent, 11) { Name = "Rate", DisplayOrder = order };
+            var massFlowField = new Field(seqObj, TheGantt, m_parent, Field.FieldType.RATE) { Name = "Rate", DisplayOrder = order };
             seqObj.Fields.Add(massFlowField);
             fields.Add(order, massFlowField);
             ++order;
             massFlowField.PropertyChanged += PropertyChanged;
-            order = AddAttribute(emitter, massFlowField, "Mass Flow", 2, order);
+            order = AddAttribute(emitter, massFlowField, "Mass Flow", EmitterWrapper.SequenceAttributes.RATE_MASSFLOW, order);
             return order;
         }
 
@@ -791,12 +791,12 @@ namespace SelsaTo.TimelineControlImp
             ++order;
             seqObj.PropertyChanged += PropertyChanged;
 
-            var enableField = new Field(seqObj, TheGantt, m_parent, 4) { Name = Properties.Resources.GeneralText, DisplayOrder = order };
+            var enableField = new Field(seqObj, TheGantt, m_parent, Field.FieldType.GENERAL) { Name = Properties.Resources.GeneralText, DisplayOrder = order };
             seqObj.Fields.Add(enableField);
             fields.Add(order, enableField);
             ++order;
             enableField.PropertyChanged += PropertyChanged;
-            order = AddAttribute(sensor, enableField, Properties.Resources.EnablePropertyText, 1, order);
+            order = AddAttribute(sensor, enableField, Properties.Resources.EnablePropertyText, SensorWrapper.SequenceAttributes.GENERAL_ENABLED, order);
             return order;
         }
 
