@@ -1307,7 +1307,7 @@ namespace SelsaTo
 			{
 				// Attribute 1 toggles the emitter on or off. The rate attribute sets the mass flow
 				// rate.
-				if (operation.Attribute == 1)
+				if (operation.Attribute == Wrappers.V1.EmitterWrapper.SequenceAttributes.GENERAL_ENABLED)
 				{
 					simulationData.AddAction(agxControl.Action.
 						setEnableEmitter(operation.Time, emitter,
@@ -1329,7 +1329,7 @@ namespace SelsaTo
 			{
 				// Attribute 1 toggles the sensor on or off. No other sensor attribute is turned
 				// into an action.
-				if (operation.Attribute == 1)
+				if (operation.Attribute == SensorWrapper.SequenceAttributes.GENERAL_ENABLED)
 				{
 					simulationData.AddAction(agxControl.Action.
 						setEnableEventSensor(operation.Time, sensor,
