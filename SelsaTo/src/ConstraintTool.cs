@@ -30,8 +30,8 @@ namespace SelsaTo
         /// <summary>
         /// Type 0 is the default; the type-dependent properties then use the angular fields.
         /// </summary>
-        private static int m_defaultType = 0;
-        private static int m_defaultSolverType = 2;
+        private static int m_defaultType = ConstraintWrapper.ConstraintType.HINGE;
+        private static int m_defaultSolverType = ConstraintWrapper.SolverTypes.DIRECT_AND_ITERATIVE;
 
         private static bool m_constraintEnabled = true;
         private static bool m_collisionEnabled = false;
@@ -167,7 +167,7 @@ namespace SelsaTo
         /// </summary>
         public static Image GetCurrentToolLockImage()
         {
-            if (ConstraintTool.GetDefaultConstraintType() == 0)
+            if (ConstraintTool.GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.HINGE)
             {
                 return Properties.Resources.TorsionSpring16x16Image;
             }
@@ -185,15 +185,15 @@ namespace SelsaTo
         {
             switch (m_defaultType)
             {
-                case 0:
+                case ConstraintWrapper.ConstraintType.HINGE:
                     {
                         return HelpUtils.GetHelpId("Options", "hinge-options");
                     }
-                case 1:
+                case ConstraintWrapper.ConstraintType.PRISMATIC:
                     {
                         return HelpUtils.GetHelpId("Options", "prismatic-options");
                     }
-                case 2:
+                case ConstraintWrapper.ConstraintType.CYLINDRICAL:
                     {
                         return HelpUtils.GetHelpId("Options", "cylindrical-options");
                     }
@@ -1008,27 +1008,27 @@ namespace SelsaTo
         {
             get
             {
-                if (GetDefaultConstraintType() == 2)
+                if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.CYLINDRICAL)
                 {
                     return Properties.Resources.Constraint2DOFToolOptions;
                 }
-                else if (GetDefaultConstraintType() == 3)
+                else if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.LOCK)
                 {
                     return Properties.Resources.ConstraintLockToolOptions;
                 }
-                else if (GetDefaultConstraintType() == 4)
+                else if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.BALL)
                 {
                     return Properties.Resources.ConstraintBallToolOptions;
                 }
-                else if (GetDefaultConstraintType() == 0)
+                else if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.HINGE)
                 {
                     return Properties.Resources.ConstraintToolOptionsHinge;
                 }
-                else if (GetDefaultConstraintType() == 1)
+                else if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     return Properties.Resources.ConstraintToolOptionsPrismatic;
                 }
-                else if (GetDefaultConstraintType() == 5)
+                else if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.DISTANCE)
                 {
                     return Properties.Resources.ConstraintSpringToolOptions;
                 }
@@ -1081,23 +1081,23 @@ namespace SelsaTo
         {
             get
             {
-                if (GetDefaultConstraintType() == 1)
+                if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     return ConstraintTool.m_lineMotorEnabled;
                 }
                 else
                 {
-                    return GetDefaultConstraintType() == 0 && ConstraintTool.m_angularMotorEnabled;
+                    return GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.HINGE && ConstraintTool.m_angularMotorEnabled;
                 }
 
             }
             set
             {
-                if (GetDefaultConstraintType() == 1)
+                if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     ConstraintTool.m_lineMotorEnabled = value;
                 }
-                else if (GetDefaultConstraintType() == 0)
+                else if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.HINGE)
                 {
                     ConstraintTool.m_angularMotorEnabled = value;
                 }
@@ -1108,23 +1108,23 @@ namespace SelsaTo
         {
             get
             {
-                if (GetDefaultConstraintType() == 1)
+                if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     return ConstraintTool.m_linearMotorLockAtZeroSpeed;
                 }
                 else
                 {
-                    return GetDefaultConstraintType() == 0 && ConstraintTool.m_angularMotorLockAtZeroSpeed;
+                    return GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.HINGE && ConstraintTool.m_angularMotorLockAtZeroSpeed;
                 }
 
             }
             set
             {
-                if (GetDefaultConstraintType() == 1)
+                if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     ConstraintTool.m_linearMotorLockAtZeroSpeed = value;
                 }
-                else if (GetDefaultConstraintType() == 0)
+                else if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.HINGE)
                 {
                     ConstraintTool.m_angularMotorLockAtZeroSpeed = value;
                 }
@@ -1138,11 +1138,11 @@ namespace SelsaTo
         {
             get
             {
-                if (GetDefaultConstraintType() == 1)
+                if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     return ConstraintTool.m_linearMotorSpeed;
                 }
-                else if (GetDefaultConstraintType() == 0)
+                else if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.HINGE)
                 {
                     return ConstraintTool.m_angularMotorSpeed;
                 }
@@ -1150,11 +1150,11 @@ namespace SelsaTo
             }
             set
             {
-                if (GetDefaultConstraintType() == 1)
+                if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     ConstraintTool.m_linearMotorSpeed = value;
                 }
-                else if (GetDefaultConstraintType() == 0)
+                else if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.HINGE)
                 {
                     ConstraintTool.m_angularMotorSpeed = value;
                 }
@@ -1167,11 +1167,11 @@ namespace SelsaTo
         {
             get
             {
-                if (GetDefaultConstraintType() == 1)
+                if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     return ConstraintTool.m_linearMotorMinForce;
                 }
-                else if (GetDefaultConstraintType() == 0)
+                else if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.HINGE)
                 {
                     return ConstraintTool.m_angularMotorMinTorque;
                 }
@@ -1179,11 +1179,11 @@ namespace SelsaTo
             }
             set
             {
-                if (GetDefaultConstraintType() == 1)
+                if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     ConstraintTool.m_linearMotorMinForce = value;
                 }
-                else if (GetDefaultConstraintType() == 0)
+                else if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.HINGE)
                 {
                     ConstraintTool.m_angularMotorMinTorque = value;
                 }
@@ -1193,11 +1193,11 @@ namespace SelsaTo
         {
             get
             {
-                if (GetDefaultConstraintType() == 1)
+                if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     return ConstraintTool.m_linearMotorMaxForce;
                 }
-                else if (GetDefaultConstraintType() == 0)
+                else if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.HINGE)
                 {
                     return ConstraintTool.m_angularMotorMaxTorque;
                 }
@@ -1205,11 +1205,11 @@ namespace SelsaTo
             }
             set
             {
-                if (GetDefaultConstraintType() == 1)
+                if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     ConstraintTool.m_linearMotorMaxForce = value;
                 }
-                else if (GetDefaultConstraintType() == 0)
+                else if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.HINGE)
                 {
                     ConstraintTool.m_angularMotorMaxTorque = value;
                 }
@@ -1220,11 +1220,11 @@ namespace SelsaTo
         {
             get
             {
-                if (GetDefaultConstraintType() == 1)
+                if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     return ConstraintTool.m_linearMotorElasticity;
                 }
-                else if (GetDefaultConstraintType() == 0)
+                else if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.HINGE)
                 {
                     return ConstraintTool.m_angularMotorElasticity;
                 }
@@ -1232,11 +1232,11 @@ namespace SelsaTo
             }
             set
             {
-                if (GetDefaultConstraintType() == 1)
+                if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     ConstraintTool.m_linearMotorElasticity = value;
                 }
-                else if (GetDefaultConstraintType() == 0)
+                else if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.HINGE)
                 {
                     ConstraintTool.m_angularMotorElasticity = value;
                 }
@@ -1247,11 +1247,11 @@ namespace SelsaTo
         {
             get
             {
-                if (GetDefaultConstraintType() == 1)
+                if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     return ConstraintTool.m_linearMotorDamping;
                 }
-                else if (GetDefaultConstraintType() == 0)
+                else if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.HINGE)
                 {
                     return ConstraintTool.m_angularMotorDamping;
                 }
@@ -1259,11 +1259,11 @@ namespace SelsaTo
             }
             set
             {
-                if (GetDefaultConstraintType() == 1)
+                if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     ConstraintTool.m_linearMotorDamping = value;
                 }
-                else if (GetDefaultConstraintType() == 0)
+                else if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.HINGE)
                 {
                     ConstraintTool.m_angularMotorDamping = value;
                 }
@@ -1277,11 +1277,11 @@ namespace SelsaTo
         {
             get
             {
-                if (GetDefaultConstraintType() == 1)
+                if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     return ConstraintTool.m_linearMotorGamepadButton;
                 }
-                else if (GetDefaultConstraintType() == 0)
+                else if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.HINGE)
                 {
                     return ConstraintTool.m_angularMotorGamepadButton;
                 }
@@ -1289,11 +1289,11 @@ namespace SelsaTo
             }
             set
             {
-                if (GetDefaultConstraintType() == 1)
+                if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     ConstraintTool.m_linearMotorGamepadButton = value;
                 }
-                else if (GetDefaultConstraintType() == 0)
+                else if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.HINGE)
                 {
                     ConstraintTool.m_angularMotorGamepadButton = value;
                 }
@@ -1307,11 +1307,11 @@ namespace SelsaTo
         {
             get
             {
-                if (GetDefaultConstraintType() == 1)
+                if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     return ConstraintTool.m_linearMotorGamepadAxis;
                 }
-                else if (GetDefaultConstraintType() == 0)
+                else if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.HINGE)
                 {
                     return ConstraintTool.m_angularMotorGamepadAxis;
                 }
@@ -1319,11 +1319,11 @@ namespace SelsaTo
             }
             set
             {
-                if (GetDefaultConstraintType() == 1)
+                if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     ConstraintTool.m_linearMotorGamepadAxis = value;
                 }
-                else if (GetDefaultConstraintType() == 0)
+                else if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.HINGE)
                 {
                     ConstraintTool.m_angularMotorGamepadAxis = value;
                 }
@@ -1337,23 +1337,23 @@ namespace SelsaTo
         {
             get
             {
-                if (GetDefaultConstraintType() == 1)
+                if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     return ConstraintTool.m_linearLockEnabled;
                 }
                 else
                 {
-                    return GetDefaultConstraintType() == 0 && ConstraintTool.m_angularLockEnabled;
+                    return GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.HINGE && ConstraintTool.m_angularLockEnabled;
                 }
 
             }
             set
             {
-                if (GetDefaultConstraintType() == 1)
+                if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     ConstraintTool.m_linearLockEnabled = value;
                 }
-                else if (GetDefaultConstraintType() == 0)
+                else if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.HINGE)
                 {
                     ConstraintTool.m_angularLockEnabled = value;
                 }
@@ -1364,11 +1364,11 @@ namespace SelsaTo
         {
             get
             {
-                if (GetDefaultConstraintType() == 1)
+                if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     return ConstraintTool.m_linearLockPosition;
                 }
-                else if (GetDefaultConstraintType() == 0)
+                else if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.HINGE)
                 {
                     return ConstraintTool.m_angularLockPosition;
                 }
@@ -1376,11 +1376,11 @@ namespace SelsaTo
             }
             set
             {
-                if (GetDefaultConstraintType() == 1)
+                if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     ConstraintTool.m_linearLockPosition = value;
                 }
-                else if (GetDefaultConstraintType() == 0)
+                else if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.HINGE)
                 {
                     ConstraintTool.m_angularLockPosition = value;
                 }
@@ -1395,11 +1395,11 @@ namespace SelsaTo
         {
             get
             {
-                if (GetDefaultConstraintType() == 1)
+                if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     return ConstraintTool.m_linearLockMinForce;
                 }
-                else if (GetDefaultConstraintType() == 0)
+                else if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.HINGE)
                 {
                     return ConstraintTool.m_angularLockMinTorque;
                 }
@@ -1407,11 +1407,11 @@ namespace SelsaTo
             }
             set
             {
-                if (GetDefaultConstraintType() == 1)
+                if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     ConstraintTool.m_linearLockMinForce = value;
                 }
-                else if (GetDefaultConstraintType() == 0)
+                else if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.HINGE)
                 {
                     ConstraintTool.m_angularLockMinTorque = value;
                 }
@@ -1424,11 +1424,11 @@ namespace SelsaTo
         {
             get
             {
-                if (GetDefaultConstraintType() == 1)
+                if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     return ConstraintTool.m_linearLockMaxForce;
                 }
-                else if (GetDefaultConstraintType() == 0)
+                else if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.HINGE)
                 {
                     return ConstraintTool.m_angularLockMaxTorque;
                 }
@@ -1436,11 +1436,11 @@ namespace SelsaTo
             }
             set
             {
-                if (GetDefaultConstraintType() == 1)
+                if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     ConstraintTool.m_linearLockMaxForce = value;
                 }
-                else if (GetDefaultConstraintType() == 0)
+                else if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.HINGE)
                 {
                     ConstraintTool.m_angularLockMaxTorque = value;
                 }
@@ -1451,11 +1451,11 @@ namespace SelsaTo
         {
             get
             {
-                if (GetDefaultConstraintType() == 1)
+                if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     return ConstraintTool.m_linearLockElasticity;
                 }
-                else if (GetDefaultConstraintType() == 0)
+                else if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.HINGE)
                 {
                     return ConstraintTool.m_angularLockElasticity;
                 }
@@ -1463,11 +1463,11 @@ namespace SelsaTo
             }
             set
             {
-                if (GetDefaultConstraintType() == 1)
+                if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     ConstraintTool.m_linearLockElasticity = value;
                 }
-                else if (GetDefaultConstraintType() == 0)
+                else if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.HINGE)
                 {
                     ConstraintTool.m_angularLockElasticity = value;
                 }
@@ -1478,11 +1478,11 @@ namespace SelsaTo
         {
             get
             {
-                if (GetDefaultConstraintType() == 1)
+                if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     return ConstraintTool.m_linearLockDamping;
                 }
-                else if (GetDefaultConstraintType() == 0)
+                else if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.HINGE)
                 {
                     return ConstraintTool.m_angularLockDamping;
                 }
@@ -1490,11 +1490,11 @@ namespace SelsaTo
             }
             set
             {
-                if (GetDefaultConstraintType() == 1)
+                if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     ConstraintTool.m_linearLockDamping = value;
                 }
-                else if (GetDefaultConstraintType() == 0)
+                else if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.HINGE)
                 {
                     ConstraintTool.m_angularLockDamping = value;
                 }
@@ -1581,23 +1581,23 @@ namespace SelsaTo
         {
             get
             {
-                if (GetDefaultConstraintType() == 1)
+                if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     return ConstraintTool.m_linearRangeEnabled;
                 }
                 else
                 {
-                    return GetDefaultConstraintType() == 0 && ConstraintTool.m_angularRangeEnabled;
+                    return GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.HINGE && ConstraintTool.m_angularRangeEnabled;
                 }
 
             }
             set
             {
-                if (GetDefaultConstraintType() == 1)
+                if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     ConstraintTool.m_linearRangeEnabled = value;
                 }
-                else if (GetDefaultConstraintType() == 0)
+                else if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.HINGE)
                 {
                     ConstraintTool.m_angularRangeEnabled = value;
                 }
@@ -1611,11 +1611,11 @@ namespace SelsaTo
         {
             get
             {
-                if (GetDefaultConstraintType() == 1)
+                if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     return ConstraintTool.m_linearRangeMinRange;
                 }
-                else if (GetDefaultConstraintType() == 0)
+                else if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.HINGE)
                 {
                     return ConstraintTool.m_angularRangeMinRange;
                 }
@@ -1623,11 +1623,11 @@ namespace SelsaTo
             }
             set
             {
-                if (GetDefaultConstraintType() == 1)
+                if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     ConstraintTool.m_linearRangeMinRange = value;
                 }
-                else if (GetDefaultConstraintType() == 0)
+                else if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.HINGE)
                 {
                     ConstraintTool.m_angularRangeMinRange = value;
                 }
@@ -1638,11 +1638,11 @@ namespace SelsaTo
         {
             get
             {
-                if (GetDefaultConstraintType() == 1)
+                if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     return ConstraintTool.m_linearRangeMaxRange;
                 }
-                else if (GetDefaultConstraintType() == 0)
+                else if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.HINGE)
                 {
                     return ConstraintTool.m_angularRangeMaxRange;
                 }
@@ -1650,11 +1650,11 @@ namespace SelsaTo
             }
             set
             {
-                if (GetDefaultConstraintType() == 1)
+                if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     ConstraintTool.m_linearRangeMaxRange = value;
                 }
-                else if (GetDefaultConstraintType() == 0)
+                else if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.HINGE)
                 {
                     ConstraintTool.m_angularRangeMaxRange = value;
                 }
@@ -1668,11 +1668,11 @@ namespace SelsaTo
         {
             get
             {
-                if (GetDefaultConstraintType() == 1)
+                if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     return ConstraintTool.m_linearRangeMinForce;
                 }
-                else if (GetDefaultConstraintType() == 0)
+                else if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.HINGE)
                 {
                     return ConstraintTool.m_angularRangeMinTorque;
                 }
@@ -1680,11 +1680,11 @@ namespace SelsaTo
             }
             set
             {
-                if (GetDefaultConstraintType() == 1)
+                if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     ConstraintTool.m_linearRangeMinForce = value;
                 }
-                else if (GetDefaultConstraintType() == 0)
+                else if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.HINGE)
                 {
                     ConstraintTool.m_angularRangeMinTorque = value;
                 }
@@ -1711,11 +1711,11 @@ namespace SelsaTo
         {
             get
             {
-                if (GetDefaultConstraintType() == 1)
+                if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     return ConstraintTool.m_linearRangeElasticity;
                 }
-                else if (GetDefaultConstraintType() == 0)
+                else if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.HINGE)
                 {
                     return ConstraintTool.m_angularRangeElasticity;
                 }
@@ -1723,11 +1723,11 @@ namespace SelsaTo
             }
             set
             {
-                if (GetDefaultConstraintType() == 1)
+                if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     ConstraintTool.m_linearRangeElasticity = value;
                 }
-                else if (GetDefaultConstraintType() == 0)
+                else if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.HINGE)
                 {
                     ConstraintTool.m_angularRangeElasticity = value;
                 }
@@ -1738,11 +1738,11 @@ namespace SelsaTo
         {
             get
             {
-                if (GetDefaultConstraintType() == 1)
+                if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     return ConstraintTool.m_linearRangeDamping;
                 }
-                else if (GetDefaultConstraintType() == 0)
+                else if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.HINGE)
                 {
                     return ConstraintTool.m_angularRangeDamping;
                 }
@@ -1750,11 +1750,11 @@ namespace SelsaTo
             }
             set
             {
-                if (GetDefaultConstraintType() == 1)
+                if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.PRISMATIC)
                 {
                     ConstraintTool.m_linearRangeDamping = value;
                 }
-                else if (GetDefaultConstraintType() == 0)
+                else if (GetDefaultConstraintType() == ConstraintWrapper.ConstraintType.HINGE)
                 {
                     ConstraintTool.m_angularRangeDamping = value;
                 }

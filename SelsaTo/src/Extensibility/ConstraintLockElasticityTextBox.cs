@@ -25,11 +25,11 @@ namespace SelsaTo.Extensibility
         public override INumericPresentation NumericPresentation(SpaceClaim.Api.V251.Units units)
         {
             // Type 0 shows angular elasticity and type 1 linear; any other type returns null.
-            if (ConstraintTool.GetDefaultConstraintType() == 0)
+            if (ConstraintTool.GetDefaultConstraintType() == Wrappers.V1.ConstraintWrapper.ConstraintType.HINGE)
             {
                 return new AngularElasticityMeasurementUnit(units);
             }
-            else if (ConstraintTool.GetDefaultConstraintType() == 1)
+            else if (ConstraintTool.GetDefaultConstraintType() == Wrappers.V1.ConstraintWrapper.ConstraintType.PRISMATIC)
             {
                 return new LinearElasticityMeasurementUnit(units);
             }

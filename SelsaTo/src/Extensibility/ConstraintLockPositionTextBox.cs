@@ -25,7 +25,7 @@ namespace SelsaTo.Extensibility
             string typeString = Properties.Resources.PositionPropertyText.ToLower();
             // Type 0 is treated as rotating, so the target is an angle; every other type keeps the
             // position wording.
-            if (ConstraintTool.GetDefaultConstraintType() == 0)
+            if (ConstraintTool.GetDefaultConstraintType() == Wrappers.V1.ConstraintWrapper.ConstraintType.HINGE)
             {
                 typeString = Properties.Resources.AnglePropertyText.ToLower();
             }
@@ -35,11 +35,11 @@ namespace SelsaTo.Extensibility
         public override INumericPresentation NumericPresentation(SpaceClaim.Api.V251.Units units)
         {
             // Type 0 shows angle and type 1 distance; any other type returns null.
-            if (ConstraintTool.GetDefaultConstraintType() == 0)
+            if (ConstraintTool.GetDefaultConstraintType() == Wrappers.V1.ConstraintWrapper.ConstraintType.HINGE)
             {
                 return new AngleMeasurementUnit(units);
             }
-            else if (ConstraintTool.GetDefaultConstraintType() == 1)
+            else if (ConstraintTool.GetDefaultConstraintType() == Wrappers.V1.ConstraintWrapper.ConstraintType.PRISMATIC)
             {
                 return new DistanceMeasurementUnit(units);
             }

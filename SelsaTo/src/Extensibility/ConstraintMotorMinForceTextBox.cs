@@ -25,7 +25,7 @@ namespace SelsaTo.Extensibility
             string typeString = Properties.Resources.ForceText.ToLower();
             // Type 0 is treated as rotating, so the limit is a torque; every other type keeps the
             // force wording.
-            if (ConstraintTool.GetDefaultConstraintType() == 0)
+            if (ConstraintTool.GetDefaultConstraintType() == Wrappers.V1.ConstraintWrapper.ConstraintType.HINGE)
             {
                 typeString = Properties.Resources.TorqueText.ToLower();
             }
@@ -35,11 +35,11 @@ namespace SelsaTo.Extensibility
         public override INumericPresentation NumericPresentation(SpaceClaim.Api.V251.Units units)
         {
             // Type 0 shows torque and type 1 force; any other type returns null.
-            if (ConstraintTool.GetDefaultConstraintType() == 0)
+            if (ConstraintTool.GetDefaultConstraintType() == Wrappers.V1.ConstraintWrapper.ConstraintType.HINGE)
             {
                 return new TorqueMeasurementUnit(units);
             }
-            else if (ConstraintTool.GetDefaultConstraintType() == 1)
+            else if (ConstraintTool.GetDefaultConstraintType() == Wrappers.V1.ConstraintWrapper.ConstraintType.PRISMATIC)
             {
                 return new ForceMeasurementUnit(units);
             }

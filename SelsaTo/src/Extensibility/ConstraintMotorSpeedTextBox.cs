@@ -14,7 +14,7 @@ namespace SelsaTo.Extensibility
         /// Default speed is chosen once at construction: Math.PI (about 3.14) when the default type
         /// is 0, otherwise 0.1.
         /// </summary>
-        public ConstraintMotorSpeedTextBox() : base(commandName, ConstraintTool.GetDefaultConstraintType() == 0 ? Math.PI : 0.1) { }
+        public ConstraintMotorSpeedTextBox() : base(commandName, ConstraintTool.GetDefaultConstraintType() == Wrappers.V1.ConstraintWrapper.ConstraintType.HINGE ? Math.PI : 0.1) { }
 
         protected override void OnInitialized(Command command)
         {
@@ -25,11 +25,11 @@ namespace SelsaTo.Extensibility
         public override INumericPresentation NumericPresentation(SpaceClaim.Api.V251.Units units)
         {
             // Type 0 gets angular speed and type 1 linear speed; any other type returns null.
-            if (ConstraintTool.GetDefaultConstraintType() == 0)
+            if (ConstraintTool.GetDefaultConstraintType() == Wrappers.V1.ConstraintWrapper.ConstraintType.HINGE)
             {
                 return new AngularSpeedMeasurementUnit(units);
             }
-            else if (ConstraintTool.GetDefaultConstraintType() == 1)
+            else if (ConstraintTool.GetDefaultConstraintType() == Wrappers.V1.ConstraintWrapper.ConstraintType.PRISMATIC)
             {
                 return new LinearSpeedMeasurementUnit(units);
             }
