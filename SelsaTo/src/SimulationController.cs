@@ -2203,7 +2203,7 @@ namespace SelsaTo
                 foreach (ConstraintWrapper constraint in constraints)
                 {
                     if (constraint != null
-                        && (constraint.CType == 4 || constraint.CType == 3 || constraint.CType == 5))
+                        && (constraint.CType == ConstraintWrapper.ConstraintType.BALL || constraint.CType == ConstraintWrapper.ConstraintType.LOCK || constraint.CType == ConstraintWrapper.ConstraintType.DISTANCE))
                         return false;
                 }
                 return true;

@@ -1993,7 +1993,7 @@ namespace SelsaTo
             // CType values: 0 is hinge, 1 prismatic, 2 cylindrical, 3 lock, 4 ball, 5 distance.
             // Any other value keeps index 0, the simulation icon.
             int imageIndex = 0;
-            if (constraint.CType == 2) // cylindrical
+            if (constraint.CType == ConstraintWrapper.ConstraintType.CYLINDRICAL) // cylindrical
             {
                 if (constraint.LinearMotorEnabledWithAttribute || constraint.AngularMotorEnabledWithAttribute)
                 {
@@ -2005,7 +2005,7 @@ namespace SelsaTo
                 }
 
             }
-            else if (constraint.CType == 0) // hinge
+            else if (constraint.CType == ConstraintWrapper.ConstraintType.HINGE) // hinge
             {
                 if (constraint.MotorEnabledWithAttribute)
                 {
@@ -2017,7 +2017,7 @@ namespace SelsaTo
                 }
 
             }
-            else if (constraint.CType == 1) // prismatic
+            else if (constraint.CType == ConstraintWrapper.ConstraintType.PRISMATIC) // prismatic
             {
                 if (constraint.MotorEnabledWithAttribute)
                 {
@@ -2029,15 +2029,15 @@ namespace SelsaTo
                 }
 
             }
-            else if (constraint.CType == 3) // lock
+            else if (constraint.CType == ConstraintWrapper.ConstraintType.LOCK) // lock
             {
                 imageIndex = IMAGE_LOCK_CONSTRAINT;
             }
-            else if (constraint.CType == 4) // ball
+            else if (constraint.CType == ConstraintWrapper.ConstraintType.BALL) // ball
             {
                 imageIndex = IMAGE_BALL_CONSTRAINT;
             }
-            else if(constraint.CType == 5) // distance
+            else if(constraint.CType == ConstraintWrapper.ConstraintType.DISTANCE) // distance
             {
                 imageIndex = IMAGE_DISTANCE_CONSTRAINT;
             }

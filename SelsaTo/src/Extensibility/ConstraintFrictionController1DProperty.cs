@@ -45,7 +45,7 @@ namespace SelsaTo.Extensibility
             // handles that case.
             switch (wrapper.CType)
             {
-                case 0:
+                case ConstraintWrapper.ConstraintType.HINGE:
                     return new LengthMeterMeasuremntUnit();
             }
             return (null);

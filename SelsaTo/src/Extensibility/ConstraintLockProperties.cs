@@ -108,9 +108,9 @@ namespace SelsaTo.Extensibility
         {
             switch (wrapper.CType)
             {
-                case 0:
+                case ConstraintWrapper.ConstraintType.HINGE:
                     return new AngleMeasurementUnit(units);
-                case 1:
+                case ConstraintWrapper.ConstraintType.PRISMATIC:
                     return new DistanceMeasurementUnit(units);
                 default:
                     return base.GetDoubleUnit(wrapper, units);
@@ -211,7 +211,7 @@ namespace SelsaTo.Extensibility
         protected override bool GetDoubleConditionValue(ConstraintWrapper wrapper, DynamicsObjects dos)
         {
             // Only Linear Locks
-            return wrapper.CType == 1;
+            return wrapper.CType == ConstraintWrapper.ConstraintType.PRISMATIC;
         }
 
         protected override double GetMinDoubleValue(ConstraintWrapper wrapper)

@@ -33,7 +33,7 @@ namespace SelsaTo.Extensibility
       DynamicsObjects dos)
     {
       // Shown only when CType is 0. Other types hide the limits even if a lock exists.
-      return wrapper.CType == 0;
+      return wrapper.CType == ConstraintWrapper.ConstraintType.HINGE;
     }
 
     protected override double GetMinDoubleValue(ConstraintWrapper wrapper)
@@ -170,9 +170,9 @@ namespace SelsaTo.Extensibility
       // unit, so the value still shows without a specific unit.
       switch (wrapper.CType)
       {
-        case 0:
+        case ConstraintWrapper.ConstraintType.HINGE:
           return new AngularElasticityMeasurementUnit(units);
-        case 1:
+        case ConstraintWrapper.ConstraintType.PRISMATIC:
           return new LinearElasticityMeasurementUnit(units);
         default:
           return base.GetDoubleUnit(wrapper, units);
@@ -305,9 +305,9 @@ namespace SelsaTo.Extensibility
       // uses the base default.
       switch (wrapper.CType)
       {
-        case 0:
+        case ConstraintWrapper.ConstraintType.HINGE:
           return new AngularDampingMeasurementUnit(units);
-        case 1:
+        case ConstraintWrapper.ConstraintType.PRISMATIC:
           return new LinearDampingMeasurementUnit(units);
         default:
           return base.GetDoubleUnit(wrapper, units);
@@ -712,9 +712,9 @@ namespace SelsaTo.Extensibility
       // per-axis subclasses override this with a fixed unit.
       switch (wrapper.CType)
       {
-        case 0:
+        case ConstraintWrapper.ConstraintType.HINGE:
           return new TorqueMeasurementUnit(units);
-        case 1:
+        case ConstraintWrapper.ConstraintType.PRISMATIC:
           return new ForceMeasurementUnit(units);
         default:
           return base.GetDoubleUnit(wrapper, units);

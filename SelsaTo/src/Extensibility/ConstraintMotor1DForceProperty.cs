@@ -25,7 +25,7 @@ namespace SelsaTo.Extensibility
         protected override bool GetDoubleConditionValue(ConstraintWrapper wrapper, DynamicsObjects dos)
         {
             // Only type 1 has force limits here; other types use torque or nothing.
-            return wrapper.CType == 1;
+            return wrapper.CType == ConstraintWrapper.ConstraintType.PRISMATIC;
         }
 
         protected override double GetMinDoubleValue(ConstraintWrapper wrapper)

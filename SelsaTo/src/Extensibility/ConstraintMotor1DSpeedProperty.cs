@@ -41,9 +41,9 @@ namespace SelsaTo.Extensibility
             // back to the base unit.
             switch (wrapper.CType)
             {
-                case 0:
+                case ConstraintWrapper.ConstraintType.HINGE:
                     return new AngularSpeedMeasurementUnit(units);
-                case 1:
+                case ConstraintWrapper.ConstraintType.PRISMATIC:
                     return new LinearSpeedMeasurementUnit(units);
                 default:
                     return base.GetDoubleUnit(wrapper, units);

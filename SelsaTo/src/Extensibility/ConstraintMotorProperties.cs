@@ -28,7 +28,7 @@ namespace SelsaTo.Extensibility
         /// </summary>
         protected override bool GetDoubleConditionValue(ConstraintWrapper wrapper, DynamicsObjects dos)
         {
-            return wrapper.CType == 0;
+            return wrapper.CType == ConstraintWrapper.ConstraintType.HINGE;
         }
 
         protected override double GetMinDoubleValue(ConstraintWrapper wrapper)
@@ -145,9 +145,9 @@ namespace SelsaTo.Extensibility
         {
             switch (wrapper.CType)
             {
-                case 0:
+                case ConstraintWrapper.ConstraintType.HINGE:
                     return new AngularElasticityMeasurementUnit(units);
-                case 1:
+                case ConstraintWrapper.ConstraintType.PRISMATIC:
                     return new LinearElasticityMeasurementUnit(units);
                 default:
                     return base.GetDoubleUnit(wrapper, units);
@@ -270,9 +270,9 @@ namespace SelsaTo.Extensibility
         {
             switch (wrapper.CType)
             {
-                case 0:
+                case ConstraintWrapper.ConstraintType.HINGE:
                     return new AngularDampingMeasurementUnit(units);
-                case 1:
+                case ConstraintWrapper.ConstraintType.PRISMATIC:
                     return new LinearDampingMeasurementUnit(units);
                 default:
                     return base.GetDoubleUnit(wrapper, units);

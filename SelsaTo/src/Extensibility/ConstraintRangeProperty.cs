@@ -107,10 +107,10 @@ namespace SelsaTo.Extensibility
             // to the base unit, so that mapping has to stay in step with the force and torque
             // conditions below.
             switch(wrapper.CType) {
-                case 0:
+                case ConstraintWrapper.ConstraintType.HINGE:
                     return new AngleMeasurementUnit(units);
 
-                case 1:
+                case ConstraintWrapper.ConstraintType.PRISMATIC:
 					return new DistanceMeasurementUnit(units);
             }
             return(base.GetDoubleUnit(wrapper, units));
@@ -265,7 +265,7 @@ namespace SelsaTo.Extensibility
 		protected override bool GetDoubleConditionValue(ConstraintWrapper wrapper, DynamicsObjects dos)
 		{
 			// Only CType is tested here, not HasRange1D, so any CType 1 joint shows this row.
-			return (wrapper.CType == 1);
+			return (wrapper.CType == ConstraintWrapper.ConstraintType.PRISMATIC);
 		}
 	}
 
@@ -366,7 +366,7 @@ namespace SelsaTo.Extensibility
 
 		protected override bool GetDoubleConditionValue(ConstraintWrapper wrapper, DynamicsObjects dos)
 		{
-			return (wrapper.CType == 0);
+			return (wrapper.CType == ConstraintWrapper.ConstraintType.HINGE);
 		}
 	}
 
@@ -486,10 +486,10 @@ namespace SelsaTo.Extensibility
             // CType 0 uses angular elasticity and CType 1 uses linear elasticity. Other values
             // take the base unit.
             switch (wrapper.CType) {
-                case 0:
+                case ConstraintWrapper.ConstraintType.HINGE:
                     return (new AngularElasticityMeasurementUnit(units));
 
-                case 1:
+                case ConstraintWrapper.ConstraintType.PRISMATIC:
                     return (new LinearElasticityMeasurementUnit(units));
             }
             return (base.GetDoubleUnit(wrapper, units));
@@ -596,10 +596,10 @@ namespace SelsaTo.Extensibility
         protected override INumericPresentation GetDoubleUnit(ConstraintWrapper wrapper, Units units)
         {
             switch (wrapper.CType) {
-                case 0:
+                case ConstraintWrapper.ConstraintType.HINGE:
                     return (new AngularDampingMeasurementUnit(units));
 
-                case 1:
+                case ConstraintWrapper.ConstraintType.PRISMATIC:
                     return (new LinearDampingMeasurementUnit(units));
             }
             return (base.GetDoubleUnit(wrapper, units));

@@ -21,7 +21,7 @@ namespace SelsaTo.Extensibility
         protected override string GetDynamicsValue(ConstraintWrapper wrapper, DynamicsObjects dos)
         {
             int type = wrapper.CType;
-            if (type == 5)
+            if (type == ConstraintWrapper.ConstraintType.DISTANCE)
                 return null;
 
             var typestring = ConstraintWrapper.typeStringList[type];
