@@ -73,11 +73,13 @@ namespace SelsaTo
 			var collidingMaterials = new Dictionary<string, Material>();
 			var materials = new Dictionary<string, Material>();
 		
-			// The scan runs only when some key is repeated. Each name is compared against its
-			// first occurrence, and only the last differing occurrence is kept.
-			if( document.Materials.Keys.Distinct().Count() != document.Materials.Count )
+			// The materials of the document and of every document it references. The scan runs
+			// only when some name is repeated. Each name is compared against its first
+			// occurrence, and only the last differing occurrence is kept.
+			var documentMaterials = new[] { document }.Concat( document.GetReferencedDocuments( true ) ).SelectMany( d => d.Materials ).ToList();
+			if( documentMaterials.Select( pair => pair.Key ).Distinct().Count() != documentMaterials.Count )
 			{
-				foreach ( var pair in document.Materials)
+				foreach ( var pair in documentMaterials)
 				{
 					var newMaterial = new Material( pair.Value );
 					if ( !materials.ContainsKey( pair.Key ) )

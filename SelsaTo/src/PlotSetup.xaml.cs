@@ -1532,9 +1532,9 @@ namespace SelsaTo {
 
 
     /// <summary>
-    /// Creates or looks up the axis for the object and call string, then assigns it to the selected
-    /// template curves. The write happens only when at least one of them changes, and it is one
-    /// undoable task. Curves with stored data are never changed.
+    /// Creates or looks up the axis for the object and call string in an undoable task, then assigns
+    /// it to the selected template curves. That write happens only when at least one of them
+    /// changes, and it is a second undoable task. Curves with stored data are never changed.
     /// </summary>
     void UpdateAxisFromRadioButton(string newCommand, GeneratedRadioButtonControl.ButtonInfo info, bool xAxis, ICustomObject co = null) {
       if (m_ignoreUpdates) return;
@@ -1575,14 +1575,17 @@ namespace SelsaTo {
           secondCollision = secondAxisElement.CustomObject;
         }
       }
-      IPlotAxis axis;
+      IPlotAxis axis = null;
       // When m_noAxisCreation is set, the call only refreshes the display and never touches the
       // document.
       if (!m_noAxisCreation) {
-        axis = plotWrapper.GetOrCreateAxis(customObj, newCommand);
+        SpaceClaimUtils.ExecuteTask(xAxis ? LU.ChangedPlotXAxis : LU.ChangedPlotYAxis, () => {
+          axis = plotWrapper.GetOrCreateAxis(customObj, newCommand);
+          if (axis == null) return;
+          axis.RelativeObserver = GetSelectedRelativeObserver(xAxis);
+          axis.FrameObserver = GetSelectedFrameObserver(xAxis);
+        });
         if (axis == null) return;
-        axis.RelativeObserver = GetSelectedRelativeObserver(xAxis);
-        axis.FrameObserver = GetSelectedFrameObserver(xAxis);
 
         // The selection is copied now, because the task runs later and the list can change by
         // then.

@@ -100,6 +100,8 @@ namespace SelsaTo
                     return false;
 
                 SimulationController sc = StructureUtils.TryGetSimulationController(obj.Document);
+                if (sc == null)
+                    return false;
 
                 // The structural change is reported before the lock and running checks. It
                 // therefore happens even when the edit is rejected below.

@@ -12,13 +12,14 @@ namespace SelsaTo
     public class SensorProperties
     {
         /// <summary>
-        /// Expresses absolutePath relative to documentPath using URI rules. Returns "" when either
-        /// input is null or empty. Both must be absolute, or the Uri constructor throws.
+        /// Expresses absolutePath relative to documentPath using URI rules. A path that is already
+        /// relative, or that has no document path to be relative to, is returned as it is; null
+        /// gives "".
         /// </summary>
         public static String MakeRelativePath(String absolutePath, String documentPath)
         {
-            String result = "";
-            if (!String.IsNullOrEmpty(absolutePath) && !String.IsNullOrEmpty(documentPath))
+            String result = absolutePath ?? "";
+            if (System.IO.Path.IsPathRooted(result) && !String.IsNullOrEmpty(documentPath))
             {
                 Uri uri1 = new Uri(absolutePath);
                 Uri uri2 = new Uri(documentPath);
@@ -838,9 +839,9 @@ namespace SelsaTo
                             {
                                 currFile = saveFileDialog.FileName;
                             }
-                            // Cancel rewrites the existing path through MakeRelativePath as well.
-                            // Because that needs an absolute path and a document path, an unsaved
-                            // document stores "".
+                            // Cancel rewrites the existing path through MakeRelativePath as well,
+                            // which leaves a stored relative path, or any path of an unsaved
+                            // document, as it is.
                             if(currFile != "")
                             {
                                 // Stored relative to the document, so the journal location follows
@@ -1027,7 +1028,7 @@ namespace SelsaTo
                                 currFile = openFileDialog.FileName;
 
                                 // Stored relative to the document. For an unsaved document
-                                // MakeRelativePath returns "", which clears the path.
+                                // the chosen path is stored as it is.
                                 sel.Sensors.ElementAt(0).LoadParticleJournalFilePath = MakeRelativePath(currFile, docPath);
                             }
                         }

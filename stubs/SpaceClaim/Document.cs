@@ -1562,7 +1562,7 @@ namespace SpaceClaim.Api.V251
     public sealed class DocumentMaterial : IDeletable
     {
         /// <summary>The key of the density property.</summary>
-        internal const string DensityKey = "Density";
+        internal const string DensityKey = "General.Density.Mass";
 
         private readonly Dictionary<string, MaterialProperty> m_properties = new Dictionary<string, MaterialProperty>();
 

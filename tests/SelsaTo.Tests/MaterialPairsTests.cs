@@ -7,7 +7,8 @@ namespace SelsaTo.Tests
 {
     /// <summary>
     /// The material-pair editor writes what is typed into the selected pair; a value outside the
-    /// property's range is refused and the box shows the stored value again.
+    /// property's range is refused and the box shows the stored value again. A material named like
+    /// one in a referenced document but with other properties counts as duplicated.
     /// </summary>
     [Collection("WinForms")]
     public class MaterialPairsTests : SimulatedDocument.WindowTests
@@ -33,6 +34,18 @@ namespace SelsaTo.Tests
             }
 
             Assert.Equal(0.4, document.LoadDynamicsObjects().MaterialPairs.Single().Friction);
+        }
+
+        [Fact]
+        public void AMaterialNamedAlikeInAReferencedDocumentWithOtherPropertiesIsADuplicate()
+        {
+            Document document = SimulatedDocument.Create(0);
+            Document library = Document.Create();
+            DocumentMaterial.Create(document, "Steel", 7800);
+            DocumentMaterial.Create(library, "Steel", 7000);
+            WriteBlock.ExecuteTask("Reference", () => Component.Create(document.MainPart, Part.Create(library, "Bracket")));
+
+            Assert.Equal(new[] { "Steel" }, new MaterialManager().GetAllDuplicatedMaterials(document).Keys);
         }
     }
 }

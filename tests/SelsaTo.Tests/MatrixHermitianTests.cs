@@ -19,6 +19,14 @@ namespace SelsaTo.Tests
             Assert.False(new MatrixHermitian(new double[,] { { 1, 2, 0 }, { 2, 1, 0 }, { 0, 0, 1 } }).IsPositiveDefinite());
         }
 
+        [Fact]
+        public void AScalarOverAMatrixDividesByEachElement()
+        {
+            var matrix = 4.0 / new MatrixHermitian(new double[,] { { 1, 2, 4 }, { 2, 1, 2 }, { 4, 2, 1 } });
+
+            Assert.Equal(new double[,] { { 4, 2, 1 }, { 2, 4, 2 }, { 1, 2, 4 } }, matrix.Data);
+        }
+
         private class ToleranceComparer : System.Collections.Generic.IEqualityComparer<double>
         {
             private readonly double m_tolerance;

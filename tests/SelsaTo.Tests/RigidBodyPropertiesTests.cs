@@ -8,7 +8,8 @@ namespace SelsaTo.Tests
     /// <summary>
     /// Rigid-body entries of the property grid: an initial velocity component is typed in the
     /// document's speed unit and the magnitude scales the axis it has; the inertia tensor text
-    /// reads back as the numbers shown, and text of another size changes nothing.
+    /// reads back as the numbers shown, and text of another size changes nothing. A document with no
+    /// simulation takes no edit.
     /// </summary>
     [Collection("WinForms")]
     public class RigidBodyPropertiesTests : SimulatedDocument.WindowTests
@@ -37,6 +38,16 @@ namespace SelsaTo.Tests
             Assert.True(new Name().Set(rigidBody, "Arm"));
 
             Assert.Equal("Arm", document.LoadDynamicsObjects().RigidBodies.Single().Name);
+        }
+
+        [Fact]
+        public void AnEditInADocumentWithoutASimulationIsRefused()
+        {
+            Document document = SimulatedDocument.Create(1);
+            RigidBodyWrapper rigidBody = document.LoadDynamicsObjects().RigidBodies.Single();
+
+            Assert.False(new RigidBodyPropertyName().SetValue(rigidBody.Subject, "Arm"));
+            Assert.NotEqual("Arm", document.LoadDynamicsObjects().RigidBodies.Single().Name);
         }
 
         [Fact]

@@ -9,7 +9,8 @@ namespace SelsaTo.Tests
 {
     /// <summary>
     /// A sensor's execution order in the property panel is the inverse of its stored priority;
-    /// orders outside 0..100 are refused.
+    /// orders outside 0..100 are refused. A journal path already relative, or of an unsaved
+    /// document, is stored as it is.
     /// </summary>
     [Collection("WinForms")]
     public class SensorPropertiesTests
@@ -28,6 +29,15 @@ namespace SelsaTo.Tests
 
             Assert.False(order.SetValue(sensor, "101"));
             Assert.Equal("30", order.GetValue(sensor));
+        }
+
+        [Fact]
+        public void AJournalPathThatCannotBeMadeRelativeIsKept()
+        {
+            string journal = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "x.agxJournal");
+
+            Assert.Equal("j/x.agxJournal", SensorProperties.MakeRelativePath("j/x.agxJournal", System.IO.Path.Combine(System.IO.Path.GetTempPath(), "rig.scdoc")));
+            Assert.Equal(journal, SensorProperties.MakeRelativePath(journal, ""));
         }
     }
 }

@@ -81,15 +81,20 @@ namespace SelsaTo.TimelineControlImp
                 }
                 else if (operation.Attribute == DynamicsPropertyTypes.MaxAbsPosition || operation.Attribute == DynamicsPropertyTypes.ObservedVelocity|| operation.Attribute == DynamicsPropertyTypes.ObservedError)
                 {
-                    // Parsed with the same unit whatever the joint type.
-                    success = UnitHelper.TryParse(ValueTextBox1.Text, new ForceMeasurementUnit(Constraint.Subject.Document.Units), out val1, Interval.ForceIntervalMin);
-                    success &= UnitHelper.TryParse(ValueTextBox2.Text, new ForceMeasurementUnit(Constraint.Subject.Document.Units), out val2, Interval.ForceIntervalMax);
+                    // Parsed with the same unit whatever the joint type: a velocity in speed units,
+                    // a position or error in the document's length unit.
+                    INumericPresentation unit = operation.Attribute == DynamicsPropertyTypes.ObservedVelocity ? new LinearSpeedMeasurementUnit(Constraint.Subject.Document.Units) : (INumericPresentation)Constraint.Subject.Document.Units.Length;
+                    success = UnitHelper.TryParse(ValueTextBox1.Text, unit, out val1, Interval.RangeInterval);
+                    success &= UnitHelper.TryParse(ValueTextBox2.Text, unit, out val2, Interval.RangeInterval);
 
                 }
                 else if (operation.Attribute == DynamicsPropertyTypes.MaxAbsRotation || operation.Attribute == DynamicsPropertyTypes.ObservedAngularVelocity || operation.Attribute == DynamicsPropertyTypes.ObservedAngularError)
                 {
-                    success = UnitHelper.TryParse(ValueTextBox1.Text, new TorqueMeasurementUnit(Constraint.Subject.Document.Units), out val1, Interval.TorqueIntervalMin);
-                    success &= UnitHelper.TryParse(ValueTextBox2.Text, new TorqueMeasurementUnit(Constraint.Subject.Document.Units), out val2, Interval.TorqueIntervalMax);
+                    // An angular velocity in angular speed units, a rotation or angular error in the
+                    // document's angle unit.
+                    INumericPresentation unit = operation.Attribute == DynamicsPropertyTypes.ObservedAngularVelocity ? new AngularSpeedMeasurementUnit(Constraint.Subject.Document.Units) : (INumericPresentation)Constraint.Subject.Document.Units.Angle;
+                    success = UnitHelper.TryParse(ValueTextBox1.Text, unit, out val1, Interval.RangeInterval);
+                    success &= UnitHelper.TryParse(ValueTextBox2.Text, unit, out val2, Interval.RangeInterval);
                 }
                 else if (operation.Attribute == DynamicsPropertyTypes.KeyframeTranslate)
                 {

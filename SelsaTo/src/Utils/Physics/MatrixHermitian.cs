@@ -355,11 +355,19 @@ namespace SelsaTo.Utils.Physics
         }
 
         /// <summary>
-        /// Computes A/d even when written as d/A. The scalar is inverted, not the matrix.
+        /// Computes d/A element by element, like the other scalar operators.
         /// </summary>
         public static MatrixHermitian operator /(double d, MatrixHermitian A)
         {
-            return Mul(1.0 / d, A);
+            double[,] ret = new double[3, 3];
+            for (int i = 0; i < 3; i++)
+            {
+                for (int j = 0; j < 3; j++)
+                {
+                    ret[i, j] = d / A.data[i, j];
+                }
+            }
+            return new MatrixHermitian() { data = ret };
         }
 
         public static MatrixHermitian operator /(MatrixHermitian A, double d)
